@@ -1,0 +1,1 @@
+namespace StandInServer { public static class Program { public static void Main(string[] args) { } } }
