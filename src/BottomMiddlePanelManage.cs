@@ -1,5 +1,4 @@
 using DG.Tweening;
-using HBLib.Common;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -11,6 +11,9 @@ using DG.Tweening;
 /// </summary>
 public class CaseAniManageTime : ManageAnimate
 {
+    // Values of aniEvent's aniState.
+    public enum AniState { ToShow = 1 }
+    public enum AnimationType { AnimationChangeSeries = 1, AnimationEnd = 2 }
     /// <summary>
     /// aniState is 1 when the exit phase ends and the entry phase is about to start, and 2 when the
     /// entry phase has finished and its start values are restored; nextSeries is the incoming

@@ -1,5 +1,4 @@
 using FenvoVan;
-using HBPOOL;
 using LitJson;
 using System.Collections;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using DG.Tweening;
-using HBLib;
 using UnityEngine.PostProcessing;
 
 /// <summary>

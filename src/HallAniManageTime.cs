@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using AnimatSpace.ObjectPool;
 using AnimatSpace;
 using System.Collections.Generic;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using DG.Tweening;
 using FenvoVan;
-using HBLib;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using DorbeLix;
 using UnityEngine.EventSystems;
 using LitJson;
-using HB;
 
 public class KLinePlaneManage : MonoBehaviour
 {

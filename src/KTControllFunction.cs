@@ -1,12 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using KUIPackage;
 using DorbeLix;
-using HBLib;
 using System.IO;
 using UnityEngine.UI;
-using UIWidgets;
 using System;
 using LitJson;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using KUIPackage;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 

@@ -1,9 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using HBLib;
-using KUIPackage;
-using UIWidgets;
 using System.Xml;
 using UnityEngine.UI;
 using System;

@@ -1,4 +1,3 @@
-using HB;
 using LitJson;
 using System;
 using System.Collections;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DorbeLix;
-using HB;
 
 public class KUILine : MonoBehaviour
 {

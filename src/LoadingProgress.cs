@@ -1,7 +1,3 @@
-using HBLib.Extensions;
-using HBLib.Utils;
-using HBUI;
-using SimpleJSON;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.Networking;

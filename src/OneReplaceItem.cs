@@ -1,5 +1,4 @@
 using DG.Tweening;
-using HotelHardDecoration;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

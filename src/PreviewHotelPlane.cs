@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using HotelHardDecoration;
 using UnityEngine.UI;
 
 /// <summary>

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using HomeBuilderLib;
-using CRSpace;
 using UnityEngine.Events;
 
 public class PropertyManage : MonoBehaviour

@@ -1,4 +1,3 @@
-using HB;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

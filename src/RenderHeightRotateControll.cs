@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using DG.Tweening;
 using System;
-using HBLib;
 using System.Collections.Generic;
 
 public class RenderHeightRotateControll : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDragHandler

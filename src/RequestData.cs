@@ -721,7 +721,7 @@ public class RequestData
                                 RDThingAsset info = null;
                                 if (!caseItem.thingList.TryGetValue(data_id, out info))
                                 {
-                                    info = new RDThingAsset(isEdit: true);
+                                    info = new RDThingAsset(isGroup: true);
                                     info.name = (string)data[i]["name"];
                                     info.xml_file = (string)data[i]["asset_file"];
                                     info.category_id = (int)data[i]["category_id"];
@@ -741,7 +741,7 @@ public class RequestData
                                 string data_id = data[i]["id"].IsInt ? "" + (int)data[i]["id"] : (string)data[i]["id"];
                                 if(!caseItem.thingList.ContainsKey(data_id))
                                 {
-                                    RDThingAsset info = new RDThingAsset(isEdit: false);
+                                    RDThingAsset info = new RDThingAsset(isGroup: false);
                                     info.name = (string)data[i]["name"];
                                     info.xml_file = (string)data[i]["asset_file"];
                                     info.raw_id = "" + (int)data[i]["original_id"];
@@ -855,7 +855,7 @@ public class RequestData
                                 RDThingAsset info = null;
                                 if (!hallItem.thingList.TryGetValue(data_id, out info))
                                 {
-                                    info = new RDThingAsset(isEdit: true);
+                                    info = new RDThingAsset(isGroup: true);
                                     info.name = (string)data[i]["name"];
                                     info.xml_file = (string)data[i]["asset_file"];
                                     info.category_id = (int)data[i]["category_id"];
@@ -875,7 +875,7 @@ public class RequestData
                                 string data_id = data[i]["id"].IsInt ? "" + (int)data[i]["id"] : (string)data[i]["id"];
                                 if(!hallItem.thingList.ContainsKey(data_id))
                                 {
-                                    RDThingAsset info = new RDThingAsset(isEdit: false);
+                                    RDThingAsset info = new RDThingAsset(isGroup: false);
                                     info.name = (string)data[i]["name"];
                                     info.xml_file = (string)data[i]["asset_file"];
                                     info.raw_id = "" + (int)data[i]["original_id"];
@@ -902,7 +902,7 @@ public class RequestData
                                 string data_id = data[i]["id"].IsInt ? "" + (int)data[i]["id"] : (string)data[i]["id"];
                                 if(!hallItem.matList.ContainsKey(data_id))
                                 {
-                                    RDThingAsset info = new RDThingAsset(isEdit: false);
+                                    RDThingAsset info = new RDThingAsset(isGroup: false);
                                     info.asset_file = (string)data[i]["asset_file"];
                                     hallItem.matList.Add(data_id, info);
                                 }
@@ -920,7 +920,7 @@ public class RequestData
                                 string data_id = data[i]["id"].IsInt ? "" + (int)data[i]["id"] : (string)data[i]["id"];
                                 if(!hallItem.texList.ContainsKey(data_id))
                                 {
-                                    RDThingAsset info = new RDThingAsset(isEdit: false);
+                                    RDThingAsset info = new RDThingAsset(isGroup: false);
                                     info.asset_file = (string)data[i]["asset_file"];
                                     info.tex_tiling = (int)data[i]["is_tiling"] == 1;
                                     info.tex_width = (int)data[i]["width"] / 100.0f;

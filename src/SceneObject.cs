@@ -3,7 +3,6 @@ using System;
 using System.IO;
 using System.Xml;
 using System.Collections;
-using HBLib;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.PostProcessing;

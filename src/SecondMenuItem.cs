@@ -1,5 +1,4 @@
 using DG.Tweening;
-using HBLib.Utils;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

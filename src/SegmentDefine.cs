@@ -80,6 +80,9 @@ public enum TextureType
     None,
     Sideline,
     artificial,
+    CookieTexture,
+    CookieLDark,
+    MatTexture,
 }
 public enum eDebugType
 {

@@ -1,4 +1,3 @@
-using HBLib;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

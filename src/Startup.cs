@@ -33,6 +33,7 @@ public class Startup : MonoBehaviour {
         if (string.IsNullOrEmpty(MySettings.token))
         {
             Application.Quit();
+            return;
         }
         else
         {

@@ -4,10 +4,7 @@ using UnityEngine.EventSystems;
 using System.Xml.Serialization;
 using System.Text.RegularExpressions;
 using UnityEngine.Events;
-using RenderHeads.Media.AVProVideo;
 using LitJson;
-using LOCK;
-using RalreVan.EentityPool;
 
 /// <summary>
 /// 组件复制管理面板

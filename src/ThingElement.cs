@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using DG.Tweening;
 using FenvoVan;
-using LineDrawerNamespace;
-using LookAtCloseRegion;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -24,6 +22,7 @@ public class ThingElement : MonoBehaviour, IPointerClickHandler, IDragHandler, I
     {
         SkyElement, // 天花板物件
         WallElement, // 墙面物件
+        FloorThing,
     }
 
     [SerializeField]

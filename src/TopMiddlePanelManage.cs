@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using HBLib.CloseRegion;
 using DG.Tweening;
-using HBLib.XmlLoadData;
 using System.Collections;
 
 public class TopMiddlePanelManage : MonoBehaviour

@@ -1,4 +1,3 @@
-using AnimatSpace.ObjectPool;
 using AnimatSpace;
 using System.Collections.Generic;
 using UnityEngine;

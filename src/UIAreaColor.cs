@@ -1,4 +1,3 @@
-using SuperMap.WebGL.RelightLand;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;

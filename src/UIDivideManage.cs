@@ -1,5 +1,4 @@
 using UnityEngine;
-using HBLib;
 using DG.Tweening;
 
 public class UIDivideManage : MonoBehaviour

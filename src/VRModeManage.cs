@@ -2,9 +2,6 @@ using UnityEngine;
 using UnityEngine.XR;
 using System.Collections;
 using System.Collections.Generic;
-using HTC.UnityPlugin.Vive;
-using HTC.UnityPlugin.VRModuleManagement;
-using HTC.UnityPlugin.MathUtility;
 
 /// <summary>
 /// Drives the hall walkthrough: light on/off state with matching music, cookie-light animation,

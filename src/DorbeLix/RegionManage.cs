@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using HBLib.Common;
 using UnityEngine;
 using UnityEngine.UI;
 

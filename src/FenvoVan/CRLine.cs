@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using HBLib;
 
 namespace FenvoVan
 {

@@ -1,0 +1,11 @@
+namespace AnimatSpace
+{
+    public enum AnimatExcuteType
+    {
+        Move,
+        Rotate,
+        Scale,
+        Color,
+        Fade,
+    }
+}

@@ -1,0 +1,6 @@
+public enum CRDecorateType
+{
+    Wall,
+    Ceiling,
+    Floor,
+}

@@ -1,0 +1,10 @@
+public enum ClassifyType
+{
+    ORIGINAL,
+    SOURCE,
+    MYSOURCE,
+    GROUP,
+    MYGROUP,
+    COLLECTSOURCE,
+    SURFACE,
+}

@@ -1,0 +1,6 @@
+public enum ClickType
+{
+    Layout2D,
+    Layout3D,
+    Model3D,
+}

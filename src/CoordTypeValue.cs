@@ -1,0 +1,6 @@
+public enum CoordTypeValue
+{
+    Positon,
+    Rotation,
+    Scale,
+}

@@ -1,0 +1,9 @@
+public enum EventType
+{
+    ADD,
+    DELETE,
+    MODIFY,
+    LeftTangle,
+    RightTangle,
+    ModelUpdate,
+}

@@ -1,0 +1,13 @@
+namespace FenvoVan
+{
+    public enum CREventType
+    {
+        Add,
+        Delete,
+        Modify,
+        Moving,
+        Finish,
+        Attribute,
+        Create,
+    }
+}

@@ -1,0 +1,10 @@
+public enum HallAreaType
+{
+    Wall,
+    WallPillar,
+    Pillar,
+    WallFill,
+    Door,
+    SkyBoard,
+    Floor,
+}

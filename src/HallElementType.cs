@@ -1,0 +1,9 @@
+public enum HallElementType
+{
+    Wall,
+    Door,
+    Pillar,
+    SkyBoard,
+    Floor,
+    Outside,
+}

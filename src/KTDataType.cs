@@ -1,0 +1,9 @@
+public enum KTDataType
+{
+    Thick,
+    FrontColor,
+    EdgeColor,
+    InEdgeColor,
+    // One thickness value, as Thick.
+    InEdgeThick = Thick,
+}

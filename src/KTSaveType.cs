@@ -1,0 +1,5 @@
+public enum KTSaveType
+{
+    Save,
+    SaveAs,
+}

@@ -1,0 +1,7 @@
+public enum LoadHallType
+{
+    CaseAndHall,
+    CreatEmptyHall,
+    ChangeHall,
+    OnlyCase,
+}

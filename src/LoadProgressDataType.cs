@@ -1,0 +1,5 @@
+public enum LoadProgressDataType
+{
+    LOAD_HALL,
+    LOAD_CASE,
+}

@@ -1,0 +1,6 @@
+public enum ObjectState
+{
+    LandGround,
+    OnMouse,
+    Landing,
+}

@@ -1,0 +1,9 @@
+public enum PDThingType
+{
+    ThingSimple,
+    ThingGroup,
+    WeddingCase,
+    HallLayout,
+    // The upload handles a simple thing as Material.
+    Material = ThingSimple,
+}

@@ -1,0 +1,12 @@
+public enum PagingType
+{
+    Thing,
+    BrushThing,
+    Case,
+    Hall,
+    Texture,
+    Material,
+    HallThing,
+    HallDoor,
+    HallPillar,
+}

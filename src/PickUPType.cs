@@ -1,0 +1,6 @@
+public enum PickUPType
+{
+    NoPickUp,
+    PickUping,
+    ThingBrush,
+}

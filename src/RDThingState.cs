@@ -1,0 +1,7 @@
+public enum RDThingState
+{
+    // Default of RequestDataItem.downstate.
+    NotDown = 0,
+    Downloading,
+    HasDown,
+}

@@ -1,0 +1,13 @@
+public enum RDThingType
+{
+    ThingRaw,
+    ThingSimple,
+    ThingGroup,
+    WeddingCase,
+    WeddingHall,
+    Common,
+    HouseThing,
+    Texture,
+    Material,
+    Music,
+}

@@ -1,0 +1,6 @@
+public enum SelectColorType
+{
+    Normal,
+    Height,
+    Custom,
+}

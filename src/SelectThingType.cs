@@ -1,0 +1,11 @@
+public enum SelectThingType
+{
+    SampleThing,
+    ThingPrefab,
+    MakeGroup,
+    ThingGroup,
+    AreaNode,
+    AreaDifferent,
+    SearchUI,
+    ThingUISpace,
+}

@@ -1,0 +1,9 @@
+public enum ShaderPropertyValueType
+{
+    Int,
+    Float,
+    Color,
+    Vector2,
+    Vector4,
+    Texture,
+}

@@ -1,0 +1,6 @@
+public enum SortTyple
+{
+    SquareTiling,
+    TwoTiling,
+    Only,
+}

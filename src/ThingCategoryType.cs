@@ -1,0 +1,10 @@
+public enum ThingCategoryType
+{
+    Thing,
+    ThingRaw,
+    ThingGroup,
+    Case,
+    Texture,
+    Material,
+    DecoThing,
+}

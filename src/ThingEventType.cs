@@ -1,0 +1,7 @@
+public enum ThingEventType
+{
+    Create,
+    UndoCreate,
+    Delete,
+    MoveTo,
+}

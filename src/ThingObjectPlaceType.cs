@@ -1,0 +1,8 @@
+public enum ThingObjectPlaceType
+{
+    None,
+    Hall,
+    Wall,
+    Ceiling,
+    Floor,
+}

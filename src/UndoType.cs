@@ -1,0 +1,12 @@
+public enum UndoType
+{
+    ADDPoint,
+    DeletePoint,
+    MovePoint,
+    ADDRegion,
+    DeleteRegion,
+    Thick,
+    FrontColor,
+    EdgeColor,
+    HoleColor,
+}

@@ -1,0 +1,5 @@
+public enum UseType
+{
+    Major,
+    Ordinary,
+}

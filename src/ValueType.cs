@@ -1,0 +1,8 @@
+public enum ValueType
+{
+    Length,
+    Width,
+    Height,
+    Angle,
+    OffHeight,
+}
