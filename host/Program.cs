@@ -45,7 +45,7 @@ public static class Program
 
             string shown = null;
             var clock = Stopwatch.StartNew();
-            bool done = Host.RunUntil(() =>
+            Host.RunUntil(() =>
             {
                 if (text.text != shown)
                 {
@@ -58,7 +58,7 @@ public static class Program
 
             string scene = SceneManager.GetActiveScene().name;
             Console.WriteLine("scene: " + scene + (Host.QuitRequested ? " (Application.Quit called)" : "")
-                + (done && clock.Elapsed.TotalSeconds <= 120 ? "" : " (timed out)"));
+                + (clock.Elapsed.TotalSeconds > 120 ? " (timed out after 120 s)" : ""));
             return scene == startup.mainSceneName ? 0 : 1;
         }
         finally

@@ -184,7 +184,7 @@ namespace DorbeLix
                     break;
 
                 case UndoType.DeletePoint:
-                    RegionManage.Instance.DeletePoint(data.dPoint, true, null);
+                    RegionManage.Instance.DeletePoint(data.dPoint, false, data.dLine);
                     break;
 
                 case UndoType.MovePoint:
@@ -231,8 +231,7 @@ namespace DorbeLix
                     break;
 
                 case UndoType.DeletePoint:
-                    // dLine is stored only for ADDPoint, so undoing a DeletePoint hands AddPoint a
-                    // null line.
+                    // dLine is the bridging line DeletePoint made; AddPoint splits it again.
                     RegionManage.Instance.AddPoint(data.dPoint, data.dLine);
                     break;
 
@@ -334,7 +333,7 @@ namespace DorbeLix
         }
 
         /// <summary>
-        /// Both positions are kept for every point type, but the line only for ADDPoint.
+        /// Both positions are kept for every point type, the line only for ADDPoint and DeletePoint.
         /// </summary>
         public void SetPoint(DPoint point, UndoType undoType, Vector2 pos1, Vector2 pos2, DLine line = null)
         {
@@ -342,7 +341,7 @@ namespace DorbeLix
             type = undoType;
             startPos = pos1;
             endPos = pos2;
-            if (undoType == UndoType.ADDPoint)
+            if (undoType == UndoType.ADDPoint || undoType == UndoType.DeletePoint)
             {
                 dLine = line;
             }

@@ -418,7 +418,7 @@ namespace FenvoVan
         /// <param name="p2">线段P(p1,p2)的终点</param>
         /// <param name="p3">线段Q(p1,p3)的终点</param>
         /// <returns></returns>
-        public static float LineAngle(Vector2 p1, Vector2 p2, Vector2 p3, bool bClockwise)
+        public static float LineAngle(Vector2 p1, Vector2 p2, Vector2 p3, bool bClockwise = true)
         {
             // The 2D y is mapped onto the 3D z axis so that Vector3.SignedAngle about the up axis
             // can be used.
@@ -428,7 +428,7 @@ namespace FenvoVan
             return VectorAngle(v1, v2, bClockwise);
         }
 
-        public static float LineAngle(Vector2 L1P1, Vector2 L1P2, Vector2 L2P1, Vector2 L2P2, bool bClockwise)
+        public static float LineAngle(Vector2 L1P1, Vector2 L1P2, Vector2 L2P1, Vector2 L2P2, bool bClockwise = true)
         {
             Vector3 v1 = new Vector3(L1P2.x - L1P1.x, 0, L1P2.y - L1P1.y);
             Vector3 v2 = new Vector3(L2P2.x - L2P1.x, 0, L2P2.y - L2P1.y);

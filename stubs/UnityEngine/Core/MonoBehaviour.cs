@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -42,7 +41,6 @@ namespace UnityEngine
         internal object m_Wait;
         internal int m_WaitFrame;
         internal float m_WaitUntil;
-        Coroutine() { }
         internal Coroutine(MonoBehaviour owner, IEnumerator root, string method) { m_Owner = owner; m_Root = root; m_Method = method; m_Stack.Push(root); }
     }
 
@@ -89,7 +87,6 @@ namespace UnityEngine
         internal float m_Progress;
         internal Func<bool> m_DoneCheck;
         internal Func<float> m_ProgressCheck;
-        internal Action m_OnDone;
 
         public bool isDone => m_DoneCheck != null ? m_DoneCheck() : m_Done;
         public float progress => isDone ? 1f : m_ProgressCheck != null ? m_ProgressCheck() : m_Progress;

@@ -14,7 +14,7 @@ namespace UnityEngine
     public class Object
     {
         static int s_NextId;
-        readonly int m_InstanceID = ++s_NextId;
+        int m_InstanceID = ++s_NextId;
         string m_Name = "";
         internal bool m_Destroyed;
 
@@ -23,6 +23,7 @@ namespace UnityEngine
         internal virtual void SetName(string value) => m_Name = value ?? "";
 
         public HideFlags hideFlags { get; set; }
+        internal void NewId() { m_InstanceID = ++s_NextId; m_Name = ""; }
 
         public int GetInstanceID() => m_InstanceID;
         public override int GetHashCode() => m_InstanceID;
@@ -313,7 +314,7 @@ namespace UnityEngine
     public class Component : Object
     {
         internal GameObject m_GameObject;
-        internal bool m_Awoken, m_Enabled0, m_Started;
+        internal bool m_Awoken, m_OnEnableCalled, m_Started;
 
         internal override string GetName() => m_GameObject != null ? m_GameObject.name : base.GetName();
         internal override void SetName(string value) { if (m_GameObject != null) m_GameObject.name = value; else base.SetName(value); }

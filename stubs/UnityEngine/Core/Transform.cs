@@ -20,9 +20,9 @@ namespace UnityEngine
         internal virtual Vector3 GetLocalPosition() => m_LocalPosition;
         internal virtual void SetLocalPosition(Vector3 v) => m_LocalPosition = v;
 
-        public Vector3 localPosition { get => GetLocalPosition(); set SetLocalPosition(value); }
-        public Quaternion localRotation { get => m_LocalRotation; set m_LocalRotation = value; }
-        public Vector3 localScale { get => m_LocalScale; set m_LocalScale = value; }
+        public Vector3 localPosition { get => GetLocalPosition(); set => SetLocalPosition(value); }
+        public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value; }
+        public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
         public Vector3 localEulerAngles { get => m_LocalRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 
         public Vector3 position

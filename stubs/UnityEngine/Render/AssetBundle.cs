@@ -117,7 +117,7 @@ namespace UnityEngine
             return null;
         }
 
-        static GameObject Prefab(string assetName) => new GameObject(assetName);
+        static GameObject Prefab(string assetName) => new GameObject(assetName, false, true);
 
         public void Unload(bool unloadAllLoadedObjects)
         {
@@ -130,13 +130,13 @@ namespace UnityEngine
 
     public class AssetBundleCreateRequest : AsyncOperation
     {
-        internal AssetBundleCreateRequest(AssetBundle bundle) { assetBundle = bundle; }
+        internal AssetBundleCreateRequest(AssetBundle bundle) { assetBundle = bundle; Finish(); }
         public AssetBundle assetBundle { get; }
     }
 
     public class AssetBundleRequest : AsyncOperation
     {
-        internal AssetBundleRequest(Object asset) { this.asset = asset; }
+        internal AssetBundleRequest(Object asset) { this.asset = asset; Finish(); }
         public Object asset { get; }
     }
 }

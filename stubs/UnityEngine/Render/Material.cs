@@ -37,6 +37,7 @@ namespace UnityEngine
         int m_RenderQueue = -1;
         internal Renderer owner;
 
+        Material() : this(Shader.Find("Standard")) { }
         public Material(Shader shader) { this.shader = shader; }
 
         public Material(Material source)

@@ -42,6 +42,7 @@ namespace UnityEngine
     {
         static Texture2D s_White, s_Black;
 
+        Texture2D() : this(2, 2) { }
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
@@ -181,6 +182,8 @@ namespace UnityEngine
     {
         static readonly List<RenderTexture> s_Pool = new List<RenderTexture>();
 
+        RenderTexture() : this(256, 256, 24) { }
+
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
 
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
@@ -221,6 +224,6 @@ namespace UnityEngine
 
     public sealed class Cubemap : Texture
     {
-        public Cubemap(int width, TextureFormat format, bool mipmap) { Allocate(width, width); }
+        Cubemap() { }
     }
 }

@@ -189,9 +189,8 @@ namespace UnityEngine.UI
         public void SetNativeSize()
         {
             if (m_Sprite == null || rectTransform == null) return;
-            float scale = 100f / (m_Sprite.pixelsPerUnit > 0f ? m_Sprite.pixelsPerUnit : 100f);
             rectTransform.anchorMax = rectTransform.anchorMin;
-            rectTransform.sizeDelta = new Vector2(m_Sprite.rect.width * scale, m_Sprite.rect.height * scale);
+            rectTransform.sizeDelta = new Vector2(m_Sprite.rect.width, m_Sprite.rect.height);
             SetAllDirty();
         }
 
@@ -201,7 +200,7 @@ namespace UnityEngine.UI
             Rect uv = new Rect(0, 0, 1, 1);
             if (m_Sprite != null && m_Sprite.texture != null && m_Sprite.texture.width > 0 && m_Sprite.texture.height > 0)
             {
-                Rect tr = m_Sprite.textureRect;
+                Rect tr = m_Sprite.rect;
                 float w = m_Sprite.texture.width, h = m_Sprite.texture.height;
                 uv = new Rect(tr.x / w, tr.y / h, tr.width / w, tr.height / h);
             }

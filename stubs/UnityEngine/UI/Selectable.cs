@@ -154,7 +154,7 @@ namespace UnityEngine.UI
 
     public class ToggleGroup : UIBehaviour
     {
-        readonly List<Toggle> m_Toggles = new List<Toggle>();
+        [NonSerialized] readonly List<Toggle> m_Toggles = new List<Toggle>();
         public bool allowSwitchOff { get; set; }
 
         internal void RegisterToggle(Toggle t) { if (!m_Toggles.Contains(t)) m_Toggles.Add(t); }
@@ -195,8 +195,6 @@ namespace UnityEngine.UI
             get { return Mathf.Approximately(m_Min, m_Max) ? 0f : Mathf.InverseLerp(m_Min, m_Max, value); }
             set { this.value = Mathf.Lerp(m_Min, m_Max, value); }
         }
-
-        public void SetValueWithoutNotify(float input) { Set(input, false); }
 
         protected virtual void Set(float input, bool sendCallback)
         {
@@ -249,8 +247,6 @@ namespace UnityEngine.UI
             set { Set(value, true); }
         }
 
-        public void SetValueWithoutNotify(float input) { Set(input, false); }
-
         void Set(float input, bool sendCallback)
         {
             float old = value;
@@ -300,8 +296,6 @@ namespace UnityEngine.UI
         public ContentType contentType { get { return m_ContentType; } set { m_ContentType = value; SetText(m_Text, false); } }
 
         public string text { get { return m_Text; } set { SetText(value, true); } }
-
-        public void SetTextWithoutNotify(string input) { SetText(input, false); }
 
         void SetText(string input, bool sendCallback)
         {
@@ -387,8 +381,6 @@ namespace UnityEngine.UI
         public List<OptionData> options { get { return m_Options; } set { m_Options = value ?? new List<OptionData>(); RefreshShownValue(); } }
 
         public int value { get { return m_Value; } set { Set(value, true); } }
-
-        public void SetValueWithoutNotify(int input) { Set(input, false); }
 
         void Set(int input, bool sendCallback)
         {

@@ -1,0 +1,16 @@
+// Stand-in for HighlightableObject (Highlighting System package): keeps the object's outline state.
+using UnityEngine;
+
+public class HighlightableObject : MonoBehaviour
+{
+    Color m_ConstantColor;
+    bool m_Constantly;
+    float m_ConstantValue;
+
+    public void ConstantOnImmediate(Color color)
+    {
+        m_ConstantColor = color;
+        m_Constantly = true;
+        m_ConstantValue = 1f;
+    }
+}
