@@ -5,12 +5,10 @@ public class HighlightableObject : MonoBehaviour
 {
     Color m_ConstantColor;
     bool m_Constantly;
-    float m_ConstantValue;
 
     public void ConstantOnImmediate(Color color)
     {
         m_ConstantColor = color;
         m_Constantly = true;
-        m_ConstantValue = 1f;
     }
 }

@@ -70,8 +70,6 @@ namespace UnityEngine.UI
         [NonSerialized] Rect m_BuiltRect;
         [NonSerialized] Mesh m_Mesh;
 
-        protected Graphic() { s_All.Add(this); }
-
         public virtual Color color { get { return m_Color; } set { if (m_Color == value) return; m_Color = value; SetVerticesDirty(); } }
         public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
         public virtual Material defaultMaterial { get { return s_DefaultUI ?? (s_DefaultUI = Canvas.GetDefaultCanvasMaterial()); } }
