@@ -57,8 +57,8 @@ public class DecorateShaderPropertyTable
 	}
 
 	/// <summary>
-	/// Loads the table from the bundled XML. Callers must run this before GetShaderProperty or
-	/// GetShaderGroup return anything.
+	/// Loads the table from the bundled XML (run by ShaderPropertyTable.InitShaderProperty);
+	/// GetShaderProperty and GetShaderGroup return nothing before it.
 	/// </summary>
 	public static void InitShaderProperty()
 	{
@@ -68,6 +68,7 @@ public class DecorateShaderPropertyTable
 	private static void LoadShaderXmlFile()
 	{
 		m_ShaderPropertys.Clear();
+		m_ShaderPropertyList.Clear();
 		Debug.Log("-- to load decorate shader property xml.");
 		string text = "TextFile/DecorateShaderProperty10";
 		TextAsset textAsset = (TextAsset)Resources.Load(text, typeof(TextAsset));

@@ -26,13 +26,24 @@ public class DownLineChange : MonoBehaviour, IPointerEnterHandler, IPointerExitH
 
     public void OnPointerEnter(PointerEventData eventData)
     {
+        SelectShowState(true);
     }
 
     public void OnPointerExit(PointerEventData eventData)
     {
+        SelectShowState(false);
     }
 
+    //悬停时显示选中下划线，离开时恢复普通下划线
     private void SelectShowState(bool isSelect)
     {
+        if (normalImage != null)
+        {
+            normalImage.gameObject.SetActive(!isSelect);
+        }
+        if (selectImage != null)
+        {
+            selectImage.gameObject.SetActive(isSelect);
+        }
     }
 }

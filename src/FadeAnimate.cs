@@ -27,10 +27,9 @@ public class FadeAnimate : AnimatSpace.BaseAnimate
         if (excuteType.AnimType == AnimatSpace.AnimatExcuteType.Fade)
         {
             var cur = gameObject;
-            // The recorded Fade parameters are booleans on the CaseAniManageTime path, so unboxing
-            // them as Vector3 throws InvalidCastException there.
-            Vector3 end = isRervese ? (Vector3)excuteType.endParam : (Vector3)excuteType.startParam;
-            var temp = transform.DOMove(end, 0).SetEase(excuteType.Ease);
+            // A move to the current position, used only as a timer; children show or hide at completion.
+            var temp = transform.DOMove(transform.position, excuteType.Duration).SetEase(excuteType.Ease);
+            temp.onComplete = () => Hide(cur, (bool)excuteType.paramType);
             m_animatList.Add(excuteType, temp);
         }
     }

@@ -54,7 +54,7 @@ public class FadeHallThingAnimate : AnimatSpace.BaseAnimate
 		{
 			MultiDoorProperty sky = go.GetComponent<MultiDoorProperty>();
 			// Only the active door variant is toggled; any other children keep their state.
-			if (sky.doorType == MultiDoorProperty.DoorType.SignalDoor)
+			if (sky.doorType == MultiDoorProperty.DoorType.SingleDoor)
 			{
 				sky.singleDoor.gameObject.SetActive(isShow);
 			}

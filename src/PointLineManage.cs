@@ -1231,6 +1231,15 @@ public class PointLineManage : MonoBehaviour
     }
 
     /// <summary>
+    /// 平面图所有点的包围盒(屏幕坐标)
+    /// </summary>
+    public static void GetMinMaxPos(out Vector2 minPos, out Vector2 maxPos)
+    {
+        minPos = OperationControll.GetAllPointMinPos();
+        maxPos = OperationControll.GetAllPointMaxPos();
+    }
+
+    /// <summary>
     /// Converts a screen position into screenNode local units. Uniform scale is assumed, since only
     /// x is used.
     /// </summary>

@@ -60,10 +60,12 @@ public class ShaderPropertyTable
 
     /// <summary>
     /// Clears both tables and reloads them, so calling it again replaces the earlier definitions.
+    /// The decorate table is loaded with it.
     /// </summary>
     public static void InitShaderProperty()
     {
         LoadShaderXmlFile();
+        DecorateShaderPropertyTable.InitShaderProperty();
     }
 
     // 载入属性XML

@@ -71,11 +71,10 @@ public class UIEdgeDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
                 //主要原因是开始拖动时获取的位置，不同一个地方获得的值
                 if (!isReverseMove)
                 {
-                    float left = 0;
+                    float left = Screen.width;
                     if ((dragPosition + moveOff).x > distanceToScreenEdge)
                     {
-                        // left is 0, so this branch needs x above 50 and below 0 at once and never
-                        // moves the panel.
+                        // Mirrors the reverse branch: x between 50 and Screen.width.
                         if ((dragPosition + moveOff).x < left)
                         {
                             panel.position = new Vector3((dragPosition + moveOff).x, panel.position.y, panel.position.z);

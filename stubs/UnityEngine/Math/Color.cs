@@ -130,7 +130,7 @@ namespace UnityEngine
 
         public override string ToString() => ToString("F3");
         public string ToString(string format) =>
-            "RGBA(" + r.ToString(format, CultureInfo.InvariantCulture) + ", " + g.ToString(format, CultureInfo.InvariantCulture) + ", "
-            + b.ToString(format, CultureInfo.InvariantCulture) + ", " + a.ToString(format, CultureInfo.InvariantCulture) + ")";
+            "RGBA(" + MathFormat.F(r, format) + ", " + MathFormat.F(g, format) + ", "
+            + MathFormat.F(b, format) + ", " + MathFormat.F(a, format) + ")";
     }
 }

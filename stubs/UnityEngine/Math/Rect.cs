@@ -157,7 +157,7 @@ namespace UnityEngine
 
         public override string ToString() => ToString("F2");
         public string ToString(string format) =>
-            "(x:" + x.ToString(format, CultureInfo.InvariantCulture) + ", y:" + y.ToString(format, CultureInfo.InvariantCulture)
-            + ", width:" + width.ToString(format, CultureInfo.InvariantCulture) + ", height:" + height.ToString(format, CultureInfo.InvariantCulture) + ")";
+            "(x:" + MathFormat.F(x, format) + ", y:" + MathFormat.F(y, format)
+            + ", width:" + MathFormat.F(width, format) + ", height:" + MathFormat.F(height, format) + ")";
     }
 }

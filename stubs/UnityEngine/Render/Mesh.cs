@@ -60,6 +60,14 @@ namespace UnityEngine
             else if (channel == 1) m_Uv2 = v.ToArray();
         }
 
+        public void SetUVs(int channel, List<Vector3> v) => SetUVs(channel, v.ConvertAll(p => (Vector2)p));
+
+        public void GetVertices(List<Vector3> v) { v.Clear(); v.AddRange(m_Vertices); }
+        public void GetNormals(List<Vector3> v) { v.Clear(); v.AddRange(m_Normals); }
+        public void GetUVs(int channel, List<Vector2> v) { v.Clear(); v.AddRange(channel == 0 ? m_Uv : m_Uv2); }
+        public void GetUVs(int channel, List<Vector3> v) { v.Clear(); foreach (Vector2 p in channel == 0 ? m_Uv : m_Uv2) v.Add(p); }
+        public void GetTriangles(List<int> tris, int submesh) { tris.Clear(); tris.AddRange(m_SubMeshes[submesh]); }
+
         public void SetTriangles(int[] tris, int submesh) => SetTriangles(tris, submesh, true);
         public void SetTriangles(List<int> tris, int submesh) => SetTriangles(tris.ToArray(), submesh, true);
         public void SetTriangles(List<int> tris, int submesh, bool calculateBounds) => SetTriangles(tris.ToArray(), submesh, calculateBounds);

@@ -269,10 +269,8 @@ namespace UnityEngine.UI
         public FontStyle fontStyle { get { return m_FontStyle; } set { m_FontStyle = value; SetVerticesDirty(); } }
         public TextAnchor alignment { get { return m_Alignment; } set { m_Alignment = value; SetVerticesDirty(); } }
         public bool resizeTextForBestFit { get; set; }
-        public bool supportRichText { get; set; } = true;
-        public float lineSpacing { get; set; } = 1f;
 
-        float LineHeight { get { return fontSize * 1.15f * lineSpacing; } }
+        float LineHeight { get { return fontSize * 1.15f; } }
         string[] Lines { get { return m_Text.Split('\n'); } }
 
         static float LineWidth(string line, int size)
@@ -299,9 +297,9 @@ namespace UnityEngine.UI
             Rect r = GetPixelAdjustedRect();
             int size = fontSize;
             if (resizeTextForBestFit)
-                while (size > 1 && (preferredWidthAt(size) > r.width || Lines.Length * size * 1.15f * lineSpacing > r.height)) size--;
+                while (size > 1 && (preferredWidthAt(size) > r.width || Lines.Length * size * 1.15f > r.height)) size--;
             var lines = Lines;
-            float lh = size * 1.15f * lineSpacing;
+            float lh = size * 1.15f;
             int a = (int)m_Alignment;
             float ax = (a % 3) * 0.5f, ay = (a / 3) * 0.5f;
             float top = r.yMax - (r.height - lines.Length * lh) * ay;

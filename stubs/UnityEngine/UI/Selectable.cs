@@ -41,13 +41,12 @@ namespace UnityEngine.UI
         ColorBlock m_Colors = ColorBlock.defaultColorBlock;
         bool m_Interactable = true;
         Graphic m_TargetGraphic;
-        [NonSerialized] bool m_Pointer, m_Down, m_Selected;
+        [NonSerialized] bool m_Pointer, m_Down;
 
         public Transition transition { get; set; } = Transition.ColorTint;
         public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; ApplyState(); } }
         public bool interactable { get { return m_Interactable; } set { if (m_Interactable == value) return; m_Interactable = value; ApplyState(); } }
         public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; ApplyState(); } }
-        public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
 
         public virtual bool IsInteractable() { return m_Interactable; }
 
@@ -73,8 +72,8 @@ namespace UnityEngine.UI
         public virtual void OnPointerUp(PointerEventData eventData) { if (!IsLeft(eventData)) return; m_Down = false; ApplyState(); }
         public virtual void OnPointerEnter(PointerEventData eventData) { m_Pointer = true; ApplyState(); }
         public virtual void OnPointerExit(PointerEventData eventData) { m_Pointer = false; ApplyState(); }
-        public virtual void OnSelect(BaseEventData eventData) { m_Selected = true; ApplyState(); }
-        public virtual void OnDeselect(BaseEventData eventData) { m_Selected = false; ApplyState(); }
+        public virtual void OnSelect(BaseEventData eventData) { ApplyState(); }
+        public virtual void OnDeselect(BaseEventData eventData) { ApplyState(); }
 
         public virtual void Select()
         {
@@ -231,28 +230,17 @@ namespace UnityEngine.UI
         public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
         [Serializable] public class ScrollEvent : UnityEvent<float> { }
 
-        float m_Value, m_Size = 0.2f;
+        float m_Value;
         public ScrollEvent onValueChanged = new ScrollEvent();
         public Direction direction { get; set; }
-        public int numberOfSteps { get; set; }
-        public float size { get { return m_Size; } set { m_Size = Mathf.Clamp01(value); } }
-        public float value
-        {
-            get
-            {
-                float v = m_Value;
-                if (numberOfSteps > 1) v = Mathf.Round(v * (numberOfSteps - 1)) / (numberOfSteps - 1);
-                return v;
-            }
-            set { Set(value, true); }
-        }
+        public float value { get { return m_Value; } set { Set(value, true); } }
 
         void Set(float input, bool sendCallback)
         {
-            float old = value;
-            m_Value = Mathf.Clamp01(input);
-            if (old == value) return;
-            if (sendCallback) onValueChanged.Invoke(value);
+            float v = Mathf.Clamp01(input);
+            if (v == m_Value) return;
+            m_Value = v;
+            if (sendCallback) onValueChanged.Invoke(v);
         }
 
         public override void OnPointerDown(PointerEventData eventData)
@@ -288,9 +276,7 @@ namespace UnityEngine.UI
         public SubmitEvent onEndEdit = new SubmitEvent();
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         public Text textComponent;
-        public Graphic placeholder;
         public int characterLimit;
-        public bool readOnly;
         public bool isFocused { get; private set; }
 
         public ContentType contentType { get { return m_ContentType; } set { m_ContentType = value; SetText(m_Text, false); } }
@@ -305,7 +291,6 @@ namespace UnityEngine.UI
             m_Text = v;
             if (textComponent != null)
                 textComponent.text = m_ContentType == ContentType.Password || m_ContentType == ContentType.Pin ? new string('*', v.Length) : v;
-            if (placeholder != null) placeholder.enabled = v.Length == 0;
             if (changed && sendCallback) onValueChanged.Invoke(m_Text);
         }
 
@@ -366,7 +351,6 @@ namespace UnityEngine.UI
             public Sprite image;
             public OptionData() { }
             public OptionData(string text) { this.text = text; }
-            public OptionData(Sprite image) { this.image = image; }
             public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
         }
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
@@ -375,8 +359,6 @@ namespace UnityEngine.UI
         int m_Value;
         public DropdownEvent onValueChanged = new DropdownEvent();
         public Text captionText;
-        public Image captionImage;
-        public RectTransform template;
 
         public List<OptionData> options { get { return m_Options; } set { m_Options = value ?? new List<OptionData>(); RefreshShownValue(); } }
 
@@ -394,13 +376,11 @@ namespace UnityEngine.UI
         {
             OptionData d = m_Options.Count > 0 ? m_Options[Mathf.Clamp(m_Value, 0, m_Options.Count - 1)] : null;
             if (captionText != null) captionText.text = d != null && d.text != null ? d.text : "";
-            if (captionImage != null) { captionImage.sprite = d != null ? d.image : null; captionImage.enabled = captionImage.sprite != null; }
         }
 
         public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
         public void AddOptions(List<OptionData> list) { m_Options.AddRange(list); RefreshShownValue(); }
         public void AddOptions(List<string> list) { foreach (var s in list) m_Options.Add(new OptionData(s)); RefreshShownValue(); }
-        public void AddOptions(List<Sprite> list) { foreach (var s in list) m_Options.Add(new OptionData(s)); RefreshShownValue(); }
 
         public virtual void OnPointerClick(PointerEventData eventData) { }
     }

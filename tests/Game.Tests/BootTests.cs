@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+[Collection("engine")]
+public class BootTests : IDisposable
+{
+    readonly StandInServer.Server server = new StandInServer.Server();
+    readonly string root = Path.Combine(Path.GetTempPath(), "boot-" + Guid.NewGuid().ToString("N"));
+    readonly List<string> texts = new List<string>();
+    float lastTextTime;
+
+    public BootTests()
+    {
+        Host.Reset();
+        Host.SetDataPath(root);
+        Host.UrlMap = "https://api.example=" + server.Start();
+        // The program's caches live for the whole process; each boot starts from empty lists.
+        foreach (ThingCategoryType type in new[] { ThingCategoryType.ThingRaw, ThingCategoryType.Thing, ThingCategoryType.Case })
+        {
+            ThingCategoryManager.GetCategoryList(type).Clear();
+        }
+        RequestData.GetCommonList().Clear();
+        RequestData.GetHouseThingList().Clear();
+    }
+
+    public void Dispose()
+    {
+        server.Stop();
+        Host.Reset();
+    }
+
+    // The launcher's part: sign in and hand the token over.
+    void SignIn()
+    {
+        using (var http = new HttpClient())
+        {
+            var form = new FormUrlEncodedContent(new Dictionary<string, string> { { "username", "designer" }, { "password", "design-2018" } });
+            var reply = JsonNode.Parse(http.PostAsync(server.BaseUrl + StandInServer.Server.ApiV1 + "/authorization", form).Result.Content.ReadAsStringAsync().Result);
+            PlayerPrefs.SetString("token", (string)reply["data"]["token"]);
+            MySettings.token = (string)reply["data"]["token"];
+        }
+    }
+
+    Startup Boot()
+    {
+        var go = new GameObject("Startup");
+        var startup = go.AddComponent<Startup>();
+        startup.updateText = new GameObject("Text").AddComponent<Text>();
+        startup.updateProgress = new GameObject("Slider").AddComponent<Slider>();
+        Host.RunUntil(() =>
+        {
+            string text = startup == null ? null : startup.updateText.text;
+            if (text != null && (texts.Count == 0 || texts[texts.Count - 1] != text))
+            {
+                texts.Add(text);
+                lastTextTime = Time.time;
+            }
+            return SceneManager.GetActiveScene().name == "Management" || Host.QuitRequested;
+        }, 1f / 30f, 30 * 120);
+        return startup;
+    }
+
+    [Fact]
+    public void BootDownloadsCommonDataAndOpensManagement()
+    {
+        SignIn();
+        Boot();
+
+        Assert.Equal("Management", SceneManager.GetActiveScene().name);
+        Assert.Equal(new[] { "正在检测更新...", "正在更新素材分类表...", "正在更新公共数据...", "正在更新户型素材...", "正在启动..." }, texts);
+        Assert.Contains("\"mainversion\":\"0.8.4\"", File.ReadAllText(Path.Combine(root, "version.ini")));
+        Assert.NotEmpty(Directory.GetFiles(Utility.GetDLCPakPath() + "Common"));
+        Assert.NotEmpty(Directory.GetFiles(Utility.GetDLCPakPath() + "HouseThing"));
+        Assert.Equal(string.Empty, PlayerPrefs.GetString("token"));
+    }
+
+    [Fact]
+    public void EmptyCaseCategoriesShowTheirErrorAndQuitAfterTwoSeconds()
+    {
+        File.WriteAllText(server.WorkPath("lists/program_category.json"), "[]");
+        SignIn();
+        Boot();
+
+        Assert.True(Host.QuitRequested);
+        Assert.Equal("错误：更新方案分类表失败", texts[texts.Count - 1]);
+        Assert.InRange(Time.time - lastTextTime, 1.95f, 2.1f);
+        Assert.NotEqual("Management", SceneManager.GetActiveScene().name);
+        Assert.False(Directory.Exists(Utility.GetDLCPakPath() + "Common"));
+    }
+
+    [Fact]
+    public void WithoutTokenBootQuitsAndSendsNothing()
+    {
+        MySettings.token = string.Empty;
+        Boot();
+
+        Assert.True(Host.QuitRequested);
+        // Every request of the boot is made by the update coroutine, whose first step sets a text.
+        Assert.Empty(texts);
+        Assert.Empty(ThingCategoryManager.GetCategoryList(ThingCategoryType.Thing));
+    }
+}
