@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using DbModelTool;
 
 /// <summary>
 ///  相机视角位置的缩略图信息
@@ -14,7 +13,7 @@ public class CameraTransItem : MonoBehaviour, IPointerEnterHandler, IPointerExit
     private Button restoreBut;//还原按钮
     private GameObject lineObj;//边框
 
-    private PictureModel m_pictureModel;//数据库对象信息
+    private DbModelTool.PictureModel m_pictureModel;//数据库对象信息
 
     // Use this for initialization
     void Awake()
@@ -48,7 +47,7 @@ public class CameraTransItem : MonoBehaviour, IPointerEnterHandler, IPointerExit
         deleteBut.onClick.RemoveListener(OnDeleteClick);
         restoreBut.onClick.RemoveListener(OnRestoreClick);
     }
-    public void SetData(PictureModel pictureModel,Texture2D texture)//设置对象数据
+    public void SetData(DbModelTool.PictureModel pictureModel,Texture2D texture)//设置对象数据
     {
         m_pictureModel = pictureModel;
         showRaw.texture = texture;
@@ -57,7 +56,7 @@ public class CameraTransItem : MonoBehaviour, IPointerEnterHandler, IPointerExit
     {
         // Removes the database row first, then the cover file under persistentDataPath/CameraData,
         // then the UI item.
-        DbModelTool.DbModelTool dbModelTool = new DbModelTool.DbModelTool();
+        DbModelTool dbModelTool = new DbModelTool();
         dbModelTool.OpenDB();
         dbModelTool.DeletePicture(m_pictureModel.rowid, false);
         dbModelTool.CloseDB();

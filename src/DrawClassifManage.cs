@@ -645,7 +645,7 @@ public class DrawClassifManage : MonoBehaviour {
                 }
             }
         }
-        uIThingElement.pickUpState = isFollow ? UIThingElement.PickUpState.FOLLOW : UIThingElement.PickUpState.NONE;//为物体拾起状态赋初始状态值（根据是否跟随进行判断）
+        uIThingElement.pickUpState = isFollow ? UIThingElement.PickUpState.Flying : UIThingElement.PickUpState.Ground;//为物体拾起状态赋初始状态值（根据是否跟随进行判断）
         // The new object becomes the current colliderObj, replacing whatever was stored there
         // before.
         PointLineManage.colliderObj = uIThingElement.gameObject;

@@ -30,7 +30,7 @@ public class OperationControll : MonoBehaviour {
 	void Update () {
         // Zoom, pan and every shortcut are ignored outside CreateStyle mode, so none of these keys
         // act in other editing modes.
-        if (FindUIObject.drawLineType != FenvoVan.DrawLineType.CreateStyle) {
+        if (FindUIObject.drawLineType != DrawLineUtility.DrawLineType.CreateStyle) {
             return;
         }
         OnScrollWheelControll();//鼠标滚轮操作
@@ -330,7 +330,7 @@ public class OperationControll : MonoBehaviour {
 
                 if (Input.GetAxis("Mouse X") != 0 || Input.GetAxis("Mouse Y") != 0) {
                     FindUIObject.screenNode.position = new Vector3(hpos, vpos, 0);
-                    if (PointLineManage.brushType == PointLineManage.BrushType.DrawLine) {
+                    if (PointLineManage.brushType == PointLineManage.BrushType.None) {
                         UpdataLineWidth();
                     }
                 }
@@ -338,7 +338,7 @@ public class OperationControll : MonoBehaviour {
         }
         else if (Input.GetMouseButtonUp(2) || Input.GetMouseButtonUp(1)) {//鼠标中键或右键松开
             isMiddle = false;
-            if (PointLineManage.brushType == PointLineManage.BrushType.DrawLine)
+            if (PointLineManage.brushType == PointLineManage.BrushType.None)
             {
                 Cursor.SetCursor(null, new Vector2(moveTexture.width * 0.5f, moveTexture.height * 0.5f), CursorMode.Auto);
             }

@@ -57,7 +57,7 @@ public class PointLineManage : MonoBehaviour
 
     public enum BrushType
     {
-        None, PointLine, CopyMeasuring
+        None, PointLine, CopyMeasuring, China, Cut
     }
     public static BrushType brushType = BrushType.None;
 
@@ -153,7 +153,7 @@ public class PointLineManage : MonoBehaviour
     /// </summary>
     public static void UIThingEvent(CRThing cRThing, CREventType type)
     {
-        if (FindUIObject.drawLineType != DrawLineType.DrawFloorPlan)
+        if (FindUIObject.drawLineType != DrawLineUtility.DrawLineType.DrawFloorPlan)
             return;
         if (type == CREventType.Add)
         {
@@ -311,7 +311,7 @@ public class PointLineManage : MonoBehaviour
                             // When the Ctrl-selection begins while another thing is already the
                             // single target, that target is pulled into the list first so it stays
                             // selected alongside the new one.
-                            if (UIThingElement.seleTableList.Count == 0 && ScalePointManage.target != null && ScalePointManage.target != thingElement.gameObject)
+                            if (UIThingElement.seleTableList.Count == 0 && ScalePointManage.target != null && ScalePointManage.target != thingElement.transform)
                             {
                                 var old = ScalePointManage.target.GetComponent<UIThingElement>();
                                 old.AddMultiSelectTable();
@@ -382,7 +382,7 @@ public class PointLineManage : MonoBehaviour
     /// </summary>
     void ManageDrawPointAndLine()
     {
-        if (FindUIObject.drawLineType == DrawLineType.DrawFloorPlan)
+        if (FindUIObject.drawLineType == DrawLineUtility.DrawLineType.DrawFloorPlan)
         {
             if (Input.GetKey(KeyCode.LeftControl))
             {
@@ -465,7 +465,7 @@ public class PointLineManage : MonoBehaviour
     /// </summary>
     void LateUpdate()
     {
-        if (FindUIObject.drawLineType == DrawLineType.DrawFloorPlan)
+        if (FindUIObject.drawLineType == DrawLineUtility.DrawLineType.DrawFloorPlan)
         {
             if (sameAxisTipLine == SameAxisTipLineType.None)
             {
@@ -693,7 +693,7 @@ public class PointLineManage : MonoBehaviour
 
                 // AddPoint raises PointEvent, which creates the UIPoint and sets currPoint before
                 // the lookup below runs.
-                CRPoint cRPoint = CloseRegionManager.Instance.hallLayout.AddPoint(enlargeStart.x, enlargeStart.y);
+                CRPoint cRPoint = CloseRegionManager.Instance.hallLayout.AddPoint(enlargeStart.x, enlargeStart.y, true);
                 Vector2 narrowStart = NarrowUnitConvsion(new Vector2(cRPoint.x, cRPoint.y));
                 vectors[0] = LinePointToPoint(narrowStart);
                 UIPoint endPoint = null;
@@ -874,7 +874,7 @@ public class PointLineManage : MonoBehaviour
     /// </summary>
     void PointEvent(CRPoint crpoint, CREventType type)
     {
-        if (FindUIObject.drawLineType != DrawLineType.DrawFloorPlan)
+        if (FindUIObject.drawLineType != DrawLineUtility.DrawLineType.DrawFloorPlan)
             return;
         switch (type)
         {
@@ -945,7 +945,7 @@ public class PointLineManage : MonoBehaviour
     /// </summary>
     void PlaneEvent(CRRegion cRRegion, CREventType type)
     {
-        if (FindUIObject.drawLineType != DrawLineType.DrawFloorPlan)
+        if (FindUIObject.drawLineType != DrawLineUtility.DrawLineType.DrawFloorPlan)
             return;
         switch (type)
         {
@@ -1028,7 +1028,7 @@ public class PointLineManage : MonoBehaviour
     /// </summary>
     void LineEvent(CRLine cRLine, CREventType type)
     {
-        if (FindUIObject.drawLineType != DrawLineType.DrawFloorPlan)
+        if (FindUIObject.drawLineType != DrawLineUtility.DrawLineType.DrawFloorPlan)
             return;
         switch (type)
         {

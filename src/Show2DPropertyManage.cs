@@ -536,7 +536,7 @@ public class Show2DPropertyManage : MonoBehaviour
                 {
                     // A multi-door's length is always doorNum multiples of doorLength, converted
                     // to UI units. For example, 3 doors give 3 × 30 × narrowConversion.
-                    // SetDataProperty reverses this as (int)(Length / doorLength), which
+                    // SetDataProperty reverses this by dividing by the same door length, which
                     // truncates. No change event is sent here.
                     m_length = m_doorNum * (doorLength * PointLineManage.narrowConversion);
                     element.Length = m_length;
@@ -686,9 +686,9 @@ public class Show2DPropertyManage : MonoBehaviour
                     m_height = element.Height;
                     if (element.elementType == UIThingElement.ElementType.MultiDoor)
                     {
-                        // The division is by doorLength without narrowConversion, the opposite of
-                        // how SetMultiDoorNum builds the length. The cast truncates toward zero.
-                        m_doorNum = (int)(element.Length / doorLength);
+                        // One door in UI units, as SetMultiDoorNum builds the length. The cast
+                        // truncates toward zero.
+                        m_doorNum = (int)(element.Length / (doorLength * PointLineManage.narrowConversion));
                     }
                     m_styleType = element.CrThing.decoStyle;
                 }

@@ -205,7 +205,7 @@ public class TableGenerateManage : MonoBehaviour
             if (value)
             {
                 {
-                    CloseRegionManager.Instance.hallLayout.SwitchWorkingTable(true);
+                    CloseRegionManager.Instance.hallLayout.SwitchWorkingTable(true, false);
 
                     OperationControll.SaveTableData();
                     AutoCalculationPos.DestroyDeskItem(FindUIObject.thingElement);
@@ -226,7 +226,7 @@ public class TableGenerateManage : MonoBehaviour
         /// </summary>
         private void ChangeBestTable()
         {
-            CloseRegionManager.Instance.hallLayout.SwitchWorkingTable(true);
+            CloseRegionManager.Instance.hallLayout.SwitchWorkingTable(true, false);
 
             OperationControll.SaveTableData();
             AutoCalculationPos.DestroyDeskItem(FindUIObject.thingElement);

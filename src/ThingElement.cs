@@ -485,7 +485,7 @@ public class ThingElement : MonoBehaviour, IPointerClickHandler, IDragHandler, I
     {
         // Only moves in the default move mode with at most one touch, so a pinch gesture does not
         // drag the item.
-        if (DivideManage.brushType != DivideManage.EditorType.DefaultMove || Input.touchCount > 1)
+        if (DivideManage.brushType != DivideManage.BrushType.None || Input.touchCount > 1)
         {
             return;
         }
@@ -549,7 +549,7 @@ public class ThingElement : MonoBehaviour, IPointerClickHandler, IDragHandler, I
     // 物体选中时候显示 3*3的拉伸按钮
     public void OnPointerClick(PointerEventData eventData)
     {
-        if (DivideManage.brushType != DivideManage.EditorType.DefaultMove)
+        if (DivideManage.brushType != DivideManage.BrushType.None)
         {
             return;
         }
@@ -568,7 +568,7 @@ public class ThingElement : MonoBehaviour, IPointerClickHandler, IDragHandler, I
 
     public void OnPointerDown(PointerEventData eventData)
     {
-        if (DivideManage.brushType != DivideManage.EditorType.DefaultMove)
+        if (DivideManage.brushType != DivideManage.BrushType.None)
         {
             return;
         }
@@ -584,7 +584,7 @@ public class ThingElement : MonoBehaviour, IPointerClickHandler, IDragHandler, I
 
     public void OnPointerUp(PointerEventData eventData)
     {
-        if (DivideManage.brushType != DivideManage.EditorType.DefaultMove)
+        if (DivideManage.brushType != DivideManage.BrushType.None)
         {
             return;
         }

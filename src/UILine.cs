@@ -421,7 +421,7 @@ public class UILine : MonoBehaviour
         // Colours change only with the China brush. Other brushes keep their current colours.
         if (FindUIObject.drawLineType == DrawLineUtility.DrawLineType.InnerLayout)
         {
-            if (PointLineManage.brushType == BrushType.China)
+            if (PointLineManage.brushType == PointLineManage.BrushType.China)
             {
                 uILineMesh.color = color;
                 backLineMesh.color = bcolor;
@@ -429,7 +429,7 @@ public class UILine : MonoBehaviour
         }
         else if (FindUIObject.drawLineType == DrawLineUtility.DrawLineType.AreaDivide)
         {
-            if (DivideManage.brushType == BrushType.China)
+            if (DivideManage.brushType == DivideManage.BrushType.China)
             {
                 backLineMesh.color = bcolor;
             }

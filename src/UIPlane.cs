@@ -200,7 +200,7 @@ public class UIPlane : MonoBehaviour
 	{
 		if (FindUIObject.drawLineType == DrawLineUtility.DrawLineType.PointLine)
 		{
-			if (PointLineManage.brushType == BrushType.Cut)
+			if (PointLineManage.brushType == PointLineManage.BrushType.Cut)
 			{
 				if (isHeight)
 				{
@@ -212,7 +212,7 @@ public class UIPlane : MonoBehaviour
 				}
 			}
 		}
-		else if (FindUIObject.drawLineType == DrawLineUtility.DrawLineType.AreaDivide && DivideManage.brushType == BrushType.Cut)
+		else if (FindUIObject.drawLineType == DrawLineUtility.DrawLineType.AreaDivide && DivideManage.brushType == DivideManage.BrushType.Cut)
 		{
 			if (isHeight)
 			{

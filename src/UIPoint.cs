@@ -60,12 +60,12 @@ public class UIPoint : MonoBehaviour
 	{
 		if (FindUIObject.drawLineType == DrawLineUtility.DrawLineType.PointLine)
 		{
-			if (PointLineManage.brushType == BrushType.Cut)
+			if (PointLineManage.brushType == PointLineManage.BrushType.Cut)
 			{
 				showImage.color = color;
 			}
 		}
-		else if (FindUIObject.drawLineType == DrawLineUtility.DrawLineType.AreaDivide && DivideManage.brushType == BrushType.Cut)
+		else if (FindUIObject.drawLineType == DrawLineUtility.DrawLineType.AreaDivide && DivideManage.brushType == DivideManage.BrushType.Cut)
 		{
 			showImage.color = color;
 		}

@@ -1227,7 +1227,7 @@ public class UIThingElement : MonoBehaviour, IPointerClickHandler, IDragHandler,
     /// </summary>
     void IDragHandler.OnDrag(PointerEventData eventData)
     {
-        if (PointLineManage.brushType != BrushType.None || Input.touchCount > 1)
+        if (PointLineManage.brushType != PointLineManage.BrushType.None || Input.touchCount > 1)
         {
             return;
         }
@@ -1287,7 +1287,7 @@ public class UIThingElement : MonoBehaviour, IPointerClickHandler, IDragHandler,
 
     public void OnPointerClick(PointerEventData eventData)
     {
-        if (PointLineManage.brushType != BrushType.None)
+        if (PointLineManage.brushType != PointLineManage.BrushType.None)
         {
             return;
         }
@@ -1310,7 +1310,7 @@ public class UIThingElement : MonoBehaviour, IPointerClickHandler, IDragHandler,
 
     public void OnPointerDown(PointerEventData eventData)
     {
-        if (PointLineManage.brushType != BrushType.None)
+        if (PointLineManage.brushType != PointLineManage.BrushType.None)
         {
             return;
         }
@@ -1338,7 +1338,7 @@ public class UIThingElement : MonoBehaviour, IPointerClickHandler, IDragHandler,
 
     public void OnPointerUp(PointerEventData eventData)
     {
-        if (PointLineManage.brushType != BrushType.None)
+        if (PointLineManage.brushType != PointLineManage.BrushType.None)
         {
             return;
         }

@@ -137,10 +137,16 @@ namespace FenvoVan
             return "[" + p1.ToString() + ", " + p2.ToString() + "]";
         }
 
+        // the side of the wall that starts at startPoint; created on first use
         public CRDecorate GetDecorate(CRPoint startPoint)
         {
-            CRDecorate decorate = null;
-            return decorate;
+            if (startPoint == p1)
+            {
+                if (m_decorate == null) m_decorate = new CRDecorate();
+                return m_decorate;
+            }
+            if (m_decorate2 == null) m_decorate2 = new CRDecorate();
+            return m_decorate2;
         }
 
         public void SetDecorate(CRDecorate decorate, bool bFirst)

@@ -631,8 +631,13 @@ namespace FenvoVan
 
         public CRDecorate GetDecorate(bool bTop = false)
         {
-            CRDecorate decorate = null;
-            return decorate;
+            if (bTop == false)
+            {
+                if (m_decorate == null) m_decorate = new CRDecorate();
+                return m_decorate;
+            }
+            if (m_decorate2 == null) m_decorate2 = new CRDecorate();
+            return m_decorate2;
         }
 
         public void SetDecorate(CRDecorate decorate, bool bTop)

@@ -40,8 +40,12 @@ namespace FenvoVan
         Pillar,
         SkyElement,
 
+        // Deco range tested when saving a style; no code creates these yet.
+        WallDecoFrame,
+        FloorDecoCarpet,
+
         /// <summary>
-        /// Fixed at 20, outside the 1 to 13 range the listed types take, so it never collides with
+        /// Fixed at 20, outside the 1 to 15 range the listed types take, so it never collides with
         /// one of them.
         /// </summary>
         Invalid = 20,
@@ -253,6 +257,7 @@ namespace FenvoVan
         /////////////////////////////////////////////////////////////
         public CRDecorate GetDecorate()
         {
+            if (m_decorate == null) m_decorate = new CRDecorate();
             return m_decorate;
         }
 

@@ -291,7 +291,7 @@ namespace FenvoVan
             // The door asset is registered in the hall item once per id, and only when the 3D load
             // succeeds.
             if (doorThingObj != null &&! hallItem.thingList.ContainsKey (doorItem.id)) {
-                RDThingAsset theAsset = new RDThingAsset ();
+                RDThingAsset theAsset = new RDThingAsset (false);
                 theAsset.name = doorItem.name;
                 theAsset.xml_file = doorItem.xml_file;
                 theAsset.raw_id = doorItem.raw_id;
@@ -785,7 +785,7 @@ namespace FenvoVan
                                 if(attr.Name.IndexOf("T_") == 0) {
                                     
                                     CRThingType theType = CRThing.GetTypeWithName(attr.GetAttribute("type"));
-                                    if (theType != CRThingType.None && theType != CRThingType.MainTable &&  theType != CRThingType.GuestTable) {
+                                    if (theType != CRThingType.Invalid && theType != CRThingType.MainTable &&  theType != CRThingType.GuestTable) {
                                         
                                         float theX = 0f;
                                         float theY = 0f;
@@ -1072,6 +1072,7 @@ namespace FenvoVan
                             }
                         }
                     }
+                    ret = true;
                 }
                 catch (Exception e) {
                     Debug.Log (e.Message);
@@ -1126,8 +1127,7 @@ namespace FenvoVan
 
             HBLog.Debug("<< load hall table: " + m_TableExListGroup.Count + " | best num: " + bestNum);
 
-            // ret is never set to true in this method, so it always returns false whatever was
-            // read.
+            // true when the file was read
             return ret;
         }
 

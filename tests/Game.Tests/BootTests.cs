@@ -58,13 +58,15 @@ public class BootTests : IDisposable
         Host.RunUntil(() =>
         {
             string text = startup == null ? null : startup.updateText.text;
-            if (text != null && (texts.Count == 0 || texts[texts.Count - 1] != text))
+            if (!string.IsNullOrEmpty(text) && (texts.Count == 0 || texts[texts.Count - 1] != text))
             {
                 texts.Add(text);
                 lastTextTime = Time.time;
             }
+            // Frames are paced a little so that real HTTP replies arrive within the boot's frames.
+            System.Threading.Thread.Sleep(1);
             return SceneManager.GetActiveScene().name == "Management" || Host.QuitRequested;
-        }, 1f / 30f, 30 * 120);
+        }, 1f / 30f, 20000);
         return startup;
     }
 
@@ -74,7 +76,7 @@ public class BootTests : IDisposable
         SignIn();
         Boot();
 
-        Assert.Equal("Management", SceneManager.GetActiveScene().name);
+        Assert.True("Management" == SceneManager.GetActiveScene().name, string.Join("|", texts) + " quit=" + Host.QuitRequested + " t=" + Time.time);
         Assert.Equal(new[] { "正在检测更新...", "正在更新素材分类表...", "正在更新公共数据...", "正在更新户型素材...", "正在启动..." }, texts);
         Assert.Contains("\"mainversion\":\"0.8.4\"", File.ReadAllText(Path.Combine(root, "version.ini")));
         Assert.NotEmpty(Directory.GetFiles(Utility.GetDLCPakPath() + "Common"));
@@ -106,5 +108,29 @@ public class BootTests : IDisposable
         // Every request of the boot is made by the update coroutine, whose first step sets a text.
         Assert.Empty(texts);
         Assert.Empty(ThingCategoryManager.GetCategoryList(ThingCategoryType.Thing));
+    }
+
+    [Fact]
+    public void DownloadQueueCountsFailedFilesAndEndsAtFullProgress()
+    {
+        string dir = Path.Combine(root, "queue");
+        var queue = new DownloadFileQueue("test");
+        queue.AddFile(Path.Combine(dir, "a.zip"), server.BaseUrl + "/files/common/mat.zip");
+        queue.AddFile(Path.Combine(dir, "b.zip"), server.BaseUrl + "/files/common/missing.zip");
+        Assert.True(queue.IsDone);
+
+        queue.StartDownloadAsync();
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!queue.IsDone && clock.Elapsed.TotalSeconds < 20)
+        {
+            queue.Update();
+        }
+        queue.Update();
+
+        Assert.Equal(1, queue.GetDownloadedNum());
+        Assert.Equal(1, queue.GetErrorNum());
+        Assert.Equal(1f, queue.downloadProgresss);
+        Assert.True(File.Exists(Path.Combine(dir, "a.zip")));
+        Assert.False(File.Exists(Path.Combine(dir, "b.zip")));
     }
 }
