@@ -119,4 +119,135 @@ public class AnimationTests
         Assert.Null(new AnimateClass(go.transform, AnimatExcuteType.Color, 1f, 0f).GetTweener(false));
         Assert.NotNull(tw);
     }
+    static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    [Fact]
+    public void FadeHallThingAnimate_shows_a_built_multi_door_when_its_step_ends()
+    {
+        Host.Reset();
+        var prefab = new GameObject("MultipDoor");
+        var multi = prefab.AddComponent<MultiDoorProperty>();
+        multi.singleDoor = Child(prefab, "single").AddComponent<DoorProperty>();
+        multi.singleDoor.openDoorObj = Child(multi.singleDoor.gameObject, "leaf");
+        multi.twoDoor = Child(prefab, "two").AddComponent<DoorProperty>();
+        multi.topFill = Child(prefab, "top");
+
+        // As Hall3D builds a door: instance of the template, values set, then CreateMultiDoorData.
+        var door = Object.Instantiate(prefab).GetComponent<MultiDoorProperty>();
+        door.Height = 3f;
+        door.doorHeight = door.doorHeight_1 = 2.2f;
+        door.doorNum = 5;
+        door.doorType = MultiDoorProperty.DoorType.MultiDoor;
+        door.singleDoor.openDoorType = DoorProperty.OpenDoorType.Door_Plus90;
+        door.CreateMultiDoorData();
+
+        Assert.Equal(5, door.transform.childCount);
+        Assert.Equal(-2f, door.singleDoor.transform.localPosition.x, 3);
+        Assert.Equal(0.5f, door.twoDoor.transform.localPosition.x, 3);
+        Assert.Equal(2f, door.transform.GetChild(4).localPosition.x, 3);
+        Assert.Equal(90f, door.transform.GetChild(4).GetChild(0).localEulerAngles.y, 2);
+        Assert.True(new Vector3(5f, 0.8f, 1f) == door.topFill.transform.localScale);
+
+        for (int i = 0; i < door.transform.childCount; i++) door.transform.GetChild(i).gameObject.SetActive(false);
+        var fade = door.gameObject.AddComponent<FadeHallThingAnimate>();
+        Play(fade, new AnimateClass(AnimatExcuteType.Fade, 0.01f, true, 0.2f, Ease.InCubic, null));
+        Run(0.1f);
+        Assert.False(door.singleDoor.gameObject.activeSelf);
+        Run(0.3f);
+        for (int i = 0; i < door.transform.childCount; i++) Assert.True(door.transform.GetChild(i).gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void FadeHallThingAnimate_shows_only_the_tiles_of_a_ceiling()
+    {
+        Host.Reset();
+        var sky = new GameObject("ceiling").AddComponent<MultiSkyProperty>();
+        sky.FillObj = Child(sky.gameObject, "tile");
+        sky.SortTyle = MultiSkyProperty.CeilingSortTyle.SquareTiling;
+        sky.Length = 2.5f;
+        sky.Width = 1.7f;
+        sky.CreateSkyTemplate(0.3f);
+
+        Assert.Equal(7, sky.transform.childCount);
+        Transform last = sky.transform.GetChild(6);
+        Assert.True(new Vector3(1.85f, 0, -0.85f) == last.localPosition);
+        Assert.Equal(0.8f, last.localScale.x, 3);
+        Assert.False(sky.FillObj.activeSelf);
+
+        for (int i = 1; i < 7; i++) sky.transform.GetChild(i).gameObject.SetActive(false);
+        Play(sky.gameObject.AddComponent<FadeHallThingAnimate>(), new AnimateClass(AnimatExcuteType.Fade, 0.01f, true, 0f, Ease.InCubic, null));
+        Run(0.2f);
+        Assert.True(last.gameObject.activeSelf);
+        Assert.False(sky.FillObj.activeSelf);
+    }
+
+    // Opaque rectangles given as x, y, width, height on a transparent 48 x 32 picture.
+    static string MakePng(params int[] rects)
+    {
+        var tex = new Texture2D(48, 32, TextureFormat.ARGB32, false);
+        for (int y = 0; y < 32; y++)
+            for (int x = 0; x < 48; x++)
+                tex.SetPixel(x, y, new Color(0, 0, 0, 0));
+        for (int i = 0; i < rects.Length; i += 4)
+            for (int y = rects[i + 1]; y < rects[i + 1] + rects[i + 3]; y++)
+                for (int x = rects[i]; x < rects[i] + rects[i + 2]; x++)
+                    tex.SetPixel(x, y, Color.red);
+        tex.Apply();
+        string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "anim_outline_" + System.Guid.NewGuid().ToString("N") + ".png");
+        System.IO.File.WriteAllBytes(path, tex.EncodeToPNG());
+        return path;
+    }
+
+    static PNGOutLineExtract Trace(string path)
+    {
+        var extract = new GameObject("extract").AddComponent<PNGOutLineExtract>();
+        bool done = false;
+        extract.StartCoroutine(Wrap(extract.GetOutLineWithPNG(path), () => done = true));
+        Assert.True(Host.RunUntil(() => done));
+        return extract;
+    }
+
+    static System.Collections.IEnumerator Wrap(System.Collections.IEnumerator inner, System.Action end)
+    {
+        yield return inner;
+        end();
+    }
+
+    [Fact]
+    public void PNGOutLineExtract_traces_an_opaque_rectangle_into_one_pixel_outline()
+    {
+        Host.Reset();
+        string path = MakePng(10, 8, 20, 12);
+        PNGOutLineExtract extract = Trace(path);
+
+        Assert.Equal(path, extract.pngPath);
+        Assert.Single(extract.CloseAreas);
+        var area = extract.CloseAreas[0];
+        Assert.True(area.Count >= 4);
+        foreach (Vector2 p in area)
+        {
+            Assert.InRange(p.x, 10, 29);
+            Assert.InRange(p.y, 8, 19);
+        }
+        Assert.InRange(MathUtility.CalculateArea(area), 150f, 209f);
+        Assert.False(KUIType.PointsClockwise(area));
+    }
+
+    [Fact]
+    public void PNGOutLineExtract_orders_regions_largest_first_and_drops_specks()
+    {
+        Host.Reset();
+        string path = MakePng(2, 2, 8, 6, 20, 10, 24, 18, 40, 28, 2, 2);
+        PNGOutLineExtract extract = Trace(path);
+
+        Assert.Equal(2, extract.CloseAreas.Count);
+        Assert.True(MathUtility.CalculateArea(extract.CloseAreas[0]) > MathUtility.CalculateArea(extract.CloseAreas[1]));
+        Assert.True(extract.CloseAreas[0][0].x >= 20);
+        Assert.True(extract.CloseAreas[1][0].x < 10);
+    }
 }
