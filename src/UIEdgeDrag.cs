@@ -71,7 +71,7 @@ public class UIEdgeDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
                 //主要原因是开始拖动时获取的位置，不同一个地方获得的值
                 if (!isReverseMove)
                 {
-                    float left = 0;
+                    float left = Screen.width;
                     if ((dragPosition + moveOff).x > distanceToScreenEdge)
                     {
                         // Mirrors the reverse branch: x between 50 and Screen.width.
