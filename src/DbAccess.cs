@@ -1,11 +1,15 @@
+using System;
+using Microsoft.Data.Sqlite;
+
 /// <summary>
 /// 用于实现数据库的调用
 /// </summary>
 public class DbAccess
 {
-    /// <summary>
-    /// Only forwards the string to OpenDB, which does nothing, so no connection is made.
-    /// </summary>
+    private SqliteConnection dbConnection;
+    private SqliteCommand dbCommand;
+    private SqliteDataReader reader;
+
     public DbAccess(string connectionString)
     {
         OpenDB(connectionString);
@@ -16,6 +20,8 @@ public class DbAccess
     /// </summary>
     public void OpenDB(string connectionString)
     {
+        dbConnection = new SqliteConnection(connectionString);
+        dbConnection.Open();
     }
 
     /// <summary>
@@ -23,5 +29,43 @@ public class DbAccess
     /// </summary>
     public void CloseSqlConnection()
     {
+        if (reader != null)
+        {
+            reader.Dispose();
+            reader = null;
+        }
+        if (dbCommand != null)
+        {
+            dbCommand.Dispose();
+            dbCommand = null;
+        }
+        if (dbConnection != null)
+        {
+            dbConnection.Dispose();
+            dbConnection = null;
+        }
+    }
+
+    /// <summary>
+    /// 执行SQL语句，values 依次绑定到 @p0、@p1 …
+    /// </summary>
+    public SqliteDataReader ExecuteQuery(string sqlQuery, params object[] values)
+    {
+        if (reader != null)
+        {
+            reader.Dispose();
+        }
+        if (dbCommand != null)
+        {
+            dbCommand.Dispose();
+        }
+        dbCommand = dbConnection.CreateCommand();
+        dbCommand.CommandText = sqlQuery;
+        for (int i = 0; i < values.Length; i++)
+        {
+            dbCommand.Parameters.AddWithValue("@p" + i, values[i] ?? DBNull.Value);
+        }
+        reader = dbCommand.ExecuteReader();
+        return reader;
     }
 }

@@ -12,6 +12,11 @@ public class DbModelTool
     {
         string dbPath = Application.persistentDataPath + "/" + "diytool.db";
         db = new DbAccess("Data Source=" + dbPath);
+        foreach (string table in new string[] { TableName(true), TableName(false) })
+        {
+            db.ExecuteQuery("CREATE TABLE IF NOT EXISTS " + table + " (sn TEXT, title TEXT, cover TEXT, time TEXT, picType INTEGER, picWidth INTEGER, picHeight INTEGER, "
+                + "camPosX REAL, camPosY REAL, camPosZ REAL, camRotX REAL, camRotY REAL, camRotZ REAL, camFov REAL)");
+        }
     }
 
     public void CloseDB()
@@ -42,6 +47,23 @@ public class DbModelTool
 
         if (db != null)
         {
+            Microsoft.Data.Sqlite.SqliteDataReader reader = db.ExecuteQuery("SELECT rowid, * FROM " + TableName(bPicAlbum) + " WHERE " + conditions + " ORDER BY rowid");
+            while (reader.Read())
+            {
+                PictureModel item = new PictureModel();
+                item.rowid = reader.GetInt32(0);
+                item.sn = reader.GetString(1);
+                item.title = reader.GetString(2);
+                item.cover = reader.GetString(3);
+                item.time = reader.GetString(4);
+                item.picType = reader.GetInt32(5);
+                item.picWidth = reader.GetInt32(6);
+                item.picHeight = reader.GetInt32(7);
+                item.camPos = new Vector3(reader.GetFloat(8), reader.GetFloat(9), reader.GetFloat(10));
+                item.camRot = new Vector3(reader.GetFloat(11), reader.GetFloat(12), reader.GetFloat(13));
+                item.camFov = reader.GetFloat(14);
+                result.Add(item);
+            }
         }
 
         return result;
@@ -54,6 +76,14 @@ public class DbModelTool
 
         if (db != null)
         {
+            db.ExecuteQuery("INSERT INTO " + TableName(bPicAlbum) + " VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11, @p12, @p13)",
+                item.sn ?? string.Empty, item.title ?? string.Empty, item.cover ?? string.Empty, item.time ?? string.Empty, item.picType, item.picWidth, item.picHeight,
+                item.camPos.x, item.camPos.y, item.camPos.z, item.camRot.x, item.camRot.y, item.camRot.z, item.camFov);
+            Microsoft.Data.Sqlite.SqliteDataReader reader = db.ExecuteQuery("SELECT last_insert_rowid()");
+            if (reader.Read())
+            {
+                result = reader.GetInt32(0);
+            }
         }
 
         return result;
@@ -64,6 +94,7 @@ public class DbModelTool
         if (db != null)
         {
             Debug.Log("delete picture: " + bPicAlbum + " | " + rowId);
+            db.ExecuteQuery("DELETE FROM " + TableName(bPicAlbum) + " WHERE rowid = @p0", rowId);
         }
     }
 
@@ -84,5 +115,11 @@ public class DbModelTool
 
     ////////////////////////////////////////////////////////////////
     // inner
+    // 相册图片与相机视角分表保存
+    private static string TableName(bool bPicAlbum)
+    {
+        return bPicAlbum ? "picture" : "camera";
+    }
+
     private DbAccess db = null;
 }

@@ -55,7 +55,7 @@ public class DivOneThingItem : MonoBehaviour, IPointerClickHandler, IPointerEnte
             currSelectItem = this;
         }
         ShowHightLight();
-        divThingPlaneManage.LoadData(thingCategoryItem.Id, 0);
+        divThingPlaneManage.LoadData(thingCategoryItem.Id, 1);
     }
 
     public void OnPointerEnter(PointerEventData eventData)

@@ -26,13 +26,12 @@ public class DivThingPlaneManage : MonoBehaviour
 
     }
     /// <summary>
-    /// Reads the static MaterialOneItem selection, not the DivOneThingItem one set here, and
-    /// returns 0 when nothing is selected.
+    /// Returns 0 when nothing is selected.
     /// </summary>
     public int GetClassifyId()//获取分类ID
     {
         int id = 0;
-        id = MaterialOneItem.currSelectItem == null ? 0 : MaterialOneItem.currSelectItem.thingCategoryItem.Id;
+        id = DivOneThingItem.currSelectItem == null ? 0 : DivOneThingItem.currSelectItem.thingCategoryItem.Id;
         return id;
     }
     public int GetPageNum()

@@ -82,6 +82,8 @@ public class DivideManage : MonoBehaviour
         None,
         PointLine,
         CopyMeasuring,
+        China,
+        Cut,
     }
 
     //两个方向同时有点
@@ -182,7 +184,7 @@ public class DivideManage : MonoBehaviour
         FenvoVan.CloseRegionManager.Instance.decorateLayout.UnregisterLineEvent(new CloseRegionBase.CRLineEventHandler(LineEvent), "UI");
         FenvoVan.CloseRegionManager.Instance.decorateLayout.UnregisterPointEvent(new CloseRegionBase.CRPointEventHandler(PointEvent), "UI");
         FenvoVan.CloseRegionManager.Instance.decorateLayout.UnregisterRegionEvent(new CloseRegionBase.CRRegionEventHandler(PlaneEvent), "UI");
-        FenvoVan.CloseRegionManager.Instance.decorateLayout.RegisterThingEvent(new CloseRegionDecorate.CRThingEventHandler(ThingEvent), "DivideArea");
+        FenvoVan.CloseRegionManager.Instance.decorateLayout.UnregisterThingEvent(new CloseRegionDecorate.CRThingEventHandler(ThingEvent), "DivideArea");
     }
 
     /// <summary>
@@ -1096,11 +1098,11 @@ public class DivideManage : MonoBehaviour
             }
             else
             {
-                // Cancelling mid-stroke removes the dangling anchor point from hallLayout, but
+                // Cancelling mid-stroke removes the dangling anchor point from decorateLayout, but
                 // only when the model reports it can be deleted.
                 if (currPoint.crpoint.CanDelete())
                 {
-                    FenvoVan.CloseRegionManager.Instance.hallLayout.RemovePoint(currPoint.crpoint, true);
+                    FenvoVan.CloseRegionManager.Instance.decorateLayout.RemovePoint(currPoint.crpoint, true);
                 }
             }
             currPoint = null;
@@ -1380,6 +1382,7 @@ public class DivideManage : MonoBehaviour
                 UILine endLine = null;
                 if (IsUILineContainCRLine(cRLine, out endLine))
                 {
+                    endLine.IsRenderMesh = false;
                     // Both end points must be known before unlinking. Otherwise the line stays in
                     // the hierarchy and is only logged.
                     if (endLine.StartPoint != null && endLine.EndPoint != null)
@@ -1393,7 +1396,6 @@ public class DivideManage : MonoBehaviour
                     {
                         Debug.Log("_____uILine.StartPoint and uILine.EndPoint is null.");
                     }
-                    endLine.IsRenderMesh = false;
                 }
                 break;
             case CREventType.Modify:

@@ -275,6 +275,34 @@ public class UIPartsTests
     }
 
     [Fact]
+    public void UISector_BuildsFanMesh_RaycastOnlyInsideFan()
+    {
+        Setup();
+        GameObject fan = UI("Sector", root, new Vector2(200, 200));
+        var sector = fan.AddComponent<UISector>();
+        sector.FillAngle = 90;
+        Host.Step();
+        Canvas.ForceUpdateCanvases();
+
+        Vector3[] verts = fan.GetComponent<CanvasRenderer>().mesh.vertices;
+        // (int)(361 * 90 / 360) - 1 = 89 one-degree triangles; angle 0 lies on -x, so the fan fills x, y <= 0
+        Assert.Equal(89 * 3, verts.Length);
+        foreach (Vector3 v in verts)
+        {
+            Assert.True(v.x <= 0.001f && v.y <= 0.001f && v.magnitude <= 100.001f);
+        }
+        ICanvasRaycastFilter filter = sector;
+        Assert.True(filter.IsRaycastLocationValid(new Vector2(960 - 40, 540 - 40), null));
+        Assert.False(filter.IsRaycastLocationValid(new Vector2(960 + 40, 540 + 40), null));
+
+        sector.fill = false;
+        sector.FillAngle = 180;
+        Canvas.ForceUpdateCanvases();
+        // ring: 179 quads between radius 95 and 100
+        Assert.Equal(179 * 4, fan.GetComponent<CanvasRenderer>().mesh.vertexCount);
+    }
+
+    [Fact]
     public void DiyHotelInfo_FollowsLightSwitchUnlessFixed()
     {
         Setup();
