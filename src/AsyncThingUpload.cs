@@ -477,6 +477,8 @@ public class AsyncThingUpload
             postData += "&painting_file=" + painting_file;
         }
         postData += "&material_id=" + child_ids;
+        postData += "&ball_id=" + mat_child_ids;
+        postData += "&texture_id=" + tex_child_ids;
         postData += "&styles=" + EscapeQueryValue(data.styles);
         // Same extraction as the painting above, applied to the app hall image.
         if (string.IsNullOrEmpty(app_hall_image_file) && !isPut && !string.IsNullOrEmpty(data.app_hall_image_file))

@@ -86,6 +86,9 @@ public class LoadShaderPropertyItem : MonoBehaviour
         dicMainAndChananel.Clear();
         dicContainMaskObj.Clear();
         allUIVectorList.Clear();
+        // 清除上次初始化加在通道开关上的监听
+        foreach (Transform t in openMulti) { t.GetComponent<Toggle>().onValueChanged.RemoveAllListeners(); }
+        foreach (Transform t in multilTrans) { t.GetComponent<Toggle>().onValueChanged.RemoveAllListeners(); }
         isRefreshing = false;
         if (currShowMatPreview != null)
         {
@@ -121,9 +124,6 @@ public class LoadShaderPropertyItem : MonoBehaviour
                         {
                             var tempGo = openMulti.GetChild(i).gameObject;
                             var tempTog = tempGo.GetComponent<Toggle>();
-                            // Adds another listener every time InitState runs and none is ever
-                            // removed, so repeated init calls SetMateiralPropertyOpen several
-                            // times per click.
                             tempTog.onValueChanged.AddListener((value) =>
                             {
                                 OnShowHideChananelChange(value, tempGo);
@@ -200,9 +200,6 @@ public class LoadShaderPropertyItem : MonoBehaviour
                             var openTog = openMulti.GetChild(chananelCount).gameObject;
                             var ogtTog = openTog.GetComponent<Toggle>();
 
-                            // A new lambda is a distinct delegate, so this RemoveListener matches
-                            // nothing; listeners keep piling up across inits.
-                            ogtTog.onValueChanged.RemoveListener((value) => { OnOpenRGBToggle(value, go); });
                             ogtTog.onValueChanged.AddListener((value) =>
                             {
                                 OnOpenRGBToggle(value, go);
@@ -372,9 +369,7 @@ public class LoadShaderPropertyItem : MonoBehaviour
             {
                 var go = multilTrans.GetChild(i).gameObject;
                 Toggle toggle = go.GetComponent<Toggle>();
-                // This lambda is new, so nothing is removed; the old listeners stay on toggles
-                // that outlive this panel.
-                toggle.onValueChanged.RemoveListener(value => { OnColorChananelChange(value, go); });
+                toggle.onValueChanged.RemoveAllListeners();
             }
         }
     }

@@ -133,14 +133,7 @@ public class LoadShaderUseProperty : MonoBehaviour
                 {
                     GameObject item = contentRect.GetChild(i).gameObject;
                     Toggle m_toggle = item.GetComponent<Toggle>();
-                    // This lambda is a new delegate instance, so RemoveListener does not match the
-                    // one added in LoadUseProperty.
-                    m_toggle.onValueChanged.RemoveListener(
-                            (value) =>
-                            {
-                                OnToggleChange(value, item);
-                            }
-                        );
+                    m_toggle.onValueChanged.RemoveAllListeners();
                 }
             }
         }

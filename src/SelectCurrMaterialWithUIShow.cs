@@ -80,13 +80,7 @@ public class SelectCurrMaterialWithUIShow : MonoBehaviour
             {
                 GameObject go = transform.GetChild(i).gameObject;
                 Toggle toggle = go.transform.Find("Toggle").GetComponent<Toggle>();
-
-                // This lambda is a new delegate, not the one added in InitData, so no listener is
-                // matched by it.
-                toggle.onValueChanged.RemoveListener((value) =>
-                    {
-                        OnMaterialIDChange(value, go);
-                    });
+                toggle.onValueChanged.RemoveAllListeners();
             }
         }
     }

@@ -94,8 +94,7 @@ public class UIColor : MonoBehaviour {
         isListen = false;
         this.currShowMatPreview = showMaterialPreview;
         InitData();
-        // SetShowValue adds a listener each time it is called, so calling it twice on one row
-        // makes each toggle change run OnOpenToggleChange twice.
+        openToggle.onValueChanged.RemoveListener(OnOpenToggleChange);
         openToggle.onValueChanged.AddListener(OnOpenToggleChange);
         this.currMaterialStruct = materialStuct;
         nameText.text = name;

@@ -81,7 +81,7 @@ public class UIToggle : MonoBehaviour
     /// Syncs the switch to the current state without applying it. Passing a null thingObject turns
     /// this into the scene-wide mode in OnToggleChange.
     /// </summary>
-    public void ShowOpenState(ThingObject thingObject)
+    public void ShowOpenState(ThingObject thingObject = null)
     {
         isListen = false;
         currThingObj = thingObject;

@@ -23,14 +23,11 @@ public class UIVector : MonoBehaviour
     bool isListen;
     private ShowMaterialPreview currShowMatPreview;
 
-    /// <summary>
-    /// Adds OnOpenToggleChange without removing it first. Every call through SetShowValue stacks
-    /// another listener on openToggle.
-    /// </summary>
     private void InitData()
     {
         textName = transform.Find("Node/Name").GetComponent<Text>();
         openToggle = transform.Find("Open").GetComponent<Toggle>();
+        openToggle.onValueChanged.RemoveListener(OnOpenToggleChange);
         openToggle.onValueChanged.AddListener(OnOpenToggleChange);
 
         node = transform.Find("Node").GetComponent<RectTransform>();

@@ -39,7 +39,7 @@ namespace StandInServer
         public Dictionary<string, string> Headers = new Dictionary<string, string>();
     }
 
-    public sealed class Server
+    public sealed partial class Server
     {
         public const string ApiV1 = "/api/material/client/v1";
         public const string ApiV2 = "/api/material/client/v2";
@@ -62,6 +62,7 @@ namespace StandInServer
             Route("GET", "/api/material/client/v[12]/(?<list>.+)", true, ListFromFile);
             Route("GET", "/files/(?<file>.+)", false, FileDownload);
             Route("HEAD", "/files/(?<file>.+)", false, FileDownload);
+            RouteUploads();
         }
 
         // Later endpoints are added here: the pattern matches the whole URL path.

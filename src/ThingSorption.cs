@@ -1,0 +1,7 @@
+/// <summary>
+/// 物品吸附开关
+/// </summary>
+public static class ThingSorption
+{
+    public static bool isSorption = false;
+}
