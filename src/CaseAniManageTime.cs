@@ -167,7 +167,43 @@ public class CaseAniManageTime : ManageAnimate
     /// </summary>
     public void InitAnimatTime()
     {
-
+        // 整个方案的生长：每个有生长物体的区域按底座、桁架、台面、桌子、道具、小件依次入场，区域间错开 durationTime
+        Clear();
+        totalTime = 0;
+        List<GrowThingArea> areas = GrowThingManager.Instance.GetAllAreaList();
+        int areaNum = 0;
+        for (int i = 0; i < areas.Count; i++)
+        {
+            GrowThingArea area = areas[i];
+            if (area.GetGrowThingCount() <= 0 || (area.rootObject != null && !area.rootObject.activeInHierarchy))
+            {
+                continue;
+            }
+            areaType = area.AreaType;
+            areaDirect = area.rootObject != null ? area.rootObject.transform.rotation * Vector3.forward : Vector3.forward;
+            float startTime = durationTime * areaNum;
+            areaNum++;
+            List<GrowThing> bases = area.GetGrowThingList(GrowThingType.Base, false);
+            SortThing(bases);
+            SetListAnimate(bases, new Vector3(0, -8, 0), durationTime, ref startTime, inStageEase, false, false);
+            List<GrowThing> truss = area.GetGrowThingList(GrowThingType.Truss, false);
+            SortThing(truss);
+            SetListAnimate(truss, new Vector3(0, -8, 0), durationTime * 2, ref startTime, inTrussEase, false, false);
+            List<GrowThing> plates = area.GetGrowThingList(GrowThingType.Plate, false);
+            SortThing(plates);
+            SetListAnimate(plates, new Vector3(0, -8, 0), durationTime * 0.5f, ref startTime, inPlateEase, true, false);
+            List<GrowThing> desks = area.GetGrowThingList(GrowThingType.Desk, false);
+            SortThing(desks);
+            SetListAnimate(desks, new Vector3(0, -8, 0), durationTime * 0.5f, ref startTime, inPlateEase, true, false);
+            List<GrowThing> props = area.GetGrowThingList(GrowThingType.Prop, false);
+            SortThing(props);
+            SetListAnimate(props, new Vector3(0, -8, 0), durationTime, ref startTime, inPropEase, false, false);
+            List<GrowThing> littleProps = area.GetGrowThingList(GrowThingType.SmallProp, false);
+            SortThing(littleProps);
+            SetListAnimate(littleProps, new Vector3(0, -8, 0), durationTime * 0.5f, ref startTime, inSmallEase, false, false);
+            totalTime = Mathf.Max(totalTime, startTime);
+        }
+        stageAnimateTime = this.Duration();
     }
     #region 动画执行
     /// <summary>

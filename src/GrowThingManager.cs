@@ -292,6 +292,17 @@ public class GrowThingManager
         return thingArea;
     }
 
+    /// <summary>
+    /// 全部区域：普通区域在前，主桌、来宾桌及其克隆在后
+    /// </summary>
+    public List<GrowThingArea> GetAllAreaList()
+    {
+        List<GrowThingArea> list = new List<GrowThingArea>(m_GrowAreaList);
+        list.AddRange(m_GrowMainTableList);
+        list.AddRange(m_GrowGuestTableList);
+        return list;
+    }
+
     public List<GrowThingArea> GetTableList(bool isMain)
     {
         return isMain ? m_GrowMainTableList : m_GrowGuestTableList;

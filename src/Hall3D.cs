@@ -85,6 +85,10 @@ public class Hall3D : MonoBehaviour
             floor3DRoot.SetParent(hall3DRoot);
             floor3DRoot.position = Vector3.zero;
 
+            attritueRoot = new GameObject("attritue").transform;
+            attritueRoot.SetParent(hall3DRoot);
+            attritueRoot.position = Vector3.zero;
+
             lightRoot = new GameObject("light").transform;
             lightRoot.SetParent(hall3DRoot);
             lightRoot.position = Vector3.zero;
@@ -222,10 +226,19 @@ public class Hall3D : MonoBehaviour
 
         // Walls, doors and pillars come first. Ceilings and floors follow, and the final rotation
         // and offset are applied last to the whole root.
-        CreateWallSupportSpecial(wall3DRoot);
+        if (FindUIObject.scenenState == ControllFuction.ScenenState.Preview3D)
+        {
+            // The 3D preview is built from polygon meshes that area decoration can select.
+            HotelGeneraterManage.instance.OpenGenraterState(wall3DRoot, FindUIObject.scenenState);
+            HotelGeneraterManage.instance.GenerateHotel(wall3DRoot, skyFloor3DRoot, floor3DRoot, pillar3DRoot, door3DRoot, attritueRoot);
+        }
+        else
+        {
+            CreateWallSupportSpecial(wall3DRoot);
 
-        //构建顶部和底部
-        DivdeAreaShape(skyFloor3DRoot, floor3DRoot);
+            //构建顶部和底部
+            DivdeAreaShape(skyFloor3DRoot, floor3DRoot);
+        }
 
         //设置局部坐标，左上角值相对世界坐标原点
         float rotateY = hall3DLayout.GetLayoutFinalRotateY();
