@@ -13,8 +13,10 @@ using UnityEngine.UI;
 
 public static class Program
 {
+    // args[0], optional: the data root (Application.dataPath/persistentDataPath live under it).
     public static int Main(string[] args)
     {
+        if (args.Length > 0) Host.SetDataPath(args[0]);
         var server = new StandInServer.Server();
         string baseUrl = server.Start();
         Console.WriteLine("server stand-in: " + baseUrl);
@@ -43,7 +45,7 @@ public static class Program
             startup.updateText = text;
             startup.updateProgress = slider;
 
-            string shown = null;
+            string shown = text.text;
             var clock = Stopwatch.StartNew();
             Host.RunUntil(() =>
             {

@@ -75,11 +75,26 @@ public class DivShowThingManage : MonoBehaviour {
 
     public void SearchInputFieldEvent(string value)
     {
+        FilterShowItem(value);
     }
 
     public void SeachButtonClick()
     {
+        FilterShowItem(searchInput.text);
+    }
 
+    /// <summary>
+    /// 只显示名称包含搜索文字的项，空文字时全部显示
+    /// </summary>
+    private void FilterShowItem(string value)
+    {
+        for (int i = 0; i < showItemList.Count; i++)
+        {
+            DivThingItem item = showItemList[i].GetComponent<DivThingItem>();
+            bool isShow = string.IsNullOrEmpty(value) || (item != null && item.thingData.name != null && item.thingData.name.Contains(value));
+            showItemList[i].gameObject.SetActive(isShow);
+        }
+        UpdataContentHeight();
     }
 
     public int GetPageNum()
@@ -188,7 +203,8 @@ public class DivShowThingManage : MonoBehaviour {
     private void UpdataContentHeight()
     {
         // Guards the division below against a zero or negative cell pitch.
-        if (showItemList.Count > 0 && (imageWidth + spaceWidth > 0))
+        int showCount = showItemList.FindAll(r => r.gameObject.activeSelf).Count;
+        if (showCount > 0 && (imageWidth + spaceWidth > 0))
         {
             // n cells fit when n*w + (n-1)*s <= width - left, which gives n = (width - left + s) /
             // (w + s). For example, width 800, left 10, cell 150 and spacing 10 give 800/160 = 5
@@ -201,7 +217,7 @@ public class DivShowThingManage : MonoBehaviour {
                 perLineNum = 1;
             }
             // Ceiling division: 11 items at 5 per line give 10/5 + 1 = 3 lines.
-            int lineNum = (showItemList.Count - 1) / perLineNum + 1;
+            int lineNum = (showCount - 1) / perLineNum + 1;
             // Spacing is added after every line, including the last. With cell height 200, spacing
             // 10, 3 lines and top 10, the height is 210*3 + 10 = 640.
             float height = (imageHeight + spaceHeight) * lineNum + topSpace;

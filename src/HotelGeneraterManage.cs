@@ -64,16 +64,6 @@ public class HotelGeneraterManage
         }
     }
 
-    void Start()
-    {
-
-    }
-
-    void Update()
-    {
-
-    }
-
     /// <summary>
     /// 专为通过墙体与摄像头距离的隐藏墙体的模式
     /// </summary>
@@ -1419,12 +1409,9 @@ public class HotelGeneraterManage
         // The decoration is read from the wall side that starts at p1.
         CRDecorate deco = data.cRLine.GetDecorate(data.p1);
         List<CRRegion> decAreas = deco.regionList;
-        if (decAreas.Count > 0)
-        {
-            // The replacement is built only when decoration regions exist. The lines after it need
-            // planeObj to be set.
-            planeObj = DivideAreaPlane(decAreas, data.angleList, data.Length, data.Height, wallThick, 0);
-        }
+        // With no decoration regions left the replacement is an empty container, so the wall keeps
+        // a model to select.
+        planeObj = DivideAreaPlane(decAreas, data.angleList, data.Length, data.Height, wallThick, 0);
         ModelDataManage planeData = planeObj.GetComponent<ModelDataManage>();
         if (planeData == null)
         {

@@ -651,9 +651,7 @@ public class PropertyManage : MonoBehaviour
                         if (pd.cRThing != null)
                         {
                             m_length = pd.cRThing.size.x * PointLineManage.narrowConversion;
-                            // The door width is taken as stored, without the conversion used for
-                            // length and height.
-                            m_width = pd.cRThing.width;
+                            m_width = pd.cRThing.width * PointLineManage.narrowConversion;
                             m_height = pd.cRThing.size.y * PointLineManage.narrowConversion;
                         }
                         break;

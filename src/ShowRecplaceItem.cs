@@ -384,12 +384,14 @@ public class ShowRecplaceItem : MonoBehaviour, IPointerEnterHandler, IPointerCli
                 }
             }
             
+            if (md == null)
+            {
+                return;
+            }
             ThingObject doorRoot = Hall3D.door3DRoot.GetComponent<ThingObject>();
             ThingObject thing = FenvoVan.CloseRegionManager.Instance.hallLayout.LoadDoor3DThing(requestData as RDThingItem, doorRoot);
             
             Vector3 ss = GetDoorMeshSize(thing.gameObject);
-            // md is read here even when the null check above skipped it, so a missing PreModeData
-            // fails at this point rather than being handled.
             float width = md.Length;      //模型宽度
             float height = md.Height;     //模型高度
             // Keeps the sign of each axis of the old scale so a mirrored door stays mirrored after
@@ -397,7 +399,7 @@ public class ShowRecplaceItem : MonoBehaviour, IPointerEnterHandler, IPointerCli
             Vector3 coTag = new Vector3(Mathf.Sign(md.transform.localScale.x), Mathf.Sign(md.transform.localScale.y), Mathf.Sign(md.transform.localScale.z));
             // Ratio of the replaced door's size to the new mesh's natural size, e.g. Length 1.2
             // over a mesh 0.8 wide gives x scale 1.5.
-            Vector2 scalV = new Vector2(width / ss.x, height / ss.y);                //目标的缩放比例
+            Vector2 scalV = new Vector2(ss.x > 0 ? width / ss.x : 1, ss.y > 0 ? height / ss.y : 1);                //目标的缩放比例
             ModelDataManage tmd = thing.gameObject.AddComponent<ModelDataManage>();
             tmd.divideType = DivideAreaType.Door;
             // The new door takes over the old door's CRThing object, so its thing3d and type are

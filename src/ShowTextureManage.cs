@@ -90,13 +90,27 @@ public class ShowTextureManage : MonoBehaviour
     //文件修改
     public void SearchInputFieldEvent(string value)
     {
-
+        FilterShowItem(value);
     }
 
     //搜索
     public void SeachButtonClick()
     {
+        FilterShowItem(searchInput.text);
+    }
 
+    /// <summary>
+    /// 只显示名称包含搜索文字的项，空文字时全部显示
+    /// </summary>
+    private void FilterShowItem(string value)
+    {
+        for (int i = 0; i < showItemList.Count; i++)
+        {
+            ShowTextureItem item = showItemList[i].GetComponent<ShowTextureItem>();
+            bool isShow = string.IsNullOrEmpty(value) || (item != null && item.textData.name != null && item.textData.name.Contains(value));
+            showItemList[i].gameObject.SetActive(isShow);
+        }
+        UpdataContentHeight();
     }
     #endregion
 
@@ -184,7 +198,7 @@ public class ShowTextureManage : MonoBehaviour
                     item.InitData();
                     // textData is assigned before InitData because InitData reads its download
                     // state.
-                    AsyncImageDownload._instance.SetAsyncImage(textureDatas[i].cover, item.GetShowImge());
+                    AsyncImageDownload.Instance.SetAsyncImage(textureDatas[i].cover, item.GetShowImge());
                     item.SetShowInfo(textureDatas[i].name);
                     item.clickType = clickType;
                 }
@@ -215,7 +229,8 @@ public class ShowTextureManage : MonoBehaviour
     private void UpdataContentHeight()
     {
         //如果没有数据，不处理
-        if (showItemList.Count > 0 && imageWidth + spaceWidth > 0)
+        int showCount = showItemList.FindAll(r => r.gameObject.activeSelf).Count;
+        if (showCount > 0 && imageWidth + spaceWidth > 0)
         {
             // Columns that fit one row; for example width 800, left pad 10, cell 150, spacing 10
             // gives (800 - 10 + 10) / 160 = 5.
@@ -226,7 +241,7 @@ public class ShowTextureManage : MonoBehaviour
                 rowNum = 1;
             }
             // Ceiling division of items by columns; 11 items at 5 per row gives 3 rows.
-            int collNum = (showItemList.Count - 1) / rowNum + 1;
+            int collNum = (showCount - 1) / rowNum + 1;
             //高度
             float height = (imageHeight + spaceHeight) * collNum + topSpace;
             //调整高度
