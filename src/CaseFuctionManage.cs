@@ -75,6 +75,7 @@ public class CaseFuctionManage : MonoBehaviour
         serverCaseToggle.onValueChanged.AddListener(OnServerCaseChange);
 
         closeButton = caseBackGroundTran.Find("TopShowArea/Close").GetComponent<Button>();
+        closeButton.onClick.AddListener(HidePlane);
 
         // Captured before any toggle fires so the unselected label colour can be restored after it
         // was set to white.

@@ -1030,6 +1030,7 @@ public class DropItemList : MonoBehaviour , IPointerEnterHandler
             return;
 
         FindUIObject.kTSavePlane.ShowSaveCombinePanel(KTSaveType.Save);
+        HideListPanel();
     }
 
     //另存物料板
@@ -1039,6 +1040,7 @@ public class DropItemList : MonoBehaviour , IPointerEnterHandler
             return;
 
         FindUIObject.kTSavePlane.ShowSaveCombinePanel(KTSaveType.SaveAs);
+        HideListPanel();
     }
 
     //读取物料板

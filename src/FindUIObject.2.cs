@@ -343,7 +343,8 @@ public class FindUIObject : MonoBehaviour
         {
             PlayerPrefs.SetInt("KeyMouse", (int)ControllModelType.KeyBoard);
         }
-        ControllModelType type = (ControllModelType)PlayerPrefs.GetInt("KeyMouse");
+        // One stored KeyMouse value (0 or 1) drives all three; it is passed on as the int it is.
+        int type = PlayerPrefs.GetInt("KeyMouse");
 
         ControllModel.SetControllMode(type);
         MouseControl.SetControllMode(type);
@@ -1103,12 +1104,11 @@ public class FindUIObject : MonoBehaviour
             nodePos.y += Screen.height;
             screenNode.position = nodePos;
             yield return SaveHall2DToPng2(AsyncThingUpload.Instance.TempHall2DAPPImageFilePath(), bgColor, stepOne: false);
-            // The copy is made only when two captures were taken; File.Copy throws if filePath
-            // already exists.
-            File.Copy(AsyncThingUpload.Instance.TempHall2DAPPImageFilePath(), filePath);
             nodePos.y -= Screen.height;
             screenNode.position = nodePos;
         }
+        //拷贝一份PNG（一屏或两屏拼接的结果），覆盖已有文件
+        File.Copy(AsyncThingUpload.Instance.TempHall2DAPPImageFilePath(), filePath, true);
         if (lineMesh != null)
         {
             lineMesh.enabled = true;

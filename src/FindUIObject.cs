@@ -716,7 +716,7 @@ public class ShowMaterialManage : MonoBehaviour
                     // materialData must be set before InitData, which reads its download state.
                     cellResView.InitData();
                     // The cover image is filled in asynchronously after the cell is shown.
-                    AsyncImageDownload._instance.SetAsyncImage(materialItems[i].cover, cellResView.GetShowImge());
+                    AsyncImageDownload.Instance.SetAsyncImage(materialItems[i].cover, cellResView.GetShowImge());
                     cellResView.SetShowInfo(materialItems[i].name);
                     cellResView.clickType = clickType;
                 }

@@ -66,7 +66,7 @@ public class FirstMenuManage : MonoBehaviour
                 yield return ThingCategoryManager.RequestCategory(ThingCategoryType.Thing, false);
                 LoadOneMenuUI(ThingCategoryManager.GetGroupCategoryList());
             }
-            else if (LeftPanelFuctionManage.classifyType == ClassifyType.SURFACE)
+            else if (LeftPanelFuctionManage.classifyType == ClassifyType.SURFACE || LeftPanelFuctionManage.classifyType == ClassifyType.ORIGINAL)
             {
                 yield return ThingCategoryManager.RequestCategory(ThingCategoryType.ThingRaw, false);
                 LoadOneMenuUI(ThingCategoryManager.GetRawCategoryList());

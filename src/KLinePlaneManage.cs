@@ -245,10 +245,11 @@ public class KLinePlaneManage : MonoBehaviour
         vertexs[0] = vertexs[1] = Vector2.zero;
         ClickCount = 0;
         drawRectState = DrawRectState.None;
-        // Restores the system cursor; the hotspot is still worked out from curTexture, so
-        // curTexture must already be loaded by Start.
-        Cursor.SetCursor(null, new Vector2(curTexture.width * 0.5f, curTexture.height * 0.5f), CursorMode.Auto);
-        rectScaleFrame.gameObject.SetActive(false);
+        // Restores the system cursor. This can run before Start (scene switch), so it does not
+        // rely on curTexture or the frame being there yet.
+        Cursor.SetCursor(null, Vector2.zero, CursorMode.Auto);
+        if (rectScaleFrame != null)
+            rectScaleFrame.gameObject.SetActive(false);
         targetObj = null;
         IsControllDrag = false;
         FindUIObject.kTLeftPlaneManage.tipControllNode.gameObject.SetActive(false);

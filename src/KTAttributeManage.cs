@@ -183,6 +183,14 @@ public class KTAttributeManage : MonoBehaviour
 
             DUndoManage.Instance.RecordRegionExecute(RegionManage.Instance.outRegion, UndoType.HoleColor, old, InAreaColor);
         }
+        // The shown data follows each applied value, so the swatches stop re-applying it.
+        if (m_currKTData != null)
+        {
+            m_currKTData.thick = m_thick;
+            m_currKTData.frontColor = m_frontColor;
+            m_currKTData.edgeColor = m_edgeColor;
+            m_currKTData.inAreaColor = m_inAreaColor;
+        }
     }
 
     private UnityEngine.UI.Button closeBut;

@@ -30,7 +30,7 @@ public class KTControllFunction : MonoBehaviour
     }
     ShowState showState;
     //最终模型的存储路径
-    private string savePath = @"C:\\Users\\Administrator\\Desktop\\KTTextureSave\\" + "tempKT" + ".png";
+    private string savePath { get { return Application.persistentDataPath + "/KTTextureSave/tempKT.png"; } }
     public static string textruePath = string.Empty;
 
     /// <summary>

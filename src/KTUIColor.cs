@@ -104,8 +104,8 @@ public class KTUIColor : MonoBehaviour
         iColorComponent = transform.Find("ShowColor/Color").GetComponent<UIColorComponent>();
         dragChange = transform.Find("dragIamge").GetComponent<DragChangeValue>();
         preColorComponent = null;
-        // InitData runs again on every right-click menu open, which adds OnKTAttributeChange once
-        // more each time.
+        // InitData runs again on every right-click menu open, so the listener is removed first.
+        kTAttributeManage.onKTModelEvent.RemoveListener(OnKTAttributeChange);
         kTAttributeManage.onKTModelEvent.AddListener(OnKTAttributeChange);
     }
 

@@ -17,6 +17,7 @@ public class MouseRightShowPanel : MonoBehaviour
     private Button buttonStorageGroup;
 
     private RectTransform mouseRightPanelRect;
+    private RectTransform menuBack;
     private Button buttonSplitGroup;
 
     private Button copyButton;
@@ -55,6 +56,7 @@ public class MouseRightShowPanel : MonoBehaviour
         // Every entry must exist under "Back" with exactly these child names; a missing or renamed
         // child makes Find return null and Awake throws before any listener is attached.
         RectTransform back = transform.Find("Back").GetComponent<RectTransform>();
+        menuBack = back;
         buttonCombinGroup = back.transform.Find("Combin_Group").GetComponent<Button>();
         buttonRemoveGroup = back.transform.Find("Remove_Group").GetComponent<Button>();
         buttonStorageGroup = back.transform.Find("Storage_Group").GetComponent<Button>();
@@ -87,12 +89,10 @@ public class MouseRightShowPanel : MonoBehaviour
         pasteBut.onClick.AddListener(OnPasteClick);
         fallGroundBut.onClick.AddListener(OnFallGround);
 
-        // Hover handlers are attached only to direct children of this panel that carry a Button,
-        // while the entries above are found under "Back"; entries that are not direct children get
-        // no hover colouring.
-        for (int i = 0; i < transform.childCount; i++)
+        // Hover handlers are attached to every entry under "Back" that carries a Button.
+        for (int i = 0; i < menuBack.childCount; i++)
         {
-            Button button = transform.GetChild(i).GetComponent<Button>();
+            Button button = menuBack.GetChild(i).GetComponent<Button>();
             if (button)
             {
                 EventTriggerListener.Get(button.gameObject).onEnter = OnEnterClick;
@@ -176,9 +176,9 @@ public class MouseRightShowPanel : MonoBehaviour
                 // Single item: everything except grouping, split, rename and remove-group is
                 // allowed. Replace is only possible outside edit-thing mode, and Paste only when
                 // something has been copied.
-                for (int i = 0; i < mouseRightPanelRect.childCount; i++)
+                for (int i = 0; i < menuBack.childCount; i++)
                 {
-                    Transform child = mouseRightPanelRect.GetChild(i);
+                    Transform child = menuBack.GetChild(i);
                     Button button = child.GetComponent<Button>();
                     if (button)
                     {
@@ -225,9 +225,9 @@ public class MouseRightShowPanel : MonoBehaviour
                 break;
             case SelectThingType.ThingPrefab:
                 // Prefab instance: same rules as a single item, plus Split_Group.
-                for (int i = 0; i < mouseRightPanelRect.childCount; i++)
+                for (int i = 0; i < menuBack.childCount; i++)
                 {
-                    Transform child = mouseRightPanelRect.GetChild(i);
+                    Transform child = menuBack.GetChild(i);
                     Button button = child.GetComponent<Button>();
                     if (button)
                     {
@@ -277,9 +277,9 @@ public class MouseRightShowPanel : MonoBehaviour
                 // Multi-selection being grouped: grouping, storing, copying and deleting are
                 // allowed; split, rename, auto-generate, replace, clipboard and fall-to-ground
                 // entries are greyed out.
-                for (int i = 0; i < mouseRightPanelRect.childCount; i++)
+                for (int i = 0; i < menuBack.childCount; i++)
                 {
-                    Transform child = mouseRightPanelRect.GetChild(i);
+                    Transform child = menuBack.GetChild(i);
                     Button button = child.GetComponent<Button>();
                     if (button)
                     {
@@ -301,9 +301,9 @@ public class MouseRightShowPanel : MonoBehaviour
             case SelectThingType.ThingGroup:
                 // Existing group: everything is allowed except split and combine, with the same
                 // edit-mode rule for Replace and the same clipboard rule for Paste.
-                for (int i = 0; i < mouseRightPanelRect.childCount; i++)
+                for (int i = 0; i < menuBack.childCount; i++)
                 {
-                    Transform child = mouseRightPanelRect.GetChild(i);
+                    Transform child = menuBack.GetChild(i);
                     Button button = child.GetComponent<Button>();
                     if (button)
                     {
@@ -342,9 +342,9 @@ public class MouseRightShowPanel : MonoBehaviour
                 break;
             case SelectThingType.AreaNode:
                 // Area node: the menu still opens, but every entry is disabled.
-                for (int i = 0; i < mouseRightPanelRect.childCount; i++)
+                for (int i = 0; i < menuBack.childCount; i++)
                 {
-                    Transform child = mouseRightPanelRect.GetChild(i);
+                    Transform child = menuBack.GetChild(i);
                     Button button = child.GetComponent<Button>();
                     if (button)
                     {
@@ -355,9 +355,9 @@ public class MouseRightShowPanel : MonoBehaviour
             case SelectThingType.AreaDifferent:
             // AreaDifferent and SearchUI share one rule: only Copy and Delete are enabled.
             case SelectThingType.SearchUI:
-                for (int i = 0; i < mouseRightPanelRect.childCount; i++)
+                for (int i = 0; i < menuBack.childCount; i++)
                 {
-                    Transform child = mouseRightPanelRect.GetChild(i);
+                    Transform child = menuBack.GetChild(i);
                     Button button = child.GetComponent<Button>();
                     if (button)
                     {
@@ -375,9 +375,9 @@ public class MouseRightShowPanel : MonoBehaviour
             case SelectThingType.ThingUISpace:
                 // Empty UI space: Paste is the only entry that can ever be enabled, and only while
                 // the clipboard holds something.
-                for (int i = 0; i < mouseRightPanelRect.childCount; i++)
+                for (int i = 0; i < menuBack.childCount; i++)
                 {
-                    Transform child = mouseRightPanelRect.GetChild(i);
+                    Transform child = menuBack.GetChild(i);
                     Button button = child.GetComponent<Button>();
                     if (button)
                     {

@@ -445,12 +445,16 @@ public class MovePath : MonoBehaviour {
 			// the file changes which area each one is.
 			int nAreaTypeIdx = (int)PathAreaType.TStage;
 			XmlNodeList stepNodeList = doc.SelectSingleNode ("movepath").ChildNodes;
-			foreach (XmlElement node in stepNodeList) {
+			foreach (XmlNode node in stepNodeList) {
 				if (node.Name == "clip") {
 					PathClip pathClip = new PathClip ();
 					pathClip.areaType = (PathAreaType)nAreaTypeIdx;
 					nAreaTypeIdx++;
-					foreach (XmlElement part in node) {
+					foreach (XmlNode childNode in node) {
+						XmlElement part = childNode as XmlElement;
+						if (part == null) {
+							continue;
+						}
 						PathPart thePart = new PathPart ();
 						if (part.Name == "move" || part.Name == "rotate" || part.Name == "lookat") {
 							if (part.Name == "move") {
@@ -474,12 +478,12 @@ public class MovePath : MonoBehaviour {
 							} else {
 								thePart.bLookat = false;
 							}
-							// A path needs at least two children. The array is sized by child
-							// count, so non-point children leave zero vectors at the end of it.
-							if (part.ChildNodes.Count > 1) {
-								thePart.points = new Vector3[part.ChildNodes.Count];
+							// A path needs at least two point children; other nodes are skipped.
+							XmlNodeList pointNodes = part.GetElementsByTagName("point");
+							if (pointNodes.Count > 1) {
+								thePart.points = new Vector3[pointNodes.Count];
 								int nPathIdx = 0;
-								foreach (XmlElement pathpart in part) {
+								foreach (XmlElement pathpart in pointNodes) {
 									if (pathpart.Name == "point") {
 										thePart.points [nPathIdx].x = float.Parse (pathpart.GetAttribute ("x"));
 										thePart.points [nPathIdx].y = float.Parse (pathpart.GetAttribute ("y"));
@@ -636,9 +640,12 @@ public class MovePath : MonoBehaviour {
 
 	private void AddCasePreviewPath()
 	{
-		// This needs a TStage clip, which is the first clip loaded from the XML. Without one,
-		// pathClip is null and the loop throws.
+		// This needs a TStage clip, which is the first clip loaded from the XML. Without one
+		// there is no preview path to add.
 		PathClip pathClip = GetPathClip( PathAreaType.TStage );
+		if (pathClip == null) {
+			return;
+		}
 		Vector3 posStage = Vector3.zero;
 		Vector3 posTStage = Vector3.zero;
 		float posY = 0;
