@@ -14,7 +14,7 @@ public class CaseSaveUpLoading : MonoBehaviour
     public GameObject errorStyleObj;
     public InputField describeField;
     /// <summary>
-    /// SAVEOVER overwrites the edited design and prefills its name; any other type saves a copy.
+    /// SaveCase overwrites the edited design and prefills its name; any other type saves a copy.
     /// </summary>
     UpdataDataType updataType;
 
@@ -64,7 +64,7 @@ public class CaseSaveUpLoading : MonoBehaviour
         describeField.text = string.Empty;
         if (WeddingManager.Instance != null)
         {
-            if (updataType == UpdataDataType.SAVEOVER)
+            if (updataType == UpdataDataType.SaveCase)
             {
                 // 修改方案
                 nameInputField.text = WeddingManager.Instance.EditCaseName;

@@ -83,7 +83,8 @@ public class ControllFuction : MonoBehaviour
         Layout2D,     //2D界面
         Preview3D,    //3D预览
         Case3D,       //新方案3D状态
-        AreaDivide    //区域设计
+        AreaDivide,   //区域设计
+        Null          // never assigned; tested in ControllModel.Update
     }
     /// <summary>
     /// 白天与夜语言List
@@ -924,7 +925,7 @@ public class ControllFuction : MonoBehaviour
     public void OnDeleteObject()
     {
         // Deleting works only with the normal brush, so it does nothing during measuring.
-        if (PointLineManage.brushType == PointLineManage.BrushType.Normal)
+        if (PointLineManage.brushType == PointLineManage.BrushType.None)
         {
             OperationControll.OnDeleteObj();
         }
@@ -1413,8 +1414,7 @@ public class ControllFuction : MonoBehaviour
     {
         if (value)
         {
-            // Comparing with str2D3DList[2] throws, since the list holds only two entries; that
-            // branch is reached only when the first two do not match.
+            // The third (3D preview) label exists only if str2D3DList holds three entries.
             if (string.Equals(text2D3DList[0].text, str2D3DList[0]))
             {
                 //切换到3D界面
@@ -1424,7 +1424,7 @@ public class ControllFuction : MonoBehaviour
             {
                 OnDraw2DChange(true);
             }
-            else if (string.Equals(text2D3DList[0].text, str2D3DList[2]))
+            else if (str2D3DList.Count > 2 && string.Equals(text2D3DList[0].text, str2D3DList[2]))
             {
                 OnTo3DPreview(true);
             }
@@ -1463,7 +1463,7 @@ public class ControllFuction : MonoBehaviour
                 OnDraw2DChange(true);
             }
         }
-        else if (string.Equals(lable.text, str2D3DList[2]))
+        else if (str2D3DList.Count > 2 && string.Equals(lable.text, str2D3DList[2]))
         {
             ChangeCaseAndPreviewLable(2);
             if (!chang2D3DToggle.isOn)

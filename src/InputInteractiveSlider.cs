@@ -86,7 +86,7 @@ public class InputInteractiveSlider : MonoBehaviour, IPointerDownHandler {
     /// </summary>
     /// <param name="thingList"></param>
     private void CheckThingComponentState(List<Transform> thingList) {
-        if (thingList.Count < 0) {
+        if (thingList.Count <= 0) {
             return;
         }
         //移动等则当选中包含区域时隐藏（区域为模拟空气不能操作大小）

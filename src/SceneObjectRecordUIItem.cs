@@ -44,9 +44,8 @@ public class SceneObjectRecordUIItem : MonoBehaviour
 
     void Start()
     {
-        // The mask value 0x000F is used below as a shift count (1 << 15), not as a bit mask, so
-        // the raycast ignores only layer 15.
-        layerMask.value = 0x000F;
+        // Layer 15 (3DAxis): the drop ray ignores the axis handles.
+        layerMask.value = 1 << 15;
         SetCursorToObjectPos();
     }
 
@@ -69,7 +68,7 @@ public class SceneObjectRecordUIItem : MonoBehaviour
 
             ray = Camera.main.ScreenPointToRay(Input.mousePosition);
             
-            if (Physics.Raycast(ray, out rayCastHit, 1000, ~(1 << layerMask.value)))
+            if (Physics.Raycast(ray, out rayCastHit, 1000, ~layerMask.value))
             {
                 if (objectListItem.GetThingObject().IsLight)
                 {

@@ -1802,7 +1802,7 @@ public class ShowObectListManage : MonoBehaviour
         ThingObject decorateObj = WeddingManager.Instance.GetArea(WeddingAreaType.Decorate);
         // The layout is only applied when the Decorate area has a record and a row to read the
         // thing from.
-        if (decorateObj != null && !decorateObj.gameOjbect.GetComponent<SceneObjectRecordUIItem>())
+        if (decorateObj == null || !decorateObj.gameOjbect.GetComponent<SceneObjectRecordUIItem>())
         {
             return;
         }
@@ -1823,7 +1823,7 @@ public class ShowObectListManage : MonoBehaviour
     public static void OnHideNonPlatformNode()
     {
         ThingObject hallObj = WeddingManager.Instance.GetArea(WeddingAreaType.Hall);
-        if (hallObj != null && !hallObj.gameOjbect.GetComponent<SceneObjectRecordUIItem>())
+        if (hallObj == null || !hallObj.gameOjbect.GetComponent<SceneObjectRecordUIItem>())
         {
             return;
         }
@@ -1991,7 +1991,7 @@ public class ShowObectListManage : MonoBehaviour
     public static void SortCaseContentNode()
     {
         ThingObject hallObj = WeddingManager.Instance.GetArea(WeddingAreaType.Hall);
-        if (hallObj != null && !hallObj.gameOjbect.GetComponent<SceneObjectRecordUIItem>())
+        if (hallObj == null || !hallObj.gameOjbect.GetComponent<SceneObjectRecordUIItem>())
         {
             return;
         }
@@ -2086,7 +2086,7 @@ public class ShowObectListManage : MonoBehaviour
         SortCaseContentNode();
 
         ThingObject hallObj = WeddingManager.Instance.GetArea(WeddingAreaType.Hall);
-        if (hallObj != null && !hallObj.gameOjbect.GetComponent<SceneObjectRecordUIItem>())
+        if (hallObj == null || !hallObj.gameOjbect.GetComponent<SceneObjectRecordUIItem>())
         {
             return;
         }

@@ -912,10 +912,6 @@ public class ThingDownload
                 
         foreach (RDCommonItem item in itemList)
         {
-            // Items named "decomat" are never fetched here.
-            if(item.name == "decomat")
-                continue;
-            
             string g_path = GetThingLocalFile(item.id, item.asset_file, item.type);
             if (!string.IsNullOrEmpty(g_path) && !File.Exists(g_path))
             {

@@ -118,7 +118,7 @@ public class ThingEditorPanle : MonoBehaviour {
                 if (_thingElement)
                 {
                     // Only floor items can be fitted to their area.
-                    if(_thingElement.thingType == ThingType.FloorThing) {
+                    if(_thingElement.thingType == ThingElement.ThingType.FloorThing) {
                         matchBut.gameObject.SetActive(true);
                     }
                     else {

@@ -710,10 +710,6 @@ public class ThingManager : MonoBehaviour {
         yield return RequestData.RequestCommon(false);
         List<RDCommonItem> thingList = RequestData.GetCommonList();
         foreach (RDCommonItem item in thingList) {
-            // The decomat entry is skipped before loading, so the later decomat branches are not
-            // reached by this loop.
-            if (item.name == "decomat")
-                continue;
             string localPath = ThingDownload.GetThingLocalFile(item.id, item.asset_file, item.type);
             if (File.Exists(localPath)) {
                 if(item.name == "shader"

@@ -118,7 +118,7 @@ public class UIThingRange : MonoBehaviour {
 			ThingElement thingElement = trans.GetComponent<ThingElement> ();
 			if (thingElement) {
 				slider.maxValue = maxValue;
-				if (thingElement.thingType == ThingType.ExThing) {
+				if (thingElement.thingType == ThingElement.ThingType.FloorThing) {
 					FenvoVan.CRRegion regionHall = FenvoVan.CloseRegionManager.Instance.decorateLayout.GetRegionIncludePoint(thingElement.CrThing.position);
 					if (regionHall != null) {
 						slider.maxValue = regionHall.hallHeight;

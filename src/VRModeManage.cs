@@ -287,7 +287,10 @@ public class VRModeManage : MonoBehaviour
 		StartCoroutine(SwitchVRMode(true));
 	}
 	IEnumerator SwitchVRMode(bool isOn = true){
+		// The headset takes over on the next frame; the player rig follows once it has.
+		XRSettings.enabled = isOn;
 		yield return null;
+		SetPlayerWithVRMode();
 	}
 	void GetStageThing(){
 		smallObjList.Clear ();
@@ -378,8 +381,24 @@ public class VRModeManage : MonoBehaviour
 	}
 
 
+	// Same rig choice as GameInit: with XR on "FPSController PC" is kept, otherwise "FPSController".
+	// The new rig takes over the old one's place and facing.
 	private void SetPlayerWithVRMode(){
-
+		if (playerRoot == null) {
+			return;
+		}
+		Transform pcRig = playerRoot.transform.Find("FPSController PC");
+		Transform rig = playerRoot.transform.Find("FPSController");
+		Transform to = XRSettings.enabled ? pcRig : rig;
+		Transform from = XRSettings.enabled ? rig : pcRig;
+		if (to == null || from == null || to == playerController) {
+			return;
+		}
+		to.position = from.position;
+		to.rotation = from.rotation;
+		from.gameObject.SetActive(false);
+		to.gameObject.SetActive(true);
+		playerController = to;
 	}
 
     public void ResumeGame()

@@ -92,8 +92,8 @@ public class WeddingAreaStageGroup : WeddingArea {
 
         m_WorkingAreaIdx = idx;
 
-        // A type cannot be both MainTable and GuestTable, so this reset never runs.
-        if (MyGlobal.gameMode == MyGlobal.GameMode.Game && AreaType == WeddingAreaType.MainTable && AreaType == WeddingAreaType.GuestTable
+        // In game mode an empty table series falls back to series 0.
+        if (MyGlobal.gameMode == MyGlobal.GameMode.Game && (AreaType == WeddingAreaType.MainTable || AreaType == WeddingAreaType.GuestTable)
             && m_AreaList[m_WorkingAreaIdx].ThingList.Count < 1) {
             m_WorkingAreaIdx = 0;
         }

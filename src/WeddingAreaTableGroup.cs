@@ -273,20 +273,20 @@ public class WeddingAreaTableGroup : WeddingArea {
         else {
             // // 겨울 layout의 중앙이 x150이다. 홀방향에 따른 x축 중앙에 있는 제일 아래쪽 테이블을 찾음
             int minIdx = -1;
-            float minX = bottomRight.x;
+            float minX = bHallLayout ? bottomRight.x : topLeft.x;
             for (int ii = 0; ii < m_CloneTables.Count; ii++) {
                 Vector3 cp = m_CloneTables[ii].areaAnchor.position;
                 if (bHallLayout) {
                     // Picks the clone nearest the centre on the hall side, in a band 2 to 6 units
                     // in from the bottom z edge. If nothing matches, the anchor stays on the
                     // working table.
-                    if (cp.x > centerX && cp.z < bottomRight.z - 2f && cp.z > bottomRight.z - 6f && cp.x < minX) {
+                    if (cp.x > centerX && cp.z < bottomRight.z - 2f && cp.z > bottomRight.z - 6f && cp.x <= minX) {
                         minIdx = ii;
                         minX = cp.x;
                     }
                 }
                 else {
-                    if (cp.x < centerX && cp.z > topLeft.z + 2f && cp.z < topLeft.z + 6f && cp.x > minX) {
+                    if (cp.x < centerX && cp.z > topLeft.z + 2f && cp.z < topLeft.z + 6f && cp.x >= minX) {
                         minIdx = ii;
                         minX = cp.x;
                     }

@@ -186,7 +186,7 @@ public class WeddingAreaTrussGroup : WeddingArea
         WeddingArea area = new GameObject(cloneName).AddComponent<WeddingArea>();
         // The alias gets a running number from the clone count, so the first spot is AliasName +
         // "1".
-        area.InitArea(cloneName, AliasName + (m_CloneTrussLights.Count + 1), AreaType);
+        area.InitArea(cloneName, AliasName + (m_CloneTrussLights.Count + 1), AreaType, CanPlaceThing);
         area.ParentThing = this;
         area.gameObject.transform.parent = gameOjbect.transform;
         area.areaAnchor.position = position;

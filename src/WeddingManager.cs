@@ -760,7 +760,7 @@ public partial class WeddingManager : MonoBehaviour {
         List<string> allDecorateList = new List<string>();
         WeddingArea decorateArea = GetArea(WeddingAreaType.Decorate);
         foreach (ThingObject decorateThing in decorateArea.ThingList) {
-            decorateThing.GetThingAllIds(allDecorateList);
+            decorateThing.GetThingAllIds(allDecorateList, false);
         }
         data.childs = allDecorateList;
 

@@ -118,6 +118,7 @@ namespace UnityEngine
     public sealed class ParticleSystem : Component
     {
         MinMaxGradient m_StartColor = new MinMaxGradient(new Color(1, 1, 1, 1));
+        MinMaxCurve m_StartSize = new MinMaxCurve(1f);
 
         public bool isPlaying { get; private set; }
         public MainModule main => new MainModule(this);
@@ -130,6 +131,15 @@ namespace UnityEngine
             readonly ParticleSystem m_Owner;
             internal MainModule(ParticleSystem owner) { m_Owner = owner; }
             public MinMaxGradient startColor { get => m_Owner.m_StartColor; set => m_Owner.m_StartColor = value; }
+            public MinMaxCurve startSize { get => m_Owner.m_StartSize; set => m_Owner.m_StartSize = value; }
+        }
+
+        public struct MinMaxCurve
+        {
+            public MinMaxCurve(float constant) { constantMin = constantMax = constant; }
+            public MinMaxCurve(float min, float max) { constantMin = min; constantMax = max; }
+            public float constantMin { get; set; }
+            public float constantMax { get; set; }
         }
 
         public struct MinMaxGradient
