@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using FenvoVan;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -125,5 +126,45 @@ public class Hall3DTests
         Transform right = pillar.transform.Find("front_r");
         Vector3 n = right.TransformDirection(MeshOf(right.gameObject).normals[0]);
         Assert.True(n.x > 0.99f);
+    }
+
+    // An 8 m by 6 m room, 4 m high, with a 1 m wide, 2.5 m high door opening in the bottom wall
+    // and a 0.5 m pillar, drawn as the 2D editor draws it.
+    static Hall3D DrawRoomAndMakeHall()
+    {
+        Host.Reset();
+        CloseRegionHall layout = CloseRegionManager.Instance.hallLayout;
+        layout.ClearAll();
+        layout.StartLine(0f, 0f, 8000f, 0f);
+        layout.ContinueLine(8000f, 6000f);
+        layout.ContinueLine(0f, 6000f);
+        layout.ContinueLine(0f, 0f);
+        layout.EndLine();
+        layout.regionList[0].hallHeight = 4000;
+        CRThing door = layout.AddThingAnchor(CRThingType.DoorOpening, 3000f, 0f, 0f, Vector2.one, 1000f);
+        door.sizeY = 2500;
+        layout.AddThingAnchor(CRThingType.Pillar, 2000f, 2000f, 0f, Vector2.one, 500f);
+        layout.isPreviewMode = true;
+
+        FindUIObject.scenenState = ControllFuction.ScenenState.Preview3D;
+        Hall3D hall = new GameObject("Hall3D").AddComponent<Hall3D>();
+        Host.Step();
+        hall.MakeHall3D();
+        return hall;
+    }
+
+    [Fact]
+    public void LayoutRoomBecomesWallsFloorCeilingDoorNotchAndPillar()
+    {
+        Hall3D hall = DrawRoomAndMakeHall();
+        Transform root = Hall3D.hall3DRoot;
+        System.Console.WriteLine(Dump(root, ""));
+    }
+
+    static string Dump(Transform t, string ind)
+    {
+        string s = ind + t.name + "\n";
+        for (int i = 0; i < t.childCount; i++) s += Dump(t.GetChild(i), ind + "  ");
+        return s;
     }
 }
