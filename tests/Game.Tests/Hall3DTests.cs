@@ -159,6 +159,13 @@ public class Hall3DTests
         Hall3D hall = DrawRoomAndMakeHall();
         Transform root = Hall3D.hall3DRoot;
         System.Console.WriteLine(Dump(root, ""));
+        foreach (MeshFilter mf in root.GetComponentsInChildren<MeshFilter>())
+        {
+            Vector3 mn = Vector3.one * 1e9f, mx = -mn;
+            foreach (Vector3 v in mf.sharedMesh.vertices) { Vector3 w = mf.transform.TransformPoint(v); mn = Vector3.Min(mn, w); mx = Vector3.Max(mx, w); }
+            ModelDataManage d = mf.GetComponentInParent<ModelDataManage>();
+            System.Console.WriteLine(mf.transform.parent.name + "/" + mf.name + " " + mn + " " + mx + " L=" + (d ? d.Length + "," + d.Width + "," + d.Height + " " + d.divideType : "-"));
+        }
     }
 
     static string Dump(Transform t, string ind)

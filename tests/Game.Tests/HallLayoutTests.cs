@@ -78,4 +78,81 @@ public class HallLayoutTests
         Assert.Equal(80000000f, Mathf.Abs(room.area), 0);
         Assert.Same(room, hall.GetRegionIncludePoint(new Vector2(5000, 4000)));
     }
+
+    [Fact]
+    public void OpenChainOfWallsMakesNoRoom()
+    {
+        CloseRegionHall hall = NewHall();
+        DrawChain(Room[0], Room[1], Room[2], Room[3]);
+
+        Assert.Equal(3, hall.lineList.Count);
+        Assert.Empty(hall.regionList);
+        Assert.Null(hall.GetRegionIncludePoint(new Vector2(5000, 4000)));
+    }
+
+    [Fact]
+    public void CornerDrawnNearAPointSnapsOntoItAndClosesTheRoom()
+    {
+        CloseRegionHall hall = NewHall();
+        DrawChain(Room[0], Room[1], Room[2], Room[3], new Vector2(250, -300));
+
+        Assert.Equal(4, hall.pointList.Count);
+        Assert.Single(hall.regionList);
+    }
+
+    [Fact]
+    public void WallAcrossTheRoomSplitsItAndRemovingItMergesThemBack()
+    {
+        CloseRegionHall hall = NewHall();
+        DrawChain(Room);
+        CRLine divider = hall.StartLine(4000, 0, 4000, 8000);
+        hall.EndLine();
+
+        Assert.NotNull(divider);
+        Assert.Equal(2, hall.regionList.Count);
+        Assert.Equal(32000000f, Mathf.Abs(hall.GetRegionIncludePoint(new Vector2(2000, 4000)).area), 0);
+        Assert.Equal(48000000f, Mathf.Abs(hall.GetRegionIncludePoint(new Vector2(7000, 4000)).area), 0);
+
+        Assert.True(hall.RemoveLine(divider));
+        CRRegion room = Assert.Single(hall.regionList);
+        Assert.Equal(80000000f, Mathf.Abs(room.area), 0);
+    }
+
+    [Fact]
+    public void RemovingAWallOfTheRoomRemovesTheRoom()
+    {
+        CloseRegionHall hall = NewHall();
+        DrawChain(Room);
+
+        Assert.True(hall.RemoveLine(hall.GetLineIncludePoint(new Vector2(10000, 4000))));
+        Assert.Equal(3, hall.lineList.Count);
+        Assert.Empty(hall.regionList);
+    }
+
+    [Fact]
+    public void WallOnTopOfAnotherIsRefused()
+    {
+        CloseRegionHall hall = NewHall();
+        DrawChain(Room);
+
+        Assert.Null(hall.StartLine(2000, 0, 8000, 0));
+        Assert.Equal(4, hall.lineList.Count);
+        Assert.Single(hall.regionList);
+    }
+
+    [Fact]
+    public void UndoTakesBackTheClosingWallAndRedoRestoresIt()
+    {
+        CloseRegionHall hall = NewHall();
+        DrawChain(Room);
+        Assert.True(CRUndoManager.Instance.canUndo);
+
+        Assert.True(CRUndoManager.Instance.Undo());
+        Assert.Equal(3, hall.lineList.Count);
+        Assert.Empty(hall.regionList);
+
+        Assert.True(CRUndoManager.Instance.Redo());
+        Assert.Equal(4, hall.lineList.Count);
+        Assert.Single(hall.regionList);
+    }
 }
