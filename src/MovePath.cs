@@ -344,10 +344,10 @@ public class MovePath : MonoBehaviour {
 				if(OnPlayEnd != null) {
 					OnPlayEnd();
 
-					// In case preview the preview clip was inserted at index 0 on play. It is
-					// removed here so that each play adds exactly one fresh preview clip. This
-					// only runs when OnPlayEnd has a listener.
-					if (MySettings.IsCasePreview) {
+					// In case preview the preview clip (area None) was inserted at index 0 on play,
+					// unless there was no TStage clip. It is removed here so that each play adds
+					// exactly one fresh preview clip. This only runs when OnPlayEnd has a listener.
+					if (MySettings.IsCasePreview && ((PathClip)m_PathClips [0]).areaType == PathAreaType.None) {
 						m_PathClips.RemoveAt (0);
 					}
 				}

@@ -246,7 +246,7 @@ public class PagingManage : MonoBehaviour {
     /// <param name="posIndex">分页位置</param>
     /// <param name="pagingNum">分页数</param>
     public void UpdateShowPaging(int posIndex, int pagingNum) {
-        if (posIndex < 0 || posIndex > pagingList.Count || pagingNum < 1 || pagingNum > TotalPagingCount) {
+        if (posIndex < 0 || posIndex >= pagingList.Count || pagingNum < 1 || pagingNum > TotalPagingCount) {
             HBLog.Error("PagingNum Out of range."); return;
         }
         // The first and last pages never shift the window.

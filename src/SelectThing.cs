@@ -352,7 +352,8 @@ public static class SelectThing
         {
             return null;
         }
-        if (parent.IsArea && !((WeddingArea)parent).CanPlaceThing)
+        // 只有放入非当前工作区的区域本身时才看区域是否可摆放（同 ObjectListItem.IsPlaceThing）
+        if (sibling == null && parent != WeddingManager.Instance.WorkingArea && parent.IsArea && !((WeddingArea)parent).CanPlaceThing)
         {
             ShowTip("该区域不能摆放物体");
             return null;

@@ -207,7 +207,7 @@ public class WeddingAreaCase : WeddingArea
 			{
 				if (!forCase || weddingArea.AreaType != WeddingAreaType.Decorate)
 				{
-					num += weddingArea.ThingList.Count;
+					num += weddingArea.GetThingCount();
 				}
 			}
 		}

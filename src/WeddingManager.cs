@@ -1185,6 +1185,8 @@ public partial class WeddingManager : MonoBehaviour {
         if (GetCopyThing() != null) {
             if (m_IsCopyMode) {
                 resultThing = m_CopyingThing.Clone();
+                // The clone has no parent yet; undo of an Add removes the thing from the parent it is recorded with.
+                resultThing.ParentThing = parentThing;
                 UndoManager.Instance.StartAction(resultThing, UndoManager.ActionType.Add);
             } else {
                 resultThing = m_CopyingThing;

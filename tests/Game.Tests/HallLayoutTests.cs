@@ -1,8 +1,12 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using System.Xml;
 using FenvoVan;
 using UnityEngine;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 using Xunit;
 
 [Collection("engine")]
@@ -14,7 +18,7 @@ public class HallLayoutTests
     static CloseRegionHall NewHall()
     {
         Host.Reset();
-        Hall.ClearAll();
+        typeof(CloseRegionManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         CRUndoManager.Instance.isDecorateMode = false;
         CRUndoManager.Instance.Reset();
         return Hall;
@@ -154,5 +158,194 @@ public class HallLayoutTests
         Assert.True(CRUndoManager.Instance.Redo());
         Assert.Equal(4, hall.lineList.Count);
         Assert.Single(hall.regionList);
+    }
+
+    static RectTransform UI(string name, Transform parent, params Type[] comps)
+    {
+        GameObject go = new GameObject(name, typeof(RectTransform));
+        if (parent != null) go.transform.SetParent(parent, false);
+        foreach (Type t in comps) go.AddComponent(t);
+        return (RectTransform)go.transform;
+    }
+
+    // The 2D prefab named by path, built as the editor's prefab is: a UI object with the given components and children.
+    static GameObject Prefab(string name, Type[] comps, params RectTransform[] children)
+    {
+        GameObject go = Resources.Load<GameObject>(DrawClassifManage.prefabeDirectory2DPath + name);
+        go.AddComponent<RectTransform>();
+        foreach (Type t in comps) go.AddComponent(t);
+        foreach (RectTransform c in children)
+        {
+            c.SetParent(go.transform, false);
+            foreach (Graphic g in c.GetComponentsInChildren<Graphic>(true)) g.raycastTarget = false;
+        }
+        return go;
+    }
+
+    static RectTransform ScaleLineParts(RectTransform s)
+    {
+        RectTransform text = UI("showText", s, typeof(Image));
+        UI("Text", text, typeof(Text));
+        foreach (string n in new[] { "segPoint0", "segLine0", "segLine1", "segPoint1", "segDottedLine" }) UI(n, s, typeof(UIMeshLine));
+        s.gameObject.AddComponent<ScaleLine>();
+        foreach (Graphic g in s.GetComponentsInChildren<Graphic>(true)) g.raycastTarget = false;
+        return s;
+    }
+
+    // The floor-plan screen: a 1920 x 1080 plan area whose centre is model (0, 0), 50 model units a pixel,
+    // with the wall brush chosen.
+    static PointLineManage PlanEditor()
+    {
+        NewHall();
+        Host.SetScreenSize(1920, 1080);
+        RectTransform root = UI("UIRoot", null, typeof(Image), typeof(UIRayCastCollider));
+        root.position = new Vector3(960, 540, 0);
+        root.sizeDelta = new Vector2(1920, 1080);
+        FindUIObject.uiRoot = root;
+        FindUIObject.screenNode = UI("ScreenNode", root);
+        FindUIObject.screenNode.sizeDelta = new Vector2(1920, 1080);
+        FindUIObject.planeAreaRect = UI("PlaneArea", FindUIObject.screenNode);
+        FindUIObject.lineAreaRect = UI("LineArea", FindUIObject.screenNode);
+        FindUIObject.pointAreaRect = UI("PointArea", FindUIObject.screenNode);
+        FindUIObject.thingElement = UI("ThingElement", FindUIObject.screenNode);
+        FindUIObject.screenShowLine = UI("ShowLine", root, typeof(UIMeshLine), typeof(ScreenShowLine)).GetComponent<ScreenShowLine>();
+        FindUIObject.screenShowLine.InitData();
+        FindUIObject.scalePointManage = UI("ControllPoint", root, typeof(ScalePointManage)).GetComponent<ScalePointManage>();
+        RectTransform panel = UI("ThingEditorPanle", root);
+        foreach (string n in new[] { "Copy", "Delete", "Match", "Clear" }) UI(n, panel, typeof(Button));
+        FindUIObject.thingEditorPanle = panel.gameObject.AddComponent<ThingEditorPanle>();
+        FindUIObject.drawLineType = DrawLineUtility.DrawLineType.HouseType;
+        PointLineManage.colliderObj = null;
+        PointLineManage.brushType = PointLineManage.BrushType.PointLine;
+
+        GameObject point = Prefab("Point", new[] { typeof(Image), typeof(UIRayCastCollider), typeof(UIPoint) }, UI("Text", null, typeof(Text)), UI("Icon", null, typeof(Image)));
+        ((RectTransform)point.transform).sizeDelta = new Vector2(16, 16);
+        Prefab("line", new[] { typeof(UILineMesh), typeof(UILine) }, UI("MarkLine", null, typeof(UILineMesh)),
+            ScaleLineParts(UI("ScaleLine", null)), ScaleLineParts(UI("ScaleLine_1", null)), UI("Box", null));
+        RectTransform lable = UI("LableNode", null);
+        UI("Name", lable, typeof(Text));
+        UI("Area", lable, typeof(Text));
+        RectTransform height = UI("Height", null);
+        UI("Text", height, typeof(Text));
+        UI("InputField", height, typeof(InputField));
+        Prefab("Plane", new[] { typeof(UIMeshPlane), typeof(UIPlane) }, UI("MaskLayer", null, typeof(UIMeshPlane)), lable, height);
+        ScaleLineParts((RectTransform)Prefab("ScaleLine", new Type[0]).transform);
+
+        var manage = new GameObject("PointLineManage").AddComponent<PointLineManage>();
+        manage.CursorTexture = new Texture2D(32, 32);
+        Host.Step();
+        return manage;
+    }
+
+    // The pointer moves to the screen position (the preview follows), then the left button is clicked.
+    static void ClickAt(float x, float y)
+    {
+        Host.SetMousePosition(new Vector3(x, y, 0));
+        Host.Step();
+        Host.SetMouseButton(0, true);
+        Host.Step();
+        Host.SetMouseButton(0, false);
+        Host.Step();
+    }
+
+    [Fact]
+    public void ClicksWithTheWallBrushDrawARoomOnThePlan()
+    {
+        PlanEditor();
+        ClickAt(860, 440);
+        ClickAt(1060, 440);
+        ClickAt(1060, 600);
+        ClickAt(860, 600);
+        ClickAt(860, 440);
+
+        Assert.Equal(4, Hall.lineList.Count);
+        CRRegion room = Assert.Single(Hall.regionList);
+        Assert.Equal(80000000f, Mathf.Abs(room.area), 0);
+        Assert.Contains(Hall.pointList, p => p.point == new Vector2(5000, 3000));
+        Assert.Equal(4, FindUIObject.pointAreaRect.childCount);
+        Assert.Equal(4, FindUIObject.lineAreaRect.childCount);
+        UIPlane plane = FindUIObject.planeAreaRect.GetComponentInChildren<UIPlane>();
+        Assert.Same(room, plane.cregion);
+        Assert.Equal(0, PointLineManage.ClickCount);
+    }
+
+    static RectTransform Path(Transform root, string path, params Type[] comps)
+    {
+        Transform t = root;
+        string[] names = path.Split('/');
+        for (int i = 0; i < names.Length; i++)
+        {
+            Transform c = t.Find(names[i]);
+            t = c != null ? c : UI(names[i], t, i == names.Length - 1 ? comps : new Type[0]);
+        }
+        return (RectTransform)t;
+    }
+
+    // The sub-panel of the palette: its manager, its right area and a classify list with a grid.
+    static void ListPanel(Transform showList, string name, Type manage, Type right, Type classify)
+    {
+        RectTransform panel = Path(showList, name);
+        Path(panel, "RightArea", right);
+        Path(panel, "LeftClassify/OneClassify", classify);
+        Path(panel, "LeftClassify/OneClassify/Viewport/Content", typeof(GridLayoutGroup));
+        panel.gameObject.AddComponent(manage);
+    }
+
+    // The left palette of the plan editor (2DDrawHall/UIRoot/…/DrawClassif) with its item prefabs.
+    static DrawClassifManage Palette()
+    {
+        RectTransform root = UI("DrawClassif", null);
+        Path(root, "ShowScaleText", typeof(Text));
+        RectTransform showList = Path(root, "ShowList");
+        showList.gameObject.SetActive(false);
+        Path(showList, "BaseShow/Viewport/Content").sizeDelta = new Vector2(400, 0);
+        Path(showList, "DivideShow/Viewport/Content").sizeDelta = new Vector2(400, 0);
+        foreach (string t in new[] { "HallFrameToggle", "ToolTextureToggle", "ToolMaterialToggle", "ThingToggle" })
+        {
+            Path(root, "ToolTogleGroup/" + t, typeof(Toggle));
+            Path(root, "ToolTogleGroup/" + t + "/Label", typeof(Text));
+        }
+        Path(root, "TipControllNode/Cancel", typeof(Button));
+        ListPanel(showList, "TextureListShow", typeof(TexturePanleManage), typeof(ShowTextureManage), typeof(TextureOneClassify));
+        ListPanel(showList, "MaterialListShow", typeof(MaterialPanleManage), typeof(ShowMaterialManage), typeof(MaterialOneClassify));
+        ListPanel(showList, "ThingListShow", typeof(DivThingPlaneManage), typeof(DivShowThingManage), typeof(DivThingOneClassify));
+
+        RectTransform icon = UI("ImageNode", null);
+        UI("Icon", icon, typeof(Image));
+        Prefab("Classific/Item", new[] { typeof(DrawUIItem) }, UI("line", null, typeof(Image)), icon, UI("Text", null, typeof(Text)));
+        Prefab("Classific/ItemLine", new Type[0]);
+        var palette = root.gameObject.AddComponent<DrawClassifManage>();
+        palette.InitData();
+        return palette;
+    }
+
+    [Fact]
+    public void PaletteListsTheDrawHallTextItemsAndItsWallItemChoosesTheWallBrush()
+    {
+        PlanEditor();
+        PointLineManage.brushType = PointLineManage.BrushType.None;
+        var ratio = new GameObject("ControllFuction");
+        ratio.SetActive(false);
+        FindUIObject.topPanelManage = ratio.AddComponent<TopFuctionPanelManage>();
+        FindUIObject.topPanelManage.controllFuction = ratio.AddComponent<ControllFuction>();
+        FindUIObject.topPanelManage.controllFuction.show2DRatoBut = UI("Ratio", null, typeof(Button)).GetComponent<Button>();
+        FindUIObject.drawClassicManage = Palette();
+
+        Transform content = FindUIObject.drawClassicManage.transform.Find("ShowList/BaseShow/Viewport/Content");
+        DrawUIItem[] items = content.GetComponentsInChildren<DrawUIItem>(true);
+        Assert.Equal(13, items.Length);
+        Assert.Equal(15, content.childCount);
+        Assert.Equal("墙体", items[0].name);
+        Assert.Equal(DrawHallType.Line, items[0].drawData.drawHallType);
+        DrawUIItem stage = items.Single(i => i.name == "舞台");
+        Assert.Equal(UIThingElement.ElementType.Stage, stage.drawData.sceneEelement.elementType);
+        Assert.Equal(144f, stage.drawData.sceneEelement.Length);
+        Assert.Equal(1000f, Show2DPropertyManage.doorLength);
+        Assert.Single(FindUIObject.drawClassicManage.transform.Find("ShowList/DivideShow/Viewport/Content").GetComponentsInChildren<DrawUIItem>(true));
+
+        items[0].OnPointerDown(null);
+        Assert.Equal(PointLineManage.BrushType.PointLine, PointLineManage.brushType);
+        Assert.True(FindUIObject.drawClassicManage.tipControllNode.activeSelf);
+        Assert.False(FindUIObject.topPanelManage.controllFuction.show2DRatoBut.interactable);
     }
 }

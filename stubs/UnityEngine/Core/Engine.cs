@@ -166,14 +166,14 @@ namespace UnityEngine
                     if (File.Exists(file)) { result = new TextAsset(File.ReadAllBytes(file), Path.GetFileName(path)); break; }
                 }
             }
-            else result = Blank(systemTypeInstance, Path.GetFileName(path));
+            if (result == null && systemTypeInstance != typeof(TextAsset)) result = Blank(systemTypeInstance, Path.GetFileName(path));
             if (result != null) s_Cache[key] = result;
             return result;
         }
 
         static Object Blank(Type type, string name)
         {
-            if (type == typeof(GameObject)) return new GameObject(name, false, true);
+            if (type == typeof(GameObject) || type == typeof(Object)) return new GameObject(name, false, true);
             if (type.IsAbstract)
             {
                 Type pick = null;

@@ -50,7 +50,17 @@ namespace UnityEngine
                 return m_Parent == null ? m : m_Parent.localToWorldMatrix * m;
             }
         }
-        public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
+        // Inverted step by step, so that a zero scale on one axis still maps the other axes (as Unity does).
+        public Matrix4x4 worldToLocalMatrix
+        {
+            get
+            {
+                Vector3 s = m_LocalScale;
+                var inv = Matrix4x4.Scale(new Vector3(s.x == 0 ? 0 : 1 / s.x, s.y == 0 ? 0 : 1 / s.y, s.z == 0 ? 0 : 1 / s.z))
+                    * Matrix4x4.Rotate(Quaternion.Inverse(m_LocalRotation)) * Matrix4x4.Translate(-localPosition);
+                return m_Parent == null ? inv : inv * m_Parent.worldToLocalMatrix;
+            }
+        }
 
         public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
         public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
