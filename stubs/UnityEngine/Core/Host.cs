@@ -42,6 +42,7 @@ namespace UnityEngine.StandIn
         {
             Runtime.ResetAll();
             Resources.Forget();
+            AssetBundle.Forget();
             PlayerPrefs.Forget();
             Time.Reset();
             Input.Clear();

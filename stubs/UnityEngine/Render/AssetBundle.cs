@@ -9,6 +9,7 @@ namespace UnityEngine
     public sealed class AssetBundle : Object
     {
         static readonly Dictionary<string, AssetBundle> s_Loaded = new Dictionary<string, AssetBundle>(StringComparer.OrdinalIgnoreCase);
+        internal static void Forget() => s_Loaded.Clear();
         readonly string m_Path;
         readonly List<string> m_Assets = new List<string>();
         readonly List<string> m_Scenes = new List<string>();
