@@ -241,7 +241,7 @@ namespace UnityEngine
             get
             {
                 Vector2 size;
-                if (m_Parent == null) size = new Vector2(Screen.width, Screen.height);
+                if (m_Parent == null) size = m_SizeDelta;
                 else
                 {
                     var pr = ParentRect;
