@@ -1,4 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using FenvoVan;
 using UnityEngine.StandIn;
@@ -128,9 +132,8 @@ public class Hall3DTests
         Assert.True(n.x > 0.99f);
     }
 
-    // An 8 m by 6 m room, 4 m high, with a 1 m wide, 2.5 m high door opening in the bottom wall
-    // and a 0.5 m pillar, drawn as the 2D editor draws it.
-    static Hall3D DrawRoomAndMakeHall()
+    // An 8 m by 6 m room, 4 m high, drawn as the 2D editor draws it.
+    static CloseRegionHall DrawRoom()
     {
         Host.Reset();
         CloseRegionHall layout = CloseRegionManager.Instance.hallLayout;
@@ -141,37 +144,250 @@ public class Hall3DTests
         layout.ContinueLine(0f, 0f);
         layout.EndLine();
         layout.regionList[0].hallHeight = 4000;
-        CRThing door = layout.AddThingAnchor(CRThingType.DoorOpening, 3000f, 0f, 0f, Vector2.one, 1000f);
-        door.sizeY = 2500;
-        layout.AddThingAnchor(CRThingType.Pillar, 2000f, 2000f, 0f, Vector2.one, 500f);
-        layout.isPreviewMode = true;
+        return layout;
+    }
 
+    // The 3D preview of the layout, as the Preview3D state builds it.
+    static void MakeHall()
+    {
+        CloseRegionManager.Instance.hallLayout.isPreviewMode = true;
         FindUIObject.scenenState = ControllFuction.ScenenState.Preview3D;
         Hall3D hall = new GameObject("Hall3D").AddComponent<Hall3D>();
         Host.Step();
         hall.MakeHall3D();
-        return hall;
+    }
+
+    // World-space box around every mesh under t.
+    static Bounds WorldBounds(Transform t)
+    {
+        Vector3 min = Vector3.one * float.MaxValue, max = -min;
+        foreach (MeshFilter mf in t.GetComponentsInChildren<MeshFilter>())
+            foreach (Vector3 v in mf.sharedMesh.vertices)
+            {
+                Vector3 w = mf.transform.TransformPoint(v);
+                min = Vector3.Min(min, w);
+                max = Vector3.Max(max, w);
+            }
+        var b = new Bounds();
+        b.SetMinMax(min, max);
+        return b;
+    }
+
+    // Whether the mesh of go, in world space, has a triangle in the plane z = const covering (x, y).
+    static bool CoversWorld(GameObject go, float z, float x, float y)
+    {
+        Mesh mesh = MeshOf(go);
+        var world = new List<Vector3>();
+        foreach (Vector3 v in mesh.vertices) world.Add(go.transform.TransformPoint(v));
+        var flat = new Mesh();
+        flat.vertices = world.ToArray();
+        flat.triangles = mesh.triangles;
+        return Covers(flat, z, x, y);
+    }
+
+    static void AssertBox(Vector3 center, Vector3 size, Bounds b)
+    {
+        Assert.True((b.center - center).magnitude < 1e-3f && (b.size - size).magnitude < 1e-3f, "expected " + center.ToString("F3") + " " + size.ToString("F3") + ", got " + b.center.ToString("F3") + " " + b.size.ToString("F3"));
     }
 
     [Fact]
     public void LayoutRoomBecomesWallsFloorCeilingDoorNotchAndPillar()
     {
-        Hall3D hall = DrawRoomAndMakeHall();
-        Transform root = Hall3D.hall3DRoot;
-        System.Console.WriteLine(Dump(root, ""));
-        foreach (MeshFilter mf in root.GetComponentsInChildren<MeshFilter>())
+        CloseRegionHall layout = DrawRoom();
+        // A 1 m wide, 2.5 m high door opening in the front wall and a 0.5 m pillar.
+        CRThing door = layout.AddThingAnchor(CRThingType.DoorOpening, 3000f, 0f, 0f, Vector2.one, 1000f);
+        door.sizeY = 2500;
+        layout.AddThingAnchor(CRThingType.Pillar, 2000f, 2000f, 0f, Vector2.one, 500f);
+        MakeHall();
+
+        // The layout is centred on the origin: plan (4000, 3000) is world (0, 0).
+        Assert.True((Hall3D.hall3DRoot.localPosition - new Vector3(-4, 0, -3)).magnitude < 1e-3f);
+        Transform walls = Hall3D.hall3DRoot.Find("wall");
+        Assert.Equal(4, walls.childCount);
+        // Walls of 0.2 thickness centred on the plan lines, mitred to meet at the outer corners.
+        GameObject front = null;
+        for (int i = 0; i < walls.childCount; i++)
         {
-            Vector3 mn = Vector3.one * 1e9f, mx = -mn;
-            foreach (Vector3 v in mf.sharedMesh.vertices) { Vector3 w = mf.transform.TransformPoint(v); mn = Vector3.Min(mn, w); mx = Vector3.Max(mx, w); }
-            ModelDataManage d = mf.GetComponentInParent<ModelDataManage>();
-            System.Console.WriteLine(mf.transform.parent.name + "/" + mf.name + " " + mn + " " + mx + " L=" + (d ? d.Length + "," + d.Width + "," + d.Height + " " + d.divideType : "-"));
+            Bounds b = WorldBounds(walls.GetChild(i));
+            Assert.Equal(4f, b.size.y, 4);
+            if (Mathf.Abs(b.center.z + 3) < 1e-3f) front = walls.GetChild(i).gameObject;
         }
+        AssertBox(new Vector3(0, 2, -3), new Vector3(8.2f, 4, 0.2f), WorldBounds(front.transform));
+        AssertBox(new Vector3(-4, 2, 0), new Vector3(0.2f, 4, 6.2f), WorldBounds(walls.GetChild(0)));
+
+        // The door, 1 m wide around plan x 3000 and 2.5 m high, is cut out of the front wall's
+        // inner face (world x -1.5 .. -0.5); the wall stands beside and above it.
+        Assert.False(CoversWorld(front, -2.9f, -1f, 1f));
+        Assert.False(CoversWorld(front, -2.9f, -1.45f, 2.45f));
+        Assert.True(CoversWorld(front, -2.9f, -1.55f, 1f));
+        Assert.True(CoversWorld(front, -2.9f, -1f, 2.55f));
+
+        AssertBox(new Vector3(0, 0, 0), new Vector3(8, 0, 6), WorldBounds(Hall3D.floor3DRoot));
+        AssertBox(new Vector3(0, 4, 0), new Vector3(8, 0, 6), WorldBounds(Hall3D.skyFloor3DRoot));
+        AssertBox(new Vector3(-2, 2, -1), new Vector3(0.5f, 4, 0.5f), WorldBounds(Hall3D.hall3DRoot.Find("pillar")));
     }
 
-    static string Dump(Transform t, string ind)
+    // A wall between two rooms is built once, decorated on both sides; an invisible edge gets
+    // only a collider.
+    [Fact]
+    public void SharedWallIsBuiltOnceAndInvisibleEdgeOnlyBlocks()
     {
-        string s = ind + t.name + "\n";
-        for (int i = 0; i < t.childCount; i++) s += Dump(t.GetChild(i), ind + "  ");
-        return s;
+        CloseRegionHall layout = DrawRoom();
+        layout.StartLine(4000f, 0f, 4000f, 6000f);
+        layout.EndLine();
+        Assert.Equal(2, layout.regionList.Count);
+        layout.regionList[1].hallHeight = 4000;
+        CRLine back = layout.GetLineIncludePoint(new Vector2(6000f, 6000f));
+        back.wallType = (int)BaseType.Inviable;
+        MakeHall();
+
+        Transform walls = Hall3D.hall3DRoot.Find("wall");
+        ModelDataManage shared = null;
+        foreach (ModelDataManage wall in walls.GetComponentsInChildren<ModelDataManage>())
+            if (Mathf.Abs(WorldBounds(wall.transform).center.x) < 1e-3f) { Assert.Null(shared); shared = wall; }
+        Assert.True(shared.isDoubleSide);
+        // Six outer walls less the invisible one, and the shared one; a decorated face on each
+        // visible side of each room (4 + 3).
+        Assert.Equal(6, walls.childCount);
+        Assert.Equal(7, Hall3D.attritueRoot.childCount);
+        Transform blocker = Hall3D.hall3DRoot.Find("InvisibleWall");
+        Assert.NotNull(blocker.GetComponent<BoxCollider>());
+        Assert.True((blocker.localPosition - new Vector3(6, 2, 6)).magnitude < 1e-3f);
+        Assert.Equal(4f, Mathf.Abs(blocker.localScale.x), 3);
+        Assert.Equal(4f, blocker.localScale.y, 3);
+    }
+
+    // A door may rise to 400 below the lowest room whose wall holds it.
+    [Fact]
+    public void DoorHeightIsCappedByTheLowestRoomOnItsWall()
+    {
+        CloseRegionHall layout = DrawRoom();
+        layout.StartLine(4000f, 0f, 4000f, 6000f);
+        layout.EndLine();
+        layout.GetRegionIncludePoint(new Vector2(6000f, 3000f)).hallHeight = 3500;
+        CRThing shared = layout.AddThingAnchor(CRThingType.SingleDoor, 4000f, 3000f, 90f, Vector2.one, 1000f);
+        CRThing outer = layout.AddThingAnchor(CRThingType.SingleDoor, 2000f, 0f, 0f, Vector2.one, 1000f);
+
+        Assert.Equal(3100f, HotelGeneraterManage.instance.GetDoorMaxHeight(shared));
+        Assert.Equal(3600f, HotelGeneraterManage.instance.GetDoorMaxHeight(outer));
+    }
+
+    // A door's 3D thing: a 1 m by 2 m frame and the given leaves.
+    static ThingObject MakeDoorThing(params float[] leafX)
+    {
+        var go = new GameObject("door");
+        GameObject frame = GameObject.CreatePrimitive(PrimitiveType.Cube);
+        frame.name = "门框";
+        frame.transform.SetParent(go.transform);
+        frame.transform.localPosition = new Vector3(0, 1, 0);
+        frame.transform.localScale = new Vector3(1, 2, 0.1f);
+        foreach (float x in leafX)
+        {
+            GameObject leaf = GameObject.CreatePrimitive(PrimitiveType.Cube);
+            leaf.transform.SetParent(go.transform);
+            leaf.transform.localPosition = new Vector3(x, 1, 0);
+            leaf.transform.localScale = new Vector3(0.45f, 1.9f, 0.05f);
+            leaf.transform.localRotation = Quaternion.Euler(0, 30, 0);
+        }
+        ThingObject thing = go.AddComponent<ThingObject>();
+        thing.InitThing("door", "9", ThingObjectType.Thing);
+        return thing;
+    }
+
+    // A door between two rooms is shown open, one in an outer wall closed; each is stretched to
+    // the opening and stands at its place.
+    [Fact]
+    public void DoorsBetweenRoomsOpenAndOuterDoorsStayClosed()
+    {
+        CloseRegionHall layout = DrawRoom();
+        layout.StartLine(4000f, 0f, 4000f, 6000f);
+        layout.EndLine();
+        layout.regionList[1].hallHeight = 4000;
+        CRThing inner = layout.AddThingAnchor(CRThingType.DoubleDoor, 4000f, 3000f, 90f, Vector2.one, 1500f);
+        inner.sizeY = 2500;
+        inner.thing3d = MakeDoorThing(0.25f, -0.25f);
+        CRThing outer = layout.AddThingAnchor(CRThingType.SingleDoor, 2000f, 0f, 0f, Vector2.one, 1000f);
+        outer.sizeY = 3000;
+        outer.thing3d = MakeDoorThing(0f);
+        MakeHall();
+
+        Transform innerDoor = inner.thing3d.transform;
+        Assert.Same(Hall3D.door3DRoot, innerDoor.parent);
+        Assert.True((innerDoor.localScale - new Vector3(1.5f, 1.25f, 1)).magnitude < 1e-3f);
+        Assert.True((innerDoor.localPosition - new Vector3(4, 0, 3)).magnitude < 1e-3f);
+        Assert.Equal(270f, innerDoor.localEulerAngles.y, 3);
+        Assert.Equal(90f, innerDoor.GetChild(1).localEulerAngles.y, 3);
+        Assert.Equal(270f, innerDoor.GetChild(2).localEulerAngles.y, 3);
+
+        Transform outerDoor = outer.thing3d.transform;
+        Assert.True((outerDoor.localScale - new Vector3(1f, 1.5f, 1)).magnitude < 1e-3f);
+        Assert.Equal(Quaternion.identity, outerDoor.GetChild(1).localRotation);
+        Assert.Equal(DivideAreaType.Door, outerDoor.GetComponent<ModelDataManage>().divideType);
+    }
+
+    public class Runner : MonoBehaviour
+    {
+    }
+
+    static void Run(System.Collections.IEnumerator routine)
+    {
+        bool done = false;
+        new GameObject("runner").AddComponent<Runner>().StartCoroutine(Wrap(routine, () => done = true));
+        Assert.True(Host.RunUntil(() => { System.Threading.Thread.Sleep(1); return done; }, 1f / 30f, 5000));
+    }
+
+    static System.Collections.IEnumerator Wrap(System.Collections.IEnumerator routine, System.Action done)
+    {
+        yield return routine;
+        done();
+    }
+
+    // The house resources are listed and fetched as the boot does; the style config bundle then
+    // gives the hall element styles.
+    [Fact]
+    public void StyleDataIsReadFromTheDownloadedStyleConfigBundle()
+    {
+        Host.Reset();
+        Host.SetDataPath(Path.Combine(Path.GetTempPath(), "hall3d-" + Guid.NewGuid().ToString("N")));
+        var server = new StandInServer.Server();
+        Host.UrlMap = "https://api.example=" + server.Start();
+        try
+        {
+            using (var http = new HttpClient())
+            {
+                var form = new FormUrlEncodedContent(new Dictionary<string, string> { { "username", "designer" }, { "password", "design-2018" } });
+                var reply = JsonNode.Parse(http.PostAsync(server.BaseUrl + StandInServer.Server.ApiV1 + "/authorization", form).Result.Content.ReadAsStringAsync().Result);
+                MySettings.token = (string)reply["data"]["token"];
+            }
+            Run(RequestData.RequestHouseThing(true));
+            DownloadFileQueue queue = ThingDownload.DownloadHouseThing(RequestData.GetHouseThingList(), true, null, true);
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!queue.IsDone && clock.Elapsed.TotalSeconds < 20) queue.Update();
+            Assert.True(File.Exists(ThingManager.GetHouseStyleConfigFile()));
+
+            Run(UtilityStruct.Instance.LoadStyleData());
+        }
+        finally
+        {
+            server.Stop();
+        }
+
+        Assert.Equal(4, UtilityStruct.Instance.styleHallTyples.Count);
+        StylePrefab ceiling = UtilityStruct.Instance.GetHallTyple(HallElementType.SkyBoard).GetStylePrefab(string.Empty, true);
+        Assert.Equal("ceiling01", ceiling.styleName);
+        Assert.Equal("平顶", ceiling.byStyleName);
+        Assert.Equal(SortTyple.SquareTiling, ceiling.sortTyple);
+        Assert.Equal("ceiling01", ceiling.fillTempPath);
+        StylePrefab pillar = UtilityStruct.Instance.GetHallTyple(HallElementType.Pillar).GetStylePrefab("pillar01");
+        Assert.Equal("pillar01", pillar.pillarTemp1Path);
+        Assert.Equal(SortTyple.Only, pillar.sortTyple);
+        Assert.Equal("assets/house/", UtilityStruct.Instance.AssetRoot);
+        // A kind the config leaves out has no styles.
+        Assert.Empty(UtilityStruct.Instance.GetHallTyple(HallElementType.Outside).multiStyles);
+
+        // Every load starts afresh: without the file no style is left.
+        File.Delete(ThingManager.GetHouseStyleConfigFile());
+        Run(UtilityStruct.Instance.LoadStyleData());
+        Assert.Empty(UtilityStruct.Instance.styleHallTyples);
     }
 }
