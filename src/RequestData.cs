@@ -775,6 +775,7 @@ public class RequestData
 
     public IEnumerator RequestHallLayoutInfo(RDHallItem hallItem)
     {
+        isSuccess = false;
         string url = MyGlobal.API_HallLayoutInfoUrl + "mobile/" + hallItem.id;
         url += Utility.GetHttpExtraInfo(true, 0, 0, false);
 

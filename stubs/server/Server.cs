@@ -63,6 +63,7 @@ namespace StandInServer
             Route("GET", "/files/(?<file>.+)", false, FileDownload);
             Route("HEAD", "/files/(?<file>.+)", false, FileDownload);
             RouteUploads();
+            RouteCatalogue();
         }
 
         // Later endpoints are added here: the pattern matches the whole URL path.

@@ -1,0 +1,353 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.PostProcessing;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+// Rendering and photos (RenderImageManage, RenderPhotoManage, CameraTransItem, RTShowThing) and
+// environment lighting (UIPostRange, UIPostColor, CookieShowManage, EnvironmentalLightManage).
+[Collection("engine")]
+public class RenderAndLightTests : IDisposable
+{
+    readonly string root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "render-" + Guid.NewGuid().ToString("N"));
+
+    public RenderAndLightTests()
+    {
+        Host.Reset();
+        Host.SetDataPath(root);
+    }
+
+    public void Dispose()
+    {
+        Host.Reset();
+        try { Directory.Delete(root, true); } catch (IOException) { }
+    }
+
+    static RectTransform UI(string name, Transform parent, params Type[] comps)
+    {
+        GameObject go = new GameObject(name, typeof(RectTransform));
+        if (parent != null) go.transform.SetParent(parent, false);
+        foreach (Type t in comps) go.AddComponent(t);
+        return (RectTransform)go.transform;
+    }
+
+    // The node at path under root, made where missing, with the given components.
+    static RectTransform Path(Transform root, string path, params Type[] comps)
+    {
+        Transform t = root;
+        foreach (string n in path.Split('/'))
+        {
+            Transform c = t.Find(n);
+            t = c != null ? c : UI(n, t);
+        }
+        foreach (Type c in comps) if (t.GetComponent(c) == null) t.gameObject.AddComponent(c);
+        return (RectTransform)t;
+    }
+
+    // The editor as the diy scene starts it: main camera with its post effects, the WeddingManager
+    // singleton with a new case.
+    static WeddingManager Editor()
+    {
+        GameObject cam = new GameObject("Main Camera", typeof(Camera));
+        cam.tag = "MainCamera";
+        cam.AddComponent<PostProcessingBehaviour>().profile = ScriptableObject.CreateInstance<PostProcessingProfile>();
+        GameObject canvas = new GameObject("Canvas");
+        canvas.transform.SetParent(new GameObject("Root").transform);
+        canvas.AddComponent<CaseAniManageTime>();
+        WeddingManager wm = WeddingManager.CreateSingleton();
+        Assert.True(Host.RunUntil(() => wm.EditCaseItem != null, 1f / 30f, 100));
+        Host.Step();
+        return wm;
+    }
+
+    static void PlayerIcon(Transform back)
+    {
+        Path(back, "Angle/Text", typeof(Text));
+        RectTransform p = Path(back, "PlayerIcon");
+        Path(p, "sector/Icon", typeof(UISector));
+        Path(p, "icon/Image", typeof(Image));
+        Path(p, "rotate/Image", typeof(Image));
+        p.gameObject.AddComponent<RenderPlayerIcon>();
+    }
+
+    // The render panel (UIPrefabs RenderCameraPlane) with the parts RenderImageManage looks up.
+    static RenderImageManage RenderPanel()
+    {
+        RectTransform r = UI("RenderImage", null);
+        Path(r, "BackGround/MiddleNode/Back3D/MaskGroup");
+        Path(r, "BackGround/MiddleNode/Back3D", typeof(RawImage));
+        PlayerIcon(Path(r, "BackGround/MiddleNode/LargeBackNode/CenterNode/Back2D", typeof(RawImage)));
+        Path(r, "BackGround/RightNode/PreviewNode/Back3D/MaskGroup");
+        Path(r, "BackGround/RightNode/PreviewNode/Back3D", typeof(RawImage));
+        PlayerIcon(Path(r, "BackGround/RightNode/PreviewNode/CenterNode/Back2D", typeof(RawImage)));
+        Path(r, "BackGround/RightNode/PreviewNode/Button", typeof(Button));
+        foreach (string n in new[] { "2D", "3D" }) Path(r, "BackGround/BottomNode/Bottom/Node/" + n + "/Label", typeof(Text));
+        foreach (string n in new[] { "2D", "3D" }) Path(r, "BackGround/BottomNode/Bottom/Node/" + n, typeof(Toggle));
+        foreach (string n in new[] { "Normal", "Height" }) Path(r, "BackGround/LeftNode/Scroll View/Viewport/Content/SizeNode/" + n, typeof(Toggle));
+        Path(r, "BackGround/TopNode/CloseBut", typeof(Button));
+        Path(r, "BackGround/TopNode/PhotoBut/icon/Tip/Text", typeof(Text));
+        Path(r, "BackGround/TopNode/PhotoBut", typeof(Button));
+        RectTransform content = Path(r, "BackGround/RightNode/Property/Scroll View/Viewport/Content");
+        Path(content, "BackGround/CaptureImage/Create", typeof(Button));
+        Path(content, "BackGround/CaptureImage", typeof(GridLayoutGroup));
+        RectTransform h = Path(content, "BackGround/Camera/PreviewNode");
+        foreach (string n in new[] { "Line/top", "Line/bottom" }) Path(h, n);
+        foreach (string n in new[] { "Line/MaxText", "Line/MinText" }) Path(h, n, typeof(Text));
+        Path(h, "Line/Handle Slide Area/Player/Image", typeof(Image));
+        Path(h, "Line", typeof(Slider));
+        Path(h, "Node/Sector/Icon", typeof(UISector));
+        Path(h, "Node/Rotate/Image", typeof(Image));
+        foreach (string n in new[] { "Rotate", "Height" }) Path(h, n, typeof(InputField));
+        h.gameObject.AddComponent<RenderHeightRotateControll>();
+        Path(content, "BackGround/Title/Recover", typeof(Button));
+        Path(content, "BackGround/Camera/Node/Range/InputField", typeof(InputField));
+        Path(content, "BackGround/Camera/Node/CameraText/Slider/showPoint");
+        Path(content, "BackGround/Camera/Node/CameraText/Slider", typeof(Slider));
+        Path(r, "BackGround/LeftNode/Scroll View/Viewport/Content/LightNode/Property");
+        Path(r, "BackGround/LeftNode/Scroll View/Viewport/Content/LightNode", typeof(RenderEffectManage));
+        FindUIObject.renderImageManage = r.gameObject.AddComponent<RenderImageManage>();
+        return FindUIObject.renderImageManage;
+    }
+
+    // The photo album panel (UIPrefabs/PhotoAlbum) and its item prefab (UIPrefabs/PhotoItem).
+    static RenderPhotoManage PhotoPanel()
+    {
+        GameObject item = Resources.Load<GameObject>("UIPrefabs/PhotoItem");
+        item.AddComponent<RectTransform>();
+        Path(item.transform, "showIcon", typeof(RawImage));
+        Path(item.transform, "Title/Text", typeof(Text));
+        Path(item.transform, "LargeImage", typeof(Button));
+        Path(item.transform, "Line");
+        Path(item.transform, "Toggle", typeof(Toggle));
+        Path(item.transform, "TipCircle");
+        item.AddComponent<PhotoItem>();
+
+        RectTransform r = UI("PhotoAlbum", null);
+        Path(r, "Back/TopNode/Text");
+        Path(r, "Back/TopNode/BackText", typeof(Button));
+        Path(r, "Back/BottomNode/SmallPreview/Viewport/Content", typeof(GridLayoutGroup));
+        Path(r, "Back/BottomNode/LargePreview/Scroll View/Viewport/Content", typeof(GridLayoutGroup));
+        Path(r, "Back/BottomNode/LargePreview/Scroll View/Scrollbar Vertical", typeof(Scrollbar));
+        Path(r, "Back/BottomNode/LargePreview/PreviewBack/RawImage", typeof(RawImage));
+        foreach (string n in new[] { "Left", "Right" }) Path(r, "Back/BottomNode/LargePreview/PreviewBack/" + n + "/Image", typeof(Image));
+        foreach (string n in new[] { "Left", "Right" }) Path(r, "Back/BottomNode/LargePreview/PreviewBack/" + n, typeof(Button));
+        Path(r, "Back/BottomNode/ButtonNode/Text", typeof(Text));
+        Path(r, "Back/TopMenu/AllSelect", typeof(Toggle));
+        FindUIObject.renderPhotoManage = r.gameObject.AddComponent<RenderPhotoManage>();
+        return FindUIObject.renderPhotoManage;
+    }
+
+    static Texture2D ReadPng(string file)
+    {
+        Texture2D tex = new Texture2D(2, 2);
+        Assert.True(tex.LoadImage(File.ReadAllBytes(file)));
+        return tex;
+    }
+
+    static List<DbModelTool.PictureModel> Rows(bool album)
+    {
+        DbModelTool db = new DbModelTool();
+        db.OpenDB();
+        List<DbModelTool.PictureModel> rows = db.GetPictureList(WeddingManager.Instance.EditCaseId, album);
+        db.CloseDB();
+        return rows;
+    }
+
+    // A render of the preview camera is saved as a PNG under RenderImage/, recorded for the case,
+    // counted as unread, and the album lists it once in both strips.
+    [Fact]
+    public void Render_SavedToAlbum_ListedInPhotoPanel()
+    {
+        Editor();
+        RenderImageManage panel = RenderPanel();
+        RenderPhotoManage album = PhotoPanel();
+        Color sky = new Color(0, 0, 1, 1);
+        RenderImageManage.largeCamera.backgroundColor = sky;
+
+        panel.OnRenderCurrImage();
+
+        string file = Assert.Single(Directory.GetFiles(Application.persistentDataPath + "/RenderImage"));
+        Assert.StartsWith("0-", System.IO.Path.GetFileName(file));
+        Texture2D png = ReadPng(file);
+        Assert.Equal(new[] { 960, 540 }, new[] { png.width, png.height });
+        Assert.Equal(sky, png.GetPixel(480, 270));
+        Assert.Null(RenderImageManage.largeCamera.targetTexture);
+        DbModelTool.PictureModel row = Assert.Single(Rows(true));
+        Assert.Equal(System.IO.Path.GetFileName(file), row.cover);
+        Assert.Equal(1, RenderImageManage.unReadNum);
+        Assert.Equal("1", panel.transform.Find("BackGround/TopNode/PhotoBut/icon/Tip/Text").GetComponent<Text>().text);
+
+        Host.RunUntil(() => Time.realtimeSinceStartup > 2);
+        panel.transform.Find("BackGround/TopNode/PhotoBut").GetComponent<Button>().onClick.Invoke();
+        for (int i = 0; i < 3; i++) Host.Step();
+
+        Assert.Equal(0, RenderImageManage.unReadNum);
+        Assert.False(panel.transform.Find("BackGround/TopNode/PhotoBut/icon/Tip").gameObject.activeSelf);
+        foreach (string strip in new[] { "SmallPreview/Viewport/Content", "LargePreview/Scroll View/Viewport/Content" })
+        {
+            PhotoItem item = Assert.Single(album.transform.Find("Back/BottomNode/" + strip).GetComponentsInChildren<PhotoItem>(true));
+            Assert.Equal(file, item.GetTexturePath());
+            Assert.Equal(row.rowid, item.GetRawId());
+            Assert.Equal(960, item.GetShowImage().texture.width);
+        }
+    }
+
+    // The saved-view item prefab (UIPrefabs/CamerTransItem): thumbnail, delete button, border.
+    static void CameraItemPrefab()
+    {
+        GameObject item = Resources.Load<GameObject>("UIPrefabs/CamerTransItem");
+        item.AddComponent<RectTransform>();
+        Path(item.transform, "Mask/RawImage", typeof(RawImage));
+        Path(item.transform, "Button", typeof(Button));
+        Path(item.transform, "line");
+        item.AddComponent<Button>();
+        item.AddComponent<CameraTransItem>();
+    }
+
+    // A snapshot of the preview camera keeps its view: the item restores field of view, position and
+    // rotation; deleting it drops the row, the file and the item.
+    [Fact]
+    public void CameraView_SnapshotRestoresCamera_DeleteRemovesIt()
+    {
+        Editor();
+        CameraItemPrefab();
+        RenderImageManage panel = RenderPanel();
+        Camera cam = RenderImageManage.largeCamera;
+        cam.transform.localPosition = new Vector3(1, 1.4f, -2);
+        cam.transform.localEulerAngles = new Vector3(10, 90, 0);
+        cam.fieldOfView = 45;
+
+        panel.OnCreateCurrViewImageClick();
+        Host.Step();
+
+        string file = Assert.Single(Directory.GetFiles(Application.persistentDataPath + "/CameraData"));
+        Texture2D png = ReadPng(file);
+        Assert.Equal(new[] { 320, 180 }, new[] { png.width, png.height });
+        DbModelTool.PictureModel row = Assert.Single(Rows(false));
+        Assert.Empty(Rows(true));
+        Assert.Equal(45, row.camFov);
+        Assert.Equal(new Vector3(1, 1.4f, -2), row.camPos);
+        Transform capture = panel.transform.Find("BackGround/RightNode/Property/Scroll View/Viewport/Content/BackGround/CaptureImage");
+        CameraTransItem item = capture.GetChild(1).GetComponent<CameraTransItem>();
+        Assert.NotNull(item);
+        Assert.Equal("Create", capture.GetChild(0).name);
+
+        cam.transform.localPosition = Vector3.zero;
+        cam.transform.localEulerAngles = Vector3.zero;
+        cam.fieldOfView = 90;
+        item.GetComponent<Button>().onClick.Invoke();
+        Assert.Equal(45, cam.fieldOfView);
+        Assert.Equal(new Vector3(1, 1.4f, -2), cam.transform.localPosition);
+        Assert.Equal(90, cam.transform.localEulerAngles.y, 3);
+        Assert.Equal(45, panel.transform.Find("BackGround/RightNode/Property/Scroll View/Viewport/Content/BackGround/Camera/Node/CameraText/Slider").GetComponent<Slider>().value);
+
+        item.OnDeleteClick();
+        Host.Step();
+        Assert.Empty(Rows(false));
+        Assert.False(File.Exists(file));
+        Assert.Equal(1, capture.childCount);
+    }
+
+    // The output size follows the definition toggles; the field of view typed in is clamped to
+    // 30..120 and reaches the camera, text that is no number falls to the minimum.
+    [Fact]
+    public void RenderSettings_OutputSizeToggle_FovClamped()
+    {
+        Editor();
+        RenderImageManage panel = RenderPanel();
+        Transform size = panel.transform.Find("BackGround/LeftNode/Scroll View/Viewport/Content/SizeNode");
+        size.Find("Height").GetComponent<Toggle>().isOn = true;
+        panel.OnRenderCurrImage();
+        Texture2D png = ReadPng(Assert.Single(Directory.GetFiles(Application.persistentDataPath + "/RenderImage")));
+        Assert.Equal(new[] { 1920, 1080 }, new[] { png.width, png.height });
+
+        InputField fov = panel.transform.Find("BackGround/RightNode/Property/Scroll View/Viewport/Content/BackGround/Camera/Node/Range/InputField").GetComponent<InputField>();
+        foreach (var c in new[] { Tuple.Create("200", 120f), Tuple.Create("75.4", 75f), Tuple.Create("abc", 30f) })
+        {
+            fov.text = c.Item1;
+            fov.onEndEdit.Invoke(fov.text);
+            Assert.Equal(c.Item2, RenderImageManage.largeCamera.fieldOfView);
+            Assert.Equal(c.Item2.ToString("f0"), fov.text);
+        }
+    }
+
+    // Album rows whose file is gone are dropped when the album opens; a second open within two
+    // seconds is ignored, so items are not built twice.
+    [Fact]
+    public void Album_MissingFileRowDropped_QuickReopenIgnored()
+    {
+        Editor();
+        RenderImageManage panel = RenderPanel();
+        RenderPhotoManage album = PhotoPanel();
+        panel.OnRenderCurrImage();
+        DbModelTool db = new DbModelTool();
+        db.OpenDB();
+        db.InsertPicture(new DbModelTool.PictureModel { sn = "", title = "gone", cover = "gone.png", picWidth = 960, picHeight = 540 }, true);
+        db.CloseDB();
+        Assert.Equal(2, Rows(true).Count);
+
+        Host.RunUntil(() => Time.realtimeSinceStartup > 2);
+        album.ShowPhotoPanle();
+        for (int i = 0; i < 4; i++) Host.Step();
+        album.ShowPhotoPanle();
+        for (int i = 0; i < 4; i++) Host.Step();
+
+        Assert.Equal(new[] { "" }, Rows(true).Select(r => r.title).ToArray());
+        Assert.Single(album.transform.Find("Back/BottomNode/SmallPreview/Viewport/Content").GetComponentsInChildren<PhotoItem>(true));
+    }
+
+    // A thing shown on the preview turntable is cloned onto layer 17 and saved as a 512 PNG whose
+    // background is see-through; saving hides the preview and drops the clone.
+    [Fact]
+    public void ThingPreview_SavedAsCutOutPng()
+    {
+        GameObject rt = Resources.Load<GameObject>("Prefabs/RTCamera");
+        new GameObject("Camera", typeof(Camera)).transform.SetParent(rt.transform);
+        new GameObject("Workbench").transform.SetParent(rt.transform);
+        GameObject thing = new GameObject("chair");
+        thing.transform.position = new Vector3(3, 0, 4);
+
+        RTShowThing.ToDisplay(thing, false, Vector3.zero);
+        Assert.True(RTShowThing.IsShow());
+        GameObject clone = GameObject.Find("ThingRoot");
+        Assert.Equal(17, clone.transform.GetChild(0).gameObject.layer);
+        Assert.Equal("Workbench", clone.transform.parent.name);
+
+        string file = Application.persistentDataPath + "/thing.png";
+        RTShowThing.SaveToPng(file);
+        Texture2D png = ReadPng(file);
+        Assert.Equal(new[] { 512, 512 }, new[] { png.width, png.height });
+        Assert.Equal(0, png.GetPixel(10, 10).a);
+        Assert.False(RTShowThing.IsShow());
+        Assert.Null(GameObject.Find("ThingRoot"));
+        RTShowThing.ToHide();
+    }
+
+    // The 2D hall cover is the screen's 16:9 centre above the 52 px top bar, read at end of frame.
+    [Fact]
+    public void Hall2DCover_CentredSixteenByNine()
+    {
+        Host.SetScreenSize(2560, 1080);
+        string file = Application.persistentDataPath + "/hall2d.png";
+        bool done = false;
+        new GameObject("runner").AddComponent<Runner>().StartCoroutine(Wrap(RTShowThing.SaveHall2DToPng(file), () => done = true));
+        Assert.False(File.Exists(file));
+        Assert.True(Host.RunUntil(() => done, 1f / 30f, 10));
+        Texture2D png = ReadPng(file);
+        Assert.Equal(new[] { 1824, 1026 }, new[] { png.width, png.height });
+    }
+
+    public class Runner : MonoBehaviour
+    {
+    }
+
+    static System.Collections.IEnumerator Wrap(System.Collections.IEnumerator inner, Action end)
+    {
+        yield return inner;
+        end();
+    }
+}
