@@ -82,7 +82,13 @@ namespace StandInServer
                 if (list == "material")
                 {
                     item["parent_category_id"] = ParentCategory((int)item["category_id"]);
-                    if ((int)item["type"] == 1) item["original_id"] = (string)item["record_id"];
+                    if ((int)item["type"] == 1 && int.TryParse((string)item["record_id"], out int rawId))
+                    {
+                        // A simple thing lists its raw model the way the thing list carries it.
+                        var raw = ReadList("original_material").OfType<JsonObject>().FirstOrDefault(i => i["id"]?.ToString() == rawId.ToString());
+                        item["original_id"] = rawId;
+                        item["original_asset_file"] = raw?["asset_file"]?.ToString();
+                    }
                 }
                 WriteList(list, all);
                 return Json(1, isPut ? "修改成功" : "添加成功", new JsonObject { ["id"] = (int)item["id"] });

@@ -75,7 +75,7 @@ public class RenderAndLightTests : IDisposable
     }
 
     // The render panel (UIPrefabs RenderCameraPlane) with the parts RenderImageManage looks up.
-    static RenderImageManage RenderPanel()
+    static RenderImageManage RenderPanel(Action<Transform> effects = null)
     {
         RectTransform r = UI("RenderImage", null);
         Path(r, "BackGround/MiddleNode/Back3D/MaskGroup");
@@ -108,6 +108,7 @@ public class RenderAndLightTests : IDisposable
         Path(content, "BackGround/Camera/Node/CameraText/Slider/showPoint");
         Path(content, "BackGround/Camera/Node/CameraText/Slider", typeof(Slider));
         Path(r, "BackGround/LeftNode/Scroll View/Viewport/Content/LightNode/Property");
+        if (effects != null) effects(Path(r, "BackGround/LeftNode/Scroll View/Viewport/Content/LightNode/Property/PostEffectNode"));
         Path(r, "BackGround/LeftNode/Scroll View/Viewport/Content/LightNode", typeof(RenderEffectManage));
         FindUIObject.renderImageManage = r.gameObject.AddComponent<RenderImageManage>();
         return FindUIObject.renderImageManage;
@@ -339,6 +340,78 @@ public class RenderAndLightTests : IDisposable
         Assert.True(Host.RunUntil(() => done, 1f / 30f, 10));
         Texture2D png = ReadPng(file);
         Assert.Equal(new[] { 1824, 1026 }, new[] { png.width, png.height });
+    }
+
+    static UIPostRange PostRange(Transform parent, UIPostRange.PostType type, float min, float max)
+    {
+        RectTransform n = UI(type.ToString(), parent);
+        Path(n, "ShowText/InputField", typeof(InputField));
+        Path(n, "ShowText/Slider", typeof(Slider));
+        UIPostRange range = n.gameObject.AddComponent<UIPostRange>();
+        range.type = type;
+        range.minValue = min;
+        range.maxValue = max;
+        return range;
+    }
+
+    static UIPostColor PostColor(Transform parent, UIPostColor.ColorType type)
+    {
+        RectTransform n = UI(type.ToString(), parent);
+        Path(n, "ShowColor/Color", typeof(Image), typeof(UIColorComponent));
+        Path(n, "dragIamge", typeof(DragChangeValue));
+        UIPostColor color = n.gameObject.AddComponent<UIPostColor>();
+        color.colorType = type;
+        return color;
+    }
+
+    // The render camera starts from the scene camera's colour grading and preset bloom; the effect
+    // rows show those values, and a slider move or a colour drag writes into the render profile only.
+    [Fact]
+    public void RenderEffects_RowsShowAndWriteRenderProfile()
+    {
+        Editor();
+        PostProcessingProfile scene = Camera.main.GetComponent<PostProcessingBehaviour>().profile;
+        ColorGradingModel.Settings grade = scene.colorGrading.settings;
+        grade.basic.saturation = 1.3f;
+        grade.colorWheels.log.slope = Color.green;
+        scene.colorGrading.settings = grade;
+        scene.colorGrading.enabled = true;
+        UIPostRange halo = null, sat = null;
+        UIPostColor slope = null;
+        RenderImageManage panel = RenderPanel(node =>
+        {
+            halo = PostRange(node, UIPostRange.PostType.RenderCameraHalo, 0, 5);
+            sat = PostRange(node, UIPostRange.PostType.RenderColorGradSaturation, 0, 2);
+            slope = PostColor(node, UIPostColor.ColorType.RenderSlope);
+        });
+        PostProcessingProfile render = RenderImageManage.largeCamera.GetComponent<PostProcessingBehaviour>().profile;
+        Assert.NotSame(scene, render);
+        Assert.True(render.colorGrading.enabled);
+        Assert.Equal(0, render.bloom.settings.bloom.intensity);
+
+        panel.transform.Find("BackGround/LeftNode/Scroll View/Viewport/Content/LightNode").GetComponent<RenderEffectManage>().GetEffectData();
+        Slider haloSlider = halo.transform.Find("ShowText/Slider").GetComponent<Slider>();
+        InputField haloText = halo.transform.Find("ShowText/InputField").GetComponent<InputField>();
+        Assert.Equal("0.00", haloText.text);
+        Assert.Equal(1.3f, sat.transform.Find("ShowText/Slider").GetComponent<Slider>().value, 4);
+        UIColorComponent wheel = slope.transform.Find("ShowColor/Color").GetComponent<UIColorComponent>();
+        Assert.Equal(Color.green, wheel.GetShowColor());
+
+        haloSlider.value = 2.5f;
+        Assert.Equal(2.5f, render.bloom.settings.bloom.intensity);
+        Assert.Equal("2.50", haloText.text);
+        haloText.text = "9";
+        haloText.onEndEdit.Invoke("9");
+        Assert.Equal(5, render.bloom.settings.bloom.intensity);
+        Assert.Equal(0.5f, scene.bloom.settings.bloom.intensity);
+
+        wheel.SetShowColor(Color.red);
+        Host.Step();
+        Assert.Equal(Color.green, render.colorGrading.settings.colorWheels.log.slope);
+        slope.transform.Find("dragIamge").GetComponent<DragChangeValue>().OnPointerDown(null);
+        Host.Step();
+        Assert.Equal(Color.red, render.colorGrading.settings.colorWheels.log.slope);
+        Assert.Equal(Color.green, scene.colorGrading.settings.colorWheels.log.slope);
     }
 
     public class Runner : MonoBehaviour
