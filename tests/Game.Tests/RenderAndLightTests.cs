@@ -414,6 +414,102 @@ public class RenderAndLightTests : IDisposable
         Assert.Equal(Color.green, scene.colorGrading.settings.colorWheels.log.slope);
     }
 
+    static UIDirectionColor ColorRow(Transform parent, string name)
+    {
+        RectTransform n = UI(name, parent);
+        Path(n, "ShowColor/Color", typeof(Image), typeof(UIColorComponent));
+        Path(n, "dragIamge", typeof(DragChangeValue));
+        return n.gameObject.AddComponent<UIDirectionColor>();
+    }
+
+    static void SwitchRow(Transform parent, string name, UIToggle.UIToggleType type)
+    {
+        RectTransform n = Path(parent, name);
+        Path(n, "ShowText/Toggle", typeof(Toggle));
+        n.gameObject.AddComponent<UIToggle>().uIToggleType = type;
+    }
+
+    static Dropdown Drop(Transform parent, string path)
+    {
+        Dropdown d = Path(parent, path, typeof(Dropdown)).GetComponent<Dropdown>();
+        d.captionText = UI("Label", d.transform, typeof(Text)).GetComponent<Text>();
+        return d;
+    }
+
+    // The lighting panel (EnvironmentalLightManage) as the scene settings open it.
+    static EnvironmentalLightManage LightPanel()
+    {
+        RectTransform n = UI("Environmental", UI("Content", null));
+        EnvironmentalLightManage m = n.gameObject.AddComponent<EnvironmentalLightManage>();
+        m.dayInside = ColorRow(n, "DayIn");
+        m.dayOutside = ColorRow(n, "DayOut");
+        m.nightInside = ColorRow(n, "NightIn");
+        m.nightOutside = ColorRow(n, "NightOut");
+        foreach (string c in new[] { "Cookie", "Cookie1" })
+        {
+            Path(n, "CookieLightNode/" + c + "/Button/Text", typeof(Text));
+            Path(n, "CookieLightNode/" + c + "/Button/Mask/Image", typeof(RawImage));
+        }
+        SwitchRow(n, "CookieLightNode/ShowHide", UIToggle.UIToggleType.TopAnimLight);
+        SwitchRow(n, "CookieLightNode/DarkShow", UIToggle.UIToggleType.DarkShow);
+        Path(n, "CookieLightNode/ColorNode");
+        Path(n, "CookieLightNode/Position");
+        RectTransform cc = Path(n, "CookieLightNode/CookieColor");
+        Path(cc, "ShowColor/Color", typeof(Image), typeof(UIColorComponent));
+        Path(cc, "dragIamge", typeof(DragChangeValue));
+        cc.gameObject.AddComponent<UICookieTextureColor>();
+        PostRange(Path(n, "EffectNode/PostNode"), UIPostRange.PostType.BloomInstensity, 0, 5);
+        Drop(n, "Timeline/PathNode/Dropdown");
+        Drop(n, "MovePath/PathNode/Dropdown");
+        return m;
+    }
+
+    // Opening the lighting panel shows the hall's day/night colours, the cookie light's texture and
+    // the scene camera's bloom; post effects run only with the lights off; a picked cookie texture
+    // reaches the light and the panel.
+    [Fact]
+    public void LightPanel_ShowsHallLightingAndAppliesCookie()
+    {
+        WeddingManager wm = Editor();
+        GameObject cookie = new GameObject("cookielight", typeof(Light));
+        cookie.tag = "cooklight";
+        Texture2D first = new Texture2D(4, 4) { name = "stars" };
+        cookie.GetComponent<Light>().cookie = first;
+        // The hall's day light, as SceneObject finds it in a loaded hall.
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        object hall = typeof(WeddingManager).GetField("m_HallScene", flags).GetValue(wm);
+        typeof(SceneObject).GetField("m_LightOnInhall", flags).SetValue(hall, new GameObject("dayLight").AddComponent<Light>());
+        wm.SetLightColor(Color.yellow, true, true);
+        PostProcessingBehaviour post = Camera.main.GetComponent<PostProcessingBehaviour>();
+        post.enabled = true;
+
+        EnvironmentalLightManage m = LightPanel();
+        m.InitColor();
+        Assert.Equal(Color.yellow, m.dayInside.transform.Find("ShowColor/Color").GetComponent<UIColorComponent>().GetShowColor());
+        Assert.Equal(wm.GetLightColor(false, false), m.nightOutside.transform.Find("ShowColor/Color").GetComponent<UIColorComponent>().GetShowColor());
+        Assert.Equal("stars", m.transform.Find("CookieLightNode/Cookie/Button/Text").GetComponent<Text>().text);
+        Assert.Equal("0.50", m.transform.Find("EffectNode/PostNode/BloomInstensity/ShowText/InputField").GetComponent<InputField>().text);
+        Assert.Equal(new[] { "无" }, m.transform.Find("Timeline/PathNode/Dropdown").GetComponent<Dropdown>().options.Select(o => o.text).ToArray());
+        Assert.False(post.enabled);
+
+        wm.SwitchLightOff(true);
+        m.InitColor();
+        Assert.True(post.enabled);
+
+        GameObject item = Resources.Load<GameObject>("UIPrefabs/CookieItem");
+        Path(item.transform, "mask/SelectImage");
+        Texture2D hearts = new Texture2D(4, 4) { name = "hearts" };
+        Path(item.transform, "mask/Background", typeof(RawImage)).GetComponent<RawImage>().texture = hearts;
+        GameObject cookies = UI("CookieShowPanle", null).gameObject;
+        Path(cookies.transform, "BakcGround/ShowArea/TopTip/CloseButton", typeof(Button));
+        Path(cookies.transform, "BakcGround/ShowArea/ShowCookie/Viewport/Content", typeof(GridLayoutGroup), typeof(ToggleGroup));
+        CookieShowManage show = cookies.AddComponent<CookieShowManage>();
+        show.OnCookieToggleChange(item, true, TextureType.CookieTexture, null);
+        Assert.Same(hearts, cookie.GetComponent<Light>().cookie);
+        Assert.Equal("hearts", m.transform.Find("CookieLightNode/Cookie/Button/Text").GetComponent<Text>().text);
+        Assert.Same(hearts, m.transform.Find("CookieLightNode/Cookie/Button/Mask/Image").GetComponent<RawImage>().texture);
+    }
+
     public class Runner : MonoBehaviour
     {
     }
