@@ -142,15 +142,7 @@ public class CoordAxisControl : MonoBehaviour
         {
             return;
         }
-        List<ThingObject> things = new List<ThingObject>();
-        foreach (Transform trans in SelectThing.GetCurrSelectList())
-        {
-            ThingObject thing = trans.GetComponent<ThingObject>();
-            if (thing != null && !thing.IsArea)
-            {
-                things.Add(thing);
-            }
-        }
+        List<ThingObject> things = SelectThing.GetSelectThings();
         if (things.Count == 0)
         {
             return;
@@ -183,13 +175,9 @@ public class CoordAxisControl : MonoBehaviour
             return;
         }
         float amount = Vector3.Dot(new Vector3(mouseDelta.x, mouseDelta.y, 0), screenAxis / pixelsPerUnit) / pixelsPerUnit;
-        foreach (Transform trans in SelectThing.GetCurrSelectList())
+        foreach (ThingObject thing in SelectThing.GetSelectThings())
         {
-            ThingObject thing = trans.GetComponent<ThingObject>();
-            if (thing == null || thing.IsArea)
-            {
-                continue;
-            }
+            Transform trans = thing.transform;
             switch (coordTypeValue)
             {
                 case CoordTypeValue.Positon:

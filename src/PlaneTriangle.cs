@@ -23,7 +23,7 @@ public class PlaneTriangle
         }
         // 按逆时针排列顶点索引，剪下的耳朵为逆时针，最后整体反转为顺时针
         List<int> ring = new List<int>();
-        bool ccw = Area() > 0;
+        bool ccw = SignedArea(m_points) > 0;
         for (int i = 0; i < n; i++)
         {
             ring.Add(ccw ? i : n - 1 - i);
@@ -67,13 +67,16 @@ public class PlaneTriangle
         return indices.ToArray();
     }
 
-    private float Area()
+    /// <summary>
+    /// 有向面积，逆时针为正（PolygnModel也用它判断环的方向）
+    /// </summary>
+    public static float SignedArea(IList<Vector2> points)
     {
         float area = 0;
-        for (int i = 0; i < m_points.Length; i++)
+        for (int i = 0; i < points.Count; i++)
         {
-            Vector2 a = m_points[i];
-            Vector2 b = m_points[(i + 1) % m_points.Length];
+            Vector2 a = points[i];
+            Vector2 b = points[(i + 1) % points.Count];
             area += a.x * b.y - b.x * a.y;
         }
         return area * 0.5f;

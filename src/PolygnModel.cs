@@ -357,7 +357,7 @@ public class PolygnModel
             return;
         }
         // 逆时针环的右法线指向环外；洞的侧面要朝洞内
-        bool outwardRight = SignedArea(ringA) > 0;
+        bool outwardRight = PlaneTriangle.SignedArea(ringA) > 0;
         if (isHole)
         {
             outwardRight = !outwardRight;
@@ -400,18 +400,6 @@ public class PolygnModel
             md.triangles.Add(flip ? start + 3 : start + 2);
             md.triangles.Add(flip ? start + 2 : start + 3);
         }
-    }
-
-    private float SignedArea(List<Vector2> ring)
-    {
-        float area = 0;
-        for (int i = 0; i < ring.Count; i++)
-        {
-            Vector2 p = ring[i];
-            Vector2 q = ring[(i + 1) % ring.Count];
-            area += p.x * q.y - q.x * p.y;
-        }
-        return area * 0.5f;
     }
 
     //三角形(a,b,c)的正面法线方向

@@ -33,16 +33,7 @@ public static class SelectThing
 
     public static bool IsPointOverGameObject(Vector3 screenPos)
     {
-        if (EventSystem.current == null)
-        {
-            return false;
-        }
-        PointerEventData eventData = new PointerEventData(EventSystem.current);
-        eventData.position = screenPos;
-        eventData.pressPosition = screenPos;
-        List<RaycastResult> raycastResults = new List<RaycastResult>();
-        EventSystem.current.RaycastAll(eventData, raycastResults);
-        return raycastResults.Count > 0;
+        return EventSystem.current != null && UITitleBar.IsPointOverGameObject(screenPos);
     }
 
     /// <summary>
@@ -68,7 +59,7 @@ public static class SelectThing
         return trans != null ? trans.GetComponent<ThingObject>() : null;
     }
 
-    private static List<ThingObject> GetSelectThings(bool withArea = false)
+    public static List<ThingObject> GetSelectThings(bool withArea = false)
     {
         List<ThingObject> things = new List<ThingObject>();
         foreach (Transform trans in GetCurrSelectList())

@@ -126,7 +126,10 @@ public class UIMPropertyRange : MonoBehaviour
         }
     }
 
-    private CRMaterial GetMaterial(Transform trans)
+    /// <summary>
+    /// 选中区域、立柱或模型元素的材质（UIMVectorManage共用）
+    /// </summary>
+    public static CRMaterial GetMaterial(Transform trans)
     {
         if (trans == null)
         {

@@ -55,7 +55,7 @@ public class UIMVectorManage : MonoBehaviour
     {
         if (isListen)
         {
-            ChangeTiling(value, GetTiling(GetMaterial(current)).x);
+            ChangeTiling(value, GetTiling(UIMPropertyRange.GetMaterial(current)).x);
         }
     }
 
@@ -63,13 +63,13 @@ public class UIMVectorManage : MonoBehaviour
     {
         if (isListen)
         {
-            ChangeTiling(value, GetTiling(GetMaterial(current)).y);
+            ChangeTiling(value, GetTiling(UIMPropertyRange.GetMaterial(current)).y);
         }
     }
 
     private void ShowTiling()
     {
-        Vector2 tiling = GetTiling(GetMaterial(current));
+        Vector2 tiling = GetTiling(UIMPropertyRange.GetMaterial(current));
         xInput.text = tiling.x.ToString("f2");
         yInput.text = tiling.y.ToString("f2");
     }
@@ -79,7 +79,7 @@ public class UIMVectorManage : MonoBehaviour
     /// </summary>
     private void ChangeTiling(string value, float oldValue)
     {
-        CRMaterial mat = GetMaterial(current);
+        CRMaterial mat = UIMPropertyRange.GetMaterial(current);
         float v;
         if (mat != null && float.TryParse(value, out v) && v > 0 && oldValue > 0)
         {
@@ -135,29 +135,5 @@ public class UIMVectorManage : MonoBehaviour
             }
         }
         return tiling;
-    }
-
-    private CRMaterial GetMaterial(Transform trans)
-    {
-        if (trans == null)
-        {
-            return null;
-        }
-        UIPlane plane = trans.GetComponent<UIPlane>();
-        if (plane)
-        {
-            return plane.cregion.material;
-        }
-        ModelDataManage manage = trans.GetComponent<ModelDataManage>();
-        if (manage)
-        {
-            return manage.divideType == DivideAreaType.Pillar ? manage.cRThing.GetDecorate().baseMaterial : null;
-        }
-        ModelElement element = trans.GetComponent<ModelElement>();
-        if (element)
-        {
-            return element.decoMaterial;
-        }
-        return null;
     }
 }
