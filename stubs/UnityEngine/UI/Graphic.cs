@@ -11,7 +11,6 @@ namespace UnityEngine.UI
         readonly List<int> m_Indices = new List<int>();
 
         public int currentVertCount { get { return m_Verts.Count; } }
-        public int currentIndexCount { get { return m_Indices.Count; } }
 
         public void Clear() { m_Verts.Clear(); m_Indices.Clear(); }
         public void Dispose() { Clear(); }
@@ -35,9 +34,6 @@ namespace UnityEngine.UI
             AddTriangle(start + 2, start + 3, start);
         }
 
-        public void PopulateUIVertex(ref UIVertex vertex, int i) { vertex = m_Verts[i]; }
-        public void SetUIVertex(UIVertex vertex, int i) { m_Verts[i] = vertex; }
-
         public void GetUIVertexStream(List<UIVertex> stream)
         {
             stream.Clear();
@@ -56,6 +52,7 @@ namespace UnityEngine.UI
         }
     }
 
+    [UnityEngine.RequireComponent(typeof(UnityEngine.RectTransform))]
     public abstract class Graphic : UIBehaviour
     {
         internal static readonly HashSet<Graphic> s_All = new HashSet<Graphic>();
@@ -155,7 +152,6 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
     }
 
     public class Image : MaskableGraphic
@@ -169,10 +165,6 @@ namespace UnityEngine.UI
         float m_FillAmount = 1f;
 
         public Sprite sprite { get { return m_Sprite; } set { if (m_Sprite == value) return; m_Sprite = value; SetAllDirty(); } }
-        public Type type { get { return m_Type; } set { m_Type = value; SetVerticesDirty(); } }
-        public FillMethod fillMethod { get { return m_FillMethod; } set { m_FillMethod = value; SetVerticesDirty(); } }
-        public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); SetVerticesDirty(); } }
-        public int fillOrigin { get; set; }
         public bool preserveAspect { get; set; }
 
         public override Texture mainTexture
@@ -182,14 +174,6 @@ namespace UnityEngine.UI
                 if (m_Sprite != null && m_Sprite.texture != null) return m_Sprite.texture;
                 return m_Material != null && m_Material.mainTexture != null ? m_Material.mainTexture : s_WhiteTexture;
             }
-        }
-
-        public void SetNativeSize()
-        {
-            if (m_Sprite == null || rectTransform == null) return;
-            rectTransform.anchorMax = rectTransform.anchorMin;
-            rectTransform.sizeDelta = new Vector2(m_Sprite.rect.width, m_Sprite.rect.height);
-            SetAllDirty();
         }
 
         protected override void OnPopulateMesh(VertexHelper vh)
@@ -229,7 +213,6 @@ namespace UnityEngine.UI
         Rect m_UVRect = new Rect(0, 0, 1, 1);
 
         public Texture texture { get { return m_Texture; } set { if (m_Texture == value) return; m_Texture = value; SetAllDirty(); } }
-        public Rect uvRect { get { return m_UVRect; } set { m_UVRect = value; SetVerticesDirty(); } }
 
         public override Texture mainTexture
         {
@@ -238,14 +221,6 @@ namespace UnityEngine.UI
                 if (m_Texture != null) return m_Texture;
                 return m_Material != null && m_Material.mainTexture != null ? m_Material.mainTexture : s_WhiteTexture;
             }
-        }
-
-        public void SetNativeSize()
-        {
-            if (m_Texture == null || rectTransform == null) return;
-            rectTransform.anchorMax = rectTransform.anchorMin;
-            rectTransform.sizeDelta = new Vector2(m_Texture.width * m_UVRect.width, m_Texture.height * m_UVRect.height);
-            SetAllDirty();
         }
 
         protected override void OnPopulateMesh(VertexHelper vh)
@@ -267,7 +242,6 @@ namespace UnityEngine.UI
         public Font font { get { return m_Font != null ? m_Font : (m_Font = Font.Default); } set { m_Font = value; SetAllDirty(); } }
         public int fontSize { get { return m_FontSize; } set { m_FontSize = value; SetVerticesDirty(); } }
         public FontStyle fontStyle { get { return m_FontStyle; } set { m_FontStyle = value; SetVerticesDirty(); } }
-        public TextAnchor alignment { get { return m_Alignment; } set { m_Alignment = value; SetVerticesDirty(); } }
         public bool resizeTextForBestFit { get; set; }
 
         float LineHeight { get { return fontSize * 1.15f; } }
@@ -289,8 +263,6 @@ namespace UnityEngine.UI
                 return w;
             }
         }
-
-        public virtual float preferredHeight { get { return m_Text.Length == 0 ? 0f : Lines.Length * LineHeight; } }
 
         protected override void OnPopulateMesh(VertexHelper vh)
         {
@@ -326,7 +298,6 @@ namespace UnityEngine.UI
 
     public class Mask : UIBehaviour, ICanvasRaycastFilter
     {
-        public bool showMaskGraphic { get; set; } = true;
         public RectTransform rectTransform { get { return transform as RectTransform; } }
         public virtual bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera)
         {
@@ -345,11 +316,6 @@ namespace UnityEngine.UI
 
     public class GraphicRaycaster : BaseRaycaster
     {
-        public override Camera eventCamera
-        {
-            get { var c = GetComponent<Canvas>(); return c != null ? c.EventCamera : null; }
-        }
-
         static bool HasCanvasAbove(Transform t) { return Canvas.FindParentCanvas(t) != null; }
 
         static bool PassesFilters(Graphic g, Vector2 sp, Camera cam)
