@@ -68,18 +68,6 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T SetDelay<T>(this T t, float delay) where T : Tween
-        {
-            if (t != null && !t.started) t.delay = delay;
-            return t;
-        }
-
-        public static T SetLoops<T>(this T t, int loops, LoopType loopType = LoopType.Restart) where T : Tween
-        {
-            if (t != null && !t.started) { t.loops = loops == 0 ? 1 : loops; t.loopType = loopType; }
-            return t;
-        }
-
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
         {
             if (t != null) t.onComplete = action;
@@ -131,7 +119,7 @@ namespace DG.Tweening
         public static void Kill(this Tween t, bool complete = false)
         {
             if (t == null || !t.active || t.parent != null) return;
-            if (complete && !t.isComplete) t.Goto(t.TotalDuration, true);
+            if (complete && !t.isComplete) t.Goto(t.duration, true);
             DOTween.Kill(t);
         }
 
@@ -151,20 +139,13 @@ namespace DG.Tweening
         {
             if (t == null || !t.active || t.parent != null) return;
             t.Rewind();
-            if (includeDelay) t.elapsedDelay = 0f;
             t.isPlaying = true;
         }
 
         public static float Duration(this Tween t, bool includeLoops = true) =>
-            t == null ? 0f : includeLoops ? t.TotalDuration : t.duration;
+            t == null ? 0f : t.duration;
 
-        public static float Elapsed(this Tween t, bool includeLoops = true)
-        {
-            if (t == null) return 0f;
-            if (includeLoops) return t.fullPos;
-            t.LocalPos(t.fullPos, out int loop);
-            return t.fullPos - loop * t.duration;
-        }
+        public static float Elapsed(this Tween t, bool includeLoops = true) => t == null ? 0f : t.fullPos;
 
         public static bool IsPlaying(this Tween t) => t != null && t.active && t.isPlaying;
     }

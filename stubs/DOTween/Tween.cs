@@ -7,7 +7,6 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum LoopType { Restart, Yoyo }
     public enum RotateMode { Fast }
     public enum AxisConstraint { None = 0 }
     public enum PathType { Linear, CatmullRom }
@@ -16,34 +15,17 @@ namespace DG.Tweening
     public abstract class Tween
     {
         public TweenCallback onComplete;
-        internal float duration, delay, elapsedDelay, fullPos;
-        internal int loops = 1, curLoop;
-        internal LoopType loopType;
+        internal float duration, fullPos;
         internal Ease ease;
         internal bool autoKill = true, isPlaying = true, active = true, isComplete, started;
         internal Sequence parent;
         internal UnityEngine.Object target;
 
-        internal float TotalDuration => loops < 0 ? float.PositiveInfinity : duration * loops;
-        internal float Span => delay + TotalDuration;
-
-        // Position inside the loop that holds full; a loop end counts as the end of that loop.
-        internal float LocalPos(float full, out int loop)
-        {
-            if (duration <= 0f) { loop = 0; return 0f; }
-            loop = (int)(full / duration);
-            float local = full - loop * duration;
-            if (loop > 0 && local <= 0f) { loop--; local = duration; }
-            if (loops > 0 && loop >= loops) { loop = loops - 1; local = duration; }
-            if (loopType == LoopType.Yoyo && (loop & 1) == 1) local = duration - local;
-            return local;
-        }
-
         internal float EasedRatio(float local) => duration > 0f ? EaseCurve.Evaluate(ease, local / duration) : 1f;
 
         internal void Goto(float to, bool callbacks)
         {
-            float total = TotalDuration;
+            float total = duration;
             to = Mathf.Clamp(to, 0f, total);
             fullPos = to;
             Render(to, callbacks);
@@ -60,13 +42,6 @@ namespace DG.Tweening
 
         internal void Advance(float dt)
         {
-            if (elapsedDelay < delay)
-            {
-                elapsedDelay += dt;
-                if (elapsedDelay < delay) return;
-                dt = elapsedDelay - delay;
-                elapsedDelay = delay;
-            }
             Goto(fullPos + dt, true);
             if (isComplete)
             {
@@ -92,13 +67,13 @@ namespace DG.Tweening
         {
             if (target is UnityEngine.Object o && o == null) return;
             if (!started) { started = true; startup(); }
-            apply(EasedRatio(LocalPos(full, out curLoop)));
+            apply(EasedRatio(duration > 0f ? full : 0f));
         }
 
         internal override void Rewind()
         {
             if (started) Goto(0f, false);
-            fullPos = 0f; curLoop = 0; isComplete = false;
+            fullPos = 0f; isComplete = false;
         }
     }
 
@@ -120,7 +95,7 @@ namespace DG.Tweening
                 t.isPlaying = false;
             }
             items.Add(new Item { time = time, tween = t, callback = cb });
-            duration = Math.Max(duration, time + (t != null ? t.Span : 0f));
+            duration = Math.Max(duration, time + (t != null ? t.duration : 0f));
         }
 
         float Eased(float local) => duration > 0f ? EaseCurve.Evaluate(ease, local / duration) * duration : local;
@@ -128,15 +103,7 @@ namespace DG.Tweening
         internal override void Render(float full, bool callbacks)
         {
             started = true;
-            float local = LocalPos(full, out int loop);
-            if (loop < curLoop) curLoop = loop;
-            if (loop > curLoop)
-            {
-                RenderItems(Eased((curLoop & 1) == 1 && loopType == LoopType.Yoyo ? 0f : duration), callbacks);
-                if (loopType == LoopType.Restart) { RenderItems(0f, false); last = -1f; }
-                curLoop = loop;
-            }
-            RenderItems(Eased(local), callbacks);
+            RenderItems(Eased(duration > 0f ? full : 0f), callbacks);
         }
 
         void RenderItems(float to, bool callbacks)
@@ -152,8 +119,8 @@ namespace DG.Tweening
                         if (callbacks && it.time > from && it.time <= to) it.callback?.Invoke();
                         continue;
                     }
-                    if (it.time <= to && it.time + it.tween.Span > from && it.tween.active)
-                        it.tween.Goto(to - it.time - it.tween.delay, callbacks);
+                    if (it.time <= to && it.time + it.tween.duration > from && it.tween.active)
+                        it.tween.Goto(to - it.time, callbacks);
                 }
             }
             else
@@ -161,8 +128,8 @@ namespace DG.Tweening
                 for (int i = items.Count - 1; i >= 0; i--)
                 {
                     var it = items[i];
-                    if (it.tween != null && it.tween.started && it.tween.active && it.time < from && it.time + it.tween.Span >= to)
-                        it.tween.Goto(to - it.time - it.tween.delay, false);
+                    if (it.tween != null && it.tween.started && it.tween.active && it.time < from && it.time + it.tween.duration >= to)
+                        it.tween.Goto(to - it.time, false);
                 }
             }
             last = to;
@@ -171,7 +138,7 @@ namespace DG.Tweening
         internal override void Rewind()
         {
             if (last > 0f) RenderItems(0f, false);
-            last = -1f; fullPos = 0f; curLoop = 0; isComplete = false;
+            last = -1f; fullPos = 0f; isComplete = false;
         }
     }
 

@@ -273,7 +273,6 @@ namespace UnityEngine
         internal static void AddInvoke(MonoBehaviour mb, string name, float time, float rate) =>
             s_Invokes.Add(new InvokeEntry { mb = mb, name = name, time = Time.time + time, rate = rate, frame = Time.frameCount });
         internal static void CancelInvoke(MonoBehaviour mb, string name) => s_Invokes.RemoveAll(e => e.mb == (object)mb && (name == null || e.name == name));
-        internal static bool IsInvoking(MonoBehaviour mb, string name) => s_Invokes.Exists(e => e.mb == (object)mb && (name == null || e.name == name));
 
         static void RunInvokes()
         {
@@ -300,11 +299,6 @@ namespace UnityEngine
         internal static SceneData GetScene(int handle) => handle == DontDestroyScene ? s_DontDestroy : s_Scenes.Find(s => s.handle == handle);
         internal static int SceneCount => s_Scenes.Count;
         internal static int SceneAt(int i) => s_Scenes[i].handle;
-        internal static string SceneName(int buildIndex)
-        {
-            foreach (var kv in s_BuildIndex) if (kv.Value == buildIndex) return kv.Key;
-            return "Scene" + buildIndex;
-        }
         internal static GameObject[] Roots(int handle) => LiveObjects().FindAll(o => o.m_Scene == handle && o.transform.m_Parent == null).ToArray();
 
         internal static AsyncOperation QueueLoad(string name, LoadSceneMode mode)

@@ -27,8 +27,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isStreamedSceneAssetBundle => m_Scenes.Count > 0;
-
         public static AssetBundle LoadFromFile(string path)
         {
             if (string.IsNullOrEmpty(path) || !File.Exists(path)) return null;
@@ -63,8 +61,6 @@ namespace UnityEngine
             return null;
         }
 
-        public bool Contains(string name) => Match(name) != null;
-
         public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
         public T LoadAsset<T>(string name) where T : Object => LoadAsset(name, typeof(T)) as T;
 
@@ -86,8 +82,6 @@ namespace UnityEngine
             foreach (var a in m_Assets) { var o = LoadAsset(a); if (o != null) list.Add(o); }
             return list.ToArray();
         }
-
-        public AssetBundleRequest LoadAssetAsync(string name, Type type) => new AssetBundleRequest(LoadAsset(name, type));
 
         Object Build(string entry)
         {
@@ -133,11 +127,5 @@ namespace UnityEngine
     {
         internal AssetBundleCreateRequest(AssetBundle bundle) { assetBundle = bundle; Finish(); }
         public AssetBundle assetBundle { get; }
-    }
-
-    public class AssetBundleRequest : AsyncOperation
-    {
-        internal AssetBundleRequest(Object asset) { this.asset = asset; Finish(); }
-        public Object asset { get; }
     }
 }

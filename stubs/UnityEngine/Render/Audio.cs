@@ -20,7 +20,6 @@ namespace UnityEngine
         float m_Start;
 
         public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1f;
         public bool loop { get; set; }
 
         public bool isPlaying => m_Playing && clip != null && (loop || clip.length <= 0f || time < clip.length);
@@ -38,7 +37,6 @@ namespace UnityEngine
         }
 
         public void Stop() => m_Playing = false;
-        public void Pause() => m_Playing = false;
     }
 
     public sealed class Animator : Behaviour { }

@@ -3,7 +3,7 @@ namespace UnityEngine
 {
     public sealed class GL
     {
-        public const int TRIANGLES = 4, TRIANGLE_STRIP = 5, QUADS = 7, LINES = 1, LINE_STRIP = 2;
+        public const int QUADS = 7, LINES = 1;
         static int s_Depth;
 
         public static void PushMatrix() => s_Depth++;

@@ -1,8 +1,7 @@
 // Stand-in for UnityEngine.Light, RenderSettings, lightmap data and LensFlare (Unity engine).
 namespace UnityEngine
 {
-    public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3 }
-    public enum LightShadows { None, Hard, Soft }
+    public enum LightType { Spot = 0, Point = 2 }
     public enum LightRenderMode { Auto, ForcePixel, ForceVertex }
     public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }
 
@@ -11,10 +10,8 @@ namespace UnityEngine
         public LightType type { get; set; } = LightType.Point;
         public Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
         public float intensity { get; set; } = 1f;
-        public float bounceIntensity { get; set; } = 1f;
         public float range { get; set; } = 10f;
         public float spotAngle { get; set; } = 30f;
-        public LightShadows shadows { get; set; }
         public int cullingMask { get; set; } = -1;
         public Texture cookie { get; set; }
         public float cookieSize { get; set; } = 10f;
@@ -29,11 +26,9 @@ namespace UnityEngine
 
     public sealed class RenderSettings
     {
-        public static Color ambientLight { get => ambientSkyColor; set => ambientSkyColor = value; }
         public static Color ambientSkyColor { get; set; } = new Color(0.212f, 0.227f, 0.259f, 1f);
         public static Color ambientEquatorColor { get; set; } = new Color(0.114f, 0.125f, 0.133f, 1f);
         public static Color ambientGroundColor { get; set; } = new Color(0.047f, 0.043f, 0.035f, 1f);
-        public static Rendering.AmbientMode ambientMode { get; set; } = Rendering.AmbientMode.Skybox;
         public static Material skybox { get; set; }
         public static bool fog { get; set; }
         public static Color fogColor { get; set; } = new Color(0.5f, 0.5f, 0.5f, 1f);
@@ -41,7 +36,6 @@ namespace UnityEngine
         public static float fogDensity { get; set; } = 0.01f;
         public static float fogStartDistance { get; set; }
         public static float fogEndDistance { get; set; } = 300f;
-        public static float reflectionIntensity { get; set; } = 1f;
         public static Rendering.DefaultReflectionMode defaultReflectionMode { get; set; }
         public static Cubemap customReflection { get; set; }
     }
@@ -55,7 +49,6 @@ namespace UnityEngine
     public sealed class LightProbes : Object
     {
         LightProbes() { }
-        public int count => 0;
     }
 
     public sealed class LightmapSettings

@@ -51,16 +51,7 @@ namespace UnityEngine
         public Shader shader { get; set; }
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-        public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
-        public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
         public int renderQueue { get => m_RenderQueue >= 0 ? m_RenderQueue : (shader != null ? shader.renderQueue : 2000); set => m_RenderQueue = value; }
-        public int passCount => 1;
-
-        public string[] shaderKeywords
-        {
-            get => m_Keywords.ToArray();
-            set { m_Keywords.Clear(); if (value != null) foreach (var k in value) EnableKeyword(k); }
-        }
 
         void Set(string n, object v)
         {
@@ -72,33 +63,20 @@ namespace UnityEngine
         static string N(int id) => Shader.s_IdNames[id];
 
         public bool HasProperty(string n) => m_Values.ContainsKey(n) || (shader != null && shader.properties.Contains(n));
-        public bool HasProperty(int id) => HasProperty(N(id));
 
         public void SetColor(string n, Color v) => Set(n, v);
-        public void SetColor(int id, Color v) => Set(N(id), v);
         public Color GetColor(string n) => Get(n, new Color(0, 0, 0, 0));
-        public Color GetColor(int id) => GetColor(N(id));
         public void SetVector(string n, Vector4 v) => Set(n, new Color(v.x, v.y, v.z, v.w));
-        public void SetVector(int id, Vector4 v) => SetVector(N(id), v);
         public Vector4 GetVector(string n) { var c = GetColor(n); return new Vector4(c.r, c.g, c.b, c.a); }
-        public Vector4 GetVector(int id) => GetVector(N(id));
         public void SetFloat(string n, float v) => Set(n, v);
         public void SetFloat(int id, float v) => Set(N(id), v);
         public float GetFloat(string n) => Get(n, 0f);
-        public float GetFloat(int id) => GetFloat(N(id));
         public void SetInt(string n, int v) => Set(n, (float)v);
-        public void SetInt(int id, int v) => SetInt(N(id), v);
         public int GetInt(string n) => (int)GetFloat(n);
-        public int GetInt(int id) => GetInt(N(id));
 
         public void SetTexture(string n, Texture v) => Set(n, v);
-        public void SetTexture(int id, Texture v) => SetTexture(N(id), v);
         public Texture GetTexture(string n) => Get<Texture>(n, null);
-        public Texture GetTexture(int id) => GetTexture(N(id));
         public void SetTextureScale(string n, Vector2 v) { m_Scales[n] = v; if (shader != null) shader.properties.Add(n); }
-        public Vector2 GetTextureScale(string n) => m_Scales.TryGetValue(n, out var v) ? v : new Vector2(1, 1);
-        public void SetTextureOffset(string n, Vector2 v) { m_Offsets[n] = v; if (shader != null) shader.properties.Add(n); }
-        public Vector2 GetTextureOffset(string n) => m_Offsets.TryGetValue(n, out var v) ? v : new Vector2(0, 0);
 
         public void EnableKeyword(string k) { if (!m_Keywords.Contains(k)) m_Keywords.Add(k); }
         public void DisableKeyword(string k) => m_Keywords.Remove(k);

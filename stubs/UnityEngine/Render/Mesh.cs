@@ -19,9 +19,7 @@ namespace UnityEngine
         public int vertexCount => m_Vertices.Length;
         public Vector3[] vertices { get => (Vector3[])m_Vertices.Clone(); set => m_Vertices = Copy(value); }
         public Vector3[] normals { get => (Vector3[])m_Normals.Clone(); set => m_Normals = Copy(value); }
-        public Vector4[] tangents { get => (Vector4[])m_Tangents.Clone(); set => m_Tangents = Copy(value); }
         public Vector2[] uv { get => (Vector2[])m_Uv.Clone(); set => m_Uv = Copy(value); }
-        public Vector2[] uv2 { get => (Vector2[])m_Uv2.Clone(); set => m_Uv2 = Copy(value); }
         public Color[] colors { get => (Color[])m_Colors.Clone(); set => m_Colors = Copy(value); }
 
         public int subMeshCount
@@ -70,7 +68,6 @@ namespace UnityEngine
 
         public void SetTriangles(int[] tris, int submesh) => SetTriangles(tris, submesh, true);
         public void SetTriangles(List<int> tris, int submesh) => SetTriangles(tris.ToArray(), submesh, true);
-        public void SetTriangles(List<int> tris, int submesh, bool calculateBounds) => SetTriangles(tris.ToArray(), submesh, calculateBounds);
 
         public void SetTriangles(int[] tris, int submesh, bool calculateBounds)
         {
@@ -78,8 +75,6 @@ namespace UnityEngine
             m_SubMeshes[submesh] = Copy(tris);
             if (calculateBounds) RecalculateBounds();
         }
-
-        public int[] GetTriangles(int submesh) => (int[])m_SubMeshes[submesh].Clone();
 
         public void Clear() => Clear(true);
 
@@ -90,8 +85,6 @@ namespace UnityEngine
             m_SubMeshes = new List<int[]> { new int[0] };
             bounds = new Bounds();
         }
-
-        public void MarkDynamic() { }
 
         internal MeshFilter owner;
 

@@ -64,7 +64,7 @@ namespace UnityEngine.PostProcessing
         public enum Tonemapper { None, ACES, Neutral }
 
         public struct TonemappingSettings { public Tonemapper tonemapper; }
-        public struct BasicSettings { public float postExposure, temperature, tint, hueShift, saturation, contrast; }
+        public struct BasicSettings { public float postExposure, saturation, contrast; }
         public struct LogWheelsSettings { public Color slope, power, offset; }
         public struct ColorWheelsSettings { public LogWheelsSettings log; }
 

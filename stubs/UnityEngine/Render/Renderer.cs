@@ -78,12 +78,6 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer { }
 
-    public class SkinnedMeshRenderer : Renderer
-    {
-        public Mesh sharedMesh { get; set; }
-        internal override Mesh BoundsMesh => sharedMesh;
-    }
-
     public sealed class MeshFilter : Component
     {
         Mesh m_Mesh;
@@ -120,11 +114,7 @@ namespace UnityEngine
         MinMaxGradient m_StartColor = new MinMaxGradient(new Color(1, 1, 1, 1));
         MinMaxCurve m_StartSize = new MinMaxCurve(1f);
 
-        public bool isPlaying { get; private set; }
         public MainModule main => new MainModule(this);
-
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
 
         public struct MainModule
         {
@@ -148,8 +138,6 @@ namespace UnityEngine
             public MinMaxGradient(Color min, Color max) { colorMin = min; colorMax = max; }
             public Color colorMin { get; set; }
             public Color colorMax { get; set; }
-            public Color color { get => colorMax; set => colorMin = colorMax = value; }
-            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
         }
     }
 }

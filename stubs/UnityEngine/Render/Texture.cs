@@ -5,10 +5,9 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, BGRA32 = 14 }
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7 }
-    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
-    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
+    public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
+    public enum TextureWrapMode { Repeat }
 
     public class Texture : Object
     {
@@ -18,7 +17,6 @@ namespace UnityEngine
         public virtual int width { get => m_Width; set => m_Width = value; }
         public virtual int height { get => m_Height; set => m_Height = value; }
         public TextureWrapMode wrapMode { get; set; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
 
         internal void Allocate(int w, int h)
         {
@@ -40,7 +38,7 @@ namespace UnityEngine
 
     public sealed class Texture2D : Texture
     {
-        static Texture2D s_White, s_Black;
+        static Texture2D s_White;
 
         Texture2D() : this(2, 2) { }
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
@@ -54,7 +52,6 @@ namespace UnityEngine
         public TextureFormat format { get; private set; }
 
         public static Texture2D whiteTexture => s_White ?? (s_White = Solid(new Color(1, 1, 1, 1)));
-        public static Texture2D blackTexture => s_Black ?? (s_Black = Solid(new Color(0, 0, 0, 0)));
 
         static Texture2D Solid(Color c)
         {
@@ -99,8 +96,6 @@ namespace UnityEngine
         }
 
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
         public void ReadPixels(Rect source, int destX, int destY) => ReadPixels(source, destX, destY, true);
 
@@ -196,10 +191,7 @@ namespace UnityEngine
         public static RenderTexture active { get; set; }
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
-        public bool Create() => true;
-        public void Release() { }
 
-        public static RenderTexture GetTemporary(int width, int height) => GetTemporary(width, height, 0, RenderTextureFormat.Default);
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer) => GetTemporary(width, height, depthBuffer, RenderTextureFormat.Default);
 
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format)

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Playables
 {
-    public enum DirectorWrapMode { Hold, Loop, None }
-    public enum DirectorUpdateMode { DSPClock, GameTime, UnscaledGameTime, Manual }
+    public enum DirectorWrapMode { Hold, Loop }
+    public enum DirectorUpdateMode { DSPClock, GameTime }
     public enum PlayState { Paused, Playing }
 
     public struct PlayableBinding
@@ -15,7 +15,6 @@ namespace UnityEngine.Playables
 
     public class PlayableAsset : ScriptableObject
     {
-        public virtual double duration => 0;
         public virtual IEnumerable<PlayableBinding> outputs => new PlayableBinding[0];
     }
 
@@ -26,7 +25,6 @@ namespace UnityEngine.Playables
         public PlayableAsset playableAsset { get; set; }
         public double time { get; set; }
         public double initialTime { get; set; }
-        public double duration => playableAsset != null ? playableAsset.duration : 0;
         public DirectorUpdateMode timeUpdateMode { get; set; } = DirectorUpdateMode.GameTime;
         public DirectorWrapMode extrapolationMode { get; set; } = DirectorWrapMode.Hold;
         public bool playOnAwake { get; set; } = true;
@@ -39,7 +37,6 @@ namespace UnityEngine.Playables
 
         public void Play() => state = PlayState.Playing;
         public void Pause() => state = PlayState.Paused;
-        public void Stop() { state = PlayState.Paused; time = initialTime; }
     }
 }
 

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.EventSystems (event system, pointer data, handlers, ExecuteEvents) of the Unity engine.
-using System;
 using System.Collections.Generic;
 using UnityEngine.UI;
 
@@ -38,7 +37,6 @@ namespace UnityEngine.EventSystems
 
     public abstract class BaseRaycaster : UIBehaviour
     {
-        public abstract Camera eventCamera { get; }
     }
 
     public struct RaycastResult
@@ -52,12 +50,11 @@ namespace UnityEngine.EventSystems
         public Vector3 worldPosition;
         public Vector2 screenPosition;
         internal Camera camera;
-        public bool isValid { get { return gameObject != null; } }
     }
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+        public enum InputButton { Left = 0, Right = 1 }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
@@ -162,7 +159,6 @@ namespace UnityEngine.EventSystems
         }
 
         public int pixelDragThreshold = 10;
-        public GameObject currentSelectedGameObject { get { return m_Selected; } }
         public bool alreadySelecting { get { return m_Selecting; } }
 
         protected override void OnEnable() { if (s_Current == null) s_Current = this; }
@@ -184,15 +180,6 @@ namespace UnityEngine.EventSystems
         {
             raycastResults.Clear();
             GraphicRaycaster.RaycastGraphics(eventData.position, raycastResults);
-        }
-
-        public bool IsPointerOverGameObject() { return IsPointerOverGameObject(-1); }
-
-        public bool IsPointerOverGameObject(int pointerId)
-        {
-            var results = new List<RaycastResult>();
-            GraphicRaycaster.RaycastGraphics(Input.mousePosition, results);
-            return results.Count > 0;
         }
 
         void Update()

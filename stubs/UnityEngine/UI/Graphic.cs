@@ -244,7 +244,6 @@ namespace UnityEngine.UI
         public FontStyle fontStyle { get { return m_FontStyle; } set { m_FontStyle = value; SetVerticesDirty(); } }
         public bool resizeTextForBestFit { get; set; }
 
-        float LineHeight { get { return fontSize * 1.15f; } }
         string[] Lines { get { return m_Text.Split('\n'); } }
 
         static float LineWidth(string line, int size)
@@ -293,24 +292,6 @@ namespace UnityEngine.UI
             float w = 0f;
             foreach (var l in Lines) w = Mathf.Max(w, LineWidth(l, size));
             return w;
-        }
-    }
-
-    public class Mask : UIBehaviour, ICanvasRaycastFilter
-    {
-        public RectTransform rectTransform { get { return transform as RectTransform; } }
-        public virtual bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera)
-        {
-            return !isActiveAndEnabled || RectTransformUtility.RectangleContainsScreenPoint(rectTransform, sp, eventCamera);
-        }
-    }
-
-    public class RectMask2D : UIBehaviour, ICanvasRaycastFilter
-    {
-        public RectTransform rectTransform { get { return transform as RectTransform; } }
-        public virtual bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera)
-        {
-            return !isActiveAndEnabled || RectTransformUtility.RectangleContainsScreenPoint(rectTransform, sp, eventCamera);
         }
     }
 

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.UI layout (LayoutGroup, Horizontal/Vertical/GridLayoutGroup, LayoutRebuilder, CanvasScaler) of the Unity engine.
-using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
@@ -155,18 +154,9 @@ namespace UnityEngine.UI
         public override void SetLayoutVertical() { Layout(1); }
     }
 
-    public static class LayoutRebuilder
-    {
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
-        {
-            if (layoutRoot == null) return;
-            foreach (var g in layoutRoot.GetComponentsInChildren<LayoutGroup>()) LayoutGroup.Rebuild(g);
-        }
-    }
-
     public class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
+        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize }
 
         public ScaleMode uiScaleMode { get; set; }
         public float scaleFactor { get; set; } = 1f;
