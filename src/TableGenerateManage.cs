@@ -313,7 +313,7 @@ public class TableGenerateManage : MonoBehaviour
                 // TableNum, so the cast does not truncate.
                 int tableNum = (int)tableNumRange.GetSliderValue();
 
-                calculationPos.CalculatePos(FindUIObject.thingElement, minPos, maxPos, pointList, tableNum, parentTrans);
+                calculationPos.CalculatePos(FindUIObject.thingElement, minPos, maxPos, pointList, tableNum, parentTrans, true);
 
                 // Recounts the tables and rebuilds the dropdown so the labels show the new counts.
                 GetCurrentTableNum();
