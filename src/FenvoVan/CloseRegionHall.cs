@@ -953,6 +953,7 @@ namespace FenvoVan
             json ["sy"] = (int)leftTop.y + horzOffset;
             CRThing stageT = GetThingAnchor(CRThingType.Stage);
             JsonData jsonStage = new JsonData();
+            jsonStage.SetJsonType(JsonType.Object);
             if (stageT != null) {
                 jsonStage ["x"] = (int)stageT.x;
                 jsonStage ["y"] = (int)stageT.y;

@@ -250,6 +250,12 @@ public class TablesAndKTSaveTests : IDisposable
         Assert.Equal(new[] { new Vector2(902, 644), new Vector2(1018, 644) },
             desks.Where(d => d.elementType == UIThingElement.ElementType.MainDesk).Select(At).OrderBy(p => p.x).ToArray());
         Assert.Equal(new Vector2(742, 644), At(desks.Single(d => d.elementType == UIThingElement.ElementType.GuestDesk && Label(d) == "3")));
+
+        // The app's table file stays valid JSON with an empty stage.
+        OperationControll.CreateTableByStage();
+        string file = Path.Combine(root, "tables.txt");
+        Assert.Equal(1, Hall.SaveTableToJson(file, "7"));
+        Assert.Equal(0, JsonMapper.ToObject(File.ReadAllText(file))["stage"].Count);
     }
 
     [Fact]
