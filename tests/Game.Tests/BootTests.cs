@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net.Http;
-using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
@@ -40,13 +38,7 @@ public class BootTests : IDisposable
     // The launcher's part: sign in and hand the token over.
     void SignIn()
     {
-        using (var http = new HttpClient())
-        {
-            var form = new FormUrlEncodedContent(new Dictionary<string, string> { { "username", "designer" }, { "password", "design-2018" } });
-            var reply = JsonNode.Parse(http.PostAsync(server.BaseUrl + StandInServer.Server.ApiV1 + "/authorization", form).Result.Content.ReadAsStringAsync().Result);
-            PlayerPrefs.SetString("token", (string)reply["data"]["token"]);
-            MySettings.token = (string)reply["data"]["token"];
-        }
+        PlayerPrefs.SetString("token", (string)StandInSession.SignIn(server.BaseUrl)["token"]);
     }
 
     Startup Boot()

@@ -4,20 +4,16 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
+using static StandInSession;
 
 // The online catalogue: list requests (RequestData), downloads (ThingDownload) and loading the
 // downloaded bundles (ThingManager, TextureManager), against the server stand-in's sample data.
 [Collection("engine")]
 public class CatalogueTests : IDisposable
 {
-    public class Runner : MonoBehaviour
-    {
-    }
 
     readonly StandInServer.Server server = new StandInServer.Server();
     readonly string root = Path.Combine(Path.GetTempPath(), "catalogue-" + Guid.NewGuid().ToString("N"));
@@ -29,7 +25,7 @@ public class CatalogueTests : IDisposable
         Host.UrlMap = "https://api.example=" + server.Start();
         ThingManager.UnloadAssetBundles();
         TextureManager.UnloadTextures();
-        SignIn();
+        SignIn(server.BaseUrl);
         Run(ThingCategoryManager.RequestCategory(ThingCategoryType.ThingRaw, true));
         Run(ThingCategoryManager.RequestCategory(ThingCategoryType.Thing, true));
     }
@@ -40,29 +36,6 @@ public class CatalogueTests : IDisposable
         RequestData.isOfflineMode = false;
         server.Stop();
         Host.Reset();
-    }
-
-    void SignIn()
-    {
-        using (var http = new HttpClient())
-        {
-            var form = new FormUrlEncodedContent(new Dictionary<string, string> { { "username", "designer" }, { "password", "design-2018" } });
-            var reply = JsonNode.Parse(http.PostAsync(server.BaseUrl + StandInServer.Server.ApiV1 + "/authorization", form).Result.Content.ReadAsStringAsync().Result);
-            MySettings.token = (string)reply["data"]["token"];
-        }
-    }
-
-    void Run(IEnumerator routine)
-    {
-        bool done = false;
-        new GameObject("runner").AddComponent<Runner>().StartCoroutine(Wrap(routine, () => done = true));
-        Assert.True(Host.RunUntil(() => { System.Threading.Thread.Sleep(1); return done; }, 1f / 30f, 5000));
-    }
-
-    static IEnumerator Wrap(IEnumerator routine, Action done)
-    {
-        yield return routine;
-        done();
     }
 
     // As the catalogue item does each frame: poll until the download is over.

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -28,12 +26,7 @@ public class DiySceneTests : IDisposable
         RequestData.GetHouseThingList().Clear();
         ThingCategoryManager.GetCategoryList(ThingCategoryType.Thing).Clear();
         lock (SDK.Messages) SDK.Messages.Clear();
-        using (var http = new HttpClient())
-        {
-            var form = new FormUrlEncodedContent(new Dictionary<string, string> { { "username", "designer" }, { "password", "design-2018" } });
-            var reply = JsonNode.Parse(http.PostAsync(server.BaseUrl + StandInServer.Server.ApiV1 + "/authorization", form).Result.Content.ReadAsStringAsync().Result);
-            MySettings.token = (string)reply["data"]["token"];
-        }
+        StandInSession.SignIn(server.BaseUrl);
     }
 
     public void Dispose()

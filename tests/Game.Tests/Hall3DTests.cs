@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net.Http;
-using System.Text.Json.Nodes;
 using UnityEngine;
 using FenvoVan;
 using UnityEngine.StandIn;
 using Xunit;
+using static StandInSession;
 
 [Collection("engine")]
 public class Hall3DTests
@@ -325,23 +324,6 @@ public class Hall3DTests
         Assert.Equal(DivideAreaType.Door, outerDoor.GetComponent<ModelDataManage>().divideType);
     }
 
-    public class Runner : MonoBehaviour
-    {
-    }
-
-    static void Run(System.Collections.IEnumerator routine)
-    {
-        bool done = false;
-        new GameObject("runner").AddComponent<Runner>().StartCoroutine(Wrap(routine, () => done = true));
-        Assert.True(Host.RunUntil(() => { System.Threading.Thread.Sleep(1); return done; }, 1f / 30f, 5000));
-    }
-
-    static System.Collections.IEnumerator Wrap(System.Collections.IEnumerator routine, System.Action done)
-    {
-        yield return routine;
-        done();
-    }
-
     // The house resources are listed and fetched as the boot does; the style config bundle then
     // gives the hall element styles.
     [Fact]
@@ -353,12 +335,7 @@ public class Hall3DTests
         Host.UrlMap = "https://api.example=" + server.Start();
         try
         {
-            using (var http = new HttpClient())
-            {
-                var form = new FormUrlEncodedContent(new Dictionary<string, string> { { "username", "designer" }, { "password", "design-2018" } });
-                var reply = JsonNode.Parse(http.PostAsync(server.BaseUrl + StandInServer.Server.ApiV1 + "/authorization", form).Result.Content.ReadAsStringAsync().Result);
-                MySettings.token = (string)reply["data"]["token"];
-            }
+            StandInSession.SignIn(server.BaseUrl);
             Run(RequestData.RequestHouseThing(true));
             DownloadFileQueue queue = ThingDownload.DownloadHouseThing(RequestData.GetHouseThingList(), true, null, true);
             var clock = System.Diagnostics.Stopwatch.StartNew();

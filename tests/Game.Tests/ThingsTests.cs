@@ -4,24 +4,19 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Net.Http;
 using System.Reflection;
-using System.Text.Json.Nodes;
 using System.Xml;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
+using static StandInSession;
 
 // Placed things, selection, clipboard, grouping, undo and cases (WeddingManager, SelectThing, UndoManager,
 // WeddingAreaCase, ShowObectListManage rows) and the case growth timeline.
 [Collection("engine")]
 public class ThingsTests
 {
-    public class Runner : MonoBehaviour
-    {
-    }
-
     static readonly List<string> events = new List<string>();
 
     static void OnThing(ThingObject to, ThingObject parent, ThingEventType type) { events.Add(to.Name + " " + type); }
@@ -94,19 +89,6 @@ public class ThingsTests
                 zip.CreateEntry("assets/" + name + ".prefab");
         }
         return item;
-    }
-
-    static void Run(IEnumerator routine)
-    {
-        bool done = false;
-        new GameObject("runner").AddComponent<Runner>().StartCoroutine(Wrap(routine, () => done = true));
-        Assert.True(Host.RunUntil(() => { System.Threading.Thread.Sleep(1); return done; }, 1f / 30f, 5000));
-    }
-
-    static IEnumerator Wrap(IEnumerator routine, Action done)
-    {
-        yield return routine;
-        done();
     }
 
     static List<ThingObject> Selected() { return SelectThing.GetCurrSelectList().Select(t => t.GetComponent<ThingObject>()).ToList(); }
@@ -325,13 +307,7 @@ public class ThingsTests
             Host.UrlMap = "https://api.example=" + baseUrl + ";http://upload.qiniup.com=" + baseUrl + "/upload";
             AsyncThingUpload.Instance.ForceReset();
             Directory.CreateDirectory(Application.persistentDataPath + "/Temp");
-            using (HttpClient http = new HttpClient())
-            {
-                FormUrlEncodedContent form = new FormUrlEncodedContent(new Dictionary<string, string> { { "username", "designer" }, { "password", "design-2018" } });
-                JsonNode reply = JsonNode.Parse(http.PostAsync(baseUrl + StandInServer.Server.ApiV1 + "/authorization", form).Result.Content.ReadAsStringAsync().Result);
-                MySettings.token = (string)reply["data"]["token"];
-                MySettings.uptoken = (string)reply["data"]["uptoken"];
-            }
+            StandInSession.SignIn(baseUrl);
             Run(wm.SwitchHall(new RDHallItem()));
             RDThingItem chair = Thing("501", "chair"), table = Thing("502", "table"), arch = Thing("503", "arch");
             ThingObject a = wm.LoadThing(chair);

@@ -3,19 +3,16 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
+using static StandInSession;
 
 [Collection("engine")]
 public class UploadTests : IDisposable
 {
-    public class Runner : MonoBehaviour
-    {
-    }
 
     readonly StandInServer.Server server = new StandInServer.Server();
     readonly string root = Path.Combine(Path.GetTempPath(), "upload-" + Guid.NewGuid().ToString("N"));
@@ -35,30 +32,6 @@ public class UploadTests : IDisposable
     {
         server.Stop();
         Host.Reset();
-    }
-
-    void SignIn()
-    {
-        using (var http = new HttpClient())
-        {
-            var form = new FormUrlEncodedContent(new Dictionary<string, string> { { "username", "designer" }, { "password", "design-2018" } });
-            var reply = JsonNode.Parse(http.PostAsync(baseUrl + StandInServer.Server.ApiV1 + "/authorization", form).Result.Content.ReadAsStringAsync().Result);
-            MySettings.token = (string)reply["data"]["token"];
-            MySettings.uptoken = (string)reply["data"]["uptoken"];
-        }
-    }
-
-    void Run(IEnumerator routine)
-    {
-        bool done = false;
-        new GameObject("runner").AddComponent<Runner>().StartCoroutine(Wrap(routine, () => done = true));
-        Assert.True(Host.RunUntil(() => { System.Threading.Thread.Sleep(1); return done; }, 1f / 30f, 5000));
-    }
-
-    static IEnumerator Wrap(IEnumerator routine, Action done)
-    {
-        yield return routine;
-        done();
     }
 
     void WriteTempFiles(params string[] names)
@@ -120,7 +93,7 @@ public class UploadTests : IDisposable
     [Fact]
     public void SimpleThingUploadsCoverAndXmlThenRegistersAndReturnsNewId()
     {
-        SignIn();
+        SignIn(baseUrl);
         WriteTempFiles("testupload.png", "testuploadxml.xml");
         var data = new PostDataItem(PDThingType.ThingSimple) { name = "桌花 A", category_id = 34, raw_id = "5" };
 
@@ -146,7 +119,7 @@ public class UploadTests : IDisposable
     [Fact]
     public void HallLayoutSendsChildIdsAndPutKeepsItsId()
     {
-        SignIn();
+        SignIn(baseUrl);
         WriteTempFiles("testhall2d.png", "testuploadxml.xml", "paintinghall2d.png");
         var data = new PostDataItem(PDThingType.HallLayout) { name = "一号厅", hotel_name = "花园酒店", description = "20桌", styles = "1,2", app_hall_table_num = 20 };
         data.childs.AddRange(new[] { "7", "8" });
@@ -183,7 +156,7 @@ public class UploadTests : IDisposable
     [Fact]
     public void MissingAssetFileFailsBeforeRegistering()
     {
-        SignIn();
+        SignIn(baseUrl);
         WriteTempFiles("testupload.png");
         var data = new PostDataItem(PDThingType.WeddingCase) { name = "森系方案", category_id = 3, hall_id = "4" };
         data.childs.Add("7");
@@ -199,7 +172,7 @@ public class UploadTests : IDisposable
     [Fact]
     public void FavoriteMarksAKnownThingAndRefusesAnUnknownOne()
     {
-        SignIn();
+        SignIn(baseUrl);
         WriteTempFiles("testupload.png", "testuploadxml.xml");
         Run(AsyncThingUpload.Instance.PostData(new PostDataItem(PDThingType.Material) { name = "椅子", category_id = 34, raw_id = "2" }));
         Assert.True(AsyncThingUpload.Instance.IsDone());
@@ -219,7 +192,7 @@ public class UploadTests : IDisposable
     [Fact]
     public void SubmitDebugUploadsTheLogAndReportsItsPath()
     {
-        SignIn();
+        SignIn(baseUrl);
         File.WriteAllText(Application.persistentDataPath + "/output_log.txt", "NullReferenceException at Hall3D");
 
         Run(AsyncThingUpload.Instance.SubmitDebug());
