@@ -115,8 +115,13 @@ namespace AssetBundles
             foreach (var d in s_Downloading.Values) d.www.Dispose();
             s_Loaded.Clear();
             s_Downloading.Clear();
-            s_Errors.Clear();
             s_Finished = 0;
+        }
+
+        internal static void Forget()
+        {
+            ClearAll(null);
+            s_Errors.Clear();
         }
 
         public static float GetDownloadingProgress()

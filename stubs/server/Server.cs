@@ -64,6 +64,7 @@ namespace StandInServer
             Route("HEAD", "/files/(?<file>.+)", false, FileDownload);
             RouteUploads();
             RouteCatalogue();
+            RouteShare();
         }
 
         // Later endpoints are added here: the pattern matches the whole URL path.
@@ -232,8 +233,9 @@ namespace StandInServer
             });
         }
 
-        // GET <api>/<a>/<b> answers lists/<a>_<b>.json: filtered by category_id, parent_category_id
-        // (when > 0) and name, paged by page/per_page.
+        // GET <api>/<a>/<b> answers lists/<a>_<b>.json: filtered by category_id (with the items of its
+        // sub-categories in lists/<a>_<b>_category.json), parent_category_id (when > 0) and name,
+        // paged by page/per_page.
         Reply ListFromFile(Request req)
         {
             string file = "lists/" + req.Match.Groups["list"].Value.Replace('/', '_') + ".json";
@@ -241,8 +243,15 @@ namespace StandInServer
             IEnumerable<JsonNode> items = all;
             foreach (string key in new[] { "category_id", "parent_category_id" })
             {
-                if (int.TryParse(req.Query[key], out int id) && id > 0)
-                    items = items.Where(i => i[key] != null && i[key].ToString() == id.ToString());
+                if (!(int.TryParse(req.Query[key], out int id) && id > 0)) continue;
+                var ids = new HashSet<string> { id.ToString() };
+                if (key == "category_id" && ReadJson(file.Replace(".json", "_category.json")) is JsonArray cats)
+                    foreach (var c in cats.OfType<JsonObject>())
+                    {
+                        if (Text(c, "parent_id") == id.ToString()) ids.Add(Text(c, "id"));
+                        if (Text(c, "id") == id.ToString() && c["child"] is JsonArray child) ids.UnionWith(child.OfType<JsonObject>().Select(x => Text(x, "id")));
+                    }
+                items = items.Where(i => i[key] != null && ids.Contains(i[key].ToString()));
             }
             string name = req.Query["name"];
             if (!string.IsNullOrEmpty(name))

@@ -48,7 +48,8 @@ namespace StandInServer
             return new Reply { Body = Encoding.UTF8.GetBytes(o.ToJsonString()) };
         }
 
-        // POST <list>/ adds an item, PUT <list>/<id> updates it; fields come in the query string, the item is kept in lists/<list>.json.
+        // POST <list>/ adds an item (fields not posted are kept empty), PUT <list>/<id> updates it; fields come in the query string,
+        // the item is kept in lists/<list>.json.
         Reply Register(Request req, string list, string[] fields, string nameField)
         {
             string id = req.Match.Groups["id"].Value;
@@ -75,7 +76,7 @@ namespace StandInServer
                 foreach (string f in fields)
                 {
                     string v = req.Query[f];
-                    if (v == null) continue;
+                    if (v == null) { if (!isPut) item[f] = ""; continue; }
                     if (FileFields.Contains(f) && v.Length > 0 && !v.StartsWith("http")) v = "{base}/files/" + v;
                     item[f] = f == "category_id" || f == "type" ? JsonValue.Create(int.Parse(v)) : JsonValue.Create(v);
                 }

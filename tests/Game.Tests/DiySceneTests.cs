@@ -16,6 +16,12 @@ public class DiySceneTests : IDisposable
 
     public DiySceneTests()
     {
+        Begin(server, root);
+    }
+
+    // A clean stand-in with the server stand-in started and signed in, as the diy scene needs it.
+    internal static void Begin(StandInServer.Server server, string root)
+    {
         Host.Reset();
         typeof(FenvoVan.CloseRegionManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         Host.SetDataPath(root);
@@ -39,7 +45,9 @@ public class DiySceneTests : IDisposable
     }
 
     // Case 5 of the sample hall with the stage group, as the catalogue stores one.
-    void StoreCase(string xml)
+    void StoreCase(string xml) => StoreCase(server, xml);
+
+    internal static void StoreCase(StandInServer.Server server, string xml)
     {
         Directory.CreateDirectory(server.WorkPath("files/case"));
         File.WriteAllText(server.WorkPath("files/case/forest.xml"), xml);
@@ -48,7 +56,7 @@ public class DiySceneTests : IDisposable
     }
 
     // The diy scene's objects: the loader with its texts and bar, the gameplay root with a not yet enabled diyScene and its minimap nodes.
-    LoadDiyScene OpenScene()
+    internal static LoadDiyScene OpenScene()
     {
         var gameplay = new GameObject("GamePlay");
         foreach (string text in new[] { "Largemap/HallName", "Largemap/HallInfo/InfoArea", "Largemap/HallInfo/InfoTables", "Largemap/HallInfo/InfoHeight",
@@ -93,7 +101,7 @@ public class DiySceneTests : IDisposable
     }
 
     // The UI object at path under root, made with its parents as needed.
-    static RectTransform Node(Transform root, string path, params Type[] comps)
+    internal static RectTransform Node(Transform root, string path, params Type[] comps)
     {
         Transform at = root;
         foreach (string name in path.Split('/'))
@@ -111,7 +119,7 @@ public class DiySceneTests : IDisposable
         return (RectTransform)at;
     }
 
-    bool RunUntilMessage(string message)
+    internal static bool RunUntilMessage(string message)
     {
         return Host.RunUntil(() =>
         {
@@ -223,7 +231,7 @@ public class DiySceneTests : IDisposable
         Bundle(dir + "scenes/garden.bytes", "assets/scenes/garden.unity", "");
     }
 
-    static void Bundle(string path, string entry, string text)
+    internal static void Bundle(string path, string entry, string text)
     {
         Directory.CreateDirectory(Path.GetDirectoryName(path));
         using (var zip = System.IO.Compression.ZipFile.Open(path, System.IO.Compression.ZipArchiveMode.Create))
@@ -231,7 +239,9 @@ public class DiySceneTests : IDisposable
             w.Write(text);
     }
 
-    LoadScenes OpenVenue()
+    LoadScenes OpenVenue() => OpenVenue(server);
+
+    internal static LoadScenes OpenVenue(StandInServer.Server server)
     {
         Host.UrlMap += ";http://cdn.example=" + server.BaseUrl + "/files";
         PlayerPrefs.SetString("scenename", "garden");

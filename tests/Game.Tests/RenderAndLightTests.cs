@@ -50,7 +50,7 @@ public class RenderAndLightTests : IDisposable
 
     // The editor as the diy scene starts it: main camera with its post effects, the WeddingManager
     // singleton with a new case.
-    static WeddingManager Editor()
+    internal static WeddingManager Editor()
     {
         GameObject cam = new GameObject("Main Camera", typeof(Camera));
         cam.tag = "MainCamera";

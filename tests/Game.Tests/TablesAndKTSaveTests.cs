@@ -335,7 +335,7 @@ public class TablesAndKTSaveTests : IDisposable
         Assert.Equal(24, Desks().Count);
     }
 
-    static Text TipPanel()
+    internal static Text TipPanel()
     {
         var top = new GameObject("TopPanel");
         top.SetActive(false);

@@ -34,7 +34,7 @@ public class UploadTests : IDisposable
         Host.Reset();
     }
 
-    void WriteTempFiles(params string[] names)
+    internal static void WriteTempFiles(params string[] names)
     {
         foreach (string name in names)
         {

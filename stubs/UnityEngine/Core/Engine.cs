@@ -192,18 +192,27 @@ namespace UnityEngine
         {
             var list = new List<T>();
             string dir = Path.Combine(s_Path, path);
-            if (typeof(T).IsAssignableFrom(typeof(TextAsset)) && Directory.Exists(dir))
+            if (Directory.Exists(dir))
             {
                 var files = Directory.GetFiles(dir, "*", SearchOption.AllDirectories);
                 Array.Sort(files, string.CompareOrdinal);
                 foreach (var f in files)
                 {
-                    if (Array.IndexOf(s_TextExt, Path.GetExtension(f).ToLowerInvariant()) < 0) continue;
+                    Type type = AssetType(Path.GetExtension(f).ToLowerInvariant());
+                    if (type == null || !typeof(T).IsAssignableFrom(type)) continue;
                     string rel = Path.GetRelativePath(s_Path, f).Replace('\\', '/');
-                    list.Add((T)Load(rel.Substring(0, rel.Length - Path.GetExtension(f).Length), typeof(TextAsset)));
+                    list.Add((T)Load(rel.Substring(0, rel.Length - Path.GetExtension(f).Length), type));
                 }
             }
             return list.ToArray();
+        }
+
+        // Text files are text assets; image files and .playable files are blank textures and timelines named after the file.
+        static Type AssetType(string ext)
+        {
+            if (Array.IndexOf(s_TextExt, ext) >= 0) return typeof(TextAsset);
+            if (ext == ".png" || ext == ".jpg" || ext == ".jpeg" || ext == ".tga") return typeof(Texture2D);
+            return ext == ".playable" ? typeof(Timeline.TimelineAsset) : null;
         }
 
         public static AsyncOperation UnloadUnusedAssets()

@@ -43,6 +43,7 @@ namespace UnityEngine.StandIn
             Runtime.ResetAll();
             Resources.Forget();
             AssetBundle.Forget();
+            AssetBundles.AssetBundleManager.Forget();
             PlayerPrefs.Forget();
             Time.Reset();
             Input.Clear();

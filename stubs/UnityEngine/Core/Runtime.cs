@@ -9,7 +9,7 @@ namespace UnityEngine
 {
     internal static class Runtime
     {
-        internal sealed class Methods { public MethodInfo Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy; }
+        internal sealed class Methods { public MethodInfo Awake, OnEnable, Start, Update, LateUpdate, OnGUI, OnDisable, OnDestroy; }
         internal sealed class SceneData { public int handle, buildIndex; public string name; }
         sealed class InvokeEntry { public MonoBehaviour mb; public string name; public float time, rate; public int frame; }
         sealed class SceneOp { public string name; public LoadSceneMode mode; public int unload; public AsyncOperation op; }
@@ -52,7 +52,7 @@ namespace UnityEngine
                 s_Methods[t] = m = new Methods
                 {
                     Awake = FindMethod(t, "Awake", 0), OnEnable = FindMethod(t, "OnEnable", 0), Start = FindMethod(t, "Start", 0),
-                    Update = FindMethod(t, "Update", 0), LateUpdate = FindMethod(t, "LateUpdate", 0),
+                    Update = FindMethod(t, "Update", 0), LateUpdate = FindMethod(t, "LateUpdate", 0), OnGUI = FindMethod(t, "OnGUI", 0),
                     OnDisable = FindMethod(t, "OnDisable", 0), OnDestroy = FindMethod(t, "OnDestroy", 0),
                 };
             return m;
@@ -87,7 +87,7 @@ namespace UnityEngine
         internal static void Register(Component c)
         {
             var m = MethodsOf(c.GetType());
-            if (m.Update != null || m.LateUpdate != null) s_Updaters.Add(c);
+            if (m.Update != null || m.LateUpdate != null || m.OnGUI != null) s_Updaters.Add(c);
             s_PendingStart.Add(c);
         }
 
@@ -355,10 +355,11 @@ namespace UnityEngine
                     c.m_Started = true;
                     Call(c, MethodsOf(c.GetType()).Start);
                 }
-                RunUpdaters(false);
+                RunUpdaters(m => m.Update);
                 RunInvokes();
                 RunCoroutines(false);
-                RunUpdaters(true);
+                RunUpdaters(m => m.LateUpdate);
+                RunUpdaters(m => m.OnGUI);
                 s_Phase = 2;
                 RunCoroutines(true);
                 ProcessDestroys();
@@ -371,14 +372,13 @@ namespace UnityEngine
             }
         }
 
-        static void RunUpdaters(bool late)
+        static void RunUpdaters(Func<Methods, MethodInfo> pick)
         {
             s_Updaters.RemoveAll(c => c.m_Destroyed);
             foreach (var c in s_Updaters.ToArray())
             {
                 if (c.m_Destroyed || !c.m_Started || !IsEnabled(c) || !c.m_GameObject.activeInHierarchy) continue;
-                var m = MethodsOf(c.GetType());
-                Call(c, late ? m.LateUpdate : m.Update);
+                Call(c, pick(MethodsOf(c.GetType())));
             }
         }
 

@@ -103,13 +103,30 @@ namespace UnityEngine
                     tex.name = assetName;
                     return tex;
                 case ".mat":
-                    return new Material(Shader.Find("Standard")) { name = assetName };
+                    return MaterialFrom(System.Text.Encoding.UTF8.GetString(data), assetName);
                 case ".prefab":
                     return Prefab(assetName);
                 case ".txt": case ".xml": case ".json": case ".bytes": case ".csv": case ".html": case ".htm": case ".yaml": case ".fnt":
                     return new TextAsset(data, assetName);
             }
             return null;
+        }
+
+        // A .mat entry is text: "shader: <name>", then "<property>: <float>" or "<property>: (r, g, b, a)", one a line.
+        static Material MaterialFrom(string text, string assetName)
+        {
+            var mat = new Material(Shader.Find("Standard")) { name = assetName };
+            foreach (var line in text.Split('\n'))
+            {
+                int colon = line.IndexOf(':');
+                if (colon < 0) continue;
+                string key = line.Substring(0, colon).Trim(), value = line.Substring(colon + 1).Trim();
+                if (key == "shader") { mat.shader = Shader.Find(value); continue; }
+                var f = Array.ConvertAll(value.Trim('(', ')').Split(','), x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture));
+                if (f.Length == 1) mat.SetFloat(key, f[0]);
+                else mat.SetColor(key, new Color(f[0], f[1], f[2], f.Length > 3 ? f[3] : 1f));
+            }
+            return mat;
         }
 
         static GameObject Prefab(string assetName) => new GameObject(assetName, false, true);

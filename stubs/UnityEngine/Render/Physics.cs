@@ -138,11 +138,35 @@ namespace UnityEngine
             {
                 if (c == null || !c.enabled || !c.gameObject.activeInHierarchy) continue;
                 if ((layerMask & (1 << c.gameObject.layer)) == 0 || (c.isTrigger && !triggers)) continue;
-                if (IntersectBox(ray, c.bounds, out float d, out Vector3 n) && d <= maxDistance)
+                float d; Vector3 n;
+                bool hit = c is MeshCollider mc ? IntersectMesh(ray, mc, out d, out n) : IntersectBox(ray, c.bounds, out d, out n);
+                if (hit && d <= maxDistance)
                     hits.Add(new RaycastHit { point = ray.origin + ray.direction * d, normal = n, distance = d, collider = c });
             }
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             return hits.ToArray();
+        }
+
+        // A mesh collider is hit on the front faces of its triangles (the engine's queries skip back faces).
+        static bool IntersectMesh(Ray ray, MeshCollider c, out float dist, out Vector3 normal)
+        {
+            dist = float.PositiveInfinity; normal = Vector3.zero;
+            Mesh m = c.sharedMesh;
+            if (m == null) return false;
+            Vector3[] v = m.vertices; int[] t = m.triangles;
+            bool hit = false;
+            Vector3 ro = ray.origin, rd = ray.direction;
+            for (int i = 0; i + 2 < t.Length; i += 3)
+            {
+                Vector3 a = c.transform.TransformPoint(v[t[i]]), e1 = c.transform.TransformPoint(v[t[i + 1]]) - a, e2 = c.transform.TransformPoint(v[t[i + 2]]) - a;
+                Vector3 face = Vector3.Cross(e1, e2);
+                if (Vector3.Dot(rd, face) >= 0f) continue;
+                Vector3 p = Vector3.Cross(rd, e2), o = ro - a, q = Vector3.Cross(o, e1);
+                float inv = 1f / Vector3.Dot(e1, p), u = Vector3.Dot(o, p) * inv, w = Vector3.Dot(rd, q) * inv, s = Vector3.Dot(e2, q) * inv;
+                if (u < 0f || w < 0f || u + w > 1f || s < 0f || s >= dist) continue;
+                dist = s; normal = face.normalized; hit = true;
+            }
+            return hit;
         }
 
         static bool IntersectBox(Ray ray, Bounds b, out float dist, out Vector3 normal)
