@@ -1,5 +1,8 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Text;
 using UnityEngine;
+using Win32;
 
 /// <summary>
 /// PC端选择文件方式
@@ -33,8 +36,15 @@ public class FileControll : MonoBehaviour
     /// <returns></returns>
     public static bool OpenFile(out string path)
     {
-        path = string.Empty;
-        return false;
+        OpenFileName ofn = CreateFileName("打开文件");
+        if (!Comdlg32.GetOpenFileName(ofn))
+        {
+            //取消选择不算错误文件
+            isFileError = false;
+            path = string.Empty;
+            return false;
+        }
+        return CheckFileExt(ofn.file, out path);
     }
 
     /// <summary>
@@ -43,8 +53,14 @@ public class FileControll : MonoBehaviour
     /// <returns></returns>
     public static bool SaveFile(out string path)
     {
-        path = string.Empty;
-        return false;
+        OpenFileName ofn = CreateFileName("保存文件");
+        if (!Comdlg32.GetSaveFileName(ofn))
+        {
+            isFileError = false;
+            path = string.Empty;
+            return false;
+        }
+        return CheckFileExt(ofn.file, out path);
     }
 
     /// <summary>
@@ -54,6 +70,43 @@ public class FileControll : MonoBehaviour
     public static bool GetFileDirectory(out string path)
     {
         path = string.Empty;
-        return false;
+        BrowseInfo bi = new BrowseInfo();
+        bi.title = "选择文件夹";
+        System.IntPtr pidl = Shell32.SHBrowseForFolder(bi);
+        if (pidl == System.IntPtr.Zero)
+        {
+            return false;
+        }
+        StringBuilder folder = new StringBuilder(260);
+        if (!Shell32.SHGetPathFromIDList(pidl, folder))
+        {
+            return false;
+        }
+        path = folder.ToString();
+        return true;
+    }
+
+    /// <summary>
+    /// 文件对话框参数，只列出支持的后缀名
+    /// </summary>
+    private static OpenFileName CreateFileName(string title)
+    {
+        OpenFileName ofn = new OpenFileName();
+        string exts = "*" + string.Join(";*", fileExt.ToArray());
+        ofn.filter = "支持的文件(" + exts + ")\0" + exts + "\0";
+        ofn.file = new string(new char[260]);
+        ofn.maxFile = ofn.file.Length;
+        ofn.title = title;
+        return ofn;
+    }
+
+    /// <summary>
+    /// 后缀名按fileExt比较（区分大小写），其他文件为错误文件
+    /// </summary>
+    private static bool CheckFileExt(string file, out string path)
+    {
+        isFileError = !fileExt.Contains(Path.GetExtension(file));
+        path = isFileError ? string.Empty : file;
+        return !isFileError;
     }
 }

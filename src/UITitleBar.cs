@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
+using Win32;
 
 public class UITitleBar : MonoBehaviour {
 
@@ -26,20 +27,55 @@ public class UITitleBar : MonoBehaviour {
 
 	// Use this for initialization
 	void Start() {
-		
+		SetSelfWindow();
 	}
 	
 	private void SetSelfWindow() {
+		// 程序窗口去掉标题栏，以screenWidth x screenHeight居中显示
+		m_WndHandle = User32.GetForegroundWindow();
+		User32.SetWindowLong(m_WndHandle, GWL_STYLE, WS_POPUP | WS_BORDER);
+		User32.ShowWindow(m_WndHandle, SW_SHOWNORMAL);
+		int x = (Screen.currentResolution.width - screenWidth) / 2;
+		int y = (Screen.currentResolution.height - screenHeight) / 2;
+		User32.SetWindowPos(m_WndHandle, System.IntPtr.Zero, x, y, screenWidth, screenHeight, SWP_SHOWWINDOW);
 	}
 
 	// Update is called once per frame
 	void Update() {
+		// 在标题栏按下左键开始拖动窗口，最大化时不拖动
+		Vector2 mousePos = Input.mousePosition;
+		if(Input.GetMouseButtonDown(0) && !isMaxSize && mousePos.y >= Screen.height - titleHeight) {
+			m_IsMoving = true;
+			m_LastMousePos = mousePos;
+		}
+		if(m_IsMoving) {
+			if(!Input.GetMouseButton(0)) {
+				m_IsMoving = false;
+				return;
+			}
+			// 窗口移动鼠标偏离按下点的距离，鼠标便回到窗口内的按下点；窗口坐标y向下
+			Vector2 delta = mousePos - m_LastMousePos;
+			RECT rect = new RECT();
+			User32.GetWindowRect(m_WndHandle, ref rect);
+			User32.SetWindowPos(m_WndHandle, System.IntPtr.Zero, rect.left + (int)delta.x, rect.top - (int)delta.y, rect.right - rect.left, rect.bottom - rect.top, SWP_SHOWWINDOW);
+		}
 	}
 
 	public void btnMinSize() {
+		User32.ShowWindow(m_WndHandle, SW_SHOWMINIMIZED);
     }
     public void btnMaxSize() {
 		isMaxSize = !isMaxSize;
+		if(isMaxSize) {
+			// 记下还原时的位置和大小
+			RECT rect = new RECT();
+			User32.GetWindowRect(m_WndHandle, ref rect);
+			m_RestoreSize = new Rect(rect.left, rect.top, rect.right - rect.left, rect.bottom - rect.top);
+			User32.ShowWindow(m_WndHandle, SW_SHOWMAXIMIZED);
+		} else {
+			User32.ShowWindow(m_WndHandle, SW_RESTORE);
+			User32.SetWindowPos(m_WndHandle, System.IntPtr.Zero, (int)m_RestoreSize.x, (int)m_RestoreSize.y, (int)m_RestoreSize.width, (int)m_RestoreSize.height, SWP_SHOWWINDOW);
+		}
 		// Both icons must be assigned, or neither is toggled. maxBox1 is shown while not
 		// maximized, and maxBox2 while maximized.
 		if(maxBox1 && maxBox2) {

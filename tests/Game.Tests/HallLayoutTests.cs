@@ -194,7 +194,7 @@ public class HallLayoutTests
 
     // The floor-plan screen: a 1920 x 1080 plan area whose centre is model (0, 0), 50 model units a pixel,
     // with the wall brush chosen.
-    static PointLineManage PlanEditor()
+    internal static PointLineManage PlanEditor()
     {
         NewHall();
         Host.SetScreenSize(1920, 1080);
@@ -292,7 +292,7 @@ public class HallLayoutTests
     }
 
     // The left palette of the plan editor (2DDrawHall/UIRoot/…/DrawClassif) with its item prefabs.
-    static DrawClassifManage Palette()
+    internal static DrawClassifManage Palette()
     {
         RectTransform root = UI("DrawClassif", null);
         Path(root, "ShowScaleText", typeof(Text));

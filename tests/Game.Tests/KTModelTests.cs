@@ -11,7 +11,7 @@ public class KTModelTests
 {
     static readonly List<string> events = new List<string>();
 
-    static RegionManage FreshEditor()
+    internal static RegionManage FreshEditor()
     {
         RegionManage rm = RegionManage.Instance;
         rm.InitData();

@@ -32,7 +32,7 @@ public class PanelsTests : IDisposable
         try { Directory.Delete(root, true); } catch (IOException) { }
     }
 
-    static void SetField(object target, string name, object value)
+    internal static void SetField(object target, string name, object value)
     {
         target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
     }

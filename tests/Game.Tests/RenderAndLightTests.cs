@@ -50,7 +50,7 @@ public class RenderAndLightTests : IDisposable
 
     // The editor as the diy scene starts it: main camera with its post effects, the WeddingManager
     // singleton with a new case.
-    static WeddingManager Editor()
+    internal static WeddingManager Editor()
     {
         GameObject cam = new GameObject("Main Camera", typeof(Camera));
         cam.tag = "MainCamera";
@@ -75,7 +75,7 @@ public class RenderAndLightTests : IDisposable
     }
 
     // The render panel (UIPrefabs RenderCameraPlane) with the parts RenderImageManage looks up.
-    static RenderImageManage RenderPanel(Action<Transform> effects = null)
+    internal static RenderImageManage RenderPanel(Action<Transform> effects = null)
     {
         RectTransform r = UI("RenderImage", null);
         Path(r, "BackGround/MiddleNode/Back3D/MaskGroup");
@@ -115,7 +115,7 @@ public class RenderAndLightTests : IDisposable
     }
 
     // The photo album panel (UIPrefabs/PhotoAlbum) and its item prefab (UIPrefabs/PhotoItem).
-    static RenderPhotoManage PhotoPanel()
+    internal static RenderPhotoManage PhotoPanel()
     {
         GameObject item = Resources.Load<GameObject>("UIPrefabs/PhotoItem");
         item.AddComponent<RectTransform>();

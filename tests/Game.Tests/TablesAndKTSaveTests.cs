@@ -38,7 +38,7 @@ public class TablesAndKTSaveTests : IDisposable
     static CloseRegionHall Hall => CloseRegionManager.Instance.hallLayout;
 
     // The UI object at path under parent, made with its parents as needed.
-    static RectTransform Node(Transform parent, string path, params Type[] comps)
+    internal static RectTransform Node(Transform parent, string path, params Type[] comps)
     {
         Transform at = parent;
         foreach (string name in path.Split('/'))
@@ -335,7 +335,7 @@ public class TablesAndKTSaveTests : IDisposable
         Assert.Equal(24, Desks().Count);
     }
 
-    static Text TipPanel()
+    internal static Text TipPanel()
     {
         var top = new GameObject("TopPanel");
         top.SetActive(false);
