@@ -76,7 +76,10 @@ public class BeamLightManage : MonoBehaviour
     {
         get
         {
-            float a = _lightTuber.localEulerAngles.x;
+            // Past ±90 the x angle reads back as 180 - x with y and z turned by 180, so it is
+            // unfolded first: a set -100 reads (280, 180, 180) and gives -100 again.
+            Vector3 e = _lightTuber.localEulerAngles;
+            float a = e.y > 90 ? 180 - e.x : e.x;
             // Reported angles are folded into the setter's range of -215 to 45. For example, a
             // stored 300 is returned as -60.
             if (a > 45)

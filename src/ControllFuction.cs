@@ -1551,5 +1551,17 @@ public class ControllFuction : MonoBehaviour
     /// </summary>
     public void OnMultiModeClick()
     {
+        // The selection is cleared first, since outlines are hidden by the current mode.
+        SelectModelElement.HideAllSelectState();
+        if (SelectModelElement.selectType == SelectType.ModeMange)
+        {
+            SelectModelElement.selectType = SelectType.ModeElement;
+            selectLable.text = previewModeStr;
+        }
+        else
+        {
+            SelectModelElement.selectType = SelectType.ModeMange;
+            selectLable.text = selectModeStr;
+        }
     }
 }

@@ -8,5 +8,6 @@ public enum DivideAreaType
     Pillar,
     WallThing,
     SkyThing,
-    Skin,
+    // Another name for Wall, the wall surface.
+    Skin = Wall,
 }

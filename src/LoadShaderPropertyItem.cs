@@ -907,8 +907,9 @@ public class LoadShaderPropertyItem : MonoBehaviour
                 }
             case ShaderPropertyValueType.Texture:
                 {
-                    // Texture fields get no value and no on/off toggle here.
+                    // Texture fields show the material's texture and get no on/off toggle here.
                     GameObject UI_Texture = GameObject.Instantiate(Resources.Load<GameObject>("UIPrefabs/UITexture"));
+                    UI_Texture.GetComponent<UITexture>().SetShowTexture(haloMaterial, shaderPropertyItem.BaseProperty.ChinaName, haloMaterial.material.GetTexture(shaderPropertyItem.BaseProperty.SelfName));
                     return UI_Texture;
                 }
 

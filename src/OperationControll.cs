@@ -264,6 +264,9 @@ public class OperationControll : MonoBehaviour {
     //放大缩小网格背景
     public static void ScaleCanvas(float value)
     {
+        // The round trip through a "f1" string relies on the current culture parsing its own
+        // decimal separator.
+        value = float.Parse(value.ToString("f1"));
         DrawLineMesh meshLine = FindUIObject.screenNode.GetComponent<DrawLineMesh>();
         if (value < 1)
         {
@@ -284,9 +287,6 @@ public class OperationControll : MonoBehaviour {
         }
         UpdataLineWidth();
         UILableChange.IsChange = true;
-        // The round trip through a "f1" string relies on the current culture parsing its own
-        // decimal separator.
-        value = float.Parse(value.ToString("f1"));
         FindUIObject.drawClassicManage.SetShowLable((value * 100).ToString());//百分比显示
 
         scaleVaule = value;

@@ -233,8 +233,8 @@ public class RecplaceThingManage : MonoBehaviour
 			}
 			ModelDataManage component = SelectModelElement.GetCurrSelectList()[0].GetComponent<ModelDataManage>();
 			// A different object is selected, so the replacement is undone. The new object is
-			// unregistered and destroyed, and the remembered one is selected and registered again.
-			// Pillars are excluded from this path.
+			// unregistered and destroyed, and the remembered one is shown, given back to its
+			// anchor, selected and registered again. Pillars are excluded from this path.
 			if (component != preModelData)
 			{
 				if (component.divideType == DivideAreaType.Pillar)
@@ -243,7 +243,9 @@ public class RecplaceThingManage : MonoBehaviour
 				}
 				HotelGeneraterManage.instance.hallModelManage.RemoveItem(SelectModelElement.GetCurrSelectList()[0].GetComponent<ModelDataManage>());
 				Object.Destroy(SelectModelElement.GetCurrSelectList()[0].gameObject);
-				SelectModelElement.HideAllSelectState();
+				SelectModelElement.GetCurrSelectList().Clear();
+				preModelData.gameObject.SetActive(true);
+				preModelData.cRThing.thing3d = preModelData.GetComponent<ThingObject>();
 				SelectModelElement.ActiveSelectObjectState(preModelData.transform);
 				HotelGeneraterManage.instance.hallModelManage.AddModelItem(preModelData);
 			}

@@ -174,6 +174,8 @@ public class SceneObject : MonoBehaviour
                 LoadTimelineAsset();
                 LoadSkyboxFromAssetBundle(m_LightmapSet.lmdAssetBundle);
                 LoadSettingsFromAssetBundle(m_LightmapSet.lmdAssetBundle);
+                // The player's light-off music, unless the variants settings disable it.
+                m_LightOffMusicName = theConfig.musicLightoff.disable ? string.Empty : theConfig.musicLightoff.name;
 
                 // Fog is applied only when the variants settings were found and enable is true.
                 // Otherwise fog is switched off. Any mode string other than the two named ones

@@ -141,7 +141,7 @@ public class ShowRecplaceItem : MonoBehaviour, IPointerEnterHandler, IPointerCli
                     }
                     else
                     {
-                        if (SelectModelElement.selectType == SelectType.ModeElement)
+                        if (SelectModelElement.selectType == SelectType.ModeData)
                         {
                             ModelDataManage md = FindUIObject.recplaceThingManage.PreModeData;
                             if (md)
@@ -165,7 +165,7 @@ public class ShowRecplaceItem : MonoBehaviour, IPointerEnterHandler, IPointerCli
                     }
                     else
                     {
-                        if (SelectModelElement.selectType == SelectType.ModeElement)
+                        if (SelectModelElement.selectType == SelectType.ModeData)
                         {
                             ModelDataManage md = FindUIObject.recplaceThingManage.PreModeData;
                             if (md)
@@ -368,17 +368,18 @@ public class ShowRecplaceItem : MonoBehaviour, IPointerEnterHandler, IPointerCli
             {
                 // When the edited door is also the selected one it is only hidden and
                 // unregistered; otherwise the selected object is unregistered and destroyed.
-                // Selection state is cleared first in both cases.
+                // The selection is emptied first in both cases; the panel stays open and keeps the
+                // edited door for a restore.
                 if (md.gameObject == doorTs.gameObject)
                 {
-                    SelectModelElement.HideAllSelectState();
+                    SelectModelElement.GetCurrSelectList().Clear();
                     md.gameObject.SetActive(false);
                     HotelGeneraterManage.instance.hallModelManage.RemoveItem(md);
                 }
                 else
                 {
                     ModelDataManage oldMdoeData = doorTs.GetComponent<ModelDataManage>();
-                    SelectModelElement.HideAllSelectState();
+                    SelectModelElement.GetCurrSelectList().Clear();
                     HotelGeneraterManage.instance.hallModelManage.RemoveItem(oldMdoeData);
                     Object.Destroy(doorTs.gameObject);
                 }

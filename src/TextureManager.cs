@@ -79,8 +79,7 @@ public class TextureManager : MonoBehaviour
         // 载入文件
         string filename = ThingDownload.GetThingLocalFile(texId, url, RDThingType.Texture);
 
-        // m_LoadedTextures is read here but never written in this file, so every call decodes the
-        // file again.
+        // Cache textures by path, so each file is decoded once and its texture shared.
         if (!m_LoadedTextures.ContainsKey(filename))
         {
             if (File.Exists(filename))
@@ -90,6 +89,7 @@ public class TextureManager : MonoBehaviour
                 // image. A missing file returns null.
                 texture = new Texture2D(2, 2);
                 texture.LoadImage(fileData);
+                m_LoadedTextures.Add(filename, texture);
             }
         }
         else

@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Texture property row: shows the current texture and its name; choosing a texture does nothing
-/// yet.
+/// Texture property row: shows the current texture and its name; the swatch opens the texture
+/// panel, and a texture picked there is set on the material.
 /// </summary>
 public class UITexture : MonoBehaviour {
 
@@ -76,6 +76,7 @@ public class UITexture : MonoBehaviour {
     }
     public void OnSelectTextureClick()
     {
+        FindUIObject.cookieShowManage.ShowCookiePanle(FindUIObject.cookieShowManage.GetCookieImage(), showTextureText.text, TextureType.MatTexture, this);
     }
     /// <summary>
     /// 对外提供的修改贴图方法
@@ -83,6 +84,7 @@ public class UITexture : MonoBehaviour {
     /// <param name="texture"></param>
     public void ChangeMatTexture(Texture texture)
     {
+        currMaterialStruct.SetProperty(gameObject.name, texture);
         showRawImage.texture = texture;
         // texture must not be null here, unlike SetShowTexture, which allows null.
         showTextureText.text = texture.name;

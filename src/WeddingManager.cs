@@ -693,6 +693,7 @@ public partial class WeddingManager : MonoBehaviour {
         AsyncThingUpload.Instance.importPaintingFile = false;
 
         m_EditHallItem = new RDHallItem(true);
+        CloseRegionManager.Instance.hallLayout.hallItem = m_EditHallItem;
         SwitchWorkingArea(WeddingAreaType.Hall);
         SwitchHallLayoutMode(true);
     }

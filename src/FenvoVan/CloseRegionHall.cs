@@ -636,6 +636,18 @@ namespace FenvoVan
                 }
             }
 
+            // add decorations: wall sides (sub 0 from p1, 1 from p2), floors (sub 0) and ceilings (sub 1)
+            XmlElement decoListEle = xmlDoc.CreateElement ("HallDeco");
+            for (int i = 0; i < m_LineList.Count; i++) {
+                SaveHallDeco (xmlDoc, decoListEle, "line", i + 1, 0, m_LineList [i].GetDecorate (m_LineList [i].p1));
+                SaveHallDeco (xmlDoc, decoListEle, "line", i + 1, 1, m_LineList [i].GetDecorate (m_LineList [i].p2));
+            }
+            for (int i = 0; i < m_RegionList.Count; i++) {
+                SaveHallDeco (xmlDoc, decoListEle, "region", i + 1, 0, m_RegionList [i].GetDecorate (false));
+                SaveHallDeco (xmlDoc, decoListEle, "region", i + 1, 1, m_RegionList [i].GetDecorate (true));
+            }
+            root.AppendChild (decoListEle);
+
             // add thing list
             XmlElement thingListEle = xmlDoc.CreateElement ("ThingPlan");
             XmlElement ele2 = xmlDoc.CreateElement ("ThingList");
@@ -658,6 +670,9 @@ namespace FenvoVan
                 if(t.type == CRThingType.Stage)
                     thingEle.SetAttribute ("tsize", t.tStageSize.ToString());
                 
+                if (!string.IsNullOrEmpty (t.thingId)) {
+                    thingEle.SetAttribute ("tid", t.thingId);
+                }
                 if (!string.IsNullOrEmpty (t.decoStyle)) {
                     thingEle.SetAttribute ("deco", t.decoStyle);
                     if (t.type == CRThingType.Pillar) {
@@ -666,6 +681,10 @@ namespace FenvoVan
                                && t.type <= CRThingType.FloorDecoCarpet) {
                         SaveHouseStyle ("TD_" + t.decoStyle);
                     }
+                }
+                CRMaterial thingMat = t.GetDecorate ().baseMaterial;
+                if (thingMat.hasMaterial () || thingMat.texture.hasTexture ()) {
+                    thingMat.SaveToXml (xmlDoc, thingEle);
                 }
 
                 ele2.AppendChild (thingEle);
@@ -705,6 +724,17 @@ namespace FenvoVan
             return true;
         }
         
+        void SaveHallDeco(XmlDocument xmlDoc, XmlElement decoListEle, string decType, int decNum, int decSub, CRDecorate decorate) {
+            if (decorate.HasDecorated ()) {
+                XmlElement decoEle = xmlDoc.CreateElement ("Deco");
+                decoEle.SetAttribute ("type", decType);
+                decoEle.SetAttribute ("idx", decNum.ToString ());
+                decoEle.SetAttribute ("sub", decSub.ToString ());
+                decorate.SaveToXml (xmlDoc, decoEle);
+                decoListEle.AppendChild (decoEle);
+            }
+        }
+
         void SaveHouseStyle(string styleName) {
             if (!m_houseStyleList.Contains (styleName)) {
                 m_houseStyleList.Add (styleName);

@@ -25,7 +25,7 @@ public class DivideTests : IDisposable
         DivideManage.brushType = DivideManage.BrushType.None;
     }
 
-    static RectTransform UI(string name, Transform parent, params Type[] comps)
+    internal static RectTransform UI(string name, Transform parent, params Type[] comps)
     {
         GameObject go = new GameObject(name, typeof(RectTransform));
         if (parent != null) go.transform.SetParent(parent, false);
@@ -90,7 +90,7 @@ public class DivideTests : IDisposable
     }
 
     // The common "decomat" bundle (as ThingManager.LoadHaloCommon keeps it): a tiled material with metallic open.
-    static Material DecoMaterial()
+    internal static Material DecoMaterial()
     {
         string file = Path.Combine(Application.persistentDataPath, "decomat_" + Guid.NewGuid().ToString("N") + ".bundle");
         using (ZipArchive zip = ZipFile.Open(file, ZipArchiveMode.Create)) zip.CreateEntry("assets/decomat.mat");
@@ -140,7 +140,7 @@ public class DivideTests : IDisposable
     }
 
     // The property panel with its material block: a metal/gloss range row and a tiling row.
-    static PropertyManage PropertyPanel()
+    internal static PropertyManage PropertyPanel()
     {
         RectTransform panel = UI("PropertyManage", root);
         RectTransform back = UI("BackNode", panel);
@@ -285,7 +285,7 @@ public class DivideTests : IDisposable
     }
 
     // The colour picker (300 x 100, centred on screen) registered as FindUIObject.colorPicker, closed.
-    static ColorPicker Picker()
+    internal static ColorPicker Picker()
     {
         RectTransform picker = UI("ColorPicker", root, typeof(Image), typeof(ColorPicker));
         picker.sizeDelta = new Vector2(300, 100);
@@ -294,7 +294,7 @@ public class DivideTests : IDisposable
         return FindUIObject.colorPicker;
     }
 
-    static void Send<T>(GameObject go, ExecuteEvents.EventFunction<T> f, Vector2 pos) where T : IEventSystemHandler
+    internal static void Send<T>(GameObject go, ExecuteEvents.EventFunction<T> f, Vector2 pos) where T : IEventSystemHandler
     {
         ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current) { position = pos, button = PointerEventData.InputButton.Left }, f);
     }

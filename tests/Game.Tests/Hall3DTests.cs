@@ -147,7 +147,7 @@ public class Hall3DTests
     }
 
     // The 3D preview of the layout, as the Preview3D state builds it.
-    static void MakeHall()
+    internal static void MakeHall()
     {
         CloseRegionManager.Instance.hallLayout.isPreviewMode = true;
         FindUIObject.scenenState = ControllFuction.ScenenState.Preview3D;
@@ -272,7 +272,7 @@ public class Hall3DTests
     }
 
     // A door's 3D thing: a 1 m by 2 m frame and the given leaves.
-    static ThingObject MakeDoorThing(params float[] leafX)
+    internal static ThingObject MakeDoorThing(params float[] leafX)
     {
         var go = new GameObject("door");
         GameObject frame = GameObject.CreatePrimitive(PrimitiveType.Cube);

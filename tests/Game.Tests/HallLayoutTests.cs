@@ -15,7 +15,7 @@ public class HallLayoutTests
     static CloseRegionHall Hall => CloseRegionManager.Instance.hallLayout;
 
     // Empty plan and history, as after loading a new hall.
-    static CloseRegionHall NewHall()
+    internal static CloseRegionHall NewHall()
     {
         Host.Reset();
         typeof(CloseRegionManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
@@ -25,7 +25,7 @@ public class HallLayoutTests
     }
 
     // Walls drawn as a chain from the first corner, as the plan editor sends them (model units, mm).
-    static void DrawChain(params Vector2[] corners)
+    internal static void DrawChain(params Vector2[] corners)
     {
         Hall.StartLine(corners[0].x, corners[0].y, corners[1].x, corners[1].y);
         for (int i = 2; i < corners.Length; i++)
@@ -35,7 +35,7 @@ public class HallLayoutTests
         Hall.EndLine();
     }
 
-    static readonly Vector2[] Room = { new Vector2(0, 0), new Vector2(10000, 0), new Vector2(10000, 8000), new Vector2(0, 8000), new Vector2(0, 0) };
+    internal static readonly Vector2[] Room = { new Vector2(0, 0), new Vector2(10000, 0), new Vector2(10000, 8000), new Vector2(0, 8000), new Vector2(0, 0) };
 
     [Fact]
     public void DrawnRoomIsFoundAndComesBackFromHallXml()
@@ -160,7 +160,7 @@ public class HallLayoutTests
         Assert.Single(hall.regionList);
     }
 
-    static RectTransform UI(string name, Transform parent, params Type[] comps)
+    internal static RectTransform UI(string name, Transform parent, params Type[] comps)
     {
         GameObject go = new GameObject(name, typeof(RectTransform));
         if (parent != null) go.transform.SetParent(parent, false);
@@ -194,7 +194,7 @@ public class HallLayoutTests
 
     // The floor-plan screen: a 1920 x 1080 plan area whose centre is model (0, 0), 50 model units a pixel,
     // with the wall brush chosen.
-    static PointLineManage PlanEditor()
+    internal static PointLineManage PlanEditor()
     {
         NewHall();
         Host.SetScreenSize(1920, 1080);
@@ -269,7 +269,7 @@ public class HallLayoutTests
         Assert.Equal(0, PointLineManage.ClickCount);
     }
 
-    static RectTransform Path(Transform root, string path, params Type[] comps)
+    internal static RectTransform Path(Transform root, string path, params Type[] comps)
     {
         Transform t = root;
         string[] names = path.Split('/');
@@ -292,7 +292,7 @@ public class HallLayoutTests
     }
 
     // The left palette of the plan editor (2DDrawHall/UIRoot/…/DrawClassif) with its item prefabs.
-    static DrawClassifManage Palette()
+    internal static DrawClassifManage Palette()
     {
         RectTransform root = UI("DrawClassif", null);
         Path(root, "ShowScaleText", typeof(Text));

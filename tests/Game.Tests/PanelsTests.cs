@@ -196,7 +196,7 @@ public class PanelsTests : IDisposable
         return t.EncodeToPNG();
     }
 
-    string Zip(string name, Dictionary<string, byte[]> entries)
+    static string Zip(string root, string name, Dictionary<string, byte[]> entries)
     {
         string path = Path.Combine(root, name);
         using (ZipArchive zip = ZipFile.Open(path, ZipArchiveMode.Create))
@@ -221,10 +221,10 @@ public class PanelsTests : IDisposable
 </wed3d>";
 
     // A hall bundle (one scene) and its lighting bundle (lightmaps on/off, settings, a move path).
-    SceneObject LoadHall(bool withVariants)
+    internal static SceneObject LoadHall(string root, string variants)
     {
         new GameObject("Camera", typeof(Camera)).tag = "MainCamera";
-        string scene = Zip("hall.bundle", new Dictionary<string, byte[]> { { "Assets/Scenes/hall1.unity", new byte[1] } });
+        string scene = Zip(root, "hall.bundle", new Dictionary<string, byte[]> { { "Assets/Scenes/hall1.unity", new byte[1] } });
         var lmd = new Dictionary<string, byte[]>
         {
             { "Assets/LMD/Lightmap-0_comp_light.png", Png(OnMap) },
@@ -233,8 +233,8 @@ public class PanelsTests : IDisposable
             { "Assets/LMD/movepath/a1.xml", System.Text.Encoding.UTF8.GetBytes("<movepath/>") },
             { "Assets/LMD/skybox.mat", new byte[1] },
         };
-        if (withVariants) lmd["Assets/LMD/variants.txt"] = System.Text.Encoding.UTF8.GetBytes(Variants);
-        string lmdPath = Zip("hall.lmd", lmd);
+        if (variants != null) lmd["Assets/LMD/variants.txt"] = System.Text.Encoding.UTF8.GetBytes(variants);
+        string lmdPath = Zip(root, "hall.lmd", lmd);
 
         var hall = new GameObject("HallScene").AddComponent<SceneObject>();
         bool done = false;
@@ -251,7 +251,7 @@ public class PanelsTests : IDisposable
         var initial = new[] { new LightmapData() };
         LightmapSettings.lightmaps = initial;
         RenderSettings.fog = false;
-        SceneObject hall = LoadHall(true);
+        SceneObject hall = LoadHall(root, Variants);
 
         Assert.Equal(1f, hall.LoadProgresss());
         Assert.Equal("hall1", hall.SceneName);
@@ -288,7 +288,7 @@ public class PanelsTests : IDisposable
     {
         RenderSettings.fog = true;
         RenderSettings.ambientSkyColor = Color.gray;
-        SceneObject hall = LoadHall(false);
+        SceneObject hall = LoadHall(root, null);
         Assert.False(RenderSettings.fog);
         Assert.False(hall.IsOutdoorHall());
         hall.SwitchLightOff(true);

@@ -52,7 +52,7 @@ public class ThingsTests
 
     // The editor as the diy scene starts it: main camera, Root/Canvas with the growth animation, the
     // WeddingManager singleton; then the case's hall area is made the working area.
-    static WeddingManager Editor(bool listRows = false)
+    internal static WeddingManager Editor(bool listRows = false)
     {
         Host.Reset();
         Host.SetDataPath(Path.Combine(Path.GetTempPath(), "things-" + Guid.NewGuid().ToString("N")));
