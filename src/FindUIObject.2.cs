@@ -1041,8 +1041,9 @@ public class FindUIObject : MonoBehaviour
     /// Exports the 2D plan to filePath. It hides the top bar, shadow, plane UI and line mesh, and
     /// sets a fixed light-grey background so the crop can separate the plan from the background.
     /// Everything is restored after the capture.
+    /// A null filePath keeps only the temp file, which a hall save uploads.
     /// </summary>
-    static IEnumerator GetAppImage(string filePath)
+    public static IEnumerator GetAppImage(string filePath)
     {
         topPanelManage.gameObject.SetActive(false);
         topShadowObj.SetActive(false);
@@ -1108,7 +1109,10 @@ public class FindUIObject : MonoBehaviour
             screenNode.position = nodePos;
         }
         //拷贝一份PNG（一屏或两屏拼接的结果），覆盖已有文件
-        File.Copy(AsyncThingUpload.Instance.TempHall2DAPPImageFilePath(), filePath, true);
+        if (filePath != null)
+        {
+            File.Copy(AsyncThingUpload.Instance.TempHall2DAPPImageFilePath(), filePath, true);
+        }
         if (lineMesh != null)
         {
             lineMesh.enabled = true;

@@ -655,12 +655,26 @@ public class ShowMaterialManage : MonoBehaviour
 
     public void SearchInputFieldEvent(string value)
     {
-
+        FilterShowItem(value);
     }
 
     public void SeachButtonClick()
     {
+        FilterShowItem(searchInput.text);
+    }
 
+    /// <summary>
+    /// 只显示名称包含搜索文字的项，空文字时全部显示
+    /// </summary>
+    private void FilterShowItem(string value)
+    {
+        for (int i = 0; i < showItemList.Count; i++)
+        {
+            ShowMaterialItem item = showItemList[i].GetComponent<ShowMaterialItem>();
+            bool isShow = string.IsNullOrEmpty(value) || (item != null && item.materialData.name != null && item.materialData.name.Contains(value));
+            showItemList[i].gameObject.SetActive(isShow);
+        }
+        UpdataContentHeight();
     }
 
     public int GetPageNum()

@@ -136,7 +136,8 @@ public class LoadingProgress : MonoBehaviour
         {
             case LoadProgressDataType.LOAD_HALL:
                 RDHallItem hallItem = item as RDHallItem;
-                if (ShowHallManage.loadHallType == LoadHallType.CaseAndHall) 
+                // A new case (CreatEmptyHall) also starts empty, then loads the hall.
+                if (ShowHallManage.loadHallType == LoadHallType.CaseAndHall || ShowHallManage.loadHallType == LoadHallType.CreatEmptyHall) 
                 {
                     StartCoroutine(OnLoadHall(hallItem));//同时加请案例和场景
                 }

@@ -253,16 +253,31 @@ public class RequestData
     public IEnumerator RequestFavoriteThing(int cate_id = 0, int page = 0, string name = "")
     {
         m_ThingList = new List<RDThingItem>();
-        string url = MyGlobal.API_ThingFavoriteListUrl;
+        string url = MyGlobal.API_ThingFavoriteListUrl + "?parent_category_id=";
+
+        // 分类参数同 RequestThing
+        ThingCategoryItem cateItem = ThingCategoryManager.GetCategoryItem(cate_id);
+        if (cateItem != null && cateItem.Parent != null)
+        {
+            url += cateItem.Parent.Id + "&category_id=" + cate_id;
+        }
+        else if (cateItem == null)
+        {
+            url += 0 + "&category_id=" + cate_id;
+        }
+        else
+        {
+            url += cate_id;
+        }
 
         if (!string.IsNullOrEmpty(name))
         {
-            url += "?name=" + name;
+            url += "&name=" + name;
             url += Utility.GetHttpExtraInfo(false, page, PerPageNum, false);
         }
         else
         {
-            url += Utility.GetHttpExtraInfo(true, page, PerPageNum, false);
+            url += Utility.GetHttpExtraInfo(false, page, PerPageNum, false);
         }
 
         MyWebRequest www = new MyWebRequest(url, isCacheToLocal, isOfflineMode);

@@ -78,15 +78,25 @@ public class Save2DHall : MonoBehaviour
         OperationControll.CreateTableByStage();
         //封面截图
         yield return RTShowThing.SaveHall2DToPng(AsyncThingUpload.Instance.TempHall2DCoverFilePath());
+        //App平面图截图，随户型一起上传
+        yield return FindUIObject.GetAppImage(null);
         if (updataType == UpdataDataType.SaveAs2DHall)
         {
-            yield return WeddingManager.Instance.SaveAsHallLayout(name, hotelName, description);
+            yield return WeddingManager.Instance.SaveAsHallLayout(name, hotelName, description, true);
         }
         else
         {
-            yield return WeddingManager.Instance.SaveHallLayout(name, hotelName, description);
+            yield return WeddingManager.Instance.SaveHallLayout(name, hotelName, description, true);
         }
-        FindUIObject.topPanelManage.bubbleTipShow.SetLableAndState("宴会厅保存完成");
+        // 上传完成后读取结果，IsDone同时清除上传中状态
+        if (AsyncThingUpload.Instance.IsDone() && !AsyncThingUpload.Instance.IsFailed())
+        {
+            FindUIObject.topPanelManage.bubbleTipShow.SetLableAndState("宴会厅保存完成");
+        }
+        else
+        {
+            FindUIObject.topPanelManage.bubbleTipShow.SetLableAndState("宴会厅保存失败：" + AsyncThingUpload.Instance.GetErrorInfo());
+        }
         OnHidePanelClick();
     }
 

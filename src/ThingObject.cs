@@ -1867,6 +1867,11 @@ public class ThingObject : MonoBehaviour
         GameObject clone = GameObject.Instantiate(this.gameObject, this.gameObject.transform.parent);
         ThingObject thingObject = clone.GetComponent<ThingObject>();
         thingObject.RefactorFromThing(this);
+        // The copied records still point at the source's list rows; the clone gets rows of its own.
+        foreach (SceneObjectRecordUIItem record in clone.GetComponentsInChildren<SceneObjectRecordUIItem>(true))
+        {
+            record.objectListItem = null;
+        }
         return thingObject;
     }
     private void RefactorFromThing(ThingObject cloneThing)

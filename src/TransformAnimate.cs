@@ -30,22 +30,22 @@ public class TransformAnimate : BaseAnimate
                 // twice does not create a second tween.
                 if (!m_animatList.ContainsKey(excuteType))
                 {
-                    // isRervese picks endParam, otherwise startParam is the target.
-                    Vector3 param = isRervese ? (Vector3)excuteType.endParam : (Vector3)excuteType.startParam;
+                    // isRervese picks endParam, otherwise the step's paramType is the target.
+                    Vector3 param = isRervese ? (Vector3)excuteType.endParam : (Vector3)excuteType.paramType;
                     m_animatList.Add(excuteType, transform.DOMove(param, excuteType.Duration).SetEase(excuteType.Ease));
                 }
                 break;
             case AnimatExcuteType.Rotate:
                 if (!m_animatList.ContainsKey(excuteType))
                 {
-                    Vector3 param = isRervese ? (Vector3)excuteType.endParam : (Vector3)excuteType.startParam;
+                    Vector3 param = isRervese ? (Vector3)excuteType.endParam : (Vector3)excuteType.paramType;
                     m_animatList.Add(excuteType, transform.DOLocalRotate(param, excuteType.Duration).SetEase(excuteType.Ease));
                 }
                 break;
             case AnimatExcuteType.Scale:
                 if (!m_animatList.ContainsKey(excuteType))
                 {
-                    Vector3 param = isRervese ? (Vector3)excuteType.endParam : (Vector3)excuteType.startParam;
+                    Vector3 param = isRervese ? (Vector3)excuteType.endParam : (Vector3)excuteType.paramType;
                     m_animatList.Add(excuteType, transform.DOScale(param, excuteType.Duration).SetEase(excuteType.Ease));
                 }
                 break;

@@ -277,6 +277,9 @@ public class VRModeManage : MonoBehaviour
 		}
 		isVRMode = false;
 		yield return null;
+		// 关闭头显并回到编辑器界面
+		yield return SwitchVRMode(false);
+		FindUIObject.SetVRMode(false);
 	}
 
 	public void OpenVRMode(){

@@ -1196,6 +1196,9 @@ public partial class WeddingManager : MonoBehaviour {
                 m_CopyingThing = null;
             }
             if (siblingThing != null) {
+                // The thing leaves its old place first, so a cut thing moved within its own
+                // parent does not land one place too far.
+                resultThing.ParentThing = null;
                 // If the sibling is not under parentThing, IndexOf returns -1 and the insertion
                 // index becomes -1 (or 0 when inserting after).
                 int idx = parentThing.ChildThings.IndexOf(siblingThing);

@@ -789,7 +789,19 @@ public class diyScene : MonoBehaviour
 	
 	public bool InitGrowAnimate(bool forTest = false)
 	{
-		return false;
+		// 同编辑器先播宴会厅再播方案的生长（方案生长关闭时都不播），播放中锁定玩家，结束淡出淡入后恢复
+		if (m_growAnimate == null || !GrowThingManager.Instance.EnableGrow
+			|| (!GrowHallManager.Instance.HasGrowHall && !GrowThingManager.Instance.HasGrowThing)) {
+			return false;
+		}
+		OnGrowAnimateBegin();
+		if (m_CameraFade != null) {
+			m_CameraFade.OnFadeComplete -= FadeFinished;
+			m_CameraFade.OnFadeComplete += FadeFinished;
+		}
+		HallCaseAniManage.Instance.PlayCaseHallAni(m_growAnimate, m_hallGrowAnimate);
+		HallCaseAniManage.Instance.OnPlayEnd += OnGrowPlayEnd;
+		return true;
 	}
 	
 	private void OnGrowAnimateBegin()

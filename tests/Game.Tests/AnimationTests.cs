@@ -39,8 +39,9 @@ public class AnimationTests
         go.transform.localScale = new Vector3(2, 0.1f, 1);
         var tran = go.AddComponent<TransformAnimate>();
         bool done = false;
-        var move = new AnimateClass(go.transform, AnimatExcuteType.Move, 1f, Vector3.zero, new Vector3(9, 9, 9), 0.5f, Ease.Linear, () => done = true);
-        var scale = new AnimateClass(go.transform, AnimatExcuteType.Scale, 1f, new Vector3(2, 3, 1), Vector3.one, 0f, Ease.Linear);
+        // Built as HallAniManageTime builds its Move and Scale steps: the target is the one param.
+        var move = new AnimateClass(AnimatExcuteType.Move, 1f, Vector3.zero, 0.5f, Ease.Linear, () => done = true);
+        var scale = new AnimateClass(AnimatExcuteType.Scale, 1f, new Vector3(2, 3, 1), 0f, Ease.Linear);
         Play(tran, move, scale);
 
         Run(0.45f);

@@ -39,7 +39,7 @@ public class CatalogueTests : IDisposable
     }
 
     // As the catalogue item does each frame: poll until the download is over.
-    static void Wait(RequestDataItem item)
+    internal static void Wait(RequestDataItem item)
     {
         var clock = Stopwatch.StartNew();
         while (ThingDownload.UpdateThing(item) && clock.Elapsed.TotalSeconds < 20)

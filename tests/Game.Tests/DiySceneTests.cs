@@ -39,7 +39,7 @@ public class DiySceneTests : IDisposable
     }
 
     // Case 5 of the sample hall with the stage group, as the catalogue stores one.
-    void StoreCase(string xml)
+    internal static void StoreCase(StandInServer.Server server, string xml)
     {
         Directory.CreateDirectory(server.WorkPath("files/case"));
         File.WriteAllText(server.WorkPath("files/case/forest.xml"), xml);
@@ -48,7 +48,7 @@ public class DiySceneTests : IDisposable
     }
 
     // The diy scene's objects: the loader with its texts and bar, the gameplay root with a not yet enabled diyScene and its minimap nodes.
-    LoadDiyScene OpenScene()
+    internal static LoadDiyScene OpenScene()
     {
         var gameplay = new GameObject("GamePlay");
         foreach (string text in new[] { "Largemap/HallName", "Largemap/HallInfo/InfoArea", "Largemap/HallInfo/InfoTables", "Largemap/HallInfo/InfoHeight",
@@ -93,7 +93,7 @@ public class DiySceneTests : IDisposable
     }
 
     // The UI object at path under root, made with its parents as needed.
-    static RectTransform Node(Transform root, string path, params Type[] comps)
+    internal static RectTransform Node(Transform root, string path, params Type[] comps)
     {
         Transform at = root;
         foreach (string name in path.Split('/'))
@@ -111,7 +111,7 @@ public class DiySceneTests : IDisposable
         return (RectTransform)at;
     }
 
-    bool RunUntilMessage(string message)
+    internal static bool RunUntilMessage(string message)
     {
         return Host.RunUntil(() =>
         {
@@ -123,7 +123,7 @@ public class DiySceneTests : IDisposable
     [Fact]
     public void CaseNamedInPlayerPrefsIsDownloadedBuiltAndReportedLoaded()
     {
-        StoreCase("<WeddingCase><Version>143</Version><WeddingAreas ThingCount=\"1\"><hall><T_102><Location x=\"1\" y=\"0\" z=\"2\"/></T_102></hall></WeddingAreas></WeddingCase>");
+        StoreCase(server, "<WeddingCase><Version>143</Version><WeddingAreas ThingCount=\"1\"><hall><T_102><Location x=\"1\" y=\"0\" z=\"2\"/></T_102></hall></WeddingAreas></WeddingCase>");
         PlayerPrefs.SetString("diycaseid", "5");
         LoadDiyScene load = OpenScene();
         // The host app hears the progress at most every 2 s; the first report is due at once.
@@ -168,7 +168,7 @@ public class DiySceneTests : IDisposable
     [Fact]
     public void AppHouseGivesTheLayoutHallWithItsTables()
     {
-        StoreCase("<WeddingCase><Version>143</Version></WeddingCase>");
+        StoreCase(server, "<WeddingCase><Version>143</Version></WeddingCase>");
         File.WriteAllText(server.WorkPath("files/case/layout.xml"), LayoutXml());
         File.WriteAllText(server.WorkPath("lists/house_type.json"), "[{\"id\": 7, \"hall\": \"一号厅 户型\", \"hotel\": \"花园酒店\", \"description\": \"20桌\", " +
             "\"cover\": \"\", \"asset_file\": \"{base}/files/case/layout.xml\", \"hall_id\": \"1\", \"material_id\": \"\", \"styles\": \"\"}]");
@@ -203,7 +203,7 @@ public class DiySceneTests : IDisposable
     [Fact]
     public void MissingCaseGivesLoadErrorThenBack()
     {
-        StoreCase("<WeddingCase><Version>143</Version></WeddingCase>");
+        StoreCase(server, "<WeddingCase><Version>143</Version></WeddingCase>");
         PlayerPrefs.SetString("diycaseid", "99");
         LoadDiyScene load = OpenScene();
 

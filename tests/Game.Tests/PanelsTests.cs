@@ -403,7 +403,7 @@ public class PanelsTests : IDisposable
         Assert.False(fade.fadeImage.enabled);
     }
 
-    static PagingManage Pager(out Transform content)
+    internal static PagingManage Pager(out Transform content)
     {
         GameObject item = Resources.Load<GameObject>("UIPrefabs/PagingItem");
         item.AddComponent<RectTransform>();

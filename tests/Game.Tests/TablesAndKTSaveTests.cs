@@ -75,7 +75,7 @@ public class TablesAndKTSaveTests : IDisposable
 
     // The floor-plan screen (1920 x 1080, centre = model (0, 0), 50 mm a pixel) with a room drawn
     // through the corners, and the hall panel's table generator showing that room.
-    static void PlanWithRoom(out TableGenerateManage tables, params Vector2[] corners)
+    internal static void PlanWithRoom(out TableGenerateManage tables, params Vector2[] corners)
     {
         Host.SetScreenSize(1920, 1080);
         RectTransform ui = Node(null, "UIRoot", typeof(Image), typeof(UIRayCastCollider), typeof(AutoCalculationPos));
@@ -335,7 +335,7 @@ public class TablesAndKTSaveTests : IDisposable
         Assert.Equal(24, Desks().Count);
     }
 
-    static Text TipPanel()
+    internal static Text TipPanel()
     {
         var top = new GameObject("TopPanel");
         top.SetActive(false);

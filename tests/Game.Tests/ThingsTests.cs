@@ -52,7 +52,7 @@ public class ThingsTests
 
     // The editor as the diy scene starts it: main camera, Root/Canvas with the growth animation, the
     // WeddingManager singleton; then the case's hall area is made the working area.
-    static WeddingManager Editor(bool listRows = false)
+    internal static WeddingManager Editor(bool listRows = false)
     {
         Host.Reset();
         Host.SetDataPath(Path.Combine(Path.GetTempPath(), "things-" + Guid.NewGuid().ToString("N")));
@@ -74,7 +74,7 @@ public class ThingsTests
     }
 
     // A downloaded simple thing: its raw model bundle lies where ThingDownload puts it.
-    static RDThingItem Thing(string id, string name)
+    internal static RDThingItem Thing(string id, string name)
     {
         RDThingItem item = new RDThingItem(false, false);
         item.id = id;
@@ -91,7 +91,7 @@ public class ThingsTests
         return item;
     }
 
-    static List<ThingObject> Selected() { return SelectThing.GetCurrSelectList().Select(t => t.GetComponent<ThingObject>()).ToList(); }
+    internal static List<ThingObject> Selected() { return SelectThing.GetCurrSelectList().Select(t => t.GetComponent<ThingObject>()).ToList(); }
 
     // Placing a thing records an undo step; undo moves it to the recycle area and drops its list row,
     // redo brings both back (Create, Delete, UndoCreate events).
