@@ -45,8 +45,6 @@ public class DiySceneTests : IDisposable
     }
 
     // Case 5 of the sample hall with the stage group, as the catalogue stores one.
-    void StoreCase(string xml) => StoreCase(server, xml);
-
     internal static void StoreCase(StandInServer.Server server, string xml)
     {
         Directory.CreateDirectory(server.WorkPath("files/case"));
@@ -131,7 +129,7 @@ public class DiySceneTests : IDisposable
     [Fact]
     public void CaseNamedInPlayerPrefsIsDownloadedBuiltAndReportedLoaded()
     {
-        StoreCase("<WeddingCase><Version>143</Version><WeddingAreas ThingCount=\"1\"><hall><T_102><Location x=\"1\" y=\"0\" z=\"2\"/></T_102></hall></WeddingAreas></WeddingCase>");
+        StoreCase(server, "<WeddingCase><Version>143</Version><WeddingAreas ThingCount=\"1\"><hall><T_102><Location x=\"1\" y=\"0\" z=\"2\"/></T_102></hall></WeddingAreas></WeddingCase>");
         PlayerPrefs.SetString("diycaseid", "5");
         LoadDiyScene load = OpenScene();
         // The host app hears the progress at most every 2 s; the first report is due at once.
@@ -176,7 +174,7 @@ public class DiySceneTests : IDisposable
     [Fact]
     public void AppHouseGivesTheLayoutHallWithItsTables()
     {
-        StoreCase("<WeddingCase><Version>143</Version></WeddingCase>");
+        StoreCase(server, "<WeddingCase><Version>143</Version></WeddingCase>");
         File.WriteAllText(server.WorkPath("files/case/layout.xml"), LayoutXml());
         File.WriteAllText(server.WorkPath("lists/house_type.json"), "[{\"id\": 7, \"hall\": \"一号厅 户型\", \"hotel\": \"花园酒店\", \"description\": \"20桌\", " +
             "\"cover\": \"\", \"asset_file\": \"{base}/files/case/layout.xml\", \"hall_id\": \"1\", \"material_id\": \"\", \"styles\": \"\"}]");
@@ -211,7 +209,7 @@ public class DiySceneTests : IDisposable
     [Fact]
     public void MissingCaseGivesLoadErrorThenBack()
     {
-        StoreCase("<WeddingCase><Version>143</Version></WeddingCase>");
+        StoreCase(server, "<WeddingCase><Version>143</Version></WeddingCase>");
         PlayerPrefs.SetString("diycaseid", "99");
         LoadDiyScene load = OpenScene();
 

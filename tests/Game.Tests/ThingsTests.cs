@@ -74,7 +74,7 @@ public class ThingsTests
     }
 
     // A downloaded simple thing: its raw model bundle lies where ThingDownload puts it.
-    static RDThingItem Thing(string id, string name)
+    internal static RDThingItem Thing(string id, string name)
     {
         RDThingItem item = new RDThingItem(false, false);
         item.id = id;
@@ -91,7 +91,7 @@ public class ThingsTests
         return item;
     }
 
-    static List<ThingObject> Selected() { return SelectThing.GetCurrSelectList().Select(t => t.GetComponent<ThingObject>()).ToList(); }
+    internal static List<ThingObject> Selected() { return SelectThing.GetCurrSelectList().Select(t => t.GetComponent<ThingObject>()).ToList(); }
 
     // Placing a thing records an undo step; undo moves it to the recycle area and drops its list row,
     // redo brings both back (Create, Delete, UndoCreate events).
