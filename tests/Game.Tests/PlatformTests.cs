@@ -90,7 +90,7 @@ public class PlatformTests : IDisposable
         Win.DialogAnswer = png;
         controll.OnImportTextureClick();
         Image image = FindUIObject.showCopyImageRect.GetComponent<Image>();
-        Until(() => image.sprite != null);
+        Until(() => image.sprite != null && File.Exists(AsyncThingUpload.Instance.TempHall2DPaintingFilePath()));
         Host.Step();
 
         Assert.True(image.gameObject.activeSelf);
