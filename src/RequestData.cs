@@ -28,24 +28,28 @@ public class RequestData
         return (m_ThingTotal + PerPageNum-1) / PerPageNum;
     }
 
+    /// <summary>
+    /// 分类参数：父分类id（无父分类时为本身），有父分类或未知分类时再加category_id
+    /// </summary>
+    static string CategoryQuery(ThingCategoryItem cateItem, int cate_id)
+    {
+        if (cateItem != null && cateItem.Parent != null)
+        {
+            return cateItem.Parent.Id + "&category_id=" + cate_id;
+        }
+        else if (cateItem == null)
+        {
+            return 0 + "&category_id=" + cate_id;
+        }
+        return cate_id.ToString();
+    }
+
     public IEnumerator RequestRawThing(int cate_id, int page = 0, string name = "")
     {
         m_ThingList = new List<RDThingItem>();
         string url = MyGlobal.API_ThingRawListUrl;
 
-        ThingCategoryItem cateItem = ThingCategoryManager.GetRawCategoryItem(cate_id);
-        if (cateItem != null && cateItem.Parent != null)
-        {
-            url += cateItem.Parent.Id + "&category_id=" + cate_id;
-        }
-        else if (cateItem == null)
-        {
-            url += 0 + "&category_id=" + cate_id;
-        }
-        else
-        {
-            url += cate_id;
-        }
+        url += CategoryQuery(ThingCategoryManager.GetRawCategoryItem(cate_id), cate_id);
 
 
         if (!string.IsNullOrEmpty(name))
@@ -124,19 +128,7 @@ public class RequestData
         m_ThingList = new List<RDThingItem>();
         string url = MyGlobal.API_ThingListUrl;
 
-        ThingCategoryItem cateItem = ThingCategoryManager.GetCategoryItem(cate_id);
-        if (cateItem != null && cateItem.Parent != null)
-        {
-            url += cateItem.Parent.Id + "&category_id=" + cate_id;
-        }
-        else if (cateItem == null)
-        {
-            url += 0 + "&category_id=" + cate_id;
-        }
-        else
-        {
-            url += cate_id;
-        }
+        url += CategoryQuery(ThingCategoryManager.GetCategoryItem(cate_id), cate_id);
 
         url += "&is_own=" + (is_own ? 1 : 0);
         if (!string.IsNullOrEmpty(name))
@@ -256,29 +248,13 @@ public class RequestData
         string url = MyGlobal.API_ThingFavoriteListUrl + "?parent_category_id=";
 
         // 分类参数同 RequestThing
-        ThingCategoryItem cateItem = ThingCategoryManager.GetCategoryItem(cate_id);
-        if (cateItem != null && cateItem.Parent != null)
-        {
-            url += cateItem.Parent.Id + "&category_id=" + cate_id;
-        }
-        else if (cateItem == null)
-        {
-            url += 0 + "&category_id=" + cate_id;
-        }
-        else
-        {
-            url += cate_id;
-        }
+        url += CategoryQuery(ThingCategoryManager.GetCategoryItem(cate_id), cate_id);
 
         if (!string.IsNullOrEmpty(name))
         {
             url += "&name=" + name;
-            url += Utility.GetHttpExtraInfo(false, page, PerPageNum, false);
         }
-        else
-        {
-            url += Utility.GetHttpExtraInfo(false, page, PerPageNum, false);
-        }
+        url += Utility.GetHttpExtraInfo(false, page, PerPageNum, false);
 
         MyWebRequest www = new MyWebRequest(url, isCacheToLocal, isOfflineMode);
         yield return www;
