@@ -153,12 +153,12 @@ namespace UnityEngine
             dist = float.PositiveInfinity; normal = Vector3.zero;
             Mesh m = c.sharedMesh;
             if (m == null) return false;
-            Vector3[] v = m.vertices; int[] t = m.triangles;
+            Vector3[] v = System.Array.ConvertAll(m.vertices, c.transform.TransformPoint); int[] t = m.triangles;
             bool hit = false;
             Vector3 ro = ray.origin, rd = ray.direction;
             for (int i = 0; i + 2 < t.Length; i += 3)
             {
-                Vector3 a = c.transform.TransformPoint(v[t[i]]), e1 = c.transform.TransformPoint(v[t[i + 1]]) - a, e2 = c.transform.TransformPoint(v[t[i + 2]]) - a;
+                Vector3 a = v[t[i]], e1 = v[t[i + 1]] - a, e2 = v[t[i + 2]] - a;
                 Vector3 face = Vector3.Cross(e1, e2);
                 if (Vector3.Dot(rd, face) >= 0f) continue;
                 Vector3 p = Vector3.Cross(rd, e2), o = ro - a, q = Vector3.Cross(o, e1);
