@@ -240,12 +240,7 @@ public class CaseAndPlayerJobsTests : IDisposable
         SetStatic(typeof(FenvoVan.CloseRegionManager), "_instance", null);
         Serve();
         MyGlobal.gameMode = MyGlobal.GameMode.Tool;
-        GameObject canvas = new GameObject("Canvas");
-        canvas.transform.SetParent(new GameObject("Root").transform);
-        canvas.AddComponent<CaseAniManageTime>();
-        WeddingManager wm = WeddingManager.CreateSingleton();
-        Assert.True(Host.RunUntil(() => wm.EditCaseItem != null, 1f / 30f, 100));
-        Host.Step();
+        WeddingManager wm = RenderAndLightTests.Editor();
         Run(wm.NewHallLayout());
         TableGenerateManage tables;
         TablesAndKTSaveTests.PlanWithRoom(out tables);
