@@ -82,9 +82,8 @@ namespace AnimatSpace
             }
             else
             {
-                // Stores the source's own list instance, so later adds on either side show up in
-                // both.
-                halldivGroups.Add(typ, temptdivList);
+                // Stores a copy of the source's list, so later adds on either side stay separate.
+                halldivGroups.Add(typ, new List<HallAniThing>(temptdivList));
             }
             if (aniThingGroups.ContainsKey(typ))
             {
@@ -92,7 +91,7 @@ namespace AnimatSpace
             }
             else
             {
-                aniThingGroups.Add(typ, temptList);
+                aniThingGroups.Add(typ, new List<HallAniThing>(temptList));
             }
         }
 
