@@ -1,5 +1,6 @@
 using System.IO;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -42,6 +43,33 @@ public class AsyncImageDownload : MonoBehaviour
     }
     public static AsyncImageDownload _instance = null;
 
+    private readonly HashSet<Sprite> m_CreatedSprites = new HashSet<Sprite>();
+
+    private void ReplaceSprite(Image texture, Sprite newSprite)
+    {
+        Sprite oldSprite = texture.sprite;
+        texture.sprite = newSprite;
+        m_CreatedSprites.Add(newSprite);
+        if (oldSprite != null && oldSprite != newSprite && m_CreatedSprites.Remove(oldSprite))
+        {
+            Destroy(oldSprite.texture);
+            Destroy(oldSprite);
+        }
+    }
+
+    private readonly HashSet<Texture> m_CreatedTextures = new HashSet<Texture>();
+
+    private void ReplaceTexture(RawImage texture, Texture2D newTexture)
+    {
+        Texture oldTexture = texture.texture;
+        texture.texture = newTexture;
+        m_CreatedTextures.Add(newTexture);
+        if (oldTexture != null && oldTexture != newTexture && m_CreatedTextures.Remove(oldTexture))
+        {
+            Destroy(oldTexture);
+        }
+    }
+
     /// <summary>
     /// An empty url clears the sprite and leaves the element's enabled state as it was; otherwise
     /// the element stays hidden until an image is applied.
@@ -83,7 +111,7 @@ public class AsyncImageDownload : MonoBehaviour
             {
                 // Pivot (0.5, 0.5) centres the sprite; the rect covers the whole texture.
                 Sprite newSprite = Sprite.Create(m_ImageFile, new Rect(0, 0, m_ImageFile.width, m_ImageFile.height), new Vector2(0.5f, 0.5f));
-                texture.sprite = newSprite;
+                ReplaceSprite(texture, newSprite);
                 texture.enabled = true;
             }
         }
@@ -110,7 +138,7 @@ public class AsyncImageDownload : MonoBehaviour
             else if (texture != null && texture.IsDestroyed() == false)
             {
                 Sprite newSprite = Sprite.Create(image, new Rect(0, 0, image.width, image.height), new Vector2(0.5f, 0.5f));
-                texture.sprite = newSprite;
+                ReplaceSprite(texture, newSprite);
                 texture.enabled = true;
             }
         }
@@ -156,7 +184,7 @@ public class AsyncImageDownload : MonoBehaviour
             if (texture != null && texture.IsDestroyed() == false)
             {
                 Sprite newSprite = Sprite.Create(image, new Rect(0, 0, image.width, image.height), new Vector2(0.5f, 0.5f));
-                texture.sprite = newSprite;
+                ReplaceSprite(texture, newSprite);
                 texture.enabled = true;
             }
         }
@@ -193,7 +221,7 @@ public class AsyncImageDownload : MonoBehaviour
             if (texture != null && texture.IsDestroyed() == false)
             {
                 // RawImage takes the texture directly, so no sprite is created.
-                texture.texture = m_ImageFile;
+                ReplaceTexture(texture, m_ImageFile);
                 texture.enabled = true;
             }
         }
@@ -217,7 +245,7 @@ public class AsyncImageDownload : MonoBehaviour
             //判断是否加载过
             else if (texture != null && texture.IsDestroyed() == false)
             {
-                texture.texture = image;
+                ReplaceTexture(texture, image);
                 texture.enabled = true;
             }
         }
