@@ -779,6 +779,8 @@ public class AsyncThingUpload
             catch (Exception ex)
             {
                 HBLog.Error(ex.Message);
+                if (step == 2)
+                    isFailed = true;
             }
         }
         isDone = true;
