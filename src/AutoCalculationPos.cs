@@ -68,7 +68,7 @@ public class AutoCalculationPos : MonoBehaviour
         float leftPointX = 0;
         float rightPointX = 0;
         float topPointY = 0;
-        if (stageRect != null)
+        if (stageRect != null && stageRect.GetComponent<UIThingElement>() != null && stageRect.GetComponent<UIThingElement>().elementType == UIThingElement.ElementType.Stage)
         {
             UIThingElement stageThing = stageRect.GetComponent<UIThingElement>();
             if (stageThing != null && stageThing.elementType == UIThingElement.ElementType.Stage)
