@@ -46,6 +46,7 @@ public class BottomFuctionShowAndHide : MonoBehaviour
                 }
                 else if (!RectTransformUtility.RectangleContainsScreenPoint(showBackObj.GetComponent<RectTransform>(), Input.mousePosition))
                 {
+                    showToggle.isOn = false;
                     showBackObj.SetActive(false);
                 }
 

@@ -500,6 +500,26 @@ public class UIPartsTests
         Assert.False(popup.activeSelf);
     }
 
+    // Once a click outside has hidden the popup, one click on the toggle shows it again.
+    [Fact]
+    public void BottomFuctionShowAndHide_AfterClickOutside_OneToggleClickReopens()
+    {
+        Setup();
+        GameObject bar = UI("Bottom", root, new Vector2(200, 40));
+        Toggle toggle = UI("Toggle", bar.transform, new Vector2(40, 40), typeof(Toggle)).GetComponent<Toggle>();
+        GameObject popup = UI("ShowBackGround", bar.transform, new Vector2(200, 300));
+        bar.AddComponent<BottomFuctionShowAndHide>();
+        Send(toggle.gameObject, ExecuteEvents.pointerClickHandler);
+        Host.SetMousePosition(new Vector3(100, 100, 0));
+        Host.SetMouseButton(0, true);
+        Host.Step();
+        Host.SetMouseButton(0, false);
+        Assert.False(popup.activeSelf);
+
+        Send(toggle.gameObject, ExecuteEvents.pointerClickHandler);
+        Assert.True(popup.activeSelf);
+    }
+
     [Fact]
     public void UITipLable_ShowsTipBesideCursorWhileHovered()
     {
