@@ -69,7 +69,7 @@ public class BubbleTipMessage : MonoBehaviour
             float size = 0;
             foreach (char c in showText.text.ToCharArray())
             {
-                font.GetCharacterInfo(c, out characterInfo, showText.fontSize);
+                font.GetCharacterInfo(c, out characterInfo, showText.fontSize, showText.fontStyle);
                 size += characterInfo.advance;
             }
             // The back image width becomes total glyph advance minus the text box width, rounded
