@@ -43,7 +43,7 @@ public class CRUndoManager
             }
             else if (type == ActionType.Scale)
             {
-                m_LastValue = m_Thing.gameObject.transform.lossyScale;
+                m_LastValue = m_Thing.gameObject.transform.localScale;
             }
             // Starting both values equal lets SetDone tell whether the thing really changed.
             m_Value = m_LastValue;
@@ -67,7 +67,7 @@ public class CRUndoManager
                 }
                 else if (m_Type == ActionType.Scale)
                 {
-                    m_Value = m_Thing.gameObject.transform.lossyScale;
+                    m_Value = m_Thing.gameObject.transform.localScale;
                 }
                 else if (m_Type == ActionType.Add || m_Type == ActionType.Delete)
                 {
@@ -285,9 +285,8 @@ public class CRUndoManager
         public bool canRedo { get { return !(m_Index == m_RedoIndex); } }
         public int RecordCount()
         {
-            // Counts the records between the undo start and the redo end. Whenever m_RedoIndex is
-            // not greater than m_UndoIndex, m_MaxCount is returned instead.
-            return (m_RedoIndex > m_UndoIndex) ? (m_RedoIndex - m_UndoIndex) : m_MaxCount;
+            // Counts the records between the undo start and the redo end, wrapping around the ring.
+            return (m_RedoIndex - m_UndoIndex + m_MaxCount) % m_MaxCount;
         }
 
         public void Reset()
@@ -401,11 +400,12 @@ public class CRUndoManager
                         if (m_ActionBuffer[ind].isRegionSlice)
                             break;
                     }
-                    // This happens when the record is the first undoable one. The slot before the
-                    // undo start then holds the baseline written by SaveAction with setUndoWith.
-                    if (ind == m_Index)
+                    // This happens when no earlier undoable record is a region slice. The slot
+                    // before the undo start then holds the baseline written by SaveAction with
+                    // setUndoWith.
+                    if (ind == m_Index || !m_ActionBuffer[ind].isRegionSlice)
                         ind = ind > 0 ? ind - 1 : 19;
-                    if (m_ActionBuffer[ind].isRegionSlice)
+                    if (m_ActionBuffer[ind] != null && m_ActionBuffer[ind].isRegionSlice)
                         action = m_ActionBuffer[ind];
                 }
                 else

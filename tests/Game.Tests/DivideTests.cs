@@ -193,6 +193,21 @@ public class DivideTests : IDisposable
         Assert.False(DivideManage.IsUILineContainCRLine(divider, out uiLine));
     }
 
+    // The floor painted, then divided: undo takes the dividing line back to the one painted area.
+    [Fact]
+    public void DividingLineAfterAPaintChange_UndoMergesTheAreaBack()
+    {
+        MyGlobal.gameMode = MyGlobal.GameMode.Tool;
+        CRDecorate decorate = DivideEditor();
+        CRUndoManager.Instance.StartAction(decorate.regionList[0].material, decorate.regionList[0]);
+        CRUndoManager.Instance.EndAction();
+        CloseRegionManager.Instance.decorateLayout.StartLine(4000, 0, 4000, 6000);
+        Assert.Equal(2, decorate.regionList.Count);
+
+        Assert.True(CRUndoManager.Instance.Undo());
+        Assert.Single(decorate.regionList);
+    }
+
     static Vector2 Screen(float x, float y)
     {
         return DivideManage.LinePointToPoint(new Vector2(x, y) * DivideManage.narrowConversion);
