@@ -248,7 +248,7 @@ public class CaseAniManageTime : ManageAnimate
         // must be moved back before the new ones are laid out.
         OnComplate(OnInitOutState, true);
 
-        OnAniPlay(true);
+        base.OnAniPlay(true);
     }
     /// <summary>
     /// 场景进场切出出场

@@ -455,4 +455,34 @@ public class ThingsTests
         grow.ClearAll();
         grow.EnableGrow = false;
     }
+
+    // A décor swap from option 0 to option 1 raises the end once, after the new option has come in.
+    [Fact]
+    public void CaseSwapRaisesTheEndOnceAfterTheNewOptionEntered()
+    {
+        Host.Reset();
+        GrowThingManager grow = GrowThingManager.Instance;
+        grow.ClearAll();
+        grow.EnableGrow = true;
+        GameObject oldRoot = new GameObject("Stage0"), newRoot = new GameObject("Stage1");
+        GameObject oldPiece = new GameObject("old"), newPiece = new GameObject("new");
+        oldPiece.transform.SetParent(oldRoot.transform);
+        newPiece.transform.SetParent(newRoot.transform);
+        grow.SetWeddingArea(WeddingAreaType.Stage, 0, oldRoot);
+        grow.AddGrowThing(oldPiece, GrowThingType.Base, false, 0, GrowAniType.MoveUp, GrowAniType.MoveDown);
+        grow.SetWeddingArea(WeddingAreaType.Stage, 1, newRoot);
+        grow.AddGrowThing(newPiece, GrowThingType.Base, false, 0, GrowAniType.MoveUp, GrowAniType.MoveDown);
+        WeddingArea area = new GameObject("StageArea").AddComponent<WeddingArea>();
+        area.AreaType = WeddingAreaType.Stage;
+        CaseAniManageTime ani = new GameObject("GrowAnimate").AddComponent<CaseAniManageTime>();
+        Host.Step();
+        var entered = new List<bool>();
+        ani.OnPlayEnd += () => entered.Add(newPiece.activeSelf && newPiece.transform.position == Vector3.zero);
+
+        Assert.True(ani.OnSetAnimat(area, 0, 1));
+        for (int i = 0; i < 100; i++) Host.Step(0.1f);
+        Assert.Equal(new[] { true }, entered);
+        grow.ClearAll();
+        grow.EnableGrow = false;
+    }
 }
