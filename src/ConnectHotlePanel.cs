@@ -171,8 +171,9 @@ public class ConnectHotlePanle : MonoBehaviour {
             }
             // Backing fields are set directly, not through the properties, so loading a record
             // neither rewrites the layout nor moves the scene root; only the single SendEvent
-            // below fires. m_IsShow is not copied here, so IsShow keeps its previous value.
+            // below fires. m_IsShow is copied too, so IsShow reflects the loaded record.
             m_angle = connectHote.angle;
+            m_IsShow = connectHote.isShow;
             m_path = connectHote.imgePath;
             m_xValue = connectHote.xValue;
             m_yValue = connectHote.yValue;
