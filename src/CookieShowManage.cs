@@ -101,7 +101,7 @@ public class CookieShowManage : MonoBehaviour
         // cookieList here is the parameter, which hides the field. The load methods fill the
         // field, while the loop below reads the parameter; the two are one list only when the
         // caller passes GetCookieImage().
-        cookieList.Clear();
+        this.cookieList.Clear();
         if (textureType == TextureType.CookieTexture)
         {
             LoadCookieTexture2D();
