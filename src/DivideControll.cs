@@ -177,6 +177,7 @@ public class DivideControll : MonoBehaviour
     public static void InitGridBack()
     {
         //缩放大小设为1倍
+        scaleVaule = 1;
         FindUIObject.screenNodeParent.localScale = Vector3.one;
 
         FindUIObject.screenNodeParent.anchoredPosition = Vector2.zero;
@@ -267,7 +268,7 @@ public class DivideControll : MonoBehaviour
                 else
                 {
                     DivideManage.vectors[0] = DivideManage.currPoint.transform.position;
-                    DivideManage.vectors[1] = DivideManage.PointToScaleLine(DivideManage.vectors[0]) - dir * (perDis);
+                    DivideManage.vectors[1] = DivideManage.LinePointToPoint(DivideManage.PointToScaleLine(DivideManage.vectors[0]) - dir * (perDis));
                 }
 
                 if (DivideManage.ClickCount == 1)

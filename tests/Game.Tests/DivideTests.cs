@@ -208,6 +208,35 @@ public class DivideTests : IDisposable
         Assert.Single(decorate.regionList);
     }
 
+    // Zoomed by the wheel, then put back to 100 % as loading an area does: the next wheel step starts
+    // from 100 %.
+    [Fact]
+    public void WheelZoomAfterAReset_StartsFromTheShownScale()
+    {
+        DivideEditor();
+        FindUIObject.screenNodeParent = UI("ScaleParentNode", root);
+        DrawLineMesh grid = FindUIObject.screenNode.gameObject.AddComponent<DrawLineMesh>();
+        grid.segmentSetting = new SegmentSettingBase();
+        grid.raycastTarget = false;
+        FindUIObject.uIMeasuring = new GameObject("UIMeasuring").AddComponent<UIMeasuring>();
+        FindUIObject.drawClassicManage = HallLayoutTests.Palette();
+        DivideControll zoom = new GameObject("DivideControll").AddComponent<DivideControll>();
+        Host.SetMousePosition(Screen(4000, 3000));
+        try
+        {
+            Host.SetAxis("Mouse ScrollWheel", 0.5f);
+            zoom.OnScrollWheelControll();
+            DivideControll.InitGridBack();
+            zoom.OnScrollWheelControll();
+        }
+        finally
+        {
+            Host.SetAxis("Mouse ScrollWheel", 0);
+        }
+
+        Assert.Equal(1.5f, FindUIObject.screenNodeParent.localScale.x, 4);
+    }
+
     static Vector2 Screen(float x, float y)
     {
         return DivideManage.LinePointToPoint(new Vector2(x, y) * DivideManage.narrowConversion);
