@@ -313,10 +313,10 @@ public static class KUIType {
         {
             int idx1 = (i + 1)%points.Count;
             // Signed area sum. For the square (0,0),(1,0),(1,1),(0,1) the terms total -2, so this
-            // returns true.
+            // returns false.
             num += (points[idx1].x - points[i].x) * (points[idx1].y + points[i].y);
         }
-        return num < 0;
+        return num > 0;
     }
     
 }
