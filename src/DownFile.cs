@@ -71,7 +71,16 @@ public class DownFile {
             if (preBytes > 0) {
                 // HEAD gives the full remote size. A partial longer than that cannot be a prefix
                 // of the remote file, so it is dropped and fetched again.
-                totalSize = GetLength(url);
+                try {
+                    totalSize = GetLength(url);
+                }
+                catch (Exception e) {
+                    outStream.Close();
+                    HBLog.Error(e.ToString() + " | " + url);
+                    isFailed = true;
+                    isDone = true;
+                    return;
+                }
                 if (preBytes > totalSize) {
                     outStream.Close();
                     HBLog.Debug("Need to download again (" + preBytes + " / " + totalSize + ") " + url);
@@ -114,6 +123,12 @@ public class DownFile {
                     request.AddRange((int)preBytes);
                 }
                 response = request.GetResponse() as HttpWebResponse;
+                // A server that ignores Range sends the whole file, so the kept bytes are discarded.
+                if (preBytes > 0 && response.StatusCode != HttpStatusCode.PartialContent) {
+                    outStream.SetLength(0);
+                    preBytes = 0;
+                    readedSize = 0;
+                }
                 // With a Range request the server's ContentLength covers only the remaining bytes,
                 // so the bytes already kept are added back. For example, 3000 bytes on disk and
                 // 7000 returned give a totalSize of 10000.
@@ -188,10 +203,11 @@ public class DownFile {
     private long GetLength(string url) {
         var request = WebRequest.Create(url) as HttpWebRequest;
         request.Method = "HEAD";
-        var response = request.GetResponse() as HttpWebResponse;
-        // ContentLength is -1 when the server sends no length. Any non-empty partial is then
-        // larger and gets deleted.
-        return response.ContentLength;
+        using (var response = request.GetResponse() as HttpWebResponse) {
+            // ContentLength is -1 when the server sends no length. Any non-empty partial is then
+            // larger and gets deleted.
+            return response.ContentLength;
+        }
     }
     /// <summary>
     /// 创建文件目录（方便下载时创建目录用）

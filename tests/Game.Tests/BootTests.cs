@@ -125,4 +125,18 @@ public class BootTests : IDisposable
         Assert.True(File.Exists(Path.Combine(dir, "a.zip")));
         Assert.False(File.Exists(Path.Combine(dir, "b.zip")));
     }
+
+    [Fact]
+    public void PartialOfAFileGoneFromTheServerEndsFailed()
+    {
+        string dir = Path.Combine(root, "queue");
+        Directory.CreateDirectory(dir);
+        File.WriteAllBytes(Path.Combine(dir, "b.zip.temp"), new byte[10]);
+        var file = new DownFile(Path.Combine(dir, "b.zip"), server.BaseUrl + "/files/common/missing.zip");
+
+        file.ToDownload();
+
+        Assert.True(file.IsDone());
+        Assert.True(file.IsFailed());
+    }
 }
