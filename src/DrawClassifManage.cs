@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Xml;
+using System.Globalization;
 using FenvoVan;
 using System;
 
@@ -294,18 +295,18 @@ public class DrawClassifManage : MonoBehaviour {
                             }
                             item.sceneEelement.Name = item.ByName;
                             // Length, Width, Angle, XScale and YScale must be present and numeric.
-                            // float.Parse uses the current culture and throws on bad input, which
+                            // float.Parse uses the invariant culture and throws on bad input, which
                             // aborts the whole load.
-                            item.sceneEelement.Length = float.Parse(xl2.GetAttribute("Length"));
+                            item.sceneEelement.Length = float.Parse(xl2.GetAttribute("Length"), CultureInfo.InvariantCulture);
                             if (item.sceneEelement.elementType == UIThingElement.ElementType.SingDoor) {
                                 // This static value is overwritten by each SingDoor entry, so the
                                 // last SingDoor in the file sets the door length.
                                 Show2DPropertyManage.doorLength = item.sceneEelement.Length * PointLineManage.enlargeConversion;
                             }
-                            item.sceneEelement.Width = float.Parse(xl2.GetAttribute("Width"));
-                            item.sceneEelement.Angle = float.Parse(xl2.GetAttribute("Angle"));
-                            item.sceneEelement.XScale = float.Parse(xl2.GetAttribute("XScale"));
-                            item.sceneEelement.YScale = float.Parse(xl2.GetAttribute("YScale"));
+                            item.sceneEelement.Width = float.Parse(xl2.GetAttribute("Width"), CultureInfo.InvariantCulture);
+                            item.sceneEelement.Angle = float.Parse(xl2.GetAttribute("Angle"), CultureInfo.InvariantCulture);
+                            item.sceneEelement.XScale = float.Parse(xl2.GetAttribute("XScale"), CultureInfo.InvariantCulture);
+                            item.sceneEelement.YScale = float.Parse(xl2.GetAttribute("YScale"), CultureInfo.InvariantCulture);
                         }
                     }
                 }
@@ -375,6 +376,7 @@ public class DrawClassifManage : MonoBehaviour {
                             Debug.Log("gameObject is miss DrawUIItem.");
                         }
                         loadobj2.transform.SetParent(divideContent);
+                        loadobj2.transform.localScale = Vector3.one;
                     }
                 }
             }
