@@ -137,9 +137,9 @@ namespace FenvoVan
             minAngle = 360f;
             foreach (var line in withLines)
             {
-                // A line is considered only when ignoreLine is non-null and differs from it, so a
-                // null ignoreLine skips every line.
-                if (ignoreLine != null && ignoreLine != line)
+                // A line is considered when it differs from ignoreLine, so a
+                // null ignoreLine considers every line.
+                if (ignoreLine != line)
                 {
                     CRPoint otherP = (line.p1 == this ? line.p2 : line.p1);
                     float angle = CRUtility.LineAngle(lineP1, lineP2, point, otherP.point, bClockwise);
