@@ -208,7 +208,7 @@ namespace FenvoVan
                     int idx = HasPoint(startP);
                     if (idx >= 0 && points[i].GetLine(startP) != null)
                     {
-                        withPoints.Insert(idx, points[i]);
+                        withPoints.Insert(idx + 1, points[i]);
                         startP = points[i];
                         bSuccess = true;
                     }
@@ -217,7 +217,7 @@ namespace FenvoVan
                         idx = HasPoint(endP);
                         if (idx >= 0 && points[i].GetLine(endP) != null)
                         {
-                            withPoints.Insert(idx + 1, points[i]);
+                            withPoints.Insert(idx, points[i]);
                             endP = points[i];
                             bSuccess = true;
                         }
@@ -301,6 +301,7 @@ namespace FenvoVan
                         retList.Add(subRegion);
 
                         newRegion.withPoints.RemoveRange(startIdx + 1, endIdx - startIdx - 1);
+                        newRegion.CalculateArea();
                         // The cut stretch is removed from this region only if its first inner
                         // point lies outside the trimmed outline.
                         if (!newRegion.IsInRegion(m_Points[startIdx + 1].point))
@@ -395,7 +396,7 @@ namespace FenvoVan
                     if (endRemove2 > beginCopy + 1)
                         m_Points.RemoveRange(beginCopy + 1, endRemove2 - beginCopy - 1);
                 }
-                else if (endRemove2 < beginCopy2)
+                else if (endRemove2 < beginCopy)
                 {
                     if (this.withPoints.Count > beginCopy + 1)
                         m_Points.RemoveRange(beginCopy + 1, this.withPoints.Count - beginCopy - 1);
