@@ -269,6 +269,10 @@ namespace FenvoVan
             CRThing thing = new CRThing(m_Type, position.x, position.y, rotateAngle, scale);
             thing.size = size;
             thing.sizeHeight = sizeHeight;
+            thing.offsetHeight = offsetHeight;
+            thing.tStageSize = tStageSize;
+            thing.number = number;
+            thing.decoStyle = decoStyle;
             // Only kept when there is no 3D object; assigning thing3d below replaces it with the
             // clone's id.
             thing.thingId = thingId;
