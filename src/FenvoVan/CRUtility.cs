@@ -299,18 +299,19 @@ namespace FenvoVan
             {
                 Vector2 p1 = polygon[i];
                 Vector2 p2 = (i < polygon.Count - 1) ? polygon[i + 1] : polygon[0];
-                // The point lies on the height of a horizontal edge. This decides the result
-                // immediately: 2 if the point is within the edge span, otherwise 0. Counting stops
-                // even if other edges would change parity.
+                // The point lies on the height of a horizontal edge. If the point is within the
+                // edge span the result is 2 immediately; otherwise the edge is skipped and counting
+                // goes on.
                 if (PointLikeEqual(p1.y, p2.y) && PointLikeEqual(point.y, p1.y))
                 {
                     // 水平边，如果Y和水平边平行，且在点的横坐标在两个顶点之间，该测试点就是边界上
                     if (point.x + PointEPSINON > Mathf.Min(p1.x, p2.x) && point.x - PointEPSINON < Mathf.Max(p1.x, p2.x))
                     {
                         ret = 2;
+                        cnt = 0;
+                        break;
                     }
-                    cnt = 0;
-                    break;
+                    continue;
                 }
                 else if (Mathf.RoundToInt(point.y) >= Mathf.RoundToInt(Mathf.Min(p1.y, p2.y)) && Mathf.RoundToInt(point.y) < Mathf.RoundToInt(Mathf.Max(p1.y, p2.y)))
                 {
@@ -404,6 +405,26 @@ namespace FenvoVan
                     {
                         ret = 1;
                         break;
+                    }
+                }
+                // A segment entering and leaving through vertices crosses no edge strictly; then a
+                // point halfway between two of its touches that lies inside shows the crossing.
+                List<Vector2> touches = new List<Vector2> { p1, p2 };
+                foreach (Vector2 v in polygon)
+                {
+                    if (Mathf.Abs(Cross2D(p1, p2, p1, v)) < MeterUnitInv && IsInRectangle(v, p1, p2))
+                    {
+                        touches.Add(v);
+                    }
+                }
+                for (int i = 0; ret == 0 && i < touches.Count; i++)
+                {
+                    for (int j = i + 1; ret == 0 && j < touches.Count; j++)
+                    {
+                        if (IsInPolygon(polygon, (touches[i] + touches[j]) * 0.5f) == 1)
+                        {
+                            ret = 1;
+                        }
                     }
                 }
             }

@@ -183,6 +183,10 @@ public class KTModelTests
         Assert.Equal(1, CRUtility.IsInPolygon(mm, new Vector2(500, 2000)));
         Assert.Equal(2, CRUtility.IsInPolygon(mm, new Vector2(2000, 1000)));
         Assert.Equal(0, CRUtility.IsInPolygon(mm, new Vector2(2000, 2000)));
+        // Level with the inner corner, left of its flat edge.
+        Assert.Equal(1, CRUtility.IsInPolygon(mm, new Vector2(500, 1000)));
+        // Through two corners and on past the far one.
+        Assert.Equal(1, CRUtility.IsLineIntersectPolygon(mm, new Vector2(-1000, -1000), new Vector2(6000, 6000)));
         Assert.Equal(1, CRUtility.SegmentIntersection(new Vector2(0, 0), new Vector2(2000, 2000), new Vector2(0, 2000), new Vector2(2000, 0), out hit));
         Assert.Equal(new Vector2(1000, 1000), hit);
         Assert.Equal(270f, CRUtility.LineAngle(Vector2.zero, new Vector2(1000, 0), new Vector2(0, 1000)), 3);
