@@ -206,6 +206,9 @@ namespace FenvoVan
                 if (ints != 1)
                 {
                     P2EP = P2S;
+                }
+                else
+                {
                     P2P = P1 + P2EP - P1S;
                 }
 
