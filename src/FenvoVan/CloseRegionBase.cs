@@ -2256,6 +2256,8 @@ namespace FenvoVan
             m_MovingLine = L1;
             m_MovingOldPoints[0] = L1.p1;
             m_MovingOldPoints[1] = L1.p2;
+            m_MovingLineStart[0] = L1.p1.point;
+            m_MovingLineStart[1] = L1.p2.point;
 
             m_MovingP1PassPoints.Clear();
             m_MovingP2PassPoints.Clear();
@@ -3019,7 +3021,7 @@ namespace FenvoVan
                             {
                                 searchP = null;
                                 hasOverlap = false;
-                                break;
+                                continue;
                             }
                         }
                     }
