@@ -217,9 +217,10 @@ namespace FenvoVan
                 }
             }
 
+            CRRegion regionRoot = GetOutsideRegion(region);
             foreach (CRRegion r in m_RegionList)
             {
-                if (!region.insideRegions.Contains(r) && region.IsInsideRegion(r))
+                if (r != region && !region.insideRegions.Contains(r) && region.IsInsideRegion(r))
                 {
                     CRRegion outRegion2 = r;
                     outRegion2 = GetOutsideRegion(r);
@@ -227,7 +228,7 @@ namespace FenvoVan
                     {
                         outRegion2 = r;
                     }
-                    if (!region.insideRegions.Contains(outRegion2))
+                    if (outRegion2 != region && outRegion2 != regionRoot && !region.insideRegions.Contains(outRegion2))
                     {
                         region.AddInsideRegion(outRegion2);
                     }
