@@ -89,7 +89,10 @@ namespace FenvoVan
 			m_DecorateType = decorateType;
 			m_DecorateData = decorateData;
 			m_ThingList.Clear();
-			m_ThingObjectList.Clear();
+			if (m_ThingObjectList != thingObjects)
+			{
+				m_ThingObjectList.Clear();
+			}
 			m_StartPosition = startPos;
 			m_PlaneDirection = planeDir.normalized;
 			// Walls are vertical, so the plane is turned about the world up axis until planeDir
