@@ -81,8 +81,7 @@ namespace FenvoVan
                     if (m_TableExListGroup.Count == 0) {
                         m_TableExListGroup.Add(new List<CRThing>());
                     }
-                    // Callers in mode 2 may receive null. DeleteWorkingTable and
-                    // ClearWorkingTableGroup use the result without checking it.
+                    // Callers in mode 2 may receive null, so each caller here checks it.
                     retList = (m_TableExListGroup.Count > m_TableExWorkingIdx) ? m_TableExListGroup [m_TableExWorkingIdx] : null;
                 }
                 return retList;
@@ -486,7 +485,7 @@ namespace FenvoVan
         public bool DeleteWorkingTable(CRThing thing, bool setEdit = true)
         {
             List<CRThing> workingTableList = tableWorkingList;
-            bool ret = workingTableList.Remove(thing);
+            bool ret = workingTableList != null && workingTableList.Remove(thing);
             if (ret && setEdit)
                 SetEdited(true);
             return ret;
@@ -495,7 +494,8 @@ namespace FenvoVan
         public void ClearWorkingTableGroup()
         {
             List<CRThing> workingTableList = tableWorkingList;
-            workingTableList.Clear();
+            if (workingTableList != null)
+                workingTableList.Clear();
         }
         // get match table group
         public List<CRThing> GetMatchTableGroup(int tableNum = 0)
@@ -549,6 +549,8 @@ namespace FenvoVan
             CRThing findT = null;
             if (thingType == CRThingType.MainTable || thingType == CRThingType.GuestTable) {
                 List<CRThing> workingTableList = tableWorkingList;
+                if (workingTableList == null)
+                    return null;
                 foreach (CRThing thing in workingTableList) {
                     if (thing.type == thingType) {
                         findT = thing;
@@ -1307,7 +1309,21 @@ namespace FenvoVan
         public void LoadFromSlice(CRUndoSlice slice)
         {
             // The decorate area is left alone, so undo only restores the hall layout.
+            string keepHallId = m_hallModelId;
+            string keepHallName = m_hallModelName;
+            string keepHallCover = m_hallModelCover;
+            Vector3 keepOffsetPos = m_layoutOffsetPos;
+            float keepRotateY = m_layoutRotateY;
+            Vector2 keepPaintingSize = paintingImageSize;
+            bool keepShowLayout = m_showLayoutWithHallModel;
             ClearAll(false);
+            m_hallModelId = keepHallId;
+            m_hallModelName = keepHallName;
+            m_hallModelCover = keepHallCover;
+            m_layoutOffsetPos = keepOffsetPos;
+            m_layoutRotateY = keepRotateY;
+            paintingImageSize = keepPaintingSize;
+            m_showLayoutWithHallModel = keepShowLayout;
 
             if (slice != null) {
                 Vector2[] points = slice.m_points;
@@ -1360,6 +1376,7 @@ namespace FenvoVan
                     t.size = theThing.size;
                     if (t.type == CRThingType.Stage)
                         t.tStageSize = theThing.tStageSize;
+                    t.decoStyle = theThing.decoStyle;
                     t.thingId = theThing.thingId;
                     DoThingEvent(t, CREventType.Add);
                 }

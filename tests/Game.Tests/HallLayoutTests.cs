@@ -160,6 +160,21 @@ public class HallLayoutTests
         Assert.Single(hall.regionList);
     }
 
+    [Fact]
+    public void UndoKeepsTheHallModelAndItsPlacement()
+    {
+        CloseRegionHall hall = NewHall();
+        hall.usingHallModelId = "7";
+        hall.layoutRotateY = 90f;
+        hall.layoutOffsetPosition = new Vector3(1000, 0, 2000);
+        DrawChain(Room);
+
+        Assert.True(CRUndoManager.Instance.Undo());
+        Assert.Equal("7", hall.usingHallModelId);
+        Assert.Equal(90f, hall.layoutRotateY);
+        Assert.Equal(new Vector3(1000, 0, 2000), hall.layoutOffsetPosition);
+    }
+
     internal static RectTransform UI(string name, Transform parent, params Type[] comps)
     {
         GameObject go = new GameObject(name, typeof(RectTransform));
