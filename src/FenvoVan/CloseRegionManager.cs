@@ -87,13 +87,14 @@ namespace FenvoVan
 							// Openings are at least 1000 high whatever the door's sizeY.
 							float z = Mathf.Max (1000, thing.sizeY);
 							Vector3 item = new Vector3 (l, l + thing.sizeX, z);
-							// The new door goes in front of the last listed door whose left edge
+							// The new door goes in front of the first listed door whose left edge
 							// is left of l, or at the end when there is none.
 							int index1 = doorlist.Count;
 							for (int doorindex = 0; doorindex < doorlist.Count; doorindex++) {
 								if(doorlist[doorindex].x < l)
 								{
 									index1 = doorindex;
+									break;
 								}						
 							}
 							if (index1 >= doorlist.Count) {

@@ -175,6 +175,26 @@ public class HallLayoutTests
         Assert.Equal(new Vector3(1000, 0, 2000), hall.layoutOffsetPosition);
     }
 
+    [Fact]
+    public void WallOutlineTracesItsDoorsRightToLeft()
+    {
+        ThingsTests.Editor();
+        typeof(CloseRegionManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        CRUndoManager.Instance.isDecorateMode = false;
+        CRUndoManager.Instance.Reset();
+        DrawChain(Room);
+        foreach (float x in new[] { 2000f, 5000f, 8000f })
+        {
+            Hall.AddThingAnchor(CRThingType.DoorOpening, x, 0f, 0f, Vector2.one, 1000f);
+        }
+        CRLine wall = Hall.GetLineIncludePoint(new Vector2(3000, 0));
+        CRPoint left = wall.p1.x < wall.p2.x ? wall.p1 : wall.p2;
+        CloseRegionManager.Instance.StartDecorateLayout(wall, left, 3000f);
+
+        // After the wall's four corners, each door from its right edge to its left, rightmost door first.
+        Assert.Equal(new[] { 8500f, 8500f, 7500f, 7500f, 5500f, 5500f, 4500f, 4500f, 2500f, 2500f, 1500f, 1500f }, wall.GetDecorate(left).borderPoints.Skip(4).Select(p => p.x));
+    }
+
     internal static RectTransform UI(string name, Transform parent, params Type[] comps)
     {
         GameObject go = new GameObject(name, typeof(RectTransform));
