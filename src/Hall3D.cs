@@ -1344,10 +1344,6 @@ public class Hall3D : MonoBehaviour
                             {
                                 defaultPos = offSet;
                             }
-                            else
-                            {
-                                offSet = new Vector3(defaultPos.x + 5, defaultPos.y, defaultPos.z);
-                            }
                             pillarPrefab.transform.localPosition = offSet;
                             pillarPrefab.transform.localScale = new Vector3(0.625f, 1, 0.5714286f);
                         }
@@ -1750,12 +1746,9 @@ public class Hall3D : MonoBehaviour
                             }
                         }
 
-                        if (clensDis > length)
+                        if (halfNum == 1)
                         {
-                            if (halfNum == 1)
-                            {
-                                startPostion -= item1Width * 0.5f;
-                            }
+                            startPostion -= item1Width * 0.5f;
                         }
 
                         if (clensDis < length)

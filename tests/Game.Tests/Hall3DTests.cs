@@ -226,6 +226,24 @@ public class Hall3DTests
         AssertBox(new Vector3(-2, 2, -1), new Vector3(0.5f, 4, 0.5f), WorldBounds(Hall3D.hall3DRoot.Find("pillar")));
     }
 
+    // Ceiling elements in the built hall hang at their own places under the ceiling.
+    [Fact]
+    public void CeilingElementsHangWhereTheyWereDrawn()
+    {
+        CloseRegionHall layout = DrawRoom();
+        layout.AddThingAnchor(CRThingType.SkyElement, 2000f, 2000f, 0f, Vector2.one, 0f);
+        layout.AddThingAnchor(CRThingType.SkyElement, 6000f, 4000f, 0f, Vector2.one, 0f);
+        FindUIObject.scenenState = ControllFuction.ScenenState.Case3D;
+        Hall3D hall = new GameObject("Hall3D").AddComponent<Hall3D>();
+        Host.Step();
+        hall.MakeHall3D();
+
+        Transform ceiling = Hall3D.hall3DRoot.Find("pillar");
+        Assert.Equal(2, ceiling.childCount);
+        Assert.True((ceiling.GetChild(0).localPosition - new Vector3(2, 4, 2)).magnitude < 1e-3f);
+        Assert.True((ceiling.GetChild(1).localPosition - new Vector3(6, 4, 4)).magnitude < 1e-3f);
+    }
+
     // A wall between two rooms is built once, decorated on both sides; an invisible edge gets
     // only a collider.
     [Fact]
