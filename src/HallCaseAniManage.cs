@@ -47,8 +47,8 @@ public class HallCaseAniManage
         OnPlayEnd = null;
         m_casedAniManage = caseAniManage;
         m_hallAniManage = hallAniManage;
-        // When growing is disabled, nothing plays and OnPlayEnd is never raised.
-        if (GrowThingManager.Instance.EnableGrow)
+        // When growing is disabled or no case manager is given, nothing plays and OnPlayEnd is never raised.
+        if (GrowThingManager.Instance.EnableGrow && m_casedAniManage != null)
         {
             LoadAnimate();
         }
