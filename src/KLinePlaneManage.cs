@@ -290,11 +290,11 @@ public class KLinePlaneManage : MonoBehaviour
 
     private void DrawRect()
     {
-        // Any mouse release that misses every selectable element ends this frame's work early, so
-        // the click count and the drag preview do not advance on that frame.
+        // Outside rectangle drawing, a mouse release that misses every selectable element ends this
+        // frame's work early; while drawing, the release still reaches the click handling below.
         if (Input.GetMouseButtonUp(0) || Input.GetMouseButtonUp(1))
         {
-            if (!CheckIsDrawLine(Input.mousePosition))
+            if (!CheckIsDrawLine(Input.mousePosition) && drawRectState != DrawRectState.DrawRect)
             {
                 return;
             }

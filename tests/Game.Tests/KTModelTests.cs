@@ -3,6 +3,8 @@ using System.Linq;
 using DorbeLix;
 using FenvoVan;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.StandIn;
 using Xunit;
 
 // KT board outline (RegionManage, DUndoManage), its mesh (BaseKTModel) and the geometry under them.
@@ -79,6 +81,39 @@ public class KTModelTests
         Assert.Equal(4, rm.allDpoints.Count);
         Assert.True(DUndoManage.Instance.Undo());
         Assert.Equal(5, rm.outRegion.points.Count);
+    }
+
+    // Two left clicks on empty board space with the rectangle tool draw the board outline.
+    [Fact]
+    public void RectangleTool_TwoClicksOnEmptySpace_DrawTheOutline()
+    {
+        Host.Reset();
+        new GameObject("EventSystem").AddComponent<EventSystem>();
+        FindUIObject.kTLeftPlaneManage = new GameObject("KTLeftPlane").AddComponent<KTLeftPlaneManage>();
+        FindUIObject.kTLeftPlaneManage.tipControllNode = new GameObject("TipControllNode");
+        FindUIObject.ktScreenRect = new GameObject("KTScreen", typeof(RectTransform)).GetComponent<RectTransform>();
+        FindUIObject.ktPointRect = FindUIObject.ktScreenRect;
+        ((GameObject)Resources.Load("KTModel/Prefabes/PLP/ScaleRectFrame")).AddComponent<RectScaleFrame>();
+        KLinePlaneManage tool = new GameObject("KLinePlaneManage").AddComponent<KLinePlaneManage>();
+        Host.Step();
+        RegionManage rm = FreshEditor();
+        rm.UnRegisterPointEvent(tool.OnPointEvent);
+        rm.UnRegisterLineEvent(tool.OnLineEvent);
+        rm.UnRegisterRegionEvent(tool.OnPlaneEvent);
+        KLinePlaneManage.curTexture = new Texture2D(32, 32);
+        KLinePlaneManage.InitDrawRect();
+
+        foreach (Vector2 corner in new[] { new Vector2(100, 100), new Vector2(180, 160) })
+        {
+            Host.SetMousePosition(corner);
+            Host.SetMouseButton(0, true);
+            Host.Step();
+            Host.SetMouseButton(0, false);
+            Host.Step();
+        }
+
+        Assert.NotNull(rm.outRegion);
+        Assert.Equal(4000f * 3000f, MathUtility.CalculateArea(Ring(rm.outRegion)), 1);
     }
 
     [Fact]
