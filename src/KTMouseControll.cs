@@ -113,6 +113,10 @@ public class KTMouseControll : MonoBehaviour
 				isCameraRotating = false;
 				MiddleMove(1);
 			}
+			else
+			{
+				isCameraRotating = false;
+			}
 			#region ==位移控制==
 			if (!Input.GetKey(KeyCode.LeftAlt))
 			{
