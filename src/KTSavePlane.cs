@@ -46,6 +46,7 @@ public class KTSavePlane : MonoBehaviour
         saveButton.onClick.AddListener(OnSaveCombineObjectClick);
         canleButton.onClick.AddListener(OnHidePanelClick);
         oneMenuDropDown.onValueChanged.AddListener(OnOneMenuChangeClick);
+        secondMenuDropDown.onValueChanged.AddListener(OnSecondMenuChangeClick);
         // The slider works on 0..1 and is passed straight to the preview's distance; the panel
         // starts at 0.5 on each open.
         scalePriviewSlider.minValue = 0;
@@ -69,6 +70,7 @@ public class KTSavePlane : MonoBehaviour
         saveButton.onClick.RemoveListener(OnSaveCombineObjectClick);
         canleButton.onClick.RemoveListener(OnHidePanelClick);
         oneMenuDropDown.onValueChanged.RemoveListener(OnOneMenuChangeClick);
+        secondMenuDropDown.onValueChanged.RemoveListener(OnSecondMenuChangeClick);
         scalePriviewSlider.onValueChanged.RemoveListener(OnScalPreviewRenderTexture);
         nameInputField.onValueChanged.RemoveListener(OnNameInputChange);
     }
@@ -203,14 +205,19 @@ public class KTSavePlane : MonoBehaviour
                 }
             }
             secondMenuDropDown.value = twoIndex;
-            // This index needs at least one child in the first category, or the options lookup
-            // fails.
-            secondMenuDropDown.captionText.text = secondMenuDropDown.options[secondMenuDropDown.value].text;
+            // The caption is set only when the first category has at least one child.
+            if (secondMenuDropDown.options.Count > 0)
+            {
+                secondMenuDropDown.captionText.text = secondMenuDropDown.options[secondMenuDropDown.value].text;
+            }
 
             // The chosen first- and second-level ids are written to the shared static fields that
             // other panels read.
             LeftPanelFuctionManage.thingOneMenuId = ThingCategoryManager.GetCategoryList()[oneMenuDropDown.value].Id;
-            LeftPanelFuctionManage.thingSecondMenuId = ThingCategoryManager.GetCategoryList()[oneMenuDropDown.value].Childs[secondMenuDropDown.value].Id;
+            if (secondMenuDropDown.options.Count > 0)
+            {
+                LeftPanelFuctionManage.thingSecondMenuId = ThingCategoryManager.GetCategoryList()[oneMenuDropDown.value].Childs[secondMenuDropDown.value].Id;
+            }
             isListen = true;
         }
     }
@@ -221,6 +228,8 @@ public class KTSavePlane : MonoBehaviour
         if (isListen == true)
         {
             secondMenuDropDown.ClearOptions();
+            LeftPanelFuctionManage.thingOneMenuId = ThingCategoryManager.GetCategoryList()[oneMenuDropDown.value].Id;
+            LeftPanelFuctionManage.thingSecondMenuId = -1;
             // A category with no children leaves the second menu empty, and the empty caption then
             // blocks saving.
             if (ThingCategoryManager.GetCategoryList()[oneMenuDropDown.value].Childs.Count > 0)
@@ -232,10 +241,20 @@ public class KTSavePlane : MonoBehaviour
                     twoItemOption.text = twoItem.Name;
                     secondMenuDropDown.options.Add(twoItemOption);
                 }
-                // This sets only the caption to the first child; the dropdown's value index is not
-                // reset.
+                // ClearOptions has reset the value index to 0; the caption and the second-level id
+                // follow the first child.
                 secondMenuDropDown.captionText.text = secondMenuDropDown.options[0].text;
+                LeftPanelFuctionManage.thingSecondMenuId = ThingCategoryManager.GetCategoryList()[oneMenuDropDown.value].Childs[0].Id;
             }
+        }
+    }
+
+    //点击二级菜单改变
+    private void OnSecondMenuChangeClick(int value)
+    {
+        if (isListen == true)
+        {
+            LeftPanelFuctionManage.thingSecondMenuId = ThingCategoryManager.GetCategoryList()[oneMenuDropDown.value].Childs[value].Id;
         }
     }
 
@@ -363,8 +382,8 @@ public class KTSavePlane : MonoBehaviour
                         objFolder = objFolder + objName + ".obj";
                         //新增设置路径的代码
                         string texturePath = String.Empty;
-                        // outRegion is read here without a null check, unlike in InitPanelData.
-                        if (!string.IsNullOrEmpty(DorbeLix.RegionManage.Instance.outRegion.texturePath))
+                        // outRegion is checked for null here, as in InitPanelData.
+                        if (DorbeLix.RegionManage.Instance.outRegion != null && !string.IsNullOrEmpty(DorbeLix.RegionManage.Instance.outRegion.texturePath))
                         {
                             texturePath = DorbeLix.RegionManage.Instance.outRegion.texturePath;
                         }
@@ -402,8 +421,11 @@ public class KTSavePlane : MonoBehaviour
         RTShowThing.ToHide();
         nameInputField.text = string.Empty;
         oneMenuDropDown.value = 0;
-        // The options list must hold at least one entry, or the index 0 lookup fails.
-        oneMenuDropDown.captionText.text = oneMenuDropDown.options[0].text;
+        // The caption is set only when the options list holds at least one entry.
+        if (oneMenuDropDown.options.Count > 0)
+        {
+            oneMenuDropDown.captionText.text = oneMenuDropDown.options[0].text;
+        }
         FindUIObject.mouseControl.enabled = true;
         this.gameObject.SetActive(false);
     }
@@ -415,7 +437,10 @@ public class KTSavePlane : MonoBehaviour
     {
         nameInputField.text = string.Empty;
         oneMenuDropDown.value = 0;
-        oneMenuDropDown.captionText.text = oneMenuDropDown.options[0].text;
+        if (oneMenuDropDown.options.Count > 0)
+        {
+            oneMenuDropDown.captionText.text = oneMenuDropDown.options[0].text;
+        }
         FindUIObject.mouseControl.enabled = true;
         this.gameObject.SetActive(false);
     }

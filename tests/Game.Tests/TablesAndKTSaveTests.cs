@@ -491,6 +491,23 @@ public class TablesAndKTSaveTests : IDisposable
         Assert.False(Directory.Exists(Application.persistentDataPath + "/KTModel"));
     }
 
+    // A first category without a second level leaves the second menu empty; the categories picked
+    // afterwards become the shared ids.
+    [Fact]
+    public void PickedCategoriesBecomeTheSharedIdsAlsoAfterAnEmptyFirstCategory()
+    {
+        KTSavePlane save = KTBoardScreen();
+        ThingCategoryManager.GetCategoryList().Insert(0, new ThingCategoryItem("灯光", 5));
+        save.ShowSaveCombinePanel(KTSaveType.Save);
+        Host.Step();
+        Assert.Equal("", save.secondMenuDropDown.captionText.text);
+
+        save.oneMenuDropDown.value = 1;
+        save.secondMenuDropDown.value = 1;
+        Assert.Equal(3, LeftPanelFuctionManage.thingOneMenuId);
+        Assert.Equal(32, LeftPanelFuctionManage.thingSecondMenuId);
+    }
+
     [Fact]
     public void WithoutABoardThePanelDoesNotOpen()
     {
