@@ -147,13 +147,12 @@ public class KUILine : MonoBehaviour
     /// <param name="end"></param>
     public void SetLinePoint(Vector2 start, Vector2 end)
     {
-        // The points are cleared first, so the count test below always passes and every rebuild
-        // resets the width to 2.
+        // The width falls back to 2 only while no width has been set through Width.
         uIMeshLine.Points.Clear();
         Vector2 startLine = start;
         Vector2 endLine = end;
 
-        if (uIMeshLine.Points.Count < 2)
+        if (_width <= 0f)
         {
             uIMeshLine.Width = 2.0f;
         }
