@@ -124,10 +124,10 @@ public class KUIPlane : MonoBehaviour
                     Vector2 segmentPos = KUIType.GetPointOnCubicCurve(t, point0, point3, point1, point2);
                    
                     //过滤重复顶点
-                    if (i == points.Count - 1 || j >= KUIType.segmentNum - 1)
+                    if (j >= KUIType.segmentNum - 1)
                     {
                         // The t = 1 sample equals the next edge's start, which the next pass adds.
-                        // The edge that closes the ring adds no samples, only its start vertex.
+                        // For the edge that closes the ring, that start is the first vertex.
                         continue;
                     }
 
