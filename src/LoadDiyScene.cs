@@ -538,6 +538,7 @@ public class LoadDiyScene : MonoBehaviour {
 		if(RequestData.GetCommonList().Count < 1){
 			isLoadFailed = true;
 			this.SetErrorInfo ("错误：更新公共数据失败");
+			yield break;
 		}else{
 
 				DownloadFileQueue downloadQueue = ThingDownload.DownloadCommon (RequestData.GetCommonList(), null,true);
@@ -920,6 +921,7 @@ public class LoadDiyScene : MonoBehaviour {
 		
 		totalLoadingValue = 0;
 		curLoadingValue = 0;
+		isLoadFailed = false;
 		
 		StartCoroutine(SwitchCase());
 	}

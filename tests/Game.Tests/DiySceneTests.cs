@@ -220,6 +220,26 @@ public class DiySceneTests : IDisposable
         Assert.False(GameObject.Find("GamePlay").GetComponent<diyScene>().enabled);
     }
 
+    // A switch to a missing case fails; the next switch still tries and loads its case.
+    [Fact]
+    public void SwitchAfterAFailedSwitchLoadsTheCase()
+    {
+        StoreCase(server, "<WeddingCase><Version>143</Version></WeddingCase>");
+        PlayerPrefs.SetString("diycaseid", "5");
+        LoadDiyScene load = OpenScene();
+        // The loader's own camera, still there while the player is put away for the switch.
+        new GameObject("LoaderCamera", typeof(Camera)).tag = "MainCamera";
+        Assert.True(RunUntilMessage("loaded"), string.Join("|", SDK.Messages) + " " + load.errorText.text);
+        lock (SDK.Messages) SDK.Messages.Clear();
+        load.StartSwitchCase("99");
+        Assert.True(RunUntilMessage("back"));
+        lock (SDK.Messages) SDK.Messages.Clear();
+
+        load.StartSwitchCase("5");
+        Assert.True(RunUntilMessage("loaded"), string.Join("|", SDK.Messages) + " " + load.errorText.text);
+        Assert.DoesNotContain("loaderror", SDK.Messages);
+    }
+
     // The venue "garden" on the CDN as the bundle manager fetches it: manifest, settings variant and scene bundle.
     void StoreVenue(string settingsXml)
     {
