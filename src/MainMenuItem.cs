@@ -89,7 +89,7 @@ public class MainMenuItem : Toggle
         char[] chars = showText.text.ToCharArray();
         foreach (var c in chars)
         {
-            font.GetCharacterInfo(c, out info, showText.fontSize);
+            font.GetCharacterInfo(c, out info, showText.fontSize, showText.fontStyle);
             preWidth += info.advance;
         }
         // Adds the label's measured width minus the text rect's own width, plus spaceWidth of
