@@ -729,12 +729,14 @@ public class MathUtility
             //优化空白区域
             for (int i = dicGapAreas.Count - 1; i >= 0; i--)
             {
-                List<Vector2> oarea = dicGapAreas[i];
+                List<Vector2> oarea;
+                if (!dicGapAreas.TryGetValue(i, out oarea)) continue;
                 Vector3 min1 = GetMinPos(oarea);
                 Vector3 max1 = GetMaxPos(oarea);
                 for (int j = dicGapAreas.Count - 2; j >= 0; j--)
                 {
-                    List<Vector2> narea = dicGapAreas[j];
+                    List<Vector2> narea;
+                    if (!dicGapAreas.TryGetValue(j, out narea)) continue;
                     Vector3 min2 = GetMinPos(narea);
 
                     if (min2.x > min1.x && min2.x < max1.x && min2.y > min1.y && min2.y < max1.y)
@@ -1667,9 +1669,9 @@ public class MathUtility
                 {
                     index = tempIndex1;
                 }
-                // Exact zero only for exactly parallel edges, where the crossing is uncertain and
-                // the endpoints are added directly.
-                if (MathUtility.Cross2D(p0, p1, p2, p3) == 0)
+                // Non-zero only for edges that are not parallel, where the crossing point is known
+                // and the endpoints are added by direction.
+                if (MathUtility.Cross2D(p0, p1, p2, p3) != 0)
                 {
                     if (mergeList.Count > 0)
                     {
