@@ -266,6 +266,10 @@ public class MouseControl : MonoBehaviour {
                 isCameraRotating = false;
                 MiddleMove(1);
             }
+            else
+            {
+                isCameraRotating = false;
+            }
             // 距离缩放
             if (!Input.GetKey(KeyCode.LeftAlt))
             {
