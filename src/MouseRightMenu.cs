@@ -59,7 +59,7 @@ public class MouseRightMenu : MonoBehaviour {
             rectPanel.position = new Vector3(Input.mousePosition.x - rectPanel.rect.width, Input.mousePosition.y, 0);
 
         } else if (Input.mousePosition.y - rectPanel.rect.height < 0) {
-            rectPanel.position = new Vector3(Input.mousePosition.x + rectPanel.rect.height, Input.mousePosition.y, 0);
+            rectPanel.position = new Vector3(Input.mousePosition.x, Input.mousePosition.y + rectPanel.rect.height, 0);
         } else {
             rectPanel.position = new Vector3(Input.mousePosition.x, Input.mousePosition.y, 0);
         }
@@ -142,7 +142,7 @@ public class MouseRightMenu : MonoBehaviour {
         float lableWidth = 0;
         char[] arr = lableText.text.ToCharArray();
         foreach (char c in arr) {
-            myFont.GetCharacterInfo(c, out characterInfo, lableText.fontSize);
+            myFont.GetCharacterInfo(c, out characterInfo, lableText.fontSize, lableText.fontStyle);
             lableWidth += characterInfo.advance;
         }
         // Subtracting the text rect's sizeDelta.x adds back its inset when its anchors stretch,

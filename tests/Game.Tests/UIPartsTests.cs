@@ -140,6 +140,20 @@ public class UIPartsTests
         Assert.Equal(Color.red, secondText.color);
     }
 
+    // Opened near the bottom edge, the menu is raised by its height so it stays on screen.
+    [Fact]
+    public void MouseRightMenu_NearBottomEdge_OpensAboveCursor()
+    {
+        Setup();
+        Button first, second; Text firstText, secondText;
+        MouseRightMenu menu = BuildMenu(out first, out second, out firstText, out secondText);
+        Host.SetMousePosition(new Vector3(500, 20, 0));
+
+        menu.ShowMenuPanel(() => { }, "编辑");
+
+        Assert.Equal(new Vector3(500, 80, 0), menu.GetRectTrans().position);
+    }
+
     [Fact]
     public void TipLableMessage_ShowsTextAndFitsBackground()
     {
