@@ -195,6 +195,9 @@ public class MovePath : MonoBehaviour {
 		{
 			if ( bPlay )
 			{
+				if (tweenSeq != null) {
+					tweenSeq.Kill ();
+				}
 				m_currentClipIdx = 0;
 
 				// The hall sweep is built only when narration exists for Hall and no Hall clip

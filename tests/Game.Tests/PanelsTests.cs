@@ -382,6 +382,24 @@ public class PanelsTests : IDisposable
         }
     }
 
+    // Playing again mid-tour starts the tour over, and it still walks every clip once to the end.
+    [Fact]
+    public void Walkthrough_ReplayMidTourWalksEveryClipOnce()
+    {
+        var log = new List<string>();
+        MovePath path = Walker(null, log);
+        Assert.True(path.InitMovePath("tour", "tour", new TextAsset(TourXml)));
+        path.PlayMovePath(true);
+        Host.Step(0.5f);
+
+        Assert.True(path.PlayMovePath(true));
+        Assert.True(Host.RunUntil(() => !path.IsPlaying, 0.05f, 400));
+        Host.Step(1f);
+        Assert.Equal(3, log.Count);
+        Assert.Equal("end " + new Vector3(-4, 1.8f, 2), log[2]);
+        Assert.Equal(new Vector3(-4, 1.8f, 2), path.m_MoveObject.localPosition);
+    }
+
     [Fact]
     public void CameraFade_RestartedFadeReportsOnceAtItsOwnEnd()
     {
