@@ -205,6 +205,7 @@ public class OperationControll : MonoBehaviour {
         PointLineManage.scaleLine.SetScaleLineWidth(1);
         FindUIObject.uIMeasuring.SetLineWidth(1);
         FindUIObject.drawClassicManage.SetShowLable(100.ToString());
+        scaleVaule = 1;
     }
     //屏幕大小改变时获取放大或缩小的标识
     bool IsEnlarge(Vector2 op1, Vector2 op2, Vector2 lp1, Vector2 lp2) {
@@ -248,7 +249,7 @@ public class OperationControll : MonoBehaviour {
                 else
                 {
                     PointLineManage.vectors[0] = PointLineManage.currPoint.transform.position;
-                    PointLineManage.vectors[1] = PointLineManage.PointToScaleLine(PointLineManage.vectors[0]) - dir * perDis;
+                    PointLineManage.vectors[1] = PointLineManage.LinePointToPoint(PointLineManage.PointToScaleLine(PointLineManage.vectors[0]) - dir * perDis);
                 }
                 if (PointLineManage.ClickCount == 1) {
                     PointLineManage.scaleLine.SetScaleLineWidth( 1f / scaleVaule);

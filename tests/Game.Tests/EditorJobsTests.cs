@@ -105,6 +105,37 @@ public class EditorJobsTests : IDisposable
         Assert.Equal("缩放150%", FindUIObject.drawClassicManage.transform.Find("ShowScaleText").GetComponent<Text>().text);
     }
 
+    // After the view is reset to 100 %, the next two wheel steps zoom from 100 % again.
+    [Fact]
+    public void WheelZoomAfterAViewResetStartsFrom100Percent()
+    {
+        PlanEditor();
+        FindUIObject.screenNodeParent = UI("ScaleParentNode", FindUIObject.uiRoot);
+        DrawLineMesh grid = FindUIObject.screenNode.gameObject.AddComponent<DrawLineMesh>();
+        grid.segmentSetting = new SegmentSettingBase();
+        grid.raycastTarget = false;
+        FindUIObject.uIMeasuring = new GameObject("UIMeasuring").AddComponent<UIMeasuring>();
+        FindUIObject.drawClassicManage = Palette();
+        new GameObject("OperationControll").AddComponent<OperationControll>();
+        Host.SetMousePosition(new Vector3(960, 540, 0));
+        Host.Step();
+        OperationControll.ScaleCanvas(2);
+        OperationControll.InitGridBack();
+        try
+        {
+            Host.SetAxis("Mouse ScrollWheel", 0.25f);
+            Host.Step();
+            Host.Step();
+        }
+        finally
+        {
+            Host.SetAxis("Mouse ScrollWheel", 0);
+        }
+
+        Assert.Equal(1.5f, OperationControll.scaleVaule, 4);
+        Assert.Equal(1.5f, FindUIObject.screenNodeParent.localScale.x, 4);
+    }
+
     static void Click(float x, float y)
     {
         Host.SetMousePosition(new Vector3(x, y, 0));
