@@ -305,7 +305,7 @@ public class PNGOutLineExtract : MonoBehaviour
             #endregion
 
             #region 3、将相应封闭区域存储(1.顺逆时针方向存储 2.按从大到小顺序存储)
-            // tempArea holds the area of the first contour accepted. minIndex counts the contours
+            // tempArea holds the largest area accepted so far. minIndex counts the contours
             // accepted so far. Contours with area 10 or less are discarded.
             float tempArea = float.MinValue;
             int minIndex = 0;
@@ -348,10 +348,11 @@ public class PNGOutLineExtract : MonoBehaviour
                         if (tempArea2 > areaMinValue) // 如果面积大于某小面积(如10)将轮廓线添加进去
                         {
                             // A contour goes to the front only if its area is larger than the
-                            // first accepted contour's area. Otherwise it is appended.
+                            // largest area accepted so far. Otherwise it is appended.
                             if (tempArea2 > tempArea)
                             {
                                 closeAreas.Insert(0, tempCloseAreaPositionInvert); // 如果面积大于最大面积，则从前面插入
+                                tempArea = tempArea2;
                             }
                             else
                             {
@@ -379,6 +380,7 @@ public class PNGOutLineExtract : MonoBehaviour
                             if (tempArea2 > tempArea)
                             {
                                 closeAreas.Insert(0, tempClosePosition); // 如果面积大于最大面积，则从前面插入
+                                tempArea = tempArea2;
                             }
                             else
                             {

@@ -1,3 +1,4 @@
+using System.Linq;
 using AnimatSpace;
 using DG.Tweening;
 using UnityEngine;
@@ -250,5 +251,16 @@ public class AnimationTests
         Assert.True(MathUtility.CalculateArea(extract.CloseAreas[0]) > MathUtility.CalculateArea(extract.CloseAreas[1]));
         Assert.True(extract.CloseAreas[0][0].x >= 20);
         Assert.True(extract.CloseAreas[1][0].x < 10);
+    }
+
+    [Fact]
+    public void PNGOutLineExtract_puts_the_largest_region_first_when_it_is_not_traced_last()
+    {
+        Host.Reset();
+        string path = MakePng(2, 2, 6, 4, 12, 2, 20, 20, 36, 2, 10, 10);
+        PNGOutLineExtract extract = Trace(path);
+
+        Assert.Equal(3, extract.CloseAreas.Count);
+        Assert.Equal(extract.CloseAreas.Max(a => MathUtility.CalculateArea(a)), MathUtility.CalculateArea(extract.CloseAreas[0]));
     }
 }
