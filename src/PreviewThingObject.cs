@@ -12,6 +12,8 @@ public class PreviewThingObject : MonoBehaviour
     private Vector3 m_ThingSize;
     private GameObject m_DebugBoundBox;
     private bool m_ShowDebugBound = false;
+    private Transform[] m_ThingTransforms;
+    private int[] m_ThingLayers;
     // Use this for initialization
     void Start()
     {
@@ -28,6 +30,7 @@ public class PreviewThingObject : MonoBehaviour
     {
         // The camera rig is a separate instance, so it must be destroyed with this component.
         if (m_RTCameraRoot != null) { GameObject.Destroy(m_RTCameraRoot); }
+        RestoreThingLayers();
     }
 
     public void ToDisplay(GameObject selectedObject)
@@ -48,9 +51,17 @@ public class PreviewThingObject : MonoBehaviour
 
         if (selectedObject && m_RTCameraRoot && m_RTCamera)
         {
+            RestoreThingLayers();
             m_ThingObject = selectedObject;
-            // The selected object's own layer is changed; its children keep theirs.
-            m_ThingObject.layer = 17;
+            // The selected object and its children move to layer 17; their layers are restored
+            // on the next selection or on destroy.
+            m_ThingTransforms = m_ThingObject.GetComponentsInChildren<Transform>(true);
+            m_ThingLayers = new int[m_ThingTransforms.Length];
+            for (int i = 0; i < m_ThingTransforms.Length; i++)
+            {
+                m_ThingLayers[i] = m_ThingTransforms[i].gameObject.layer;
+                m_ThingTransforms[i].gameObject.layer = 17;
+            }
 
             Vector3 v3Center = Vector3.zero;
             Renderer[] array_meshRenderer = selectedObject.GetComponentsInChildren<Renderer>();
@@ -120,6 +131,16 @@ public class PreviewThingObject : MonoBehaviour
                 }
             }
         }
+    }
+
+    private void RestoreThingLayers()
+    {
+        if (m_ThingTransforms == null) { return; }
+        for (int i = 0; i < m_ThingTransforms.Length; i++)
+        {
+            if (m_ThingTransforms[i] != null) { m_ThingTransforms[i].gameObject.layer = m_ThingLayers[i]; }
+        }
+        m_ThingTransforms = null;
     }
 
     /// <summary>
