@@ -374,10 +374,12 @@ public class RTShowThing : MonoBehaviour
 
             // Restores the active render texture, the camera target and the background colour so
             // the live preview keeps drawing as before; the 512x512 render texture made here is
-            // not released.
+            // released.
             RenderTexture.active = rt;
             m_RTCamera.targetTexture = camRt;
             m_RTCamera.backgroundColor = camColor;
+            rtTexture.Release();
+            Destroy(rtTexture);
 
             // alpha
             for (int w = 0; w < whiteShot.width; ++w)
@@ -404,6 +406,7 @@ public class RTShowThing : MonoBehaviour
             }
 
             whiteShot.Apply();
+            Destroy(blackShot);
 
             Texture2D screenShot = whiteShot;
 
@@ -413,6 +416,7 @@ public class RTShowThing : MonoBehaviour
             // write
             File.WriteAllBytes(filePath, bytes);
             Debug.Log("save png: " + filePath);
+            Destroy(whiteShot);
         }
 
         ToHide();
@@ -690,6 +694,8 @@ public class RTShowThing : MonoBehaviour
         RenderTexture.active = oldRT;
 
         cam.targetTexture = null;
+        rt.Release();
+        Destroy(rt);
 
         // encode
         byte[] bytes = screenShot.EncodeToPNG();
@@ -697,6 +703,7 @@ public class RTShowThing : MonoBehaviour
         // write
         File.WriteAllBytes(filePath, bytes);
         Debug.Log("save png: " + filePath);
+        Destroy(screenShot);
     }
 
     public static IEnumerator SaveHall2DToPng(string filePath)
@@ -755,6 +762,10 @@ public class RTShowThing : MonoBehaviour
             }
             if (m_Hall2DAppHasMore)
             {
+                if (m_Hall2DAppTexture != null)
+                {
+                    Destroy(m_Hall2DAppTexture);
+                }
                 m_Hall2DAppTexture = screenShot;
                 yield break;
             }
@@ -883,6 +894,13 @@ public class RTShowThing : MonoBehaviour
         // again.
         m_Hall2DAppHasMore = false;
         Debug.Log("save png: " + filePath + " | " + clipRect.ToString());
+        Destroy(screenShot);
+        Destroy(clipShot);
+        if (m_Hall2DAppTexture != null)
+        {
+            Destroy(m_Hall2DAppTexture);
+            m_Hall2DAppTexture = null;
+        }
     }
 
     public static string SaveScreenshot(int width = 1920, int height = 1080)
@@ -905,9 +923,12 @@ public class RTShowThing : MonoBehaviour
         RenderTexture.active = oldRT;
 
         cam.targetTexture = null;
+        rt.Release();
+        Destroy(rt);
 
         // encode
         byte[] bytes = screenShot.EncodeToPNG();
+        Destroy(screenShot);
         // A name with seconds precision; two shots in the same second overwrite each other.
         string filepath = screentshotDir + "Screenshot_" + System.DateTime.Now.ToString("yyyy-MM-dd-HH-mm-ss") + ".png";
 

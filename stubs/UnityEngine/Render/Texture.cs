@@ -208,6 +208,8 @@ namespace UnityEngine
             return new RenderTexture(width, height, depthBuffer, format);
         }
 
+        public void Release() { pixels = null; }
+
         public static void ReleaseTemporary(RenderTexture temp)
         {
             if (temp != null && !s_Pool.Contains(temp)) s_Pool.Add(temp);
