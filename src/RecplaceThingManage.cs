@@ -401,7 +401,7 @@ public class RecplaceThingManage : MonoBehaviour
 		else if (SelectModelElement.selectType == SelectType.ModeElement)
 		{
 			preElement = SelectModelElement.GetCurrSelectList()[0].GetComponent<ModelElement>();
-			if (type == DivideAreaType.Door || type == DivideAreaType.SkyBoard || type == DivideAreaType.Floor)
+			if (type == DivideAreaType.Door || type == DivideAreaType.Wall || type == DivideAreaType.SkyBoard || type == DivideAreaType.Floor)
 			{
 				// One snapshot per selected element, in selection order. OnRestoreEvent pairs
 				// snapshot i with selected element i and does nothing if the two counts differ.
