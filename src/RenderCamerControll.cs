@@ -62,22 +62,9 @@ public class RenderCamerControll : MonoBehaviour
             if (Input.GetMouseButtonUp(2) || Input.GetMouseButtonUp(1) || Input.GetMouseButtonUp(0))
             {
                 isMiddle = false;
-                // On release, only the mode under the cursor is cleared; releasing over neither
-                // clears both.
-                int type = IsPointOverGameObject(Input.mousePosition);
-                if (type == 1)
-                {
-                    is3DOperatoring = false;
-                }
-                else if (type == 2)
-                {
-                    is2DOperatoring = false;
-                }
-                else
-                {
-                    is3DOperatoring = false;
-                    is2DOperatoring = false;
-                }
+                // On release, both modes are cleared wherever the cursor is.
+                is3DOperatoring = false;
+                is2DOperatoring = false;
             }
             // The wheel is handled only when no drag is in progress; mouseOverObject chooses
             // between 3D zoom and plan scaling.

@@ -301,6 +301,31 @@ public class RenderAndLightTests : IDisposable
         Assert.Single(album.transform.Find("Back/BottomNode/SmallPreview/Viewport/Content").GetComponentsInChildren<PhotoItem>(true));
     }
 
+    // The plan dragged from the panel's background and released over the 3D view stops following
+    // the mouse.
+    [Fact]
+    public void RenderPlan_DragReleasedOver3DView_PlanStops()
+    {
+        Editor();
+        RenderImageManage panel = RenderPanel();
+        Path(panel.transform, "BackGround", typeof(Image)).sizeDelta = new Vector2(2000, 2000);
+        panel.transform.Find("BackGround/MiddleNode/Back3D").position = new Vector3(-400, -400, 0);
+        new GameObject("RenderCamerControll").AddComponent<RenderCamerControll>();
+        Vector3 start = panel.GetBackNode().position;
+        Host.SetMousePosition(new Vector3(450, 450, 0));
+        Host.SetMouseButton(0, true);
+        Host.Step();
+        Host.SetMousePosition(new Vector3(-400, -400, 0));
+        Host.Step();
+        Host.SetMouseButton(0, false);
+        Host.Step();
+        Assert.Equal(start - new Vector3(850, 850, 0), panel.GetBackNode().position);
+
+        Host.SetMousePosition(new Vector3(-300, -300, 0));
+        Host.Step();
+        Assert.Equal(start - new Vector3(850, 850, 0), panel.GetBackNode().position);
+    }
+
     // A thing shown on the preview turntable is cloned onto layer 17 and saved as a 512 PNG whose
     // background is see-through; saving hides the preview and drops the clone.
     [Fact]
