@@ -264,7 +264,12 @@ public class RenderHeightRotateControll : MonoBehaviour, IDragHandler, IBeginDra
         // the camera.
         SetSliderValue(camera.transform.position.y * unitEnlarge);
         heightInputField.text = playerSlider.value.ToString("f0");
-        rotateInputField .text= camera.transform.localEulerAngles.x.ToString("f0");
+        float pitch = camera.transform.localEulerAngles.x;
+        if (pitch > 180)
+        {
+            pitch -= 360;
+        }
+        rotateInputField .text= pitch.ToString("f0");
         playerIcon.localEulerAngles = new Vector3(0, 0, camera.transform.localEulerAngles.x);
         playerNode.localEulerAngles = new Vector3(0, 0, camera.transform.localEulerAngles.x);
         SetCameraFOV(camera.fieldOfView);

@@ -301,6 +301,23 @@ public class RenderAndLightTests : IDisposable
         Assert.Single(album.transform.Find("Back/BottomNode/SmallPreview/Viewport/Content").GetComponentsInChildren<PhotoItem>(true));
     }
 
+    // A camera tilted up shows a negative angle in the rotate field; confirming the field keeps
+    // the tilt.
+    [Fact]
+    public void RenderCamera_UpwardTiltShownNegativeAndKept()
+    {
+        Editor();
+        RenderImageManage panel = RenderPanel();
+        Camera cam = RenderImageManage.largeCamera;
+        cam.transform.localEulerAngles = new Vector3(-10, 90, 0);
+        RenderImageManage.SetCameraPosition(cam.transform.position);
+
+        InputField rotate = panel.transform.Find("BackGround/RightNode/Property/Scroll View/Viewport/Content/BackGround/Camera/PreviewNode/Rotate").GetComponent<InputField>();
+        Assert.Equal("-10", rotate.text);
+        rotate.onEndEdit.Invoke(rotate.text);
+        Assert.Equal(350, cam.transform.localEulerAngles.x, 3);
+    }
+
     // The plan dragged from the panel's background and released over the 3D view stops following
     // the mouse.
     [Fact]
