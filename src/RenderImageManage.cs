@@ -650,6 +650,9 @@ public class RenderImageManage : MonoBehaviour
             largeCamera.targetTexture = current;
             RenderTexture.active = current;
             largeCamera.Render();
+            rt.Release();
+            Destroy(rt);
+            Destroy(temp);
             unReadNum++;
             Debug.Log("<<<path:" + path);
             if (unReadNum > 0)
@@ -863,6 +866,9 @@ public class RenderImageManage : MonoBehaviour
         largeCamera.targetTexture = current;
         RenderTexture.active = current;
         largeCamera.Render();
+        rt.Release();
+        Destroy(rt);
+        Destroy(tex2D);
         Debug.Log("<<<path:" + path);
 
         DbModelTool dbModel = new DbModelTool();
