@@ -337,18 +337,18 @@ public class RenderPhotoManage : MonoBehaviour {
             ShowSmallPhotoBottomBut(false);
         } else {
             // 大图模式
-            int siblingIndex = 0;
+            int siblingIndex = -1;
             string path = string.Empty;
             if (currLargeRawSelect != null) {
                 // The index is read before Destroy, which takes effect only at the end of the
-                // frame. Until then the destroyed item still counts in childCount and still holds
-                // its sibling slot.
+                // frame. The item is detached first so it no longer counts in childCount or
+                // holds its sibling slot.
                 siblingIndex = currLargeRawSelect.transform.GetSiblingIndex();
                 path = currLargeRawSelect.GetTexturePath();
+                currLargeRawSelect.transform.SetParent(null, false);
                 Destroy(currLargeRawSelect.gameObject);
-                // Moves to the previous picture, clamped to 0. Because the destroyed object is
-                // still a child this frame, the index can still point at it when the first item
-                // was removed.
+                // Moves to the previous picture, clamped to 0. The destroyed object is no longer
+                // a child, so the index points at a remaining item.
                 int indexTemp = siblingIndex - 1 <= 0 ? 0 : siblingIndex - 1;
                 if (largeContent.childCount > 0) {
                     OnToLargeImagePlane(indexTemp);
@@ -358,7 +358,7 @@ public class RenderPhotoManage : MonoBehaviour {
             }
             GameObject obj = null;
             // The matching thumbnail is the one at the same sibling index in the small strip. If
-            // nothing was selected, the index stays 0 and the first thumbnail is used.
+            // nothing was selected, the index stays -1 and no thumbnail is used.
             for (int i = 0; i < smallContent.childCount; i++) {
                 if (i == siblingIndex) {
                     obj = smallContent.GetChild(i).gameObject;

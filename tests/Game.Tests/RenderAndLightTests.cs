@@ -301,6 +301,55 @@ public class RenderAndLightTests : IDisposable
         Assert.Single(album.transform.Find("Back/BottomNode/SmallPreview/Viewport/Content").GetComponentsInChildren<PhotoItem>(true));
     }
 
+    // In the large view, deleting the first picture shows the next one and deletes only its own
+    // row and file; deleting the last one goes back to the thumbnails.
+    [Fact]
+    public void Album_LargeViewDelete_ShowsNextPicture()
+    {
+        Editor();
+        RenderImageManage panel = RenderPanel();
+        RenderPhotoManage album = PhotoPanel();
+        RectTransform tip = UI("MessageTipShow", null);
+        MessageTipShow message = FindUIObject.messageTipShow = tip.gameObject.AddComponent<MessageTipShow>();
+        message.backRect = tip;
+        message.topShowText = UI("Top", tip, typeof(Text)).GetComponent<Text>();
+        message.contentText = UI("Content", tip, typeof(Text)).GetComponent<Text>();
+        message.leftButton = UI("Left", tip, typeof(Button)).GetComponent<Button>();
+        message.rightButton = UI("Right", tip, typeof(Button)).GetComponent<Button>();
+        message.leftButText = UI("Text", message.leftButton.transform, typeof(Text)).GetComponent<Text>();
+        message.rightButText = UI("Text", message.rightButton.transform, typeof(Text)).GetComponent<Text>();
+        panel.OnRenderCurrImage();
+        string first = Assert.Single(Directory.GetFiles(Application.persistentDataPath + "/RenderImage"));
+        string second = Application.persistentDataPath + "/RenderImage/second.png";
+        File.Copy(first, second);
+        DbModelTool db = new DbModelTool();
+        db.OpenDB();
+        db.InsertPicture(new DbModelTool.PictureModel { sn = WeddingManager.Instance.EditCaseId, title = "second", cover = "second.png", picWidth = 960, picHeight = 540 }, true);
+        db.CloseDB();
+        Host.RunUntil(() => Time.realtimeSinceStartup > 2);
+        album.ShowPhotoPanle();
+        for (int i = 0; i < 4; i++) Host.Step();
+        Transform large = album.transform.Find("Back/BottomNode/LargePreview/Scroll View/Viewport/Content");
+        PhotoItem shown = large.GetChild(0).GetComponent<PhotoItem>();
+        string kept = large.GetChild(1).GetComponent<PhotoItem>().GetTexturePath();
+        shown.transform.Find("LargeImage").GetComponent<Button>().onClick.Invoke();
+
+        album.OnLargeImgeDelete();
+        message.leftButton.onClick.Invoke();
+        Host.Step();
+        Assert.Equal(1, album.GetMode());
+        Assert.NotNull(RenderPhotoManage.currLargeRawSelect);
+        Assert.Equal(kept, RenderPhotoManage.currLargeRawSelect.GetTexturePath());
+        Assert.Equal(new[] { kept }, Directory.GetFiles(Application.persistentDataPath + "/RenderImage"));
+        Assert.Single(Rows(true));
+
+        album.OnLargeImgeDelete();
+        message.leftButton.onClick.Invoke();
+        Host.Step();
+        Assert.Equal(0, album.GetMode());
+        Assert.Empty(Rows(true));
+    }
+
     // A camera tilted up shows a negative angle in the rotate field; confirming the field keeps
     // the tilt.
     [Fact]
