@@ -100,7 +100,7 @@ public class RenderPlayerIcon : MonoBehaviour, IDragHandler, IPointerDownHandler
             // The null camera matches only a Screen Space Overlay canvas. The local point divided
             // by the parent size gives a fraction: 50 px right of the pivot in a 200 px wide
             // parent is 0.25.
-            RectTransformUtility.ScreenPointToLocalPointInRectangle(playerParent, Input.mousePosition, null, out disPos);
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(playerParent, rect.transform.position, null, out disPos);
             disPos.x = disPos.x / playerParent.rect.width;
             disPos.y = disPos.y / playerParent.rect.height;
             Vector3 cameraPos= WeddingManager.Instance.REPosition2dTo3d(disPos);

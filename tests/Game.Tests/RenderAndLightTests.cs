@@ -367,6 +367,29 @@ public class RenderAndLightTests : IDisposable
         Assert.Equal(350, cam.transform.localEulerAngles.x, 3);
     }
 
+    // The plan's camera marker dragged by a point off its centre takes the camera to where the
+    // marker ends up.
+    [Fact]
+    public void RenderPlan_DraggedMarkerAndCameraAgree()
+    {
+        Editor();
+        RenderImageManage panel = RenderPanel();
+        RectTransform back = (RectTransform)panel.transform.Find("BackGround/MiddleNode/LargeBackNode/CenterNode/Back2D");
+        back.sizeDelta = new Vector2(400, 300);
+        RenderPlayerIcon icon = back.Find("PlayerIcon").GetComponent<RenderPlayerIcon>();
+        icon.transform.Find("rotate").localPosition = new Vector3(0, 200, 0);
+        Vector2 start = icon.transform.position;
+        icon.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null) { position = start + new Vector2(10, -5) });
+        ((UnityEngine.EventSystems.IDragHandler)icon).OnDrag(new UnityEngine.EventSystems.PointerEventData(null) { position = start + new Vector2(40, 15) });
+
+        Vector3 marker = icon.transform.localPosition;
+        Vector3 expected = WeddingManager.Instance.REPosition2dTo3d(new Vector2(marker.x / 400, marker.y / 300));
+        Vector3 cam = RenderImageManage.largeCamera.transform.position;
+        Assert.Equal(new Vector2(30, 20), (Vector2)marker);
+        Assert.Equal(expected.x, cam.x, 3);
+        Assert.Equal(expected.z, cam.z, 3);
+    }
+
     // The plan dragged from the panel's background and released over the 3D view stops following
     // the mouse.
     [Fact]
