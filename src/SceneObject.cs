@@ -110,10 +110,10 @@ public class SceneObject : MonoBehaviour
 		}
         HBProfileManager.Instance.BeginSample("SceneObject::LoadFromFile");
         load_step = 0;
-        // The previous hall is unloaded before m_IsLoadDone is set to false. During the unload,
-        // LoadProgresss therefore still reports 1.
-        yield return UnloadScene();
+        // m_IsLoadDone is set to false before the previous hall is unloaded, so a second call
+        // made during the unload is refused.
         m_IsLoadDone = false;
+        yield return UnloadScene();
         load_step = 1;
         if (File.Exists(filePath))
         {
@@ -173,7 +173,15 @@ public class SceneObject : MonoBehaviour
                 LoadMovePathFromAssetBundle(m_LightmapSet.lmdAssetBundle);
                 LoadTimelineAsset();
                 LoadSkyboxFromAssetBundle(m_LightmapSet.lmdAssetBundle);
-                LoadSettingsFromAssetBundle(m_LightmapSet.lmdAssetBundle);
+                try
+                {
+                    LoadSettingsFromAssetBundle(m_LightmapSet.lmdAssetBundle);
+                }
+                catch (Exception ex)
+                {
+                    theConfig.Clear();
+                    HBLog.Warning("load settings failed: " + ex.Message);
+                }
                 // The player's light-off music, unless the variants settings disable it.
                 m_LightOffMusicName = theConfig.musicLightoff.disable ? string.Empty : theConfig.musicLightoff.name;
 
@@ -521,15 +529,14 @@ public class SceneObject : MonoBehaviour
             xmldoc.LoadXml(textAsset.text);
             // The file's root element must be "wed3d". Colour values are in 0–255 and are divided
             // down to Unity's 0–1 range, for example 128 becomes about 0.502.
-            XmlNodeList xmlNodes = xmldoc.SelectSingleNode("wed3d").ChildNodes;
+            XmlNodeList xmlNodes = xmldoc.SelectSingleNode("wed3d").SelectNodes("*");
             foreach (XmlElement xEl in xmlNodes)
             {
                 if (xEl.Name == "render")
                 {
                     // Ambient colours have no try/catch. A missing or malformed attribute throws
-                    // out of this method and ends the load coroutine before fog is applied and
-                    // before m_IsLoadDone is reset.
-                    foreach (XmlElement childEl in xEl)
+                    // out of this method, and the caller then discards the whole settings file.
+                    foreach (XmlElement childEl in xEl.SelectNodes("*"))
                     {
                         if (childEl.Name == "AmbientSkyColor")
                         {
@@ -587,7 +594,7 @@ public class SceneObject : MonoBehaviour
                 }
                 else if (xEl.Name == "hall")
                 {
-                    foreach (XmlElement childEl in xEl)
+                    foreach (XmlElement childEl in xEl.SelectNodes("*"))
                     {
                         if (childEl.Name == "hall")
                         {
@@ -604,7 +611,7 @@ public class SceneObject : MonoBehaviour
                 }
                 else if (xEl.Name == "light")
                 {
-                    foreach (XmlElement childEl in xEl)
+                    foreach (XmlElement childEl in xEl.SelectNodes("*"))
                     {
                         if (childEl.Name == "rotate")
                         {
@@ -629,7 +636,7 @@ public class SceneObject : MonoBehaviour
                 }
                 else if (xEl.Name == "music")
                 {
-                    foreach (XmlElement childEl in xEl)
+                    foreach (XmlElement childEl in xEl.SelectNodes("*"))
                     {
                         if (childEl.Name == "lighton")
                         {
@@ -1048,7 +1055,10 @@ public class SceneObject : MonoBehaviour
             {
                 XmlElement nodeRightDark = xmlDoc.CreateElement("CLD");
                 nodeRightDark.SetAttribute("enable", lightInfo.enabled ? "1" : "0");
-                nodeRightDark.SetAttribute("name", lightInfo.cookie.name);
+                if (lightInfo.cookie)
+                {
+                    nodeRightDark.SetAttribute("name", lightInfo.cookie.name);
+                }
                 nodeRightDark.SetAttribute("color", lightInfo.color.ToString());
                 nodeRightDark.SetAttribute("position", lightDark.transform.localPosition.ToString());
                 nodeEle.AppendChild(nodeRightDark);

@@ -296,6 +296,17 @@ public class PanelsTests : IDisposable
         Assert.Equal(OffMap, Map(0));
     }
 
+    // A hand-written settings file may carry comments; they are skipped and the settings still apply.
+    [Fact]
+    public void HallLightingBundle_CommentedVariantsStillApply()
+    {
+        RenderSettings.fog = false;
+        SceneObject hall = LoadHall(root, "<wed3d><!-- venue --><render><!-- fog -->" +
+            "<fog enable=\"true\" c_r=\"255\" c_g=\"0\" c_b=\"0\" mode=\"Linear\" density=\"0.5\" start=\"10\" end=\"80\" /></render></wed3d>");
+        Assert.True(hall.IsLoadDone);
+        Assert.True(RenderSettings.fog);
+    }
+
     const string TourXml = @"<?xml version=""1.0""?>
 <movepath>
   <!-- t stage first -->
