@@ -242,9 +242,11 @@ public class SelectModelElement : MonoBehaviour {
 		if (Input.GetKey(KeyCode.LeftControl) && Input.GetMouseButtonUp(0)) {
 			if (selectType == SelectType.ModeElement) {
 				MultipleSelectObject(currObjItem, false);
-				FindUIObject.divideTipShow.ShowDividePlane(raycastHit.point, currObjItem);
-				FindUIObject.recplaceThingManage.Hide();
-				ShowPropertyPanelForElement(currObjItem);
+				if (selectList.Contains(currObjItem)) {
+					FindUIObject.divideTipShow.ShowDividePlane(raycastHit.point, currObjItem);
+					FindUIObject.recplaceThingManage.Hide();
+					ShowPropertyPanelForElement(currObjItem);
+				}
 			}
 		} else if (Input.GetMouseButtonUp(0)) {
 			SimpleObjectSelectEffect(currObjItem, true);

@@ -275,6 +275,26 @@ public class EditorJobsTests : IDisposable
         Assert.Empty(SelectModelElement.GetCurrSelectList());
     }
 
+    // In element mode a Ctrl-click on the only selected element deselects it and closes the tip
+    // and the property panel.
+    [Fact]
+    public void CtrlClickOnTheSelectedElementDeselectsItAndClosesItsPanels()
+    {
+        NewHall();
+        ControllFuction tools = Toolbar();
+        PreviewRoom(new Vector3(0, 1.5f, 0), 0);
+        tools.selectModeBut.onClick.Invoke();
+        Click(960, 540);
+        Assert.Single(SelectModelElement.GetCurrSelectList());
+
+        Host.SetKey(KeyCode.LeftControl, true);
+        Click(960, 540);
+        Host.SetKey(KeyCode.LeftControl, false);
+        Assert.Empty(SelectModelElement.GetCurrSelectList());
+        Assert.False(FindUIObject.divideTipShow.gameObject.activeSelf);
+        Assert.False(FindUIObject.propertyManage.transform.Find("BackNode").gameObject.activeSelf);
+    }
+
     // The prefabs the replace panel fills its lists with: a catalogue row, a paging button and a
     // category entry.
     static void ReplacePrefabs()
