@@ -204,8 +204,8 @@ public class ShaderPropertyTable
                             paramValueType = ShaderPropertyValueType.Float;
                             // Both attributes are required on FloatValue; a missing one makes
                             // float.Parse throw.
-                            minValue = float.Parse(valueNode.GetAttribute("minValue"));
-                            maxValue = float.Parse(valueNode.GetAttribute("maxValue"));
+                            minValue = float.Parse(valueNode.GetAttribute("minValue"), System.Globalization.CultureInfo.InvariantCulture);
+                            maxValue = float.Parse(valueNode.GetAttribute("maxValue"), System.Globalization.CultureInfo.InvariantCulture);
                         }
                         else if (valueNode.Name == "ColorValue")
                         {
