@@ -39,6 +39,8 @@ public class ShowHallManage : MonoBehaviour {
     private float topSpace;
     //存储要显示的每个户型的对象
     private List<RectTransform> showItemList = new List<RectTransform>();
+    //最近一次加载的编号，旧的加载返回后不再显示
+    private int loadVersion = 0;
 
     private void Awake()
     {
@@ -256,6 +258,7 @@ public class ShowHallManage : MonoBehaviour {
     {
         //等待显示
         FindUIObject.loadingWait.ShowLoadingPanel(true);
+        int version = ++loadVersion;
         RequestData rd = new RequestData();
         if (caseLibraryType== CaseLibraryType.ServerCase)
         {
@@ -265,6 +268,11 @@ public class ShowHallManage : MonoBehaviour {
         else if (caseLibraryType == CaseLibraryType.MyCase)
         {
             yield return rd.RequestHallLayout(pagNum, name);
+        }
+        //已有更新的加载开始，本次结果丢弃
+        if (version != loadVersion)
+        {
+            yield break;
         }
         //加载分页，在第一页加载的时候调用
         if (pagNum == 1)

@@ -203,6 +203,36 @@ public class StandInJobsTests : IDisposable
         Assert.Equal("花园酒店", layout.rDHallItem.hotel_name);
     }
 
+    // A second load of the hall library started while the first is waiting shows the plans once.
+    [Fact]
+    public void OverlappingHallLibraryLoadsListThePlansOnce()
+    {
+        Prefab("UIPrefabs/HallItem", typeof(ShowHallItem), "ShowImage,ShowImage/SourceImage,ShowImage/MaskImage/Image", "ShowImage/MaskImage/Text,ShowText/Name,ShowText/Describe",
+            "ShowImage/LoadingBack/Slider", "ShowImage/LoadingBack/Loading");
+        Transform panel = Panel("HallLibrary");
+        foreach (string b in new[] { "CloseButton", "DrawHall", "SearchAndFilter/Search/SearchButton" }) Node(panel, "BackGround/TopArea/" + b, typeof(Image), typeof(Button));
+        foreach (string t in new[] { "MyHall", "ServerHall" }) Node(Node(panel, "BackGround/TopArea/" + t, typeof(Toggle)), "Text", typeof(Text));
+        Node(panel, "BackGround/TopArea/SearchAndFilter/Search/InputField", typeof(InputField));
+        Node(panel, "BackGround/ShowTextArea/Text", typeof(Text));
+        Transform content = Node(panel, "BackGround/ShowImagePanel/Viewport/Content", typeof(GridLayoutGroup));
+        Node(panel, "BackGround/ShowImagePanel/Scrollbar Vertical", typeof(Scrollbar));
+        Pager(panel.Find("BackGround"));
+        ShowHallManage library = panel.gameObject.AddComponent<ShowHallManage>();
+        ShowHallManage.caseLibraryType = CaseLibraryType.ServerCase;
+        int done = 0;
+        System.Collections.IEnumerator Load()
+        {
+            yield return library.OnLoadHallList(1);
+            done++;
+        }
+
+        library.StartCoroutine(Load());
+        library.StartCoroutine(Load());
+
+        Assert.True(Until(() => done == 2));
+        Assert.Equal("一号厅", content.Cast<Transform>().Single().GetComponent<ShowHallItem>().rDHallItem.name);
+    }
+
     // The texture menu selects its first top category, whose textures sit in its sub-categories.
     [Fact]
     public void TopTextureCategoryListsTheTexturesOfItsSubCategories()
