@@ -180,8 +180,7 @@ public class ShowImageItem : MonoBehaviour,  IPointerEnterHandler, IPointerClick
         if (AsyncThingUpload.Instance != null)
         {
             yield return AsyncThingUpload.Instance.FavoriteThing(thingItem.id);
-            // The state is only updated on success, so after a failure it stays Progressing and
-            // the button no longer responds.
+            // On success the state is toggled; after a failure the previous state and icon return.
             if (AsyncThingUpload.Instance.IsDone() && !AsyncThingUpload.Instance.IsFailed())
             {
                 if (collectState == CollectState.Collect)
@@ -195,6 +194,10 @@ public class ShowImageItem : MonoBehaviour,  IPointerEnterHandler, IPointerClick
                     thingItem.is_favorite = true;
                 }
             }
+            else
+            {
+                RestoreCollectState(collectState);
+            }
             // This shows the request's error info after every attempt, including successful ones.
             FindUIObject.topPanelManage.bubbleTipShow.SetLableAndState(AsyncThingUpload.Instance.GetErrorInfo());
         }
@@ -202,7 +205,14 @@ public class ShowImageItem : MonoBehaviour,  IPointerEnterHandler, IPointerClick
         {
             HBLog.Error("AsyncThingUpload.Instance is null.", null);
             yield return null;
+            RestoreCollectState(collectState);
         }
+    }
+
+    private void RestoreCollectState(CollectState collectState)
+    {
+        isCoLlect = collectState;
+        collectBtnImage.sprite = collectState == CollectState.Collect ? collectSprite : disCollectSprite;
     }
 
     /// <summary>

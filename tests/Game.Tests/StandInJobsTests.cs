@@ -287,4 +287,28 @@ public class StandInJobsTests : IDisposable
         Assert.Equal(new[] { "餐椅 金色", "桌花 粉色" }, content.Cast<Transform>().Select(c => c.GetComponent<ShowImageItem>().thingItem.name));
         Assert.Equal(PickUPType.ThingBrush, SelectThing.pickUPType);
     }
+
+    // A favourite the server refuses puts the star back, and the button answers the next click.
+    [Fact]
+    public void RefusedFavouriteLeavesTheButtonAsItWas()
+    {
+        Text tip = TablesAndKTSaveTests.TipPanel();
+        Prefab("UIPrefabs/ShowImageItem", typeof(ShowImageItem), "Mask/ShowImage,Mask/ShowImage/SourceItem,Mask/ShowImage/MaskImage/Image,Mask/ShowImage/CollectButton",
+            "Mask/ShowImage/MaskImage/text,TextShow/Name", "Mask/LoadingBack/Slider", "Mask/LoadingBack/LoadSuccess");
+        Node(Resources.Load<GameObject>("UIPrefabs/ShowImageItem").transform, "Mask/ShowImage/CollectButton", typeof(Button));
+        ShowImageItem item = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("UIPrefabs/ShowImageItem")).GetComponent<ShowImageItem>();
+        item.collectSprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
+        item.disCollectSprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
+        item.thingItem = new RDThingItem(false, false) { id = "999", name = "餐椅" };
+        item.InitStatData(false);
+        Button collect = item.transform.Find("Mask/ShowImage/CollectButton").GetComponent<Button>();
+
+        collect.onClick.Invoke();
+        Assert.True(Until(() => tip.text == "素材不存在"), tip.text);
+        Assert.Same(item.disCollectSprite, collect.GetComponent<Image>().sprite);
+
+        tip.text = "";
+        collect.onClick.Invoke();
+        Assert.True(Until(() => tip.text == "素材不存在"), tip.text);
+    }
 }
