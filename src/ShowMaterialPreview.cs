@@ -106,7 +106,16 @@ public class ShowMaterialPreview : MonoBehaviour
         // The collapsed height equals the title bar height.
         showHideHeight = showName.transform.GetComponent<RectTransform>().rect.height;
 
-        _height = rectTrans.rect.height;
+        if (isOpen)
+        {
+            _height = rectTrans.rect.height;
+        }
+        else
+        {
+            // A collapsed panel still holds its expanded height in _height; reopen it for the new selection.
+            isOpen = true;
+            ShowHideChildUI(isOpen);
+        }
     }
 
     public void OnExpandeClick(GameObject go, int param1, string param2)
