@@ -166,6 +166,7 @@ public class Startup : MonoBehaviour {
         {
             isFailed = true;
             updateText.text = "错误：更新公共数据失败";
+            yield break;
         }
         else
         {
