@@ -98,7 +98,7 @@ public class ThingCategoryManager
         }
         else if (type == ThingCategoryType.ThingGroup)
         {
-            return m_GroupCategoryList;
+            return GetGroupCategoryList();
         }
         else if (type == ThingCategoryType.Case)
         {
@@ -141,8 +141,8 @@ public class ThingCategoryManager
                 ThingCategoryItem categoryItem = FindItemFromList(m_CategoryList, 81);
                 if (categoryItem != null)
                 {
-                    // This assignment replaces the field, so until a later refresh fills the main
-                    // tree, this field still holds the old tree's children.
+                    // This assignment replaces the field; a refresh of the main tree resets it so
+                    // it is built again from the new tree.
                     m_GroupCategoryList = categoryItem.Childs;
                 }
             }
@@ -202,9 +202,8 @@ public class ThingCategoryManager
 
     public static ThingCategoryItem GetGroupCategoryItem(int id)
     {
-        // Reads the field directly, so this stays empty until GetGroupCategoryList has been
-        // called.
-        return FindItemFromList(m_GroupCategoryList, id);
+        // Goes through GetGroupCategoryList so the list is built on first use.
+        return FindItemFromList(GetGroupCategoryList(), id);
     }
 
     public static ThingCategoryItem GetRawCategoryItem(int id)
@@ -323,6 +322,11 @@ public class ThingCategoryManager
                     // The list is cleared again because the earlier clear only runs when bForce is
                     // set.
                     categoryList.Clear();
+                    if (categoryList == m_CategoryList)
+                    {
+                        m_GroupCategoryList = new List<ThingCategoryItem>();
+                        m_DecoThingCategoryList = new List<ThingCategoryItem>();
+                    }
                     string name;
                     int id, parentId;
 
