@@ -85,9 +85,9 @@ public class ThingDataManage
     /// <returns></returns>
     int ComputPageNum(int totalNum)
     {
-        // The result is a remainder of perPageNum, so it is always between 0 and 29. Example: 30
-        // items gives 31 % 30 = 1, and 59 items gives 0.
-        int tempNum = (totalNum + 1) % perPageNum;
+        // The result is totalNum divided by perPageNum, rounded up. Example: 30
+        // items gives 1, and 59 items gives 2.
+        int tempNum = (totalNum + perPageNum - 1) / perPageNum;
         return tempNum;
     }
 
@@ -146,12 +146,12 @@ public class ThingDataManage
                 break;
             }
         }
-        // Returns every item from pageNum * 30 to the end, not only one page. Example: 75 items
-        // with pageNum 1 gives items 30 to 74.
+        // Returns one page of up to 30 items starting at pageNum * 30. Example: 75 items
+        // with pageNum 1 gives items 30 to 59.
         if (tempThings.Count > 0 && tempThings.Count > pageNum * perPageNum)
         {
             List<ThingData> addThingData = new List<ThingData>();
-            for (int i = pageNum * perPageNum; i < tempThings.Count; i++)
+            for (int i = pageNum * perPageNum; i < tempThings.Count && i < (pageNum + 1) * perPageNum; i++)
             {
                 addThingData.Add(tempThings[i]);
             }
