@@ -360,10 +360,13 @@ public class ThingDownload
             {
                 // The lightmap asset is checked only for wedding halls and only when bWhole is
                 // set.
-                g_path = GetThingLocalFile(item.id, item.asset_file_lm, item.type);
-                if (!string.IsNullOrEmpty(g_path))
+                if (!item.is_layout || item.is_layout_hall)
                 {
-                    bDown = File.Exists(g_path);
+                    g_path = GetThingLocalFile(item.is_layout ? item.layout_hall_id : item.id, item.asset_file_lm, item.type);
+                    if (!string.IsNullOrEmpty(g_path))
+                    {
+                        bDown = File.Exists(g_path);
+                    }
                 }
 
                 if (!string.IsNullOrEmpty(item.app_xml))
@@ -429,13 +432,13 @@ public class ThingDownload
             if (item.is_layout && item.is_layout_hall)
             {
                 string fill_path = GetThingLocalFile(item.layout_hall_id, item.asset_file, item.type);
-                if (!File.Exists(fill_path))
+                if (!string.IsNullOrEmpty(fill_path) && !File.Exists(fill_path))
                 {
                     fileQueue.AddFile(fill_path, item.asset_file);
                 }
 
                 string lm_path = GetThingLocalFile(item.layout_hall_id, item.asset_file_lm, item.type);
-                if (!File.Exists(lm_path))
+                if (!string.IsNullOrEmpty(lm_path) && !File.Exists(lm_path))
                 {
                     fileQueue.AddFile(lm_path, item.asset_file_lm);
                 }
@@ -443,7 +446,7 @@ public class ThingDownload
             else if (!item.is_layout)
             {
                 string lm_path = GetThingLocalFile(item.id, item.asset_file_lm, item.type);
-                if (!File.Exists(lm_path))
+                if (!string.IsNullOrEmpty(lm_path) && !File.Exists(lm_path))
                 {
                     fileQueue.AddFile(lm_path, item.asset_file_lm);
                 }
