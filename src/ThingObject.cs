@@ -604,11 +604,15 @@ public class ThingObject : MonoBehaviour
             {
                 if (child.HasChilds)
                 {
-                    // Each nested subtree starts its own comparison, because lastLayer is passed
-                    // by value and updates made inside it are not seen here.
+                    // lastLayer is passed by value, so when none is set yet the subtree's first
+                    // layer is taken here for the following comparisons.
                     if (!child.IsSameLayerOfChilds(lastLayer))
                     {
                         return false;
+                    }
+                    if (lastLayer < 0)
+                    {
+                        lastLayer = child.GetFirstLayerOfChilds();
                     }
                 }
                 else

@@ -112,6 +112,30 @@ public class ThingObjectTests
         Assert.Equal("", ((XmlElement)SaveAndReread(thing, false).SelectSingleNode("Property")).GetAttribute("place"));
     }
 
+    // A thing group whose leaves lie on different layers, one of them in a sub-group, keeps those
+    // layers when the group's layer is set.
+    [Fact]
+    public void ThingGroupWithMixedLeafLayersKeepsThem()
+    {
+        Host.Reset();
+        ShaderPropertyTable.InitShaderProperty();
+        ThingObject group = new GameObject("group").AddComponent<ThingObject>();
+        group.InitThing("group", "900", ThingObjectType.Group);
+        ThingObject sub = new GameObject("sub").AddComponent<ThingObject>();
+        sub.InitThing("sub", "", ThingObjectType.Group);
+        sub.ParentThing = group;
+        ThingObject inSub = MakeThing();
+        inSub.SetLayer(1);
+        inSub.ParentThing = sub;
+        ThingObject direct = MakeThing();
+        direct.SetLayer(2);
+        direct.ParentThing = group;
+
+        group.SetLayer(5);
+        Assert.Equal(1, inSub.layer);
+        Assert.Equal(2, direct.layer);
+    }
+
     // A light keeps colour, intensity, angle, culling mask and its switched-off state; the range
     // is saved scaled by the hall's light scale, unless that scale is within 0.1 of 1.
     [Fact]
