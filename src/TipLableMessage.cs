@@ -56,7 +56,7 @@ public class TipLableMessage : MonoBehaviour
                 CharacterInfo charInfo=new CharacterInfo();
                 for (int i = 0; i < charArr.Length; i++)
                 {
-                    font.GetCharacterInfo(charArr[i], out charInfo, font.fontSize);
+                    font.GetCharacterInfo(charArr[i], out charInfo, showText.fontSize, showText.fontStyle);
                     wordWidth += charInfo.advance;
                 }
                 // Text rect width is subtracted and padding is added. For example, 100 text width,
