@@ -28,6 +28,10 @@ public class ToolPackageManage : MonoBehaviour
     /// </summary>
     private Color heightColor = Color.white;
     /// <summary>
+    /// 正常颜色是否已读取
+    /// </summary>
+    private bool normalColorRead;
+    /// <summary>
     /// 灯光面板
     /// </summary>
     private GameObject lightPanelObj;
@@ -98,7 +102,8 @@ public class ToolPackageManage : MonoBehaviour
     {
         Toggle tempToggle = null;
         // The first child under ToggleGroups is the default tab; its label colour is taken as the
-        // normal colour and its highlight is shown, all others are hidden.
+        // normal colour on the first call only, before it is ever highlighted, and its highlight is
+        // shown, all others are hidden.
         foreach (Transform chiTab in toggleGroupTrans)
         {
             Toggle chiTg = chiTab.GetComponent<Toggle>();
@@ -106,7 +111,11 @@ public class ToolPackageManage : MonoBehaviour
             if (tempToggle == null)
             {
                 tempToggle = chiTg;
-                normalColor = tempToggle.transform.Find("Label").GetComponent<Text>().color;
+                if (!normalColorRead)
+                {
+                    normalColor = tempToggle.transform.Find("Label").GetComponent<Text>().color;
+                    normalColorRead = true;
+                }
                 tabHightObj.SetActive(true);
             }
             else
