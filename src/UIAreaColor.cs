@@ -71,9 +71,8 @@ public class UIAreaColor : MonoBehaviour
                         if (modelDataManage.divideType == DivideAreaType.Pillar)
                         {
                             var shaderItem = modelDataManage.cRThing.GetDecorate().baseMaterial.GetPropertyItem("color");
-                            Color dColor = (Color)shaderItem.Value;
-                            // The cast above runs before this null check, so an item with no
-                            // "color" property throws there; the check only guards the comparison.
+                            Color dColor = shaderItem != null ? (Color)shaderItem.Value : default(Color);
+                            // An item with no "color" property is skipped by the null check below.
                             if (shaderItem != null && dColor != iColorComponent.GetShowColor())
                             {
                                 modelDataManage.cRThing.GetDecorate().baseMaterial.SetProperty(shaderItem.BaseProperty.ByName, iColorComponent.GetShowColor());
@@ -87,7 +86,7 @@ public class UIAreaColor : MonoBehaviour
                         if (ttype == DivideAreaType.Skin || ttype == DivideAreaType.SkyBoard || ttype == DivideAreaType.Floor)
                         {
                             ShaderPropertyItem shaderItem = modelElement.decoMaterial.GetPropertyItem("color");
-                            Color dColor = (Color)shaderItem.Value;
+                            Color dColor = shaderItem != null ? (Color)shaderItem.Value : default(Color);
                             // Only the current element's colour is compared, but the write goes to
                             // every ModelElement in the selection list; entries without a
                             // ModelElement are skipped.
@@ -136,7 +135,7 @@ public class UIAreaColor : MonoBehaviour
                         if (manage.divideType == DivideAreaType.Pillar)
                         {
                             var shaderItem = manage.cRThing.GetDecorate().baseMaterial.GetPropertyItem("color");
-                            Color dColor = (Color)shaderItem.Value;
+                            Color dColor = shaderItem != null ? (Color)shaderItem.Value : default(Color);
                             if (shaderItem != null && dColor != iColorComponent.GetShowColor())
                             {
                                 manage.cRThing.GetDecorate().baseMaterial.SetProperty(shaderItem.BaseProperty.ByName, iColorComponent.GetShowColor());
@@ -150,7 +149,7 @@ public class UIAreaColor : MonoBehaviour
                         if (ttype == DivideAreaType.Skin || ttype == DivideAreaType.SkyBoard || ttype == DivideAreaType.Floor)
                         {
                             ShaderPropertyItem shaderItem = modelElement.decoMaterial.GetPropertyItem("color");
-                            Color dColor = (Color)shaderItem.Value;
+                            Color dColor = shaderItem != null ? (Color)shaderItem.Value : default(Color);
                             if (shaderItem != null && dColor != iColorComponent.GetShowColor())
                             {
                                 var currSelectObject = SelectModelElement.GetCurrSelectList();
@@ -353,7 +352,7 @@ public class UIAreaColor : MonoBehaviour
                 if (manage.divideType == DivideAreaType.Pillar)
                 {
                     var shaderItem = manage.cRThing.GetDecorate().baseMaterial.GetPropertyItem("color");
-                    Color dColor = (Color)shaderItem.Value;
+                    Color dColor = shaderItem != null ? (Color)shaderItem.Value : default(Color);
                     if (shaderItem != null && dColor != iColorComponent.GetShowColor())
                     {
                         manage.cRThing.GetDecorate().baseMaterial.SetProperty(shaderItem.BaseProperty.ByName, iColorComponent.GetShowColor());
@@ -367,9 +366,9 @@ public class UIAreaColor : MonoBehaviour
                 if (ttype == DivideAreaType.Skin || ttype == DivideAreaType.SkyBoard || ttype == DivideAreaType.Floor)
                 {
                     ShaderPropertyItem shaderItem = modelElement.decoMaterial.GetPropertyItem("color");
-                    Color dColor = (Color)shaderItem.Value;
-                    // As in ChangeColor, the cast above throws before this null check when "color"
-                    // is absent, and the paste spreads to all selected elements.
+                    Color dColor = shaderItem != null ? (Color)shaderItem.Value : default(Color);
+                    // As in ChangeColor, an element without "color" is skipped by this null check,
+                    // and the paste spreads to all selected elements.
                     if (shaderItem != null && dColor != iColorComponent.GetShowColor())
                     {
                         var currSelectObject = SelectModelElement.GetCurrSelectList();
