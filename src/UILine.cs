@@ -638,10 +638,9 @@ public class UILine : MonoBehaviour
                 Vector2 linStart = DivideManage.PointToLinePoint(StartPos);
                 Vector2 linEnd = DivideManage.PointToLinePoint(EndPos);
                 scaleLine.ShowScaleLine(linStart, linEnd, PointLineManage.PointWidth, false);
-                // Area-divide mode parents its side rulers to divScaleRect but its centre-line
-                // ruler to layoutScaleRect. The toggles below act only on rulers under
-                // layoutScaleRect.
-                scaleLine.transform.SetParent(FindUIObject.layoutScaleRect);
+                // Area-divide mode parents its side rulers and its centre-line ruler to
+                // divScaleRect.
+                scaleLine.transform.SetParent(FindUIObject.divScaleRect);
             }
         }
     }
