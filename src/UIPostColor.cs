@@ -73,7 +73,7 @@ public class UIPostColor : MonoBehaviour {
                             post.profile.colorGrading.settings = color;                    
                         }
                 }
-                else if(colorType == ColorType.RenderPower)
+                else if(colorType == ColorType.RenderPower && renderPost != null)
                 {
                     if (renderPost.profile.colorGrading.settings.colorWheels.log.power != iColorComponent.GetShowColor())
                     {
@@ -82,7 +82,7 @@ public class UIPostColor : MonoBehaviour {
                         renderPost.profile.colorGrading.settings = color;
                     }
                 }
-                else if (colorType == ColorType.RenderSlope)
+                else if (colorType == ColorType.RenderSlope && renderPost != null)
                 {
                     if (renderPost.profile.colorGrading.settings.colorWheels.log.slope != iColorComponent.GetShowColor())
                     {
@@ -112,7 +112,7 @@ public class UIPostColor : MonoBehaviour {
                             post.profile.colorGrading.settings = color;                          
                         }             
                 }
-                else if (colorType == ColorType.RenderPower)
+                else if (colorType == ColorType.RenderPower && renderPost != null)
                 {
                     if (renderPost.profile.colorGrading.settings.colorWheels.log.power != iColorComponent.GetShowColor())
                     {
@@ -121,7 +121,7 @@ public class UIPostColor : MonoBehaviour {
                         renderPost.profile.colorGrading.settings = color;
                     }
                 }
-                else if (colorType == ColorType.RenderSlope)
+                else if (colorType == ColorType.RenderSlope && renderPost != null)
                 {
                     if (renderPost.profile.colorGrading.settings.colorWheels.log.slope != iColorComponent.GetShowColor())
                     {
@@ -177,11 +177,11 @@ public class UIPostColor : MonoBehaviour {
         {           
               iColorComponent.SetShowColor(post.profile.colorGrading.settings.colorWheels.log.power);     
         }
-        else if (colorType == ColorType.RenderPower)
+        else if (colorType == ColorType.RenderPower && renderPost != null)
         {            
             iColorComponent.SetShowColor(renderPost.profile.colorGrading.settings.colorWheels.log.power);         
         }
-        else if (colorType == ColorType.RenderSlope)
+        else if (colorType == ColorType.RenderSlope && renderPost != null)
         {           
             iColorComponent.SetShowColor(renderPost.profile.colorGrading.settings.colorWheels.log.slope);          
         }      
@@ -258,13 +258,13 @@ public class UIPostColor : MonoBehaviour {
             color.colorWheels.log.power = iColorComponent.GetShowColor();
             post.profile.colorGrading.settings = color;
         }
-        else if (colorType == ColorType.RenderPower)
+        else if (colorType == ColorType.RenderPower && renderPost != null)
         {
             var color = renderPost.profile.colorGrading.settings;
             color.colorWheels.log.power = iColorComponent.GetShowColor();
             renderPost.profile.colorGrading.settings = color;
         }
-        else if (colorType == ColorType.RenderSlope)
+        else if (colorType == ColorType.RenderSlope && renderPost != null)
         {
             var color = renderPost.profile.colorGrading.settings;
             color.colorWheels.log.slope = iColorComponent.GetShowColor();
