@@ -471,8 +471,8 @@ public class UIThingElement : MonoBehaviour, IPointerClickHandler, IDragHandler,
                             // PointWidth 20: beginP is (10,0), endP is (990,0), maxLength is 980
                             // and center is (500,0). Asking for Len 1200 gives Len 980 with the
                             // door at x = 500.
-                            Vector2 beginP = startPos + lineDir * PointLineManage.PointWidth * 0.5f;
-                            Vector2 endP = endPos - lineDir * PointLineManage.PointWidth * 0.5f;
+                            Vector2 beginP = startPos + lineDir * PointLineManage.PointWidth * 0.5f * screenScale;
+                            Vector2 endP = endPos - lineDir * PointLineManage.PointWidth * 0.5f * screenScale;
                             Vector2 segment = endP - beginP;
                             // The Dot of a vector with its own normalised direction is its length.
                             // Because segment and its normalised form share a direction, the
@@ -540,7 +540,7 @@ public class UIThingElement : MonoBehaviour, IPointerClickHandler, IDragHandler,
                         Vector3 pivotCross = Vector3.Cross(pivotDir, new Vector3(0f, 0f, 1f));
                         Vector3 lineCross = Vector3.Cross(lineDir, new Vector3(0f, 0f, 1f));
                         //拖动方向是否朝向线的终点
-                        bool toEnd = !(pivotCross.x * lineCross.x > 0f);
+                        bool toEnd = !(pivotCross.x * lineCross.x + pivotCross.y * lineCross.y > 0f);
                         float maxLength = 0f;
                         Vector2 curPos = new Vector2(rect.position.x, rect.position.y);
                         if (doorList.Count == 1)
@@ -634,6 +634,7 @@ public class UIThingElement : MonoBehaviour, IPointerClickHandler, IDragHandler,
     /// </summary>
     private void SetDoorPosAndLength(RectTransform rect, float len, Vector2 startP, Vector2 endP)
     {
+        len *= FindUIObject.screenNode.transform.lossyScale.x;
         Vector2 dir = (endP - startP).normalized;
         Vector2 toStart = new Vector2(rect.position.x, rect.position.y) - startP;
         // This is the unsigned distance from startP. A zero vector normalises to zero, so a door
@@ -854,7 +855,7 @@ public class UIThingElement : MonoBehaviour, IPointerClickHandler, IDragHandler,
                 if (elementType != ElementType.TStage)  //T台的话是直接负t舞台锚点，所以不会设置这个
                 {
 
-                    Vector2 ppw2 = (Vector2)transform.position + (Vector2)transform.up * rect.rect.height * 0.5f;
+                    Vector2 ppw2 = (Vector2)transform.position + (Vector2)transform.up * rect.rect.height * 0.5f * FindUIObject.pointAreaRect.transform.lossyScale.x;
                     linePos = PointLineManage.PointToLinePoint(ppw2);
                     Vector2 doorunLineSpace = new Vector2(linePos.x * PointLineManage.enlargeConversion, linePos.y * PointLineManage.enlargeConversion);
                     cRThing.position = doorunLineSpace;
@@ -1068,8 +1069,8 @@ public class UIThingElement : MonoBehaviour, IPointerClickHandler, IDragHandler,
                     // These types are anchored in the model at the centre of their top edge, not
                     // at their centre. The rect is therefore shifted half the model width back
                     // along -up. For example, a model width of 600 and a narrowConversion of 0.1
-                    // gives a shift of 30 units.
-                    Vector3 concertPos = new Vector3(doorPos.x, doorPos.y) - rect.transform.up * cRThing.width * PointLineManage.narrowConversion * 0.5f;
+                    // gives a shift of 30 units, scaled to screen units.
+                    Vector3 concertPos = new Vector3(doorPos.x, doorPos.y) - rect.transform.up * cRThing.width * PointLineManage.narrowConversion * 0.5f * FindUIObject.pointAreaRect.transform.lossyScale.x;
 
                     rect.transform.position = concertPos;
                 }

@@ -189,6 +189,19 @@ public class TablesAndKTSaveTests : IDisposable
         return (RectTransform)FindUIObject.thingElement.Find("舞台");
     }
 
+    // With the plan zoomed in, writing the stage back to the model keeps its place at the top wall.
+    [Fact]
+    public void ZoomedStageKeepsItsModelPosition()
+    {
+        PlanWithRoom(out TableGenerateManage tables);
+        UIThingElement stage = PlaceStage().GetComponent<UIThingElement>();
+        FindUIObject.screenNode.localScale = new Vector3(2, 2, 1);
+
+        stage.SetCrThingData();
+        Assert.Equal(0f, stage.CrThing.position.x, 1);
+        Assert.Equal(10000f, stage.CrThing.position.y, 1);
+    }
+
     // A 30 x 20 m hall with the stage at the top wall, at the default 4 m desk pitch: the main desks
     // flank the runway 48 px (fixedTableRadiu) out, the top row hangs 48 px below the stage, and
     // guests are numbered after the main desks alternately left and right.
