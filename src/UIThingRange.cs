@@ -193,16 +193,15 @@ public class UIThingRange : MonoBehaviour {
 
 	public void OnInputFieldChangeClick (string value) {
 		if (isListen) {
-			// If the text does not parse, val stays 0 and zero is written back to the field and
-			// assigned.
+			// If the text does not parse, val starts from 0 and is then clamped to the slider
+			// range like any other entry.
 			float val = 0;
 
-			if (float.TryParse (inputField.text, out val)) {
-				if (val <= slider.minValue) {
-					val = slider.minValue;
-				} else if (val >= slider.maxValue) {
-					val = slider.maxValue;
-				}
+			float.TryParse (inputField.text, out val);
+			if (val <= slider.minValue) {
+				val = slider.minValue;
+			} else if (val >= slider.maxValue) {
+				val = slider.maxValue;
 			}
 
 			// Rounding to whole numbers then re-parsing keeps the assigned value equal to what the
