@@ -198,6 +198,8 @@ public class UIVector : MonoBehaviour
         // Any open type other than the default value shows the state but locks the switch.
         if (type != default(ShaderPropertyOpen)) {
             openToggle.interactable = false;
+        } else {
+            openToggle.interactable = true;
         }
         var width = openToggle.GetComponent<RectTransform>().rect.width;
         // Moves the channel controls right by the switch's width so they don't overlap it.
