@@ -57,7 +57,7 @@ public class UndoManager
             }
             else if (type == ActionType.Scale)
             {
-                m_LastValue = m_Thing.gameObject.transform.lossyScale;
+                m_LastValue = m_Thing.gameObject.transform.localScale;
             }
 
             m_Value = m_LastValue;
@@ -105,7 +105,7 @@ public class UndoManager
                 }
                 else if (m_Type == ActionType.Scale)
                 {
-                    m_Value = m_Thing.gameObject.transform.lossyScale;
+                    m_Value = m_Thing.gameObject.transform.localScale;
                 }
                 else
                 {
@@ -207,9 +207,9 @@ public class UndoManager
 
     public int RecordCount()
     {
-        // Counts slices from m_UndoIndex to m_RedoIndex; five records after a reset give 5. Any
-        // arrangement where m_RedoIndex is not above m_UndoIndex reports m_MaxCount.
-        return (m_RedoIndex > m_UndoIndex) ? (m_RedoIndex - m_UndoIndex) : m_MaxCount;
+        // Counts slices from m_UndoIndex to m_RedoIndex; five records after a reset give 5. The
+        // count wraps around the ring, and equal indices mean an empty history.
+        return (m_RedoIndex - m_UndoIndex + m_MaxCount) % m_MaxCount;
     }
 
     /// <summary>

@@ -129,6 +129,24 @@ public class ThingsTests
         finally { ThingManager.UnregisterThingEvent(OnThing, "test"); }
     }
 
+    // A thing in an area its anchor scales by 2: undoing a size change gives the thing back its own size.
+    [Fact]
+    public void ScaleUndoInAScaledAreaGivesBackTheThingsSize()
+    {
+        WeddingManager wm = Editor();
+        WeddingArea hall = wm.WorkingArea;
+        hall.areaAnchor.scale = new Vector3(2, 2, 2);
+        hall.ApplyAnchor();
+        ThingObject chair = wm.LoadThing(Thing("501", "chair"));
+        Vector3 size = chair.transform.localScale;
+
+        UndoManager.Instance.StartAction(chair, UndoManager.ActionType.Scale);
+        chair.transform.localScale = size * 1.5f;
+        UndoManager.Instance.EndAction();
+        Assert.True(UndoManager.Instance.Undo());
+        Assert.Equal(size, chair.transform.localScale);
+    }
+
     // Selection: adding twice keeps one entry, multiple select toggles, single select replaces, the axis
     // follows the last selected thing and hides when the selection is cleared.
     [Fact]
