@@ -321,6 +321,7 @@ public class WeddingArea : ThingObject {
         return eArea;
     }
     public virtual void LoadAnchorFromXml(XmlElement anchorNode, bool bHallLayout, bool bMatchMode) {
+        bool bRotationRead = false;
         foreach (XmlElement eNode in anchorNode) {
             Vector3 tempPos = Vector3.zero, tempEuler = Vector3.zero;
             Vector3 tempScale = new Vector3(1.0f, 1.0f, 1.0f);
@@ -341,6 +342,7 @@ public class WeddingArea : ThingObject {
                     tempEuler.y += 180;
                 tempEuler.z = float.Parse(eNode.GetAttribute("z"));
                 areaAnchor.rotation = tempEuler;
+                bRotationRead = true;
             }
             else if (eNode.Name == "Scale")
             {
@@ -350,9 +352,9 @@ public class WeddingArea : ThingObject {
                 areaAnchor.scale = tempScale;
             }
         }
-        // This runs even when no Rotation element was read, so a hall match without saved rotation
-        // turns the existing rotation by -180.
-        if (bHallLayout && bMatchMode) {
+        // This runs only when a Rotation element was read, so a hall match without saved rotation
+        // keeps the existing rotation.
+        if (bHallLayout && bMatchMode && bRotationRead) {
             Vector3 tempEuler = areaAnchor.rotation;
             tempEuler.y -= 180;
             areaAnchor.rotation = tempEuler;
