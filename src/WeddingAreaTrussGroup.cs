@@ -104,7 +104,7 @@ public class WeddingAreaTrussGroup : WeddingArea
                         // compensate diff position scale
                         float scaleXFactor = area.areaAnchor.scale.x;
                         float scaleYFactor = area.areaAnchor.scale.y;
-                        BeamLightManage[] beamLightmanages = clone.GetComponentsInChildren<BeamLightManage>();
+                        BeamLightManage[] beamLightmanages = clone.GetComponentsInChildren<BeamLightManage>(true);
                         foreach (BeamLightManage manage in beamLightmanages)
                         {
                             Vector3 beamSclae = manage.transform.localScale;
