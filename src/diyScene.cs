@@ -859,11 +859,12 @@ public class diyScene : MonoBehaviour
 	{
 		HBLog.Info("== grow animate end");
 		if (m_CameraFade != null && !m_isWaitCameraFade) {
+			m_isWaitCameraFade = true;
 			m_CameraFade.FadeOut(1.0f, false);
 		} else {
+			m_isWaitCameraFade = true;
 			FadeFinished();
 		}
-		m_isWaitCameraFade = true;
 	}
 	
 	void FadeFinished()

@@ -453,4 +453,26 @@ public class CaseAndPlayerJobsTests : IDisposable
         Assert.Equal(new Vector3(1, 0, 2), group.localPosition);
         Assert.True(Host.RunUntil(() => fade.Alpha == 0, 0.1f, 20));
     }
+
+    // Without a camera fade the player walks again as soon as the growth ends.
+    [Fact]
+    public void PlayerGrowsTheCaseAtStartWithoutAFadeThenWalksAgain()
+    {
+        Host.Reset();
+        Host.SetDataPath(Path.Combine(Path.GetTempPath(), "jobs-" + Guid.NewGuid().ToString("N")));
+        SetStatic(typeof(FenvoVan.CloseRegionManager), "_instance", null);
+        ThingManager.UnloadAssetBundles();
+        lock (SDK.Messages) SDK.Messages.Clear();
+        Serve();
+        DiySceneTests.StoreCase(server, "<WeddingCase><Version>143</Version><WeddingAreas ThingCount=\"1\"><hall><Group name=\"ani-base\"><Location x=\"1\" y=\"0\" z=\"2\"/>" +
+            "<ThingList><T_101><Location x=\"0\" y=\"0\" z=\"0\"/></T_101></ThingList></Group></hall></WeddingAreas></WeddingCase>");
+        PlayerPrefs.SetString("diycaseid", "5");
+        PlayerPrefs.SetString("diyCaseGrow", "1");
+        LoadDiyScene load = DiySceneTests.OpenScene();
+        var walk = load.gameplay.GetComponentInChildren<UnityStandardAssets.Characters.FirstPerson.FirstPersonController>();
+
+        Assert.True(DiySceneTests.RunUntilMessage("loaded"), string.Join("|", SDK.Messages) + " " + load.errorText.text);
+        Assert.False(walk.enabled);
+        Assert.True(Host.RunUntil(() => walk.enabled, 0.1f, 200));
+    }
 }
