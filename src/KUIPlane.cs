@@ -250,7 +250,7 @@ public class KUIPlane : MonoBehaviour
         for (int i = 0; i < str.Length; i++)
         {
             //获取每一个字符的配置信息
-            m_font.GetCharacterInfo(str[i], out config, text.fontSize);
+            m_font.GetCharacterInfo(str[i], out config, text.fontSize, text.fontStyle);
             textWidth += config.advance;
         }
         return textWidth;

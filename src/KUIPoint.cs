@@ -128,7 +128,7 @@ public class KUIPoint : MonoBehaviour
         foreach (var ch in chars1)
         {
             //获取每一个字符的配置信息
-            m_font.GetCharacterInfo(ch, out config, showId.fontSize);
+            m_font.GetCharacterInfo(ch, out config, showId.fontSize, showId.fontStyle);
             lg += config.advance;
         }
         return lg;

@@ -257,7 +257,7 @@ public class RectScaleLine : MonoBehaviour
 
         foreach (char aChar in showChar)
         {
-            myFont.GetCharacterInfo(aChar, out characterInfo, showText.fontSize);
+            myFont.GetCharacterInfo(aChar, out characterInfo, showText.fontSize, showText.fontStyle);
             // Sums glyph advances at fontSize, with no kerning.
             width += characterInfo.advance;
         }

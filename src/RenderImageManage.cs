@@ -702,7 +702,7 @@ public class RenderImageManage : MonoBehaviour
 
         for (int i = 0; i < tempNum; i++)
         {
-            myFont.GetCharacterInfo(tempTextArray[i], out tempChar, photoTipLabel.fontSize);
+            myFont.GetCharacterInfo(tempTextArray[i], out tempChar, photoTipLabel.fontSize, photoTipLabel.fontStyle);
             totalWidth += tempChar.advance;
         }
         // Label text width minus the label's current sizeDelta.x, which becomes the tip width

@@ -258,7 +258,7 @@ public class ScaleLine : MonoBehaviour
         charTemp = new CharacterInfo();
         foreach (char c in chars)
         {
-            myFont.GetCharacterInfo(c, out charTemp, showText.fontSize);
+            myFont.GetCharacterInfo(c, out charTemp, showText.fontSize, showText.fontStyle);
             realTxtWidth += charTemp.advance;
         }
         return realTxtWidth;

@@ -736,7 +736,7 @@ public class UIPlane : MonoBehaviour
 		CharacterInfo info = default(CharacterInfo);
 		for (int i = 0; i < array.Length; i++)
 		{
-			font.GetCharacterInfo(array[i], out info, text.fontSize);
+			font.GetCharacterInfo(array[i], out info, text.fontSize, text.fontStyle);
 			num += (float)info.advance;
 		}
 		return num;

@@ -128,7 +128,7 @@ public class UIPoint : MonoBehaviour
 		CharacterInfo info = default(CharacterInfo);
 		foreach (char c in array)
 		{
-			font.GetCharacterInfo(c, out info, showId.fontSize);
+			font.GetCharacterInfo(c, out info, showId.fontSize, showId.fontStyle);
 			num += (float)info.advance;
 		}
 		return num;
