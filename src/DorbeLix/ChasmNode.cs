@@ -133,9 +133,9 @@ public static class KUIType {
                     float t = (float)(j+1)/ (float)segment;
                     Vector2 lPoint = GetPointOnCubicCurve(t, r0,r1,l0,l1);
                     // The last sample of each segment is skipped because it equals the next
-                    // segment's start. The final segment adds no samples at all, only its start
-                    // point.
-                    if (i < points.Count-1 && j < KUIType.segmentNum-1) {
+                    // segment's start. For the segment that closes the ring, that start is the
+                    // first point.
+                    if (j < KUIType.segmentNum-1) {
                         tem.Add(lPoint);
                     }
                 }

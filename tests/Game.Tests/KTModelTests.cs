@@ -143,6 +143,20 @@ public class KTModelTests
         Assert.True(MathUtility.CalculateArea(outline) > 4000 * 3000);
     }
 
+    // The edge from the last corner back to the first is sampled like any other.
+    [Fact]
+    public void CurvedClosingLine_IsSampledIntoMergedOutline()
+    {
+        RegionManage rm = DrawRect(new Vector2(0, 0), new Vector2(4000, 3000));
+        DLine closing = rm.outRegion.points[3].GetLine(rm.outRegion.points[0]);
+        closing.leftTanget = new Vector2(-1000, 2000);
+        closing.rightTanget = new Vector2(-1000, 1000);
+
+        List<Vector2> outline = Ring(rm.MergeRegion());
+        Assert.Equal(4 + KUIType.segmentNum - 1, outline.Count);
+        Assert.True(outline.Min(p => p.x) < -100);
+    }
+
     [Fact]
     public void Hole_InsideOutline_MergesAsHole()
     {
