@@ -62,8 +62,10 @@ public class RenderCamerControll : MonoBehaviour
             if (Input.GetMouseButtonUp(2) || Input.GetMouseButtonUp(1) || Input.GetMouseButtonUp(0))
             {
                 isMiddle = false;
-                // On release, both modes are cleared wherever the cursor is.
+                // On release, both modes are cleared wherever the cursor is, and a rotation drag
+                // ends so the next one starts from the camera's current angles.
                 is3DOperatoring = false;
+                isCameraRotating = false;
                 is2DOperatoring = false;
             }
             // The wheel is handled only when no drag is in progress; mouseOverObject chooses

@@ -390,6 +390,31 @@ public class RenderAndLightTests : IDisposable
         Assert.Equal(expected.z, cam.z, 3);
     }
 
+    // A new drag in the 3D view turns the camera on from where it was set since the last drag.
+    [Fact]
+    public void RenderCamera_SecondDragStartsFromCurrentAngle()
+    {
+        Editor();
+        RenderImageManage panel = RenderPanel();
+        Path(panel.transform, "BackGround", typeof(Image)).sizeDelta = new Vector2(2000, 2000);
+        panel.transform.Find("BackGround/MiddleNode/Back3D").position = new Vector3(-400, -400, 0);
+        new GameObject("RenderCamerControll").AddComponent<RenderCamerControll>();
+        Camera cam = RenderImageManage.largeCamera;
+        Vector3 at = new Vector3(-400, -400, 0);
+        foreach (float yaw in new[] { 0f, 90f })
+        {
+            cam.transform.localEulerAngles = new Vector3(10, yaw, 0);
+            Host.SetMousePosition(at);
+            Host.SetMouseButton(0, true);
+            Host.Step();
+            Host.SetMousePosition(at + new Vector3(1, 0, 0));
+            Host.Step();
+            Host.SetMouseButton(0, false);
+            Host.Step();
+            Assert.InRange(cam.transform.localEulerAngles.y, yaw, yaw + 2);
+        }
+    }
+
     // The plan dragged from the panel's background and released over the 3D view stops following
     // the mouse.
     [Fact]
