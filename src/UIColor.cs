@@ -125,9 +125,8 @@ public class UIColor : MonoBehaviour {
         isListen = false;
         openToggle.gameObject.SetActive(true);
         openToggle.isOn = isOpen;
-        // The toggle is only ever set non-interactable here, never back, so a row reused for an
-        // Enabled property stays locked.
-        if (type != ShaderPropertyOpen.Enabled) { openToggle.interactable = false; }
+        // Any type other than Enabled shows the state but locks the toggle; Enabled unlocks it again.
+        if (type != ShaderPropertyOpen.Enabled) { openToggle.interactable = false; } else { openToggle.interactable = true; }
         float left = openToggle.GetComponent<RectTransform>().rect.width;
         // Shifts the row content right by the toggle's width so the two do not overlap;
         // HideOpenToggle resets this to zero.

@@ -138,8 +138,8 @@ public class UITexture : MonoBehaviour {
         isListen = false;
         openToggle.gameObject.SetActive(true);
         openToggle.isOn = isOpen;
-        // Like the other rows, a disabled toggle is never made interactable again.
-        if (type != ShaderPropertyOpen.Enabled) { openToggle.interactable = false; }
+        // Like the other rows, any type other than Enabled locks the toggle; Enabled unlocks it again.
+        if (type != ShaderPropertyOpen.Enabled) { openToggle.interactable = false; } else { openToggle.interactable = true; }
         float left = openToggle.GetComponent<RectTransform>().rect.width;
         node.offsetMin = new Vector2(left, 0);
         isListen = true;
