@@ -116,25 +116,21 @@ public class HotelValueRange : MonoBehaviour
         if(isListen)
         {
             float value = 0;
-            // Values at or beyond a limit snap to that limit; unparseable text becomes 0 even if 0
-            // is outside the range.
-            if (float.TryParse(inputField.text, out value))
-            {
-                if (value <= minValue)
-                {
-                    inputField.text = minValue.ToString("f1");
-                    value = minValue;
-                }
-                else if(value >= maxValue)
-                {
-                    inputField.text = maxValue.ToString("f1");
-                    value = maxValue;
-                }
-            }
-            else
+            // Values at or beyond a limit snap to that limit; unparseable text becomes 0, which
+            // snaps the same way.
+            if (!float.TryParse(inputField.text, out value))
             {
                 inputField.text = "0";
-                value = 0f;
+            }
+            if (value <= minValue)
+            {
+                inputField.text = minValue.ToString("f1");
+                value = minValue;
+            }
+            else if(value >= maxValue)
+            {
+                inputField.text = maxValue.ToString("f1");
+                value = maxValue;
             }
             // Rounds to one decimal before sending, so 3.14159 is stored as 3.1.
             strValue = value.ToString("f1");

@@ -209,21 +209,19 @@ public class InputInteractiveSlider : MonoBehaviour, IPointerDownHandler {
     void OnInputFieldEndEdit(string strValue) {
         if (isListen) {
             float value = 0;
-            if (float.TryParse(inputField.text, out value)) {
-                // Entered values are clamped inclusively to [minValue, maxValue]. Unparsable text
-                // becomes 0, and 0 is not clamped.
-                if (value <= minValue) {
-                    inputField.text = minValue.ToString("f1");
-                    value = minValue;
-                } else {
-                    if (value >= maxValue) {
-                        inputField.text = maxValue.ToString("f1");
-                        value = maxValue;
-                    }
-                }
-            } else {
+            if (!float.TryParse(inputField.text, out value)) {
                 inputField.text = 0.ToString();
-                value = 0;
+            }
+            // Entered values are clamped inclusively to [minValue, maxValue]. Unparsable text
+            // becomes 0, which is clamped too.
+            if (value <= minValue) {
+                inputField.text = minValue.ToString("f1");
+                value = minValue;
+            } else {
+                if (value >= maxValue) {
+                    inputField.text = maxValue.ToString("f1");
+                    value = maxValue;
+                }
             }
             // Rounding through a one-decimal string makes the applied value match exactly what the
             // field shows.

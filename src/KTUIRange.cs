@@ -99,18 +99,16 @@ public class KTUIRange : MonoBehaviour
         {
             float newValue = 0;
 
-            // Text that cannot be parsed leaves 0, which is then written to the model without
-            // clamping.
-            if (float.TryParse(inputField.text, out newValue) == true)
+            // Text that cannot be parsed leaves 0, which is then clamped to the slider range like
+            // any other entry.
+            float.TryParse(inputField.text, out newValue);
+            if (newValue <= slider.minValue)
             {
-                if (newValue <= slider.minValue)
-                {
-                    newValue = slider.minValue;
-                }
-                else if (newValue >= slider.maxValue)
-                {
-                    newValue = slider.maxValue;
-                }
+                newValue = slider.minValue;
+            }
+            else if (newValue >= slider.maxValue)
+            {
+                newValue = slider.maxValue;
             }
 
             // The value is formatted with no decimals and then parsed back, so the model gets the

@@ -245,18 +245,15 @@ public class UI2DRange : MonoBehaviour
                     )
                 {
                     float inputValue = 0f;
-                    // On a parse failure inputValue stays 0 and is written back, so empty input
-                    // becomes "0.00" without clamping.
-                    if (float.TryParse(inputField.text, out inputValue))
+                    // On a parse failure inputValue stays 0 and is clamped like any other entry.
+                    float.TryParse(inputField.text, out inputValue);
+                    if (inputValue <= slider.minValue)
                     {
-                        if (inputValue <= slider.minValue)
-                        {
-                            inputValue = slider.minValue;
-                        }
-                        else if (inputValue >= slider.maxValue)
-                        {
-                            inputValue = slider.maxValue;
-                        }
+                        inputValue = slider.minValue;
+                    }
+                    else if (inputValue >= slider.maxValue)
+                    {
+                        inputValue = slider.maxValue;
                     }
                     inputField.text = inputValue.ToString("f2");
                     // Assignment re-parses the rounded text, so the value assigned matches the two
