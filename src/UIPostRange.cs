@@ -43,7 +43,7 @@ public class UIPostRange : MonoBehaviour {
 
     /// <summary>
     /// isListen is false while the controls are reset, so the slider reset to 0 does not reach the
-    /// profile. RenderImageManage.largeCamera must exist for render types.
+    /// profile. Without RenderImageManage.largeCamera, render types leave renderPost unset.
     /// </summary>
     public void InitData()
     {
@@ -52,10 +52,13 @@ public class UIPostRange : MonoBehaviour {
         {
             post = Camera.main.transform.GetComponent<PostProcessingBehaviour>();
         }      
-       // For render types this dereferences largeCamera without checking it, unlike UIPostColor.
+       // For render types a missing largeCamera leaves renderPost unset, as in UIPostColor.
        if( type ==PostType.RenderCameraHalo ||type==PostType.RenderColorGradExposure || type == PostType.RenderColorGradContrast || type == PostType.RenderColorGradSaturation || type == PostType.RenderDepthField)
         {         
-            renderPost  = RenderImageManage.largeCamera.GetComponent<PostProcessingBehaviour>();
+            if (RenderImageManage.largeCamera)
+            {
+                renderPost  = RenderImageManage.largeCamera.GetComponent<PostProcessingBehaviour>();
+            }
         }
         inputField = transform.Find("ShowText/InputField").GetComponent<InputField>();
         slider = transform.Find("ShowText/Slider").GetComponent<Slider>();
