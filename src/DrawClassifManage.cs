@@ -622,10 +622,10 @@ public class DrawClassifManage : MonoBehaviour {
                 if (cRThing == null) {
                     // Without a CrThing the shift uses the prefab's rect height; with one it uses
                     // the stored Width. For example, a Width of 60 moves the object 30 back along
-                    // its up vector.
-                    loadObj.transform.position = new Vector3(sceneElement.Pos.x, sceneElement.Pos.y) - loadObj.transform.up * rect.rect.height * 0.5f;
+                    // its up vector, scaled to screen units.
+                    loadObj.transform.position = new Vector3(sceneElement.Pos.x, sceneElement.Pos.y) - loadObj.transform.up * rect.rect.height * 0.5f * FindUIObject.pointAreaRect.transform.lossyScale.x;
                 } else {
-                    loadObj.transform.position = new Vector3(sceneElement.Pos.x, sceneElement.Pos.y) - loadObj.transform.up * sceneElement.Width * 0.5f;
+                    loadObj.transform.position = new Vector3(sceneElement.Pos.x, sceneElement.Pos.y) - loadObj.transform.up * sceneElement.Width * 0.5f * FindUIObject.pointAreaRect.transform.lossyScale.x;
                 }
             }
         } else {//跟随鼠标状态时，对桁架角度做出判定处理

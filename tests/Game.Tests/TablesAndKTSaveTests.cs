@@ -202,6 +202,19 @@ public class TablesAndKTSaveTests : IDisposable
         Assert.Equal(10000f, stage.CrThing.position.y, 1);
     }
 
+    // Placed while the plan is zoomed in, the stage is drawn where writing it back keeps its model position.
+    [Fact]
+    public void StagePlacedWhileZoomedKeepsItsModelPosition()
+    {
+        PlanWithRoom(out TableGenerateManage tables);
+        FindUIObject.screenNode.localScale = new Vector3(2, 2, 1);
+        UIThingElement stage = PlaceStage().GetComponent<UIThingElement>();
+
+        stage.SetCrThingData();
+        Assert.Equal(0f, stage.CrThing.position.x, 1);
+        Assert.Equal(10000f, stage.CrThing.position.y, 1);
+    }
+
     // A 30 x 20 m hall with the stage at the top wall, at the default 4 m desk pitch: the main desks
     // flank the runway 48 px (fixedTableRadiu) out, the top row hangs 48 px below the stage, and
     // guests are numbered after the main desks alternately left and right.
