@@ -531,6 +531,9 @@ public class OperationControll : MonoBehaviour {
     //大厅桌号按编号顺序重新编号
     public static void SortBestTable() {
         List<CRThing> things = CloseRegionManager.Instance.hallLayout.tableWorkingList;
+        if (things == null) {
+            return;
+        }
         things.Sort((a, b) => {
             if (a.number > b.number) {
                 return 1;

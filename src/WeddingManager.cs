@@ -549,9 +549,9 @@ public partial class WeddingManager : MonoBehaviour {
         if (IsHallLayout) {
             CRRegion roomRegion = CloseRegionManager.Instance.hallLayout.GetRegionWithType(true);
             List<CRThing> matchTableGroup = CloseRegionManager.Instance.hallLayout.tableWorkingList;  // 使用当前搭建的台型
-            // With no tables built yet, table group 0 is used so that area anchors still have
-            // something to attach to.
-            if (matchTableGroup.Count == 0) {
+            // With no tables built yet (or no working list), table group 0 is used so that area
+            // anchors still have something to attach to.
+            if (matchTableGroup == null || matchTableGroup.Count == 0) {
                 // 使用zero台型
                 matchTableGroup = CloseRegionManager.Instance.hallLayout.GetMatchTableGroup(0);
             }
