@@ -149,8 +149,8 @@ public class DecorateShaderPropertyTable
 					else if (item3.Name == "FloatValue")
 					{
 						valueType = ShaderPropertyValueType.Float;
-						num = float.Parse(item3.GetAttribute("minValue"));
-						num2 = float.Parse(item3.GetAttribute("maxValue"));
+						num = float.Parse(item3.GetAttribute("minValue"), System.Globalization.CultureInfo.InvariantCulture);
+						num2 = float.Parse(item3.GetAttribute("maxValue"), System.Globalization.CultureInfo.InvariantCulture);
 					}
 					else if (item3.Name == "ColorValue")
 					{
@@ -192,8 +192,8 @@ public class DecorateShaderPropertyTable
 						ShaderPropertyValueType valueType2 = ShaderPropertyValueType.Float;
 						// minValue and maxValue are required here. Non-numeric text makes
 						// float.Parse throw and aborts the whole load.
-						float minValue = float.Parse(item4.GetAttribute("minValue"));
-						float maxValue = float.Parse(item4.GetAttribute("maxValue"));
+						float minValue = float.Parse(item4.GetAttribute("minValue"), System.Globalization.CultureInfo.InvariantCulture);
+						float maxValue = float.Parse(item4.GetAttribute("maxValue"), System.Globalization.CultureInfo.InvariantCulture);
 						open = ShaderPropertyOpen.Normal;
 						if (item4.HasAttribute("open"))
 						{
