@@ -1165,6 +1165,10 @@ public class FindUIObject : MonoBehaviour
             }
             if (m_Hall2DAppHasMore)
             {
+                if (m_Hall2DAppTexture != null)
+                {
+                    Destroy(m_Hall2DAppTexture);
+                }
                 m_Hall2DAppTexture = png;
                 yield break;
             }
@@ -1296,5 +1300,12 @@ public class FindUIObject : MonoBehaviour
         // Clears the flag so the next export starts with a fresh single-frame check.
         m_Hall2DAppHasMore = false;
         Debug.Log("save png: " + filePath + " | " + rect.ToString());
+        Destroy(png);
+        Destroy(clipImage2D);
+        if (m_Hall2DAppTexture != null)
+        {
+            Destroy(m_Hall2DAppTexture);
+            m_Hall2DAppTexture = null;
+        }
     }
 }
