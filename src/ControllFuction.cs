@@ -140,6 +140,8 @@ public class ControllFuction : MonoBehaviour
 
     [HideInInspector]
     public string copyUrl = string.Empty;
+    //最近一次加载的临摹图精灵，换图时销毁
+    private Sprite copySprite;
 
     /// <summary>
     /// 初始化新建方案数据
@@ -1297,7 +1299,14 @@ public class ControllFuction : MonoBehaviour
         if (string.IsNullOrEmpty(www.error))
         {
             Texture2D tempTx = www.texture;
-            imge.sprite = Sprite.Create(tempTx, new Rect(0, 0, tempTx.width, tempTx.height), new Vector2(0.5f, 0.5f));
+            // The previous tracing sprite and its texture were made here and are shown nowhere else.
+            if (copySprite != null)
+            {
+                Destroy(copySprite.texture);
+                Destroy(copySprite);
+            }
+            copySprite = Sprite.Create(tempTx, new Rect(0, 0, tempTx.width, tempTx.height), new Vector2(0.5f, 0.5f));
+            imge.sprite = copySprite;
             // A saved painting size of at least 100 on both sides is applied as given, so a
             // reloaded tracing image keeps its earlier on-screen size.
             if (width < 100 || height < 100)

@@ -804,6 +804,7 @@ public class Select2DTexture : MonoBehaviour
 {
     Image showImage;
     RequestDataItem textData;
+    Sprite showSprite;
     public enum SelectType
     {
         PickUp,
@@ -875,8 +876,20 @@ public class Select2DTexture : MonoBehaviour
     public void SetShowTexture(Texture2D image, RequestDataItem data)
     {
         gameObject.SetActive(true);
+        // The previous sprite was made here and is shown nowhere else. A material item's texture
+        // is the cover copy made only for this display; a texture item's texture may already be
+        // on a plane, so it is kept.
+        if (showSprite != null)
+        {
+            if (textData is RDMaterialItem)
+            {
+                Destroy(showSprite.texture);
+            }
+            Destroy(showSprite);
+        }
         textData = data;
-        showImage.sprite = Sprite.Create(image, new Rect(0, 0, image.width, image.height), new Vector2(0.5f, 0.5f));
+        showSprite = Sprite.Create(image, new Rect(0, 0, image.width, image.height), new Vector2(0.5f, 0.5f));
+        showImage.sprite = showSprite;
         selectType = SelectType.PickUp;
     }
 
