@@ -16,6 +16,8 @@ public class CaseItemManage : MonoBehaviour
     private float topSpace; //物件展示区域上边间隔
 
     private List<RectTransform> caseIteamRectList = new List<RectTransform>();
+    //最近一次加载的编号，旧的加载返回后不再显示
+    private int loadVersion = 0;
     void Start()
     {
     }
@@ -52,6 +54,7 @@ public class CaseItemManage : MonoBehaviour
     public IEnumerator LoadCaseListData(int caseId, int pagNum, string name = "")
     {
         FindUIObject.loadingWait.ShowLoadingPanel(true);
+        int version = ++loadVersion;
         // Layout metrics are read on every load because InitData is private and Start is empty, so
         // this is the only place they get set.
         InitData();
@@ -67,6 +70,11 @@ public class CaseItemManage : MonoBehaviour
         else if (CaseFuctionManage.caseLibraryType == CaseLibraryType.MyCase)
         {
             yield return requestData.RequestCase(caseId, pagNum, true, name);
+        }
+        //已有更新的加载开始，本次结果丢弃
+        if (version != loadVersion)
+        {
+            yield break;
         }
         // Pager shows at most 5 page buttons.
         if (pagNum == 1)

@@ -25,6 +25,8 @@ public class ShowImageManage : MonoBehaviour
     private float topSpace;
 
     private List<RectTransform> showItemList=new List<RectTransform>();//展示图片列表
+    //最近一次加载的编号，旧的加载返回后不再显示
+    private int loadVersion = 0;
     // Use this for initialization
 
     void Awake()
@@ -106,6 +108,7 @@ public class ShowImageManage : MonoBehaviour
         RequestData requestData = new RequestData();
         
         FindUIObject.loadingWait.ShowLoadingPanel(false);
+        int version = ++loadVersion;
         
         // A classify type not listed here sends no request, and the list below is built from
         // whatever the empty request data returns.
@@ -129,6 +132,11 @@ public class ShowImageManage : MonoBehaviour
             case ClassifyType.COLLECTSOURCE:
                 yield return requestData.RequestFavoriteThing(caseId, currPage,searchName);
                 break;
+        }
+        //已有更新的加载开始，本次结果丢弃
+        if (version != loadVersion)
+        {
+            yield break;
         }
         // The page count is read and the paging panel rebuilt only when the first page is
         // requested. Later pages reuse the panel already shown.

@@ -23,6 +23,8 @@ public class ShowTextureManage : MonoBehaviour
     private float lefteSpace;   //左边距
     private float topSpace; //顶部间距
     private List<RectTransform> showItemList = new List<RectTransform>();
+    //最近一次加载的编号，旧的加载返回后不再显示
+    private int loadVersion = 0;
 
     //3D和2D布局public参数不一致，需要在选中时动态改变
     public ClickType clickType = ClickType.Layout2D;
@@ -150,8 +152,14 @@ public class ShowTextureManage : MonoBehaviour
     private IEnumerator RequestTextureData(int id, int pagNum)
     {
         FindUIObject.loadingWait.ShowLoadingPanel(true);
+        int version = ++loadVersion;
         RequestData data = new RequestData();
         yield return data.RequestTexture(id, pagNum);
+        //已有更新的加载开始，本次结果丢弃
+        if (version != loadVersion)
+        {
+            yield break;
+        }
         //加载到界面UI上
         LoadTextureUIData(data.GetTextureList(), showItemList);
 
