@@ -26,9 +26,9 @@ public class DecorateShaderPropertyTable
 		// Imat2 names are checked first. A match returns 2, an Imat name returns 1, and anything
 		// else returns 0.
 		string[] haloShader2Names = m_HaloShader2Names;
-		foreach (string text in haloShader2Names)
+		foreach (string name in haloShader2Names)
 		{
-			if (shaderName == text)
+			if (shaderName == name)
 			{
 				result = 2;
 				break;
@@ -37,9 +37,9 @@ public class DecorateShaderPropertyTable
 		if (result == 0)
 		{
 			string[] haloShaderNames = m_HaloShaderNames;
-			foreach (string text2 in haloShaderNames)
+			foreach (string name in haloShaderNames)
 			{
-				if (shaderName == text2)
+				if (shaderName == name)
 				{
 					result = 1;
 					break;
@@ -70,11 +70,11 @@ public class DecorateShaderPropertyTable
 		m_ShaderPropertys.Clear();
 		m_ShaderPropertyList.Clear();
 		Debug.Log("-- to load decorate shader property xml.");
-		string text = "TextFile/DecorateShaderProperty10";
-		TextAsset textAsset = (TextAsset)Resources.Load(text, typeof(TextAsset));
+		string resourcePath = "TextFile/DecorateShaderProperty10";
+		TextAsset textAsset = (TextAsset)Resources.Load(resourcePath, typeof(TextAsset));
 		if (textAsset == null)
 		{
-			Debug.Log("error -- can't find xml file: " + text);
+			Debug.Log("error -- can't find xml file: " + resourcePath);
 			return;
 		}
 		XmlDocument xmlDocument = new XmlDocument();
@@ -83,138 +83,138 @@ public class DecorateShaderPropertyTable
 		xmlDocument.XmlResolver = null;
 		xmlDocument.LoadXml(textAsset.text);
 		XmlNodeList childNodes = xmlDocument.SelectSingleNode("ShaderProperty").ChildNodes;
-		foreach (XmlElement item in childNodes)
+		foreach (XmlElement groupNode in childNodes)
 		{
-			if (item.Name != "Group")
+			if (groupNode.Name != "Group")
 			{
 				continue;
 			}
 			// A group with show="false" is dropped together with all of its properties. That also
 			// shifts the index of every later group.
-			bool flag = true;
-			if (item.HasAttribute("show"))
+			bool isShown = true;
+			if (groupNode.HasAttribute("show"))
 			{
-				flag = bool.Parse(item.GetAttribute("show"));
+				isShown = bool.Parse(groupNode.GetAttribute("show"));
 			}
-			if (!flag)
+			if (!isShown)
 			{
 				continue;
 			}
-			string @string = item.GetAttribute("name");
-			string string2 = item.GetAttribute("chinaName");
-			string string3 = item.GetAttribute("selfName");
+			string name = groupNode.GetAttribute("name");
+			string chinaName = groupNode.GetAttribute("chinaName");
+			string selfName = groupNode.GetAttribute("selfName");
 			ShaderPropertyType type = ShaderPropertyType.BaseGroup;
 			ShaderPropertyOpen open = ShaderPropertyOpen.Normal;
 			// Absent "open" keeps Normal, "true" gives Always and "false" gives Disable.
 			// bool.Parse throws on any other text.
-			if (item.HasAttribute("open"))
+			if (groupNode.HasAttribute("open"))
 			{
-				open = ((!bool.Parse(item.GetAttribute("open"))) ? ShaderPropertyOpen.Disable : ShaderPropertyOpen.Always);
+				open = ((!bool.Parse(groupNode.GetAttribute("open"))) ? ShaderPropertyOpen.Disable : ShaderPropertyOpen.Always);
 			}
-			ShaderPropertyBase shaderPropertyBase = new ShaderPropertyBase(type, open, @string, string2, string3, ShaderPropertyValueType.Int);
-			ShaderPropertyBaseGroup shaderPropertyBaseGroup = new ShaderPropertyBaseGroup(shaderPropertyBase);
-			foreach (XmlElement item2 in item)
+			ShaderPropertyBase groupProperty = new ShaderPropertyBase(type, open, name, chinaName, selfName, ShaderPropertyValueType.Int);
+			ShaderPropertyBaseGroup group = new ShaderPropertyBaseGroup(groupProperty);
+			foreach (XmlElement paramNode in groupNode)
 			{
-				flag = true;
-				if (item2.HasAttribute("show"))
+				isShown = true;
+				if (paramNode.HasAttribute("show"))
 				{
-					flag = bool.Parse(item2.GetAttribute("show"));
+					isShown = bool.Parse(paramNode.GetAttribute("show"));
 				}
-				if (!flag)
+				if (!isShown)
 				{
 					continue;
 				}
-				@string = item2.GetAttribute("name");
-				string2 = item2.GetAttribute("chinaName");
-				string3 = item2.GetAttribute("selfName");
+				name = paramNode.GetAttribute("name");
+				chinaName = paramNode.GetAttribute("chinaName");
+				selfName = paramNode.GetAttribute("selfName");
 				type = ShaderPropertyType.Property;
 				open = ShaderPropertyOpen.Normal;
-				if (item2.HasAttribute("open"))
+				if (paramNode.HasAttribute("open"))
 				{
-					open = ((!bool.Parse(item2.GetAttribute("open"))) ? ShaderPropertyOpen.Disable : ShaderPropertyOpen.Always);
+					open = ((!bool.Parse(paramNode.GetAttribute("open"))) ? ShaderPropertyOpen.Disable : ShaderPropertyOpen.Always);
 				}
 				// A property with no recognised value element stays Int. If several are present,
 				// the last one wins.
 				ShaderPropertyValueType valueType = ShaderPropertyValueType.Int;
 				// The 0..1 defaults apply only when no FloatValue element is found. They are
 				// stored only for Float properties.
-				float num = 0f;
-				float num2 = 1f;
-				foreach (XmlElement item3 in item2)
+				float floatMin = 0f;
+				float floatMax = 1f;
+				foreach (XmlElement valueNode in paramNode)
 				{
-					if (item3.Name == "IntValue")
+					if (valueNode.Name == "IntValue")
 					{
 						valueType = ShaderPropertyValueType.Int;
 					}
-					else if (item3.Name == "FloatValue")
+					else if (valueNode.Name == "FloatValue")
 					{
 						valueType = ShaderPropertyValueType.Float;
-						num = float.Parse(item3.GetAttribute("minValue"), System.Globalization.CultureInfo.InvariantCulture);
-						num2 = float.Parse(item3.GetAttribute("maxValue"), System.Globalization.CultureInfo.InvariantCulture);
+						floatMin = float.Parse(valueNode.GetAttribute("minValue"), System.Globalization.CultureInfo.InvariantCulture);
+						floatMax = float.Parse(valueNode.GetAttribute("maxValue"), System.Globalization.CultureInfo.InvariantCulture);
 					}
-					else if (item3.Name == "ColorValue")
+					else if (valueNode.Name == "ColorValue")
 					{
 						valueType = ShaderPropertyValueType.Color;
 					}
-					else if (item3.Name == "Vector4Value")
+					else if (valueNode.Name == "Vector4Value")
 					{
 						valueType = ShaderPropertyValueType.Vector4;
 					}
-					else if (item3.Name == "Vector2Value")
+					else if (valueNode.Name == "Vector2Value")
 					{
 						valueType = ShaderPropertyValueType.Vector2;
 					}
-					else if (item3.Name == "TextureValue")
+					else if (valueNode.Name == "TextureValue")
 					{
 						valueType = ShaderPropertyValueType.Texture;
 					}
 				}
-				ShaderPropertyBase shaderPropertyBase2 = new ShaderPropertyBase(type, open, @string, string2, string3, valueType);
+				ShaderPropertyBase property = new ShaderPropertyBase(type, open, name, chinaName, selfName, valueType);
 				if (valueType == ShaderPropertyValueType.Float)
 				{
-					shaderPropertyBase2.FloatMin = num;
-					shaderPropertyBase2.FloatMax = num2;
+					property.FloatMin = floatMin;
+					property.FloatMax = floatMax;
 				}
-				shaderPropertyBaseGroup.childs.Add(shaderPropertyBase2);
+				group.childs.Add(property);
 				// Only a Vector4 property gets its "property" child elements added as separate
 				// Float entries after it. Each one points back to it through Parent.
 				if (valueType != ShaderPropertyValueType.Vector4)
 				{
 					continue;
 				}
-				foreach (XmlElement item4 in item2)
+				foreach (XmlElement subNode in paramNode)
 				{
-					if (item4.Name == "property")
+					if (subNode.Name == "property")
 					{
-						@string = item4.GetAttribute("name");
-						string2 = item4.GetAttribute("chinaName");
-						string3 = item4.GetAttribute("selfName");
-						ShaderPropertyValueType valueType2 = ShaderPropertyValueType.Float;
+						name = subNode.GetAttribute("name");
+						chinaName = subNode.GetAttribute("chinaName");
+						selfName = subNode.GetAttribute("selfName");
+						ShaderPropertyValueType subValueType = ShaderPropertyValueType.Float;
 						// minValue and maxValue are required here. Non-numeric text makes
 						// float.Parse throw and aborts the whole load.
-						float minValue = float.Parse(item4.GetAttribute("minValue"), System.Globalization.CultureInfo.InvariantCulture);
-						float maxValue = float.Parse(item4.GetAttribute("maxValue"), System.Globalization.CultureInfo.InvariantCulture);
+						float minValue = float.Parse(subNode.GetAttribute("minValue"), System.Globalization.CultureInfo.InvariantCulture);
+						float maxValue = float.Parse(subNode.GetAttribute("maxValue"), System.Globalization.CultureInfo.InvariantCulture);
 						open = ShaderPropertyOpen.Normal;
-						if (item4.HasAttribute("open"))
+						if (subNode.HasAttribute("open"))
 						{
-							open = ((!bool.Parse(item4.GetAttribute("open"))) ? ShaderPropertyOpen.Disable : ShaderPropertyOpen.Always);
+							open = ((!bool.Parse(subNode.GetAttribute("open"))) ? ShaderPropertyOpen.Disable : ShaderPropertyOpen.Always);
 						}
-						ShaderPropertyBase shaderPropertyBase3 = new ShaderPropertyBase(type, open, @string, string2, string3, valueType2);
-						shaderPropertyBase3.FloatMin = minValue;
-						shaderPropertyBase3.FloatMax = maxValue;
-						shaderPropertyBase3.Parent = shaderPropertyBase2;
-						shaderPropertyBaseGroup.childs.Add(shaderPropertyBase3);
+						ShaderPropertyBase subProperty = new ShaderPropertyBase(type, open, name, chinaName, selfName, subValueType);
+						subProperty.FloatMin = minValue;
+						subProperty.FloatMax = maxValue;
+						subProperty.Parent = property;
+						group.childs.Add(subProperty);
 					}
 				}
 			}
-			m_ShaderPropertyList.Add(shaderPropertyBaseGroup);
+			m_ShaderPropertyList.Add(group);
 		}
 		Debug.Log("== decorate shader property table: " + m_ShaderPropertyList.Count);
 		// Only the children are indexed, not the group headers. When two entries share a ByName,
 		// the first one in file order is kept.
-		foreach (ShaderPropertyBaseGroup shaderPropertyList in m_ShaderPropertyList)
+		foreach (ShaderPropertyBaseGroup group in m_ShaderPropertyList)
 		{
-			foreach (ShaderPropertyBase child in shaderPropertyList.childs)
+			foreach (ShaderPropertyBase child in group.childs)
 			{
 				if (!m_ShaderPropertys.ContainsKey(child.ByName))
 				{
@@ -231,8 +231,8 @@ public class DecorateShaderPropertyTable
 	/// </summary>
 	public static ShaderPropertyBaseGroup GetShaderGroup(string shaderName)
 	{
-		int num = BelongToDecorateShader(shaderName);
-		int index = num - 1;
+		int family = BelongToDecorateShader(shaderName);
+		int index = family - 1;
 		if (index >= 0 && index < m_ShaderPropertyList.Count)
 		{
 			return m_ShaderPropertyList[index];
