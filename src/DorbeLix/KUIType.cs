@@ -13,15 +13,15 @@ public static class KUIType {
     static float maxUnit = 1000f;
 
     public static bool IntersectLineSegment(Vector2 v0,Vector2 v1,Vector2 v2,Vector2 v3){
-        float num=MulutipyX(v0,v1,v2,v3);
-        if (num == 0) {
+        float cross=MulutipyX(v0,v1,v2,v3);
+        if (cross == 0) {
             return false;
         }
-        // num2 and num3 are the fractional positions of the crossing along each segment. Both must
+        // t and u are the fractional positions of the crossing along each segment. Both must
         // lie in [0,1], endpoints included, for the segments to meet.
-        float num2=((v2.x - v0.x)*(v3.y-v2.y)-(v3.x-v2.x)*(v2.y-v0.y))/num;
-        float num3 =((v2.x - v0.x)*(v1.y-v0.y)-(v1.x-v0.x)*(v2.y-v0.y))/num;
-        if (num2 < 0 || num2 > 1 || num3 < 0 || num3 > 1) {
+        float t=((v2.x - v0.x)*(v3.y-v2.y)-(v3.x-v2.x)*(v2.y-v0.y))/cross;
+        float u =((v2.x - v0.x)*(v1.y-v0.y)-(v1.x-v0.x)*(v2.y-v0.y))/cross;
+        if (t < 0 || t > 1 || u < 0 || u > 1) {
             return false;
         }
         return true;
@@ -30,35 +30,35 @@ public static class KUIType {
     public static bool IntersectLineSegment1(Vector2 v0,Vector2 v1,Vector2 v2,Vector2 v3){
         // Same test as IntersectLineSegment, but without the maxUnit cutoff. Only an exact zero
         // cross product counts as parallel here.
-        float num=((v1.x - v0.x)*(v3.y-v2.y)-(v3.x-v2.x)*(v1.y-v0.y));
-        if (num == 0) {
+        float cross=((v1.x - v0.x)*(v3.y-v2.y)-(v3.x-v2.x)*(v1.y-v0.y));
+        if (cross == 0) {
             return false;
         }
-        float num2 = ((v2.x - v0.x) * (v3.y - v2.y) - (v3.x - v2.x) * (v2.y - v0.y)) / num;
-        float num3 = ((v2.x - v0.x) * (v1.y - v0.y) - (v1.x - v0.x) * (v2.y - v0.y)) / num;
-        if (num2 < 0 || num2 > 1 || num3 < 0 || num3 > 1) {
+        float t = ((v2.x - v0.x) * (v3.y - v2.y) - (v3.x - v2.x) * (v2.y - v0.y)) / cross;
+        float u = ((v2.x - v0.x) * (v1.y - v0.y) - (v1.x - v0.x) * (v2.y - v0.y)) / cross;
+        if (t < 0 || t > 1 || u < 0 || u > 1) {
             return false;
         }
         return true;
     }
        
     static bool IsParallel(Vector2 v0, Vector2 v1, Vector2 v2, Vector2 v3){
-        float num=MulutipyX(v0, v1,v2,v3);
-        if (num == 0) {
+        float cross=MulutipyX(v0, v1,v2,v3);
+        if (cross == 0) {
             return true;
         }
         return false;
     }
 
     static float MulutipyX(Vector2 v0, Vector2 v1, Vector2 v2, Vector2 v3){
-        float num = (v1.x - v0.x) * (v3.y - v2.y) - (v3.x - v2.x) * (v1.y - v0.y);
+        float cross = (v1.x - v0.x) * (v3.y - v2.y) - (v3.x - v2.x) * (v1.y - v0.y);
         // Cross products with magnitude under maxUnit (1000) are forced to zero. For example,
         // directions (10,0) and (0,10) give 100, so these segments count as parallel and
         // IntersectLineSegment returns false.
-        if (Mathf.Abs (num) < maxUnit) {
-            num = 0;
+        if (Mathf.Abs (cross) < maxUnit) {
+            cross = 0;
         }
-        return num;
+        return cross;
     }
 
     #region " 多边形重叠" 
@@ -69,23 +69,23 @@ public static class KUIType {
 
     public static bool IsOnline(Vector2 pos,Vector2 p1, Vector2 p2)  
     {  
-        float num=Mathf.Abs( Mulutiply(p1,p2, pos));
-        // num1 and num2 are at most zero only when pos lies between p1 and p2 on that axis.
-        float num1=(p1.x - pos.x)*(p2.x - pos.x);  
-        float num2=(p1.y - pos.y)*(p2.y - pos.y);  
+        float area=Mathf.Abs( Mulutiply(p1,p2, pos));
+        // xSide and ySide are at most zero only when pos lies between p1 and p2 on that axis.
+        float xSide=(p1.x - pos.x)*(p2.x - pos.x);  
+        float ySide=(p1.y - pos.y)*(p2.y - pos.y);  
 
-        if (Mathf.Abs (num) < maxUnit) {
-            num = 0;
+        if (Mathf.Abs (area) < maxUnit) {
+            area = 0;
         }
-        if (Mathf.Abs (num1) < maxUnit) {
-            num1 = 0;
+        if (Mathf.Abs (xSide) < maxUnit) {
+            xSide = 0;
         }
-        if (Mathf.Abs (num2) < maxUnit) {
-            num2 = 0;
+        if (Mathf.Abs (ySide) < maxUnit) {
+            ySide = 0;
         }
-        // After zeroing, num is either 0 or at least 1000, so the 0.1 check passes only when the
+        // After zeroing, area is either 0 or at least 1000, so the 0.1 check passes only when the
         // area was zeroed.
-        return (num < 0.1f && num1 <= 0 && num2 <= 0 );  
+        return (area < 0.1f && xSide <= 0 && ySide <= 0 );  
     }  
     #endregion
 
@@ -307,16 +307,16 @@ public static class KUIType {
     // 是否是顺时针
     public static bool PointsClockwise(List<Vector2> points)
     {
-        float num = 0;
+        float areaSum = 0;
 
         for (int i = 0; i < points.Count; i++)
         {
             int idx1 = (i + 1)%points.Count;
             // Signed area sum. For the square (0,0),(1,0),(1,1),(0,1) the terms total -2, so this
             // returns false.
-            num += (points[idx1].x - points[i].x) * (points[idx1].y + points[i].y);
+            areaSum += (points[idx1].x - points[i].x) * (points[idx1].y + points[i].y);
         }
-        return num > 0;
+        return areaSum > 0;
     }
     
 }
