@@ -227,11 +227,11 @@ namespace DorbeLix
                 }
 
                 // Edges close the ring: for 4 points they are 0-1, 1-2, 2-3 and 3-0.
-                int num2 = m_outRegion.points.Count;
-                for (int j = 0; j < num2; j++)
+                int pointCount = m_outRegion.points.Count;
+                for (int j = 0; j < pointCount; j++)
                 {
-                    DPoint startPoint = m_outRegion.points[j % num2];
-                    DPoint endPoint = m_outRegion.points[(j + 1) % num2];
+                    DPoint startPoint = m_outRegion.points[j % pointCount];
+                    DPoint endPoint = m_outRegion.points[(j + 1) % pointCount];
 
                     // A line's name joins its end point names, for example "p0" and "p1" give
                     // "p0p1".
@@ -312,11 +312,11 @@ namespace DorbeLix
 
                         AddToAllPoints(point);
                     }
-                    int num3 = r.points.Count;
-                    for (int k = 0; k < num3; k++)
+                    int pointCount = r.points.Count;
+                    for (int k = 0; k < pointCount; k++)
                     {
-                        DPoint startPoint = r.points[k % num3];
-                        DPoint endPoint = r.points[(k + 1) % num3];
+                        DPoint startPoint = r.points[k % pointCount];
+                        DPoint endPoint = r.points[(k + 1) % pointCount];
 
                         string name = startPoint.name + endPoint.name;
                         DLine line = new DLine(name, startPoint, endPoint);
@@ -377,11 +377,11 @@ namespace DorbeLix
                     this.AddToAllPoints(point);
                     this.onPoint(point, EventType.ADD);
                 }
-                int num2 = m_outRegion.points.Count;
-                for (int j = 0; j < num2; j++)
+                int pointCount = m_outRegion.points.Count;
+                for (int j = 0; j < pointCount; j++)
                 {
-                    DPoint startPoint = m_outRegion.points[j % num2];
-                    DPoint endPoint = m_outRegion.points[(j + 1) % num2];
+                    DPoint startPoint = m_outRegion.points[j % pointCount];
+                    DPoint endPoint = m_outRegion.points[(j + 1) % pointCount];
                     DLine line = startPoint.GetLine(endPoint);
                     this.AddToAllLines(line);
 
@@ -513,11 +513,11 @@ namespace DorbeLix
                     this.onPoint(point, EventType.ADD);
                     this.AddToAllPoints(point);
                 }
-                int num2 = r.points.Count;
-                for (int j = 0; j < num2; j++)
+                int pointCount = r.points.Count;
+                for (int j = 0; j < pointCount; j++)
                 {
-                    DPoint startPoint = r.points[j % num2];
-                    DPoint endPoint = r.points[(j + 1) % num2];
+                    DPoint startPoint = r.points[j % pointCount];
+                    DPoint endPoint = r.points[(j + 1) % pointCount];
 
                     string name = startPoint.name + endPoint.name;
                     DLine line = new DLine(name, startPoint, endPoint);
@@ -638,10 +638,10 @@ namespace DorbeLix
                 {
                     inEdgeRegion.AddRange(outRegion.InAreas);
                 }
-                // Repeatedly merges the current hole with the hole at num until no pair crosses or
-                // contains another. For example, from [A,B,C] with num 1, merging A and B gives
+                // Repeatedly merges the current hole with the hole at nextIndex until no pair crosses or
+                // contains another. For example, from [A,B,C] with nextIndex 1, merging A and B gives
                 // [AB,C]. AB becomes the current hole and is next tried against C.
-                int num = 1;
+                int nextIndex = 1;
                 result = inEdgeRegion[0];
                 DRegion r = null;
                 DRegion t = null;
@@ -649,15 +649,15 @@ namespace DorbeLix
                 // a one-item list.
                 while (HasInsertRegion(inEdgeRegion))
                 {
-                    t = inEdgeRegion[num];
+                    t = inEdgeRegion[nextIndex];
                     r = InRegionMerge(result, t);
                     if (r != null)
                     {
                         inEdgeRegion.Remove(result);
                         inEdgeRegion.Remove(t);
                         // The merged region goes where the removed pair was, clamped at the list
-                        // start. num is kept, so the next candidate is the one after it.
-                        int index = num - 1;
+                        // start. nextIndex is kept, so the next candidate is the one after it.
+                        int index = nextIndex - 1;
                         if (index < 0)
                         {
                             index = 0;
@@ -668,12 +668,12 @@ namespace DorbeLix
                     else
                     {
                         result = t;
-                        num++;
+                        nextIndex++;
                     }
-                    // num wraps to 0 so the scan cycles until HasInsertRegion reports no overlap.
-                    if (num >= inEdgeRegion.Count)
+                    // nextIndex wraps to 0 so the scan cycles until HasInsertRegion reports no overlap.
+                    if (nextIndex >= inEdgeRegion.Count)
                     {
-                        num = 0;
+                        nextIndex = 0;
                     }
                 }
             }
@@ -777,9 +777,9 @@ namespace DorbeLix
             List<List<Vector2>> insertPolygons = new List<List<Vector2>>();
             List<List<Vector2>> noInterset = new List<List<Vector2>>();
             List<Vector2> outPolygon = new List<Vector2>();
-            for (int num = 0; num < outPoints.Count; num++)
+            for (int i = 0; i < outPoints.Count; i++)
             {
-                outPolygon.Add(outPoints[num]);
+                outPolygon.Add(outPoints[i]);
             }
             cutPolygons.Add(outPolygon);
             for (int i = 0; i < inHoleLists.Count; i++)
@@ -2396,32 +2396,32 @@ namespace DorbeLix
             // goes after p0. Otherwise the edge is the wrap-around one and the point is appended.
             // For ring [a,b,c,d] and line c→b, b is found first, the ends are swapped, and the
             // result is [a,b,new,c,d].
-            int num3 = rr0.points.Count;
+            int pointCount = rr0.points.Count;
             int index = 0;
-            for (int i = 0; i < num3; i++)
+            for (int i = 0; i < pointCount; i++)
             {
                 DPoint tempPoint = rr0.points[i];
                 if (p0Point == tempPoint)
                 {
-                    if (p1Point == rr0.points[(i + 1) % num3])
+                    if (p1Point == rr0.points[(i + 1) % pointCount])
                     {
                         index = i + 1;
                     }
                     else
                     {
-                        index = num3;
+                        index = pointCount;
                     }
                     break;
                 }
                 else if (p1Point == tempPoint)
                 {
-                    if (p0Point == rr0.points[(i + 1) % num3])
+                    if (p0Point == rr0.points[(i + 1) % pointCount])
                     {
                         index = i + 1;
                     }
                     else
                     {
-                        index = num3;
+                        index = pointCount;
                     }
 
                     // After the swap p0Point is the vertex met first in the list, so the new edges
@@ -2488,32 +2488,32 @@ namespace DorbeLix
             DPoint p1Point = dLine.p1;
             p0Point.RemoveConnectLine(dLine);
             p1Point.RemoveConnectLine(dLine);
-            int num3 = r0.points.Count;
+            int pointCount = r0.points.Count;
             int index = 0;
-            for (int i = 0; i < num3; i++)
+            for (int i = 0; i < pointCount; i++)
             {
                 DPoint tempPoint = r0.points[i];
                 if (p0Point == tempPoint)
                 {
-                    if (p1Point == r0.points[(i + 1) % num3])
+                    if (p1Point == r0.points[(i + 1) % pointCount])
                     {
                         index = i + 1;
                     }
                     else
                     {
-                        index = num3;
+                        index = pointCount;
                     }
                     break;
                 }
                 else if (p1Point == tempPoint)
                 {
-                    if (p0Point == r0.points[(i + 1) % num3])
+                    if (p0Point == r0.points[(i + 1) % pointCount])
                     {
                         index = i + 1;
                     }
                     else
                     {
-                        index = num3;
+                        index = pointCount;
                     }
 
                     p0Point = dLine.p1;
