@@ -242,8 +242,8 @@ public class CRUndoManager
     }
 
     /// <summary>
-    /// This is the ring capacity. CRUndoData also hard-codes 20 and 19 for the same buffer, so all
-    /// of them must change together.
+    /// This is the ring capacity. CRUndoData also hard-codes 19, the last slot of the same buffer, so
+    /// that must change with it.
     /// </summary>
     private const int m_MaxCount = 20;
 
@@ -270,7 +270,7 @@ public class CRUndoManager
     private class CRUndoData
     {
         // 撤销队列
-        private CRActionSlice[] m_ActionBuffer = new CRActionSlice[20];
+        private CRActionSlice[] m_ActionBuffer = new CRActionSlice[m_MaxCount];
         private CRActionSlice m_CurrentAction = new CRActionSlice(ActionSliceType.Thing);
         /// <summary>
         /// m_Index is the next slot to write, m_UndoIndex the oldest undoable slot and m_RedoIndex
@@ -338,7 +338,7 @@ public class CRUndoManager
             if (action.actionList.Count > 0 || action.materialAction != null)
             {
                 m_ActionBuffer[m_Index] = action;
-                if (++m_Index >= 20)
+                if (++m_Index >= m_MaxCount)
                     m_Index = 0;
                 // A new record cuts off everything that could have been redone.
                 m_RedoIndex = m_Index;
@@ -346,7 +346,7 @@ public class CRUndoManager
                 // also being the undo start. With 20 slots, at most 19 steps stay undoable.
                 if (m_Index == m_UndoIndex)
                 {
-                    if (++m_UndoIndex >= 20)
+                    if (++m_UndoIndex >= m_MaxCount)
                         m_UndoIndex = 0;
                 }
             }
@@ -364,7 +364,7 @@ public class CRUndoManager
             {
                 CRActionSlice action = new CRActionSlice(ActionSliceType.Region, slice);
                 m_ActionBuffer[m_Index] = action;
-                if (++m_Index >= 20)
+                if (++m_Index >= m_MaxCount)
                     m_Index = 0;
                 m_RedoIndex = m_Index;
                 if (setUndoWith)
@@ -376,7 +376,7 @@ public class CRUndoManager
                 }
                 else if (m_Index == m_UndoIndex)
                 {
-                    if (++m_UndoIndex >= 20)
+                    if (++m_UndoIndex >= m_MaxCount)
                         m_UndoIndex = 0;
                 }
             }
