@@ -430,23 +430,23 @@ public class CRUndoManager
         }
         public bool IsRegionUndo()
         {
-            bool flag = false;
+            bool isRegionSlice = false;
             if (m_Index != m_UndoIndex)
             {
                 // Looks at the record the next undo would take.
                 int ind = m_Index > 0 ? m_Index - 1 : 19;
-                flag = m_ActionBuffer[ind].isRegionSlice;
+                isRegionSlice = m_ActionBuffer[ind].isRegionSlice;
             }
-            return flag;
+            return isRegionSlice;
         }
         public bool IsRegionRedo()
         {
-            bool flag = false;
+            bool isRegionSlice = false;
             if (m_Index != m_RedoIndex)
             {
-                flag = m_ActionBuffer[m_Index].isRegionSlice;
+                isRegionSlice = m_ActionBuffer[m_Index].isRegionSlice;
             }
-            return flag;
+            return isRegionSlice;
         }
     }
 
