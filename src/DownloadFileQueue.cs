@@ -80,22 +80,22 @@ public class DownloadFileQueue {
     }
 
     public int GetDownloadedNum() {
-        int num = 0;
+        int count = 0;
         foreach (DownFile file in fileList) {
             if (file.IsDone() && !file.IsFailed() && !file.IsCancel()) {
-                num++;
+                count++;
             }
         }
-        return num;
+        return count;
     }
 
     public int GetErrorNum() {
-        int num = 0;
+        int count = 0;
         foreach (DownFile file in fileList) {
             if (file.IsFailed()) {
-                num++;
+                count++;
             }
         }
-        return num;
+        return count;
     }
 }
