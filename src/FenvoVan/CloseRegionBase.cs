@@ -1746,40 +1746,40 @@ namespace FenvoVan
             // Repeatedly zeroes the free walls of any point that has exactly one free wall, so
             // dead-end chains are peeled back one segment per pass. The loop stops when a pass
             // changes nothing, or after 100 passes. Returns true if more than one pass ran.
-            int num = 0;
-            while (num++ < 100)
+            int pass = 0;
+            while (pass++ < 100)
             {
-                int num2 = 0;
+                int clearedCount = 0;
                 foreach (CRPoint pPoint in m_PointList)
                 {
-                    int _num = 0;
+                    int freeLineCount = 0;
                     foreach (CRLine _line in pPoint.withLines)
                     {
                         if (_line.tempNum > 0)
                         {
-                            _num++;
+                            freeLineCount++;
                         }
                     }
 
-                    if (_num > 0 && _num < 2)
+                    if (freeLineCount > 0 && freeLineCount < 2)
                     {
                         foreach (CRLine _line in pPoint.withLines)
                         {
                             if (_line.tempNum > 0)
                             {
                                 _line.tempNum = 0;
-                                num2++;
+                                clearedCount++;
                             }
                         }
                     }
                 }
 
-                if (num2 == 0)
+                if (clearedCount == 0)
                 {
                     break;
                 }
             }
-            return num > 1;
+            return pass > 1;
         }
 
         /// <summary>
