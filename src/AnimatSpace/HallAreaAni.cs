@@ -141,8 +141,8 @@ namespace AnimatSpace
                         // A wall whose x scale is about 1 (within 0.01) takes its width from the
                         // component and gets an x-centred block; otherwise the x scale itself is
                         // the width and the block grows from its left edge.
-                        var flag = Mathf.Abs(localScale.x - 1) < 0.01f;
-                        thingTempt.width = flag ? itemPro.Width : localScale.x;
+                        var isUnitScale = Mathf.Abs(localScale.x - 1) < 0.01f;
+                        thingTempt.width = isUnitScale ? itemPro.Width : localScale.x;
                         thingTempt.height = itemPro.Height;
                         thingTempt.pos = itemPro.transform.localPosition;
                         thingTempt.baseObj = obj;
@@ -150,7 +150,7 @@ namespace AnimatSpace
                         halldivGroups[type].Add(thingTempt);
 
                         HallAniThing thAniItem = new HallAniThing();
-                        var itemAni = CreatAniThing("Wall", flag);
+                        var itemAni = CreatAniThing("Wall", isUnitScale);
                         itemAni.transform.SetParent(parent);
                         itemAni.gameObject.SetActive(false);
                         thAniItem.width = thingTempt.width;
