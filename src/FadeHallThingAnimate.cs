@@ -27,7 +27,7 @@ public class FadeHallThingAnimate : AnimatSpace.BaseAnimate
 		{
 			var cur = gameObject;			
 			// A move to the current position, used only as a timer that fits into the sequence.
-			var temp = transform.DOMove(transform.position, (float)excuteType.Duration).SetEase(excuteType.Ease);
+			var temp = transform.DOMove(transform.position, excuteType.Duration).SetEase(excuteType.Ease);
 			temp.onComplete = (() =>
 			{
                 // Reads paramType when the tween completes, not when it is queued.
