@@ -172,8 +172,8 @@ public class AsyncImageDownload : MonoBehaviour
 
     private IEnumerator LoadLocalImage2(string filePath, Image texture)
     {
-        string filePath2 = "file:///" + filePath;
-        WWW www = new WWW(filePath2);
+        string fileUrl = "file:///" + filePath;
+        WWW www = new WWW(fileUrl);
         yield return www;
         Texture2D image = www.texture;
 
