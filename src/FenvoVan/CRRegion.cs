@@ -449,9 +449,9 @@ namespace FenvoVan
                 // 선이 없는 member라면 잘못된 region이다.
                 for (int i = 0; i < withPoints.Count; i++)
                 {
-                    CRPoint item = withPoints[i];
-                    CRPoint item2 = (i < withPoints.Count - 1) ? withPoints[i + 1] : withPoints[0];
-                    if (item.GetLine(item2) == null)
+                    CRPoint curPoint = withPoints[i];
+                    CRPoint nextPoint = (i < withPoints.Count - 1) ? withPoints[i + 1] : withPoints[0];
+                    if (curPoint.GetLine(nextPoint) == null)
                     {
                         Debug.LogWarning("Error: invalid region " + this.ToString());
                         break;
