@@ -427,7 +427,7 @@ namespace FenvoVan
             m_boxMin = Vector2.zero;
             m_boxMax = Vector2.zero;
             m_edited = false;
-            if (m_Points.Count >= 3)
+            if (m_Points.Count >= CRUtility.MinPointNumOfRegion)
             {
                 int k = 0;
                 for (int i = 0; i < m_Points.Count; i++)

@@ -1585,7 +1585,7 @@ namespace FenvoVan
                     {
                         bool bBreak = false;
                         CRRegion tmpR = FindCloseRegion(p0, true);
-                        if (tmpR.withPoints.Count >= 3)
+                        if (tmpR.withPoints.Count >= CRUtility.MinPointNumOfRegion)
                         {
                             // Loops matching an existing region, in the same cyclic point order,
                             // are skipped. Duplicates found in this same pass are skipped too.

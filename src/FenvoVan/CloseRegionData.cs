@@ -597,7 +597,7 @@ namespace FenvoVan
 
                                 // Regions that keep fewer than three valid points after
                                 // out-of-range indices are dropped are not added.
-                                if (region.withPoints.Count >= 3)
+                                if (region.withPoints.Count >= CRUtility.MinPointNumOfRegion)
                                 {
                                     // Regions go through AddRegionData one by one, so the nesting
                                     // is rebuilt from geometry on load rather than read from the
