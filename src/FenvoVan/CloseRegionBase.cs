@@ -1139,7 +1139,7 @@ namespace FenvoVan
 
             foreach (CRLine l in m_LineList)
             {
-                if (!CRUtility.IsInRectangle(pos, l.p1.point, l.p2.point, 600f))
+                if (!CRUtility.IsInRectangle(pos, l.p1.point, l.p2.point, CRUtility.AdsorptionDistance))
                 {
                     continue;
                 }
