@@ -704,7 +704,7 @@ public class HotelGeneraterManage
                 List<Vector2> interPoints = MathUtility.PolygonOnLineNum(p1, p2);
                 if (interPoints.Count == 1)
                 {
-                    GetExistPoints(areaList[j], interPoints[0]);
+                    OffsetExistPoints(areaList[j], interPoints[0]);
                 }
             }
         }
@@ -716,7 +716,7 @@ public class HotelGeneraterManage
     /// </summary>
     /// <param name="points"></param>
     /// <param name="p"></param>
-    private void GetExistPoints(List<Vector2> points, Vector2 p)
+    private void OffsetExistPoints(List<Vector2> points, Vector2 p)
     {
         for (int i = 0; i < points.Count; i++)
         {
