@@ -1174,10 +1174,10 @@ public class HotelGeneraterManage
     {
         List<CRRegion> regionList = FenvoVan.CloseRegionManager.Instance.hallLayout.regionList;
         //地面属性面的生成
-        List<Vector2> allPopsIonts = new List<Vector2>();
+        List<Vector2> allPosPoints = new List<Vector2>();
         foreach (CRRegion region in regionList)
         {
-            allPopsIonts.Clear();
+            allPosPoints.Clear();
             bool isHall = false;
             if (region.hallClass == 1)//选中状态（显示）
             {
@@ -1188,7 +1188,7 @@ public class HotelGeneraterManage
             for (int i = 0; i < region.withPoints.Count; i++)
             {
                 Vector2 point = region.withPoints[i].point * UNIT_TIMES;
-                allPopsIonts.Add(point);
+                allPosPoints.Add(point);
             }
 
             // The floor is centred on the region's bounding box at height 0, and the polygon is
@@ -1198,7 +1198,7 @@ public class HotelGeneraterManage
             float length = Mathf.Abs(endPos.x - startPos.x);
             float width = Mathf.Abs(endPos.y - startPos.y);
             Vector2 pos = (endPos + startPos) * 0.5f;
-            GameObject planeObj = CreateStyleUpDownPlane(region, length, width, wallThick, allPopsIonts, holeLists, false);
+            GameObject planeObj = CreateStyleUpDownPlane(region, length, width, wallThick, allPosPoints, holeLists, false);
             SetPanleData(planeObj, floorRoot, new Vector3(pos.x, 0, pos.y), isHall, region, 0, true);
         }
     }
@@ -1212,10 +1212,10 @@ public class HotelGeneraterManage
         List<CRRegion> regionList = FenvoVan.CloseRegionManager.Instance.hallLayout.regionList;
         List<CRThing> thingList = FenvoVan.CloseRegionManager.Instance.hallLayout.thingList;
         //天花板属性面的生成
-        List<Vector2> skyPopsIonts = new List<Vector2>();
+        List<Vector2> skyPosPoints = new List<Vector2>();
         foreach (CRRegion region in regionList)
         {
-            skyPopsIonts.Clear();
+            skyPosPoints.Clear();
             bool isHall = false;
             if (region.hallClass == 1)//选中状态（显示）
             {
@@ -1225,7 +1225,7 @@ public class HotelGeneraterManage
             for (int i = 0; i < region.withPoints.Count; i++)
             {
                 Vector2 point = region.withPoints[i].point * UNIT_TIMES;
-                skyPopsIonts.Add(point);
+                skyPosPoints.Add(point);
             }
 
             List<List<Vector2>> holeLists = new List<List<Vector2>>();
@@ -1234,7 +1234,7 @@ public class HotelGeneraterManage
             float length = Mathf.Abs(endPos.x - startPos.x);
             float width = Mathf.Abs(endPos.y - startPos.y);
             Vector2 pos = (endPos + startPos) * 0.5f;
-            GameObject planeObj = CreateStyleUpDownPlane(region, length, width, wallThick, skyPopsIonts, holeLists);
+            GameObject planeObj = CreateStyleUpDownPlane(region, length, width, wallThick, skyPosPoints, holeLists);
             // The ceiling sits at hall height, and the same height is stored on its data.
             SetPanleData(planeObj, skyRoot, new Vector3(pos.x, height, pos.y), isHall, region, height);
         }
