@@ -297,21 +297,21 @@ public class RecplaceThingManage : MonoBehaviour
 			{
 				for (int i = 0; i < SelectModelElement.GetCurrSelectList().Count; i++)
 				{
-					ModelElement component2 = SelectModelElement.GetCurrSelectList()[i].GetComponent<ModelElement>();
-					if (!component2)
+					ModelElement element = SelectModelElement.GetCurrSelectList()[i].GetComponent<ModelElement>();
+					if (!element)
 					{
 						continue;
 					}
 					if (type == LoadDataType.Material)
 					{
-						component2.decoMaterial.SetMaterial(mTDatas[i].Id, mTDatas[i].assetFile);
-						component2.UpdataMaterial();
+						element.decoMaterial.SetMaterial(mTDatas[i].Id, mTDatas[i].assetFile);
+						element.UpdataMaterial();
 						// The parent model also refreshes its child materials, so the restored
 						// look shows on the whole model.
-						ModelDataManage component3 = component2.transform.parent.GetComponent<ModelDataManage>();
-						if ((bool)component3)
+						ModelDataManage parentModel = element.transform.parent.GetComponent<ModelDataManage>();
+						if ((bool)parentModel)
 						{
-							component3.UpdataChildMaterial();
+							parentModel.UpdataChildMaterial();
 						}
 					}
 					else
@@ -322,17 +322,17 @@ public class RecplaceThingManage : MonoBehaviour
 						}
 						if (!string.IsNullOrEmpty(mTDatas[i].textrue_Id))
 						{
-							component2.decoMaterial.SetTexture(mTDatas[i].textrue_Id, mTDatas[i].textrue_File, mTDatas[i].isUsing, mTDatas[i].width, mTDatas[i].height);
+							element.decoMaterial.SetTexture(mTDatas[i].textrue_Id, mTDatas[i].textrue_File, mTDatas[i].isUsing, mTDatas[i].width, mTDatas[i].height);
 						}
 						else
 						{
-							component2.decoMaterial.SetTexture(mTDatas[i].textrue_Id, mTDatas[i].textrue_File, mTDatas[i].isUsing, mTDatas[i].width, mTDatas[i].height, mTDatas[i].texture);
+							element.decoMaterial.SetTexture(mTDatas[i].textrue_Id, mTDatas[i].textrue_File, mTDatas[i].isUsing, mTDatas[i].width, mTDatas[i].height, mTDatas[i].texture);
 						}
-						component2.UpdataMaterial();
-						ModelDataManage component4 = component2.transform.parent.GetComponent<ModelDataManage>();
-						if ((bool)component4)
+						element.UpdataMaterial();
+						ModelDataManage parentModel = element.transform.parent.GetComponent<ModelDataManage>();
+						if ((bool)parentModel)
 						{
-							component4.UpdataChildMaterial();
+							parentModel.UpdataChildMaterial();
 						}
 					}
 				}
@@ -408,7 +408,7 @@ public class RecplaceThingManage : MonoBehaviour
 				for (int i = 0; i < SelectModelElement.GetCurrSelectList().Count; i++)
 				{
 					ModelElement component = SelectModelElement.GetCurrSelectList()[i].GetComponent<ModelElement>();
-					MTData item2 = new MTData
+					MTData item = new MTData
 					{
 						Id = component.decoMaterial.MaterialId,
 						assetFile = component.decoMaterial.MaterialFile,
@@ -419,7 +419,7 @@ public class RecplaceThingManage : MonoBehaviour
 						width = component.decoMaterial.texture.Width,
 						height = component.decoMaterial.texture.Height
 					};
-					mTDatas.Add(item2);
+					mTDatas.Add(item);
 				}
 			}
 		}
@@ -492,21 +492,21 @@ public class RecplaceThingManage : MonoBehaviour
 			component.localRotation = Quaternion.identity;
 			component.localScale = Vector3.one;
 			component.localPosition = Vector3.zero;
-			ShowRecplaceItem component2 = gameObject.GetComponent<ShowRecplaceItem>();
-			if (component2 != null)
+			ShowRecplaceItem replaceItem = gameObject.GetComponent<ShowRecplaceItem>();
+			if (replaceItem != null)
 			{
-				component2.requestData = thingItems[i];
-				component2.InitData();
-				component2.type = type;
-				Image showImge = component2.GetShowImge();
+				replaceItem.requestData = thingItems[i];
+				replaceItem.InitData();
+				replaceItem.type = type;
+				Image showImge = replaceItem.GetShowImge();
 				if ((bool)showImge)
 				{
 					AsyncImageDownload.Instance.SetAsyncImage(thingItems[i].cover, showImge);
 				}
-				component2.SetShowInfo(thingItems[i].name);
+				replaceItem.SetShowInfo(thingItems[i].name);
 			}
-			RectTransform component3 = gameObject.GetComponent<RectTransform>();
-			showItemList.Add(component3);
+			RectTransform itemRect = gameObject.GetComponent<RectTransform>();
+			showItemList.Add(itemRect);
 		}
 		// A value of 1 scrolls the vertical bar back to the top for the new page.
 		scrollBar.value = 1f;
@@ -526,21 +526,21 @@ public class RecplaceThingManage : MonoBehaviour
 			component.localRotation = Quaternion.identity;
 			component.localScale = Vector3.one;
 			component.localPosition = Vector3.zero;
-			ShowRecplaceItem component2 = gameObject.GetComponent<ShowRecplaceItem>();
-			if (component2 != null)
+			ShowRecplaceItem replaceItem = gameObject.GetComponent<ShowRecplaceItem>();
+			if (replaceItem != null)
 			{
-				component2.requestData = thingItems[i];
-				component2.InitData();
-				component2.type = type;
-				Image showImge = component2.GetShowImge();
+				replaceItem.requestData = thingItems[i];
+				replaceItem.InitData();
+				replaceItem.type = type;
+				Image showImge = replaceItem.GetShowImge();
 				if ((bool)showImge)
 				{
 					AsyncImageDownload.Instance.SetAsyncImage(thingItems[i].cover, showImge);
 				}
-				component2.SetShowInfo(thingItems[i].name);
+				replaceItem.SetShowInfo(thingItems[i].name);
 			}
-			RectTransform component3 = gameObject.GetComponent<RectTransform>();
-			showItemList.Add(component3);
+			RectTransform itemRect = gameObject.GetComponent<RectTransform>();
+			showItemList.Add(itemRect);
 		}
 		mtscrollBar.value = 1f;
 	}
@@ -559,21 +559,21 @@ public class RecplaceThingManage : MonoBehaviour
 			component.localRotation = Quaternion.identity;
 			component.localScale = Vector3.one;
 			component.localPosition = Vector3.zero;
-			ShowRecplaceItem component2 = gameObject.GetComponent<ShowRecplaceItem>();
-			if (component2 != null)
+			ShowRecplaceItem replaceItem = gameObject.GetComponent<ShowRecplaceItem>();
+			if (replaceItem != null)
 			{
-				component2.requestData = thingItems[i];
-				component2.InitData();
-				component2.type = type;
-				Image showImge = component2.GetShowImge();
+				replaceItem.requestData = thingItems[i];
+				replaceItem.InitData();
+				replaceItem.type = type;
+				Image showImge = replaceItem.GetShowImge();
 				if ((bool)showImge)
 				{
 					AsyncImageDownload.Instance.SetAsyncImage(thingItems[i].cover, showImge);
 				}
-				component2.SetShowInfo(thingItems[i].name);
+				replaceItem.SetShowInfo(thingItems[i].name);
 			}
-			RectTransform component3 = gameObject.GetComponent<RectTransform>();
-			showItemList.Add(component3);
+			RectTransform itemRect = gameObject.GetComponent<RectTransform>();
+			showItemList.Add(itemRect);
 		}
 		mtscrollBar.value = 1f;
 	}
@@ -598,12 +598,12 @@ public class RecplaceThingManage : MonoBehaviour
 		}
 		else if (loadData == LoadDataType.Texture)
 		{
-			RequestData data2 = new RequestData();
-			yield return data2.RequestTexture(id, pagNum);
-			LoadTextureUIData(data2.GetTextureList(), showItemList, type);
+			RequestData data = new RequestData();
+			yield return data.RequestTexture(id, pagNum);
+			LoadTextureUIData(data.GetTextureList(), showItemList, type);
 			if (pagNum == 1)
 			{
-				pageManage.ShowPagingPanle(data2.GetTexturePages(), pagNum, PagingType.HallPillar);
+				pageManage.ShowPagingPanle(data.GetTexturePages(), pagNum, PagingType.HallPillar);
 			}
 		}
 		if (showItemList.Count > 0)
@@ -677,19 +677,19 @@ public class RecplaceThingManage : MonoBehaviour
 			// Number of columns that fit across the content. The last cell needs no trailing
 			// spacing, so one spacing is added back before dividing. Example: width 600, left
 			// padding 10, cell 140, spacing 10 gives (600 - 10 + 10) / 150 = 4 columns.
-			int num = (int)((contentRect.rect.width - lefteSpace + spaceWidth) / (imageWidth + spaceWidth));
+			int columnCount = (int)((contentRect.rect.width - lefteSpace + spaceWidth) / (imageWidth + spaceWidth));
 			// A content narrower than one cell still counts as one column, which avoids dividing
 			// by zero below.
-			if (num <= 0)
+			if (columnCount <= 0)
 			{
-				num = 1;
+				columnCount = 1;
 			}
 			// Rounds the row count up. Example: 9 items in 4 columns gives (9 - 1) / 4 + 1 = 3
 			// rows.
-			int num2 = (showItemList.Count - 1) / num + 1;
+			int rowCount = (showItemList.Count - 1) / columnCount + 1;
 			// Example: cell height 140, spacing 10, 3 rows and top padding 10 give 150 * 3 + 10 =
 			// 460. Only the height changes; the width is kept.
-			float y = (imageHeight + spaceHeight) * (float)num2 + topSpace;
+			float y = (imageHeight + spaceHeight) * (float)rowCount + topSpace;
 			contentRect.sizeDelta = new Vector2(contentRect.sizeDelta.x, y);
 		}
 	}
