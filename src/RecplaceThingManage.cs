@@ -256,7 +256,7 @@ public class RecplaceThingManage : MonoBehaviour
 				if (mTDatas.Count == 1)
 				{
 					ModelDataManage preModeData = FindUIObject.recplaceThingManage.PreModeData;
-					if ((bool)preModeData)
+					if (preModeData)
 					{
 						if (type == LoadDataType.Material)
 						{
@@ -309,7 +309,7 @@ public class RecplaceThingManage : MonoBehaviour
 						// The parent model also refreshes its child materials, so the restored
 						// look shows on the whole model.
 						ModelDataManage parentModel = element.transform.parent.GetComponent<ModelDataManage>();
-						if ((bool)parentModel)
+						if (parentModel)
 						{
 							parentModel.UpdataChildMaterial();
 						}
@@ -330,7 +330,7 @@ public class RecplaceThingManage : MonoBehaviour
 						}
 						element.UpdataMaterial();
 						ModelDataManage parentModel = element.transform.parent.GetComponent<ModelDataManage>();
-						if ((bool)parentModel)
+						if (parentModel)
 						{
 							parentModel.UpdataChildMaterial();
 						}
@@ -499,7 +499,7 @@ public class RecplaceThingManage : MonoBehaviour
 				replaceItem.InitData();
 				replaceItem.type = type;
 				Image showImge = replaceItem.GetShowImge();
-				if ((bool)showImge)
+				if (showImge)
 				{
 					AsyncImageDownload.Instance.SetAsyncImage(thingItems[i].cover, showImge);
 				}
@@ -533,7 +533,7 @@ public class RecplaceThingManage : MonoBehaviour
 				replaceItem.InitData();
 				replaceItem.type = type;
 				Image showImge = replaceItem.GetShowImge();
-				if ((bool)showImge)
+				if (showImge)
 				{
 					AsyncImageDownload.Instance.SetAsyncImage(thingItems[i].cover, showImge);
 				}
@@ -566,7 +566,7 @@ public class RecplaceThingManage : MonoBehaviour
 				replaceItem.InitData();
 				replaceItem.type = type;
 				Image showImge = replaceItem.GetShowImge();
-				if ((bool)showImge)
+				if (showImge)
 				{
 					AsyncImageDownload.Instance.SetAsyncImage(thingItems[i].cover, showImge);
 				}
@@ -689,7 +689,7 @@ public class RecplaceThingManage : MonoBehaviour
 			int rowCount = (showItemList.Count - 1) / columnCount + 1;
 			// Example: cell height 140, spacing 10, 3 rows and top padding 10 give 150 * 3 + 10 =
 			// 460. Only the height changes; the width is kept.
-			float y = (imageHeight + spaceHeight) * (float)rowCount + topSpace;
+			float y = (imageHeight + spaceHeight) * rowCount + topSpace;
 			contentRect.sizeDelta = new Vector2(contentRect.sizeDelta.x, y);
 		}
 	}
