@@ -1829,7 +1829,7 @@ public class ShowObectListManage : MonoBehaviour
         }
         ObjectListItem hallItem = hallObj.gameOjbect.GetComponent<SceneObjectRecordUIItem>().objectListItem;
         Transform hallParent = hallItem.transform.parent;
-        WeddingAreaType wadsae = WeddingManager.Instance.WorkingArea.AreaType;
+        WeddingAreaType workingAreaType = WeddingManager.Instance.WorkingArea.AreaType;
         // The hall row's eye toggle is synced to whether the hall object is active in the scene.
         hallItem.SetObjectItemToggleState(hallObj.gameObject.activeSelf, true);
 
@@ -1839,16 +1839,16 @@ public class ShowObectListManage : MonoBehaviour
             ObjectListItem curItem = hallParent.GetChild(i).GetComponent<ObjectListItem>();
             ThingObject curThingObj = curItem.GetThingObject();
 
-            WeddingAreaType curWadsae = WeddingAreaCase.GetThingArea(curThingObj).AreaType;
+            WeddingAreaType curAreaType = WeddingAreaCase.GetThingArea(curThingObj).AreaType;
             // In Hall view, every area except Decorate is shown with its full header. For tables,
             // only the first sub-area keeps its header when expanded, and the other sub-areas are
             // shown as rows without their header parts being reset. Stage-group children all keep
             // headers.
-            if (wadsae == WeddingAreaType.Hall)
+            if (workingAreaType == WeddingAreaType.Hall)
             {
                 curItem.SetObjectItemToggleState(curThingObj.gameObject.activeSelf, true);
 
-                if (curWadsae == WeddingAreaType.Decorate)
+                if (curAreaType == WeddingAreaType.Decorate)
                 {
                     curItem.gameObject.SetActive(false);
                 }
@@ -1860,7 +1860,7 @@ public class ShowObectListManage : MonoBehaviour
                     curItem.transform.Find(selectButtonName).gameObject.SetActive(true);
                     curItem.transform.Find(toggleName).gameObject.SetActive(true);
 
-                    if (curWadsae == WeddingAreaType.MainTable || curWadsae == WeddingAreaType.GuestTable || WeddingAreaCase.IsAreaStageGroup(curWadsae))
+                    if (curAreaType == WeddingAreaType.MainTable || curAreaType == WeddingAreaType.GuestTable || WeddingAreaCase.IsAreaStageGroup(curAreaType))
                     {
                         for (int j = 0; j < curThingObj.ChildThings.Count; j++)
                         {
@@ -1872,7 +1872,7 @@ public class ShowObectListManage : MonoBehaviour
                                 if (curItem.IsExpand)
                                 {
                                     childItem.gameObject.SetActive(true);
-                                    if (WeddingAreaCase.IsAreaStageGroup(curWadsae))
+                                    if (WeddingAreaCase.IsAreaStageGroup(curAreaType))
                                     {
                                         childItem.transform.Find(showLineName).gameObject.SetActive(true);
                                         childItem.transform.Find(thingItemName).gameObject.SetActive(true);
@@ -1912,7 +1912,7 @@ public class ShowObectListManage : MonoBehaviour
                 // In any other working area, only that area's row stays active, with its header
                 // parts hidden and folded. Its children then appear as if they were top-level
                 // rows, and every other area row is hidden.
-                if (curWadsae == wadsae)
+                if (curAreaType == workingAreaType)
                 {
                     curItem.gameObject.SetActive(true);
                     curItem.transform.Find(showLineName).gameObject.SetActive(false);
@@ -1923,7 +1923,7 @@ public class ShowObectListManage : MonoBehaviour
                     curItem.IsExpand = false;
                     curItem.OnFlodOutClick();
 
-                    if (curWadsae == WeddingAreaType.MainTable || curWadsae == WeddingAreaType.GuestTable || WeddingAreaCase.IsAreaStageGroup(curWadsae))
+                    if (curAreaType == WeddingAreaType.MainTable || curAreaType == WeddingAreaType.GuestTable || WeddingAreaCase.IsAreaStageGroup(curAreaType))
                     {
                         for (int j = 0; j < curThingObj.ChildThings.Count; j++)
                         {
@@ -1931,7 +1931,7 @@ public class ShowObectListManage : MonoBehaviour
                             if (childRecord && childRecord.objectListItem != null)
                             {
                                 ObjectListItem childItem = childRecord.objectListItem;
-                                if (WeddingAreaCase.IsAreaStageGroup(curWadsae))
+                                if (WeddingAreaCase.IsAreaStageGroup(curAreaType))
                                 {
                                     // Inactive stage children are hidden outright. Active ones
                                     // lose their header and are folded in the same way as the
@@ -1997,7 +1997,7 @@ public class ShowObectListManage : MonoBehaviour
         }
         ObjectListItem hallItem = hallObj.gameOjbect.GetComponent<SceneObjectRecordUIItem>().objectListItem;
         Transform hallParent = hallItem.transform.parent;
-        WeddingAreaType wadsae = WeddingManager.Instance.WorkingArea.AreaType;
+        WeddingAreaType workingAreaType = WeddingManager.Instance.WorkingArea.AreaType;
         hallItem.SetObjectItemToggleState(hallObj.gameObject.activeSelf, true);
 
         for (int i = 0; i < hallParent.childCount; i++)
@@ -2010,12 +2010,12 @@ public class ShowObectListManage : MonoBehaviour
             {
                 curItem.OnFlodOutClick();
             }
-            WeddingAreaType curWadsae = WeddingAreaCase.GetThingArea(curThingObj).AreaType;
+            WeddingAreaType curAreaType = WeddingAreaCase.GetThingArea(curThingObj).AreaType;
             // Only the Hall working area changes row visibility here. In other areas the rows are
             // folded but left as they are.
-            if (wadsae == WeddingAreaType.Hall)
+            if (workingAreaType == WeddingAreaType.Hall)
             {
-                if (curWadsae == WeddingAreaType.Decorate)
+                if (curAreaType == WeddingAreaType.Decorate)
                 {
                     curItem.gameObject.SetActive(false);
                 }
@@ -2027,7 +2027,7 @@ public class ShowObectListManage : MonoBehaviour
                     curItem.transform.Find(selectButtonName).gameObject.SetActive(true);
                     curItem.transform.Find(toggleName).gameObject.SetActive(true);
 
-                    if (curWadsae == WeddingAreaType.MainTable || curWadsae == WeddingAreaType.GuestTable || WeddingAreaCase.IsAreaStageGroup(curWadsae))
+                    if (curAreaType == WeddingAreaType.MainTable || curAreaType == WeddingAreaType.GuestTable || WeddingAreaCase.IsAreaStageGroup(curAreaType))
                     {
                         for (int j = 0; j < curThingObj.ChildThings.Count; j++)
                         {
@@ -2039,7 +2039,7 @@ public class ShowObectListManage : MonoBehaviour
                                 if (curItem.IsExpand)
                                 {
                                     childItem.gameObject.SetActive(true);
-                                    if (WeddingAreaCase.IsAreaStageGroup(curWadsae))
+                                    if (WeddingAreaCase.IsAreaStageGroup(curAreaType))
                                     {
                                         childItem.transform.Find(showLineName).gameObject.SetActive(true);
                                         childItem.transform.Find(thingItemName).gameObject.SetActive(true);
@@ -2098,9 +2098,9 @@ public class ShowObectListManage : MonoBehaviour
             ObjectListItem curItem = hallParent.GetChild(i).GetComponent<ObjectListItem>();
             ThingObject curThingObj = curItem.GetThingObject();
 
-            WeddingAreaType curWadsae = WeddingAreaCase.GetThingArea(curThingObj).AreaType;
+            WeddingAreaType curAreaType = WeddingAreaCase.GetThingArea(curThingObj).AreaType;
             // For ordinary areas, every child row is destroyed and only the area row remains.
-            if (curWadsae != WeddingAreaType.MainTable && curWadsae != WeddingAreaType.GuestTable && !WeddingAreaCase.IsAreaStageGroup(curWadsae))
+            if (curAreaType != WeddingAreaType.MainTable && curAreaType != WeddingAreaType.GuestTable && !WeddingAreaCase.IsAreaStageGroup(curAreaType))
             {
                 curThingObj.gameOjbect.GetComponent<SceneObjectRecordUIItem>().HideOutlineAndUIHeightLight();//取消高亮
 
@@ -2122,7 +2122,7 @@ public class ShowObectListManage : MonoBehaviour
                 {
                     // For stage groups, the grandchild rows are destroyed and the sub-area rows
                     // are kept.
-                    if (WeddingAreaCase.IsAreaStageGroup(curWadsae))
+                    if (WeddingAreaCase.IsAreaStageGroup(curAreaType))
                     {
                         foreach (ThingObject itemChild in item.ChildThings)
                         {
