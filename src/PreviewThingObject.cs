@@ -41,7 +41,7 @@ public class PreviewThingObject : MonoBehaviour
             m_RTCamera = m_RTCameraRoot.transform.Find("Camera").GetComponent<Camera>();
             // Layer 17 must match the layer set on the selected object below, or the camera
             // renders nothing.
-            m_RTCamera.cullingMask = (1 << 17);
+            m_RTCamera.cullingMask = (1 << MyGlobal.Layer_RTShowThing);
             m_RTCamera.transform.rotation = Quaternion.Euler(20, 0, 0);
         }
         else
@@ -60,7 +60,7 @@ public class PreviewThingObject : MonoBehaviour
             for (int i = 0; i < m_ThingTransforms.Length; i++)
             {
                 m_ThingLayers[i] = m_ThingTransforms[i].gameObject.layer;
-                m_ThingTransforms[i].gameObject.layer = 17;
+                m_ThingTransforms[i].gameObject.layer = MyGlobal.Layer_RTShowThing;
             }
 
             Vector3 v3Center = Vector3.zero;
@@ -112,7 +112,7 @@ public class PreviewThingObject : MonoBehaviour
                 m_DebugBoundBox = CreateCube("rtBoundCube", bounds.min, bounds.max);
                 m_DebugBoundBox.transform.SetParent(m_RTCamera.gameObject.transform);
                 // Put on layer 17 so the preview camera draws the box with the object.
-                m_DebugBoundBox.layer = 17;
+                m_DebugBoundBox.layer = MyGlobal.Layer_RTShowThing;
 
                 Material mat = new Material(Shader.Find("Standard"));
                 if (mat)

@@ -173,7 +173,7 @@ public class RTShowThing : MonoBehaviour
 
             // Layer 17 is reserved for the preview: the clones, their ThingObjects and the debug
             // box are all moved to it so that only this camera draws them.
-            m_RTCamera.cullingMask = (1 << 17);
+            m_RTCamera.cullingMask = (1 << MyGlobal.Layer_RTShowThing);
             m_RTCamera.transform.rotation = Quaternion.Euler(20, 180, 0);
         }
         else
@@ -195,12 +195,12 @@ public class RTShowThing : MonoBehaviour
                 cloneGo.transform.localPosition = go.transform.position;
                 cloneGo.transform.localRotation = go.transform.rotation;
                 cloneGo.transform.localScale = go.transform.lossyScale;
-                cloneGo.layer = 17;
+                cloneGo.layer = MyGlobal.Layer_RTShowThing;
 
                 var thingObjects = cloneGo.GetComponentsInChildren<ThingObject>();
                 foreach (var thing in thingObjects)
                 {
-                    thing.ForceLayerValue(17, false);
+                    thing.ForceLayerValue(MyGlobal.Layer_RTShowThing, false);
                 }
             }
 
@@ -289,7 +289,7 @@ public class RTShowThing : MonoBehaviour
 
                 m_DebugBoundBox = CreateCube("rtBoundCube", m_ThingCenter - m_ThingSize * 0.5f, m_ThingCenter + m_ThingSize * 0.5f);
                 m_DebugBoundBox.transform.SetParent(m_Workbench.transform);
-                m_DebugBoundBox.layer = 17;
+                m_DebugBoundBox.layer = MyGlobal.Layer_RTShowThing;
                 Material mat = new Material(Shader.Find("Standard"));
                 if (mat)
                 {
