@@ -45,7 +45,7 @@ public class SceneObjectRecordUIItem : MonoBehaviour
     void Start()
     {
         // Layer 15 (3DAxis): the drop ray ignores the axis handles.
-        layerMask.value = 1 << 15;
+        layerMask.value = 1 << MyGlobal.Layer_3DAxis;
         SetCursorToObjectPos();
     }
 
