@@ -631,17 +631,17 @@ public class RenderImageManage : MonoBehaviour
             Texture2D temp = new Texture2D(width, height, TextureFormat.ARGB32, false);
             temp.ReadPixels(new Rect(0, 0, width, height), 0, 0);
             byte[] buf = temp.EncodeToPNG();
-            string path1 = Application.persistentDataPath + "/RenderImage/";
+            string dirPath = Application.persistentDataPath + "/RenderImage/";
             // New cases use "0" as the file prefix. Names change only every second, so two saves
             // in the same second write the same file.
             string fileName = WeddingManager.Instance.IsNewCase ? "0" : WeddingManager.Instance.EditCaseId;
             string saveTime = DateTime.Now.ToString("yyyyMMdd-HHmmss");
             fileName = fileName + "-" + saveTime + ".png";
-            string path = path1 + fileName;
+            string path = dirPath + fileName;
            
-            if (!Directory.Exists(path1))
+            if (!Directory.Exists(dirPath))
             {
-                Directory.CreateDirectory(path1);
+                Directory.CreateDirectory(dirPath);
             }
 
             File.WriteAllBytes(path, buf);
@@ -897,13 +897,13 @@ public class RenderImageManage : MonoBehaviour
             {
                 //加载当前截取的预览罚图
                 string filepath = dirpath + dbItem.cover;
-                Texture2D tex2D1 = new Texture2D(dbItem.picWidth, dbItem.picHeight);
-                tex2D1.LoadImage(GetTextureByte(filepath));
-                tex2D1.name = dbItem.title;
+                Texture2D coverTex = new Texture2D(dbItem.picWidth, dbItem.picHeight);
+                coverTex.LoadImage(GetTextureByte(filepath));
+                coverTex.name = dbItem.title;
                 itemCtrl.transform.SetParent(cameraCaptureNode);
                 // The new snapshot goes right after the first child, ahead of older snapshots.
                 itemCtrl.transform.SetSiblingIndex(1);
-                itemCtrl.SetData(dbItem, tex2D1);
+                itemCtrl.SetData(dbItem, coverTex);
             }
         }
 
