@@ -86,8 +86,8 @@ public class OperationControll : MonoBehaviour {
                 if (element.elementType != UIThingElement.ElementType.TStage) {
                     element.CopyElement();
                 } else {
-                    UIThingElement element1 = element.transform.parent.GetComponent<UIThingElement>();
-                    element1.CopyElement();
+                    UIThingElement parentElement = element.transform.parent.GetComponent<UIThingElement>();
+                    parentElement.CopyElement();
                 }
             }
         }
@@ -122,8 +122,8 @@ public class OperationControll : MonoBehaviour {
                     }
                     element.DestoryThing();
                 } else {
-                    UIThingElement element1 = element.transform.parent.GetComponent<UIThingElement>();
-                    element1.DestoryThing();
+                    UIThingElement parentElement = element.transform.parent.GetComponent<UIThingElement>();
+                    parentElement.DestoryThing();
                 }
                 FindUIObject.thingEditorPanle.HidePanel();
             }
