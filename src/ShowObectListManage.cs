@@ -814,8 +814,8 @@ public class ShowObectListManage : MonoBehaviour
             {
                 childRect.anchoredPosition = new Vector2(childRect.anchoredPosition.x, -offYPos);
 
-                RectTransform childRect1 = childRect.transform.Find(thingItemName).GetComponent<RectTransform>();
-                childRect1.anchoredPosition = new Vector2(0, childRect1.anchoredPosition.y);
+                RectTransform itemRect = childRect.transform.Find(thingItemName).GetComponent<RectTransform>();
+                itemRect.anchoredPosition = new Vector2(0, itemRect.anchoredPosition.y);
 
                 offYPos += childRect.rect.height;
 
@@ -996,8 +996,8 @@ public class ShowObectListManage : MonoBehaviour
             {
                 childRect.anchoredPosition = new Vector2(childRect.anchoredPosition.x, -offYPos);
 
-                RectTransform childRect1 = childRect.transform.Find(thingItemName).GetComponent<RectTransform>();
-                childRect1.anchoredPosition = new Vector2(0, childRect1.anchoredPosition.y);
+                RectTransform itemRect = childRect.transform.Find(thingItemName).GetComponent<RectTransform>();
+                itemRect.anchoredPosition = new Vector2(0, itemRect.anchoredPosition.y);
 
                 offYPos += childRect.rect.height;
 
@@ -1035,9 +1035,9 @@ public class ShowObectListManage : MonoBehaviour
             RectTransform childRect = showEditorThingItemTrans.GetChild(j).GetComponent<RectTransform>();
             childRect.anchoredPosition = new Vector2(childRect.anchoredPosition.x, -offYPos);
 
-            RectTransform childRect1 = childRect.transform.Find(thingItemName).GetComponent<RectTransform>();
-            childRect1.anchoredPosition = new Vector2(0, childRect1.anchoredPosition.y);
-            childRect1.sizeDelta = new Vector2(0, childRect1.sizeDelta.y);
+            RectTransform itemRect = childRect.transform.Find(thingItemName).GetComponent<RectTransform>();
+            itemRect.anchoredPosition = new Vector2(0, itemRect.anchoredPosition.y);
+            itemRect.sizeDelta = new Vector2(0, itemRect.sizeDelta.y);
 
             offYPos += childRect.rect.height;
 
