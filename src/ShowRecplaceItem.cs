@@ -272,12 +272,12 @@ public class ShowRecplaceItem : MonoBehaviour, IPointerEnterHandler, IPointerCli
     }
 
     /// <summary>
-    /// Applies the item to every element under the root for this area type that belongs to region
-    /// r1 and whose material IsSame as the clicked element's, then to the clicked element itself.
+    /// Applies the item to every element under the root for this area type that belongs to
+    /// the given region and whose material IsSame as the clicked element's, then to the clicked element itself.
     /// The clicked element is skipped in the loop and done last, since changing it first would make
     /// it stop matching the others.
     /// </summary>
-    private void SetMaterialTextureOfArea(CRRegion r1, ModelElement element, DivideAreaType type, RequestDataItem itemData,int mtype)
+    private void SetMaterialTextureOfArea(CRRegion region, ModelElement element, DivideAreaType type, RequestDataItem itemData,int mtype)
     {
         Transform root = null;
         if (type == DivideAreaType.Wall)
@@ -291,7 +291,7 @@ public class ShowRecplaceItem : MonoBehaviour, IPointerEnterHandler, IPointerCli
             for (int i = 0; i < root.childCount; i++)
             {
                 ModelDataManage modelData = root.GetChild(i).GetComponent<ModelDataManage>();
-                if (modelData && modelData.crRegion == r1)
+                if (modelData && modelData.crRegion == region)
                 {
                     for (int k = 0; k < modelData.modelList.Count; k++)
                     {
@@ -309,10 +309,10 @@ public class ShowRecplaceItem : MonoBehaviour, IPointerEnterHandler, IPointerCli
                                 RDMaterialItem item = requestData as RDMaterialItem;
                                 md.decoMaterial.SetMaterial(item.id, item.asset_file);
                                 md.UpdataMaterial();
-                                ModelDataManage ModelData1 = md.transform.parent.GetComponent<ModelDataManage>();
-                                if (ModelData1)
+                                ModelDataManage parentModel = md.transform.parent.GetComponent<ModelDataManage>();
+                                if (parentModel)
                                 {
-                                    ModelData1.UpdataChildMaterial();
+                                    parentModel.UpdataChildMaterial();
                                 }
                             }
                             else if (mtype == 1)
@@ -320,10 +320,10 @@ public class ShowRecplaceItem : MonoBehaviour, IPointerEnterHandler, IPointerCli
                                 RDTextureItem item = requestData as RDTextureItem;
                                 md.decoMaterial.SetTexture(item.id, item.asset_file, item.is_tiling, item.width, item.height,null);
                                 md.UpdataMaterial();
-                                ModelDataManage ModelData1 = md.transform.parent.GetComponent<ModelDataManage>();
-                                if (ModelData1)
+                                ModelDataManage parentModel = md.transform.parent.GetComponent<ModelDataManage>();
+                                if (parentModel)
                                 {
-                                    ModelData1.UpdataChildMaterial();
+                                    parentModel.UpdataChildMaterial();
                                 }
                             }
                         }
