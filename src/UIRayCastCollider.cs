@@ -72,7 +72,7 @@ public class UIRayCastCollider : MonoBehaviour, IPointerEnterHandler, IPointerEx
 		{
 			return;
 		}
-		RectTransform component = GetComponent<RectTransform>();
+		RectTransform rect = GetComponent<RectTransform>();
 		Vector3 worldPoint = Vector3.zero;
 		// HallLayout is compared as 0 here. Only the hall layout and area-division modes get past
 		// this point.
@@ -80,19 +80,19 @@ public class UIRayCastCollider : MonoBehaviour, IPointerEnterHandler, IPointerEx
 		{
 			return;
 		}
-		UILine component2 = GetComponent<UILine>();
+		UILine line = GetComponent<UILine>();
 		// Only elements with a UILine can be dragged. The pointer must also map onto this
 		// element's rectangle plane.
-		if (!(component2 && RectTransformUtility.ScreenPointToWorldPointInRectangle(component, eventData.position, eventData.pressEventCamera, out worldPoint)))
+		if (!(line && RectTransformUtility.ScreenPointToWorldPointInRectangle(rect, eventData.position, eventData.pressEventCamera, out worldPoint)))
 		{
 			return;
 		}
 		if (isDrag)
 		{
-			if (component2.StartPoint != null && component2.EndPoint != null)
+			if (line.StartPoint != null && line.EndPoint != null)
 			{
-				Vector3 position = component2.StartPoint.transform.position;
-				Vector3 position2 = component2.EndPoint.transform.position;
+				Vector3 position = line.StartPoint.transform.position;
+				Vector3 position2 = line.EndPoint.transform.position;
 				if (FindUIObject.drawLineType == DrawLineType.HallLayout)
 				{
 					Vector2 pos = new Vector2(worldPoint.x, worldPoint.y);
@@ -101,7 +101,7 @@ public class UIRayCastCollider : MonoBehaviour, IPointerEnterHandler, IPointerEx
 					Vector2 pos2 = PointLineManage.PointToLinePoint(pos) * PointLineManage.enlargeConversion;
 					CloseRegionManager.Instance.hallLayout.MovingLine(pos2);
 				}
-				else if (FindUIObject.drawLineType == DrawLineType.AreaDivide && component2.Crline != null && component2.Crline.isMoveable)
+				else if (FindUIObject.drawLineType == DrawLineType.AreaDivide && line.Crline != null && line.Crline.isMoveable)
 				{
 					Vector2 pos3 = new Vector2(worldPoint.x, worldPoint.y);
 					Vector2 pos4 = DivideManage.PointToLinePoint(pos3) * DivideManage.enlargeConversion;
@@ -115,11 +115,11 @@ public class UIRayCastCollider : MonoBehaviour, IPointerEnterHandler, IPointerEx
 		}
 		else if (FindUIObject.drawLineType == DrawLineType.HallLayout)
 		{
-			CloseRegionManager.Instance.hallLayout.StartMoveLine(component2.Crline);
+			CloseRegionManager.Instance.hallLayout.StartMoveLine(line.Crline);
 		}
 		else if (FindUIObject.drawLineType == DrawLineType.AreaDivide)
 		{
-			CloseRegionManager.Instance.decorateLayout.StartMoveLine(component2.Crline);
+			CloseRegionManager.Instance.decorateLayout.StartMoveLine(line.Crline);
 		}
 	}
 
@@ -153,28 +153,28 @@ public class UIRayCastCollider : MonoBehaviour, IPointerEnterHandler, IPointerEx
 			FindUIObject.scalePointManage.HideDragPoint();
 			if ((bool)GetComponent<UILine>())
 			{
-				UILine component2 = GetComponent<UILine>();
-				FindUIObject.show2DProperty.ShowAttributPlane(component2.transform);
-				component2.SetColor(component2.selectColor, component2.bselectColor);
+				UILine line = GetComponent<UILine>();
+				FindUIObject.show2DProperty.ShowAttributPlane(line.transform);
+				line.SetColor(line.selectColor, line.bselectColor);
 			}
 			else if ((bool)GetComponent<UIPoint>())
 			{
-				UIPoint component3 = GetComponent<UIPoint>();
-				component3.SetColor(component3.selectColor);
+				UIPoint point = GetComponent<UIPoint>();
+				point.SetColor(point.selectColor);
 				FindUIObject.show2DProperty.HideAtrribute();
 				// A point is removed only on the second click of a double-click, and only if
 				// CanDelete allows it.
-				if (eventData.clickCount == 2 && component3.crpoint != null && component3.crpoint.CanDelete())
+				if (eventData.clickCount == 2 && point.crpoint != null && point.crpoint.CanDelete())
 				{
-					CloseRegionManager.Instance.hallLayout.RemovePoint(component3.crpoint, true);
+					CloseRegionManager.Instance.hallLayout.RemovePoint(point.crpoint, true);
 					FindUIObject.tipLable.HidePlane();
 				}
 			}
 			else if ((bool)GetComponent<UIPlane>())
 			{
-				UIPlane component4 = GetComponent<UIPlane>();
-				component4.SetHeight(true);
-				FindUIObject.show2DProperty.ShowAttributPlane(component4.transform);
+				UIPlane plane = GetComponent<UIPlane>();
+				plane.SetHeight(true);
+				FindUIObject.show2DProperty.ShowAttributPlane(plane.transform);
 			}
 		}
 		else
@@ -192,12 +192,12 @@ public class UIRayCastCollider : MonoBehaviour, IPointerEnterHandler, IPointerEx
 					FindUIObject.scalePointManage.HideDragPoint();
 					for (int i = 0; i < FindUIObject.DivLineRect.childCount; i++)
 					{
-						UILine component5 = FindUIObject.DivLineRect.GetChild(i).GetComponent<UILine>();
+						UILine line = FindUIObject.DivLineRect.GetChild(i).GetComponent<UILine>();
 						// Lines whose width is within 0.001 of PointWidth are snapped back to
 						// exactly PointWidth. Lines that differ by more are left as they are.
-						if (Mathf.Abs(component5.Width - DivideManage.PointWidth) <= 0.0010f)
+						if (Mathf.Abs(line.Width - DivideManage.PointWidth) <= 0.0010f)
 						{
-							component5.Width = DivideManage.PointWidth;
+							line.Width = DivideManage.PointWidth;
 						}
 					}
 					for (int j = 0; j < FindUIObject.DivPointRect.childCount; j++)
@@ -210,17 +210,17 @@ public class UIRayCastCollider : MonoBehaviour, IPointerEnterHandler, IPointerEx
 			FindUIObject.scalePointManage.HideDragPoint();
 			if ((bool)GetComponent<UILine>())
 			{
-				UILine component6 = GetComponent<UILine>();
-				component6.SetColor(component6.selectColor, component6.bselectColor);
+				UILine line = GetComponent<UILine>();
+				line.SetColor(line.selectColor, line.bselectColor);
 			}
 			else if ((bool)GetComponent<UIPoint>())
 			{
-				UIPoint component7 = GetComponent<UIPoint>();
-				component7.SetColor(component7.selectColor);
+				UIPoint point = GetComponent<UIPoint>();
+				point.SetColor(point.selectColor);
 				FindUIObject.propertyManage.Hide();
-				if (eventData.clickCount == 2 && component7.crpoint != null && component7.crpoint.CanDelete())
+				if (eventData.clickCount == 2 && point.crpoint != null && point.crpoint.CanDelete())
 				{
-					CloseRegionManager.Instance.decorateLayout.RemovePoint(component7.crpoint, true);
+					CloseRegionManager.Instance.decorateLayout.RemovePoint(point.crpoint, true);
 					FindUIObject.tipLable.HidePlane();
 				}
 			}
@@ -230,10 +230,10 @@ public class UIRayCastCollider : MonoBehaviour, IPointerEnterHandler, IPointerEx
 				// after every plane click, whether or not that click was suppressed.
 				if (isCanSelect)
 				{
-					UIPlane component8 = GetComponent<UIPlane>();
-					component8.SetHeight(true);
-					FindUIObject.propertyManage.ShowPanle(component8.transform);
-					FindUIObject.thingEditorPanle.ShowPlane(Input.mousePosition, component8.transform, false);
+					UIPlane plane = GetComponent<UIPlane>();
+					plane.SetHeight(true);
+					FindUIObject.propertyManage.ShowPanle(plane.transform);
+					FindUIObject.thingEditorPanle.ShowPlane(Input.mousePosition, plane.transform, false);
 				}
 				isCanSelect = true;
 			}
@@ -255,13 +255,13 @@ public class UIRayCastCollider : MonoBehaviour, IPointerEnterHandler, IPointerEx
 		{
 			if ((bool)GetComponent<UIPoint>())
 			{
-				UIPoint component = GetComponent<UIPoint>();
+				UIPoint point = GetComponent<UIPoint>();
 				if (FindUIObject.drawLineType == DrawLineType.AreaDivide)
 				{
-					component.SetWidth(PointLineManage.PointWidth);
+					point.SetWidth(PointLineManage.PointWidth);
 				}
 				// The tip is shown only for points that a double-click could delete.
-				if (component.crpoint.CanDelete())
+				if (point.crpoint.CanDelete())
 				{
 					// The tip is placed 30 units right of and 10 units below the cursor. With the
 					// cursor at (100, 200), it goes to (130, 190).
@@ -280,13 +280,13 @@ public class UIRayCastCollider : MonoBehaviour, IPointerEnterHandler, IPointerEx
 				}
 				else if ((bool)GetComponent<UILine>())
 				{
-					UILine component2 = GetComponent<UILine>();
-					component2.SetColor(heightColor, component2.bselectColor);
+					UILine line = GetComponent<UILine>();
+					line.SetColor(heightColor, line.bselectColor);
 					if (FindUIObject.drawLineType == DrawLineType.AreaDivide)
 					{
 						// In area division, a hovered line is drawn at twice the normal width.
 						// OnPointerExit restores it.
-						component2.Width = DivideManage.PointWidth * 2f;
+						line.Width = DivideManage.PointWidth * 2f;
 					}
 				}
 			}
@@ -309,72 +309,72 @@ public class UIRayCastCollider : MonoBehaviour, IPointerEnterHandler, IPointerEx
 			{
 				FindUIObject.tipLable.HidePlane();
 			}
-			GameObject gameObject = null;
+			GameObject colliderObj = null;
 			if (FindUIObject.drawLineType == DrawLineType.HallLayout)
 			{
-				gameObject = PointLineManage.colliderObj;
+				colliderObj = PointLineManage.colliderObj;
 			}
 			else if (FindUIObject.drawLineType == DrawLineType.AreaDivide)
 			{
-				gameObject = DivideManage.colliderObj;
+				colliderObj = DivideManage.colliderObj;
 			}
-			if ((UnityEngine.Object)gameObject != (UnityEngine.Object)base.gameObject)
+			if ((UnityEngine.Object)colliderObj != (UnityEngine.Object)base.gameObject)
 			{
 				if ((bool)GetComponent<UIPoint>())
 				{
-					UIPoint component = GetComponent<UIPoint>();
-					if (!component.crpoint.isDecorate)
+					UIPoint point = GetComponent<UIPoint>();
+					if (!point.crpoint.isDecorate)
 					{
 						// A point attached to fewer than two lines is an open end and keeps the
 						// highlight colour. Joined points go back to normalColor.
-						if (component.GetLineList().Count < 2)
+						if (point.GetLineList().Count < 2)
 						{
-							component.SetColor(component.heightColor);
+							point.SetColor(point.heightColor);
 						}
 						else
 						{
-							component.SetColor(component.normalColor);
+							point.SetColor(point.normalColor);
 						}
 					}
 					else
 					{
-						component.SetColor(component.skyDivideColor);
+						point.SetColor(point.skyDivideColor);
 					}
 					if (FindUIObject.drawLineType == DrawLineType.AreaDivide)
 					{
-						component.SetWidth(1f);
+						point.SetWidth(1f);
 					}
 				}
 				else if ((bool)GetComponent<UILine>())
 				{
-					UILine component2 = GetComponent<UILine>();
-					if (component2.Crline != null)
+					UILine line = GetComponent<UILine>();
+					if (line.Crline != null)
 					{
 						// A decorate line that is not movable is coloured by wallType. Only types
 						// 0, 1 and 2 are handled, and any other value keeps the current colour.
-						if (!component2.Crline.isDecorate || !component2.Crline.isMoveable)
+						if (!line.Crline.isDecorate || !line.Crline.isMoveable)
 						{
-							if (component2.Crline.wallType == 0)
+							if (line.Crline.wallType == 0)
 							{
-								component2.SetColor(component2.normalColor, component2.bNormalColor);
+								line.SetColor(line.normalColor, line.bNormalColor);
 							}
-							else if (component2.Crline.wallType == 1)
+							else if (line.Crline.wallType == 1)
 							{
-								component2.SetColor(component2.hideWallColor, component2.bHideColor);
+								line.SetColor(line.hideWallColor, line.bHideColor);
 							}
-							else if (component2.Crline.wallType == 2)
+							else if (line.Crline.wallType == 2)
 							{
-								component2.SetColor(component2.noShowWallColor, component2.bNoShowColor);
+								line.SetColor(line.noShowWallColor, line.bNoShowColor);
 							}
 						}
 						else
 						{
-							component2.SetColor(component2.skyDivideColor, component2.bskyDivideColor);
+							line.SetColor(line.skyDivideColor, line.bskyDivideColor);
 						}
 					}
 					if (FindUIObject.drawLineType == DrawLineType.AreaDivide)
 					{
-						component2.Width = DivideManage.PointWidth;
+						line.Width = DivideManage.PointWidth;
 					}
 				}
 			}
@@ -383,8 +383,8 @@ public class UIRayCastCollider : MonoBehaviour, IPointerEnterHandler, IPointerEx
 		// on exit during a drag or with a drawing brush.
 		if ((bool)GetComponent<UILine>() && FindUIObject.drawLineType == DrawLineType.AreaDivide)
 		{
-			UILine component3 = GetComponent<UILine>();
-			component3.Width = DivideManage.PointWidth;
+			UILine line = GetComponent<UILine>();
+			line.Width = DivideManage.PointWidth;
 		}
 	}
 }
