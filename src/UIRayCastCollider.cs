@@ -140,10 +140,10 @@ public class UIRayCastCollider : MonoBehaviour, IPointerEnterHandler, IPointerEx
 			}
 			// A click on the empty root clears the property panel and drag handles. This happens
 			// only when colliderObj is also the root.
-			if ((UnityEngine.Object)base.gameObject == (UnityEngine.Object)FindUIObject.uiRoot.gameObject)
+			if (base.gameObject == FindUIObject.uiRoot.gameObject)
 			{
 				GameObject colliderObj = PointLineManage.colliderObj;
-				if ((UnityEngine.Object)colliderObj == (UnityEngine.Object)FindUIObject.uiRoot.gameObject)
+				if (colliderObj == FindUIObject.uiRoot.gameObject)
 				{
 					FindUIObject.show2DProperty.HideAtrribute();
 					FindUIObject.scalePointManage.HideDragPoint();
@@ -151,13 +151,13 @@ public class UIRayCastCollider : MonoBehaviour, IPointerEnterHandler, IPointerEx
 				return;
 			}
 			FindUIObject.scalePointManage.HideDragPoint();
-			if ((bool)GetComponent<UILine>())
+			if (GetComponent<UILine>())
 			{
 				UILine line = GetComponent<UILine>();
 				FindUIObject.show2DProperty.ShowAttributPlane(line.transform);
 				line.SetColor(line.selectColor, line.bselectColor);
 			}
-			else if ((bool)GetComponent<UIPoint>())
+			else if (GetComponent<UIPoint>())
 			{
 				UIPoint point = GetComponent<UIPoint>();
 				point.SetColor(point.selectColor);
@@ -170,7 +170,7 @@ public class UIRayCastCollider : MonoBehaviour, IPointerEnterHandler, IPointerEx
 					FindUIObject.tipLable.HidePlane();
 				}
 			}
-			else if ((bool)GetComponent<UIPlane>())
+			else if (GetComponent<UIPlane>())
 			{
 				UIPlane plane = GetComponent<UIPlane>();
 				plane.SetHeight(true);
@@ -183,10 +183,10 @@ public class UIRayCastCollider : MonoBehaviour, IPointerEnterHandler, IPointerEx
 			{
 				return;
 			}
-			if ((UnityEngine.Object)base.gameObject == (UnityEngine.Object)FindUIObject.uiRoot.gameObject)
+			if (base.gameObject == FindUIObject.uiRoot.gameObject)
 			{
 				GameObject colliderObj2 = DivideManage.colliderObj;
-				if ((UnityEngine.Object)colliderObj2 == (UnityEngine.Object)FindUIObject.uiRoot.gameObject)
+				if (colliderObj2 == FindUIObject.uiRoot.gameObject)
 				{
 					FindUIObject.propertyManage.Hide();
 					FindUIObject.scalePointManage.HideDragPoint();
@@ -208,12 +208,12 @@ public class UIRayCastCollider : MonoBehaviour, IPointerEnterHandler, IPointerEx
 				return;
 			}
 			FindUIObject.scalePointManage.HideDragPoint();
-			if ((bool)GetComponent<UILine>())
+			if (GetComponent<UILine>())
 			{
 				UILine line = GetComponent<UILine>();
 				line.SetColor(line.selectColor, line.bselectColor);
 			}
-			else if ((bool)GetComponent<UIPoint>())
+			else if (GetComponent<UIPoint>())
 			{
 				UIPoint point = GetComponent<UIPoint>();
 				point.SetColor(point.selectColor);
@@ -224,7 +224,7 @@ public class UIRayCastCollider : MonoBehaviour, IPointerEnterHandler, IPointerEx
 					FindUIObject.tipLable.HidePlane();
 				}
 			}
-			else if ((bool)GetComponent<UIPlane>())
+			else if (GetComponent<UIPlane>())
 			{
 				// isCanSelect suppresses only one plane click, because it is set back to true
 				// after every plane click, whether or not that click was suppressed.
@@ -251,9 +251,9 @@ public class UIRayCastCollider : MonoBehaviour, IPointerEnterHandler, IPointerEx
 			return;
 		}
 		// Planes and the root get no hover feedback.
-		if ((UnityEngine.Object)base.gameObject != (UnityEngine.Object)FindUIObject.uiRoot.gameObject && !GetComponent<UIPlane>())
+		if (base.gameObject != FindUIObject.uiRoot.gameObject && !GetComponent<UIPlane>())
 		{
-			if ((bool)GetComponent<UIPoint>())
+			if (GetComponent<UIPoint>())
 			{
 				UIPoint point = GetComponent<UIPoint>();
 				if (FindUIObject.drawLineType == DrawLineType.AreaDivide)
@@ -272,13 +272,13 @@ public class UIRayCastCollider : MonoBehaviour, IPointerEnterHandler, IPointerEx
 			GameObject colliderObj = PointLineManage.colliderObj;
 			// The element held in colliderObj keeps its current colour instead of taking the hover
 			// colour.
-			if ((UnityEngine.Object)colliderObj != (UnityEngine.Object)base.gameObject)
+			if (colliderObj != base.gameObject)
 			{
-				if ((bool)GetComponent<UIPoint>())
+				if (GetComponent<UIPoint>())
 				{
 					GetComponent<UIPoint>().SetColor(heightColor);
 				}
-				else if ((bool)GetComponent<UILine>())
+				else if (GetComponent<UILine>())
 				{
 					UILine line = GetComponent<UILine>();
 					line.SetColor(heightColor, line.bselectColor);
@@ -303,9 +303,9 @@ public class UIRayCastCollider : MonoBehaviour, IPointerEnterHandler, IPointerEx
 		{
 			return;
 		}
-		if ((UnityEngine.Object)base.gameObject != (UnityEngine.Object)FindUIObject.uiRoot.gameObject && !GetComponent<UIPlane>())
+		if (base.gameObject != FindUIObject.uiRoot.gameObject && !GetComponent<UIPlane>())
 		{
-			if ((bool)GetComponent<UIPoint>())
+			if (GetComponent<UIPoint>())
 			{
 				FindUIObject.tipLable.HidePlane();
 			}
@@ -318,9 +318,9 @@ public class UIRayCastCollider : MonoBehaviour, IPointerEnterHandler, IPointerEx
 			{
 				colliderObj = DivideManage.colliderObj;
 			}
-			if ((UnityEngine.Object)colliderObj != (UnityEngine.Object)base.gameObject)
+			if (colliderObj != base.gameObject)
 			{
-				if ((bool)GetComponent<UIPoint>())
+				if (GetComponent<UIPoint>())
 				{
 					UIPoint point = GetComponent<UIPoint>();
 					if (!point.crpoint.isDecorate)
@@ -345,7 +345,7 @@ public class UIRayCastCollider : MonoBehaviour, IPointerEnterHandler, IPointerEx
 						point.SetWidth(1f);
 					}
 				}
-				else if ((bool)GetComponent<UILine>())
+				else if (GetComponent<UILine>())
 				{
 					UILine line = GetComponent<UILine>();
 					if (line.Crline != null)
@@ -381,7 +381,7 @@ public class UIRayCastCollider : MonoBehaviour, IPointerEnterHandler, IPointerEx
 		}
 		// This runs even when the guards above returned early, so a hover-widened line is narrowed
 		// on exit during a drag or with a drawing brush.
-		if ((bool)GetComponent<UILine>() && FindUIObject.drawLineType == DrawLineType.AreaDivide)
+		if (GetComponent<UILine>() && FindUIObject.drawLineType == DrawLineType.AreaDivide)
 		{
 			UILine line = GetComponent<UILine>();
 			line.Width = DivideManage.PointWidth;
