@@ -922,13 +922,13 @@ public class UIThingElement : MonoBehaviour, IPointerClickHandler, IDragHandler,
                     float topY = rect.position.y + rect.rect.height * 0.5f * FindUIObject.screenNode.transform.lossyScale.x;
                     //T台高度
                     RectTransform uIThingElement = transform.Find("TStage").GetComponent<RectTransform>();
-                    float bottomabc = rect.position.y - (rect.rect.height * 0.5f + uIThingElement.rect.height + 30) * FindUIObject.screenNode.transform.lossyScale.x;
-                    if (bottomabc - 30 > pointV.y &&
-                        showPoint > bottomabc
+                    float bottomY = rect.position.y - (rect.rect.height * 0.5f + uIThingElement.rect.height + 30) * FindUIObject.screenNode.transform.lossyScale.x;
+                    if (bottomY - 30 > pointV.y &&
+                        showPoint > bottomY
                         && showPoint < topY)
                     {
                         Vector3 originPos = uiPlane.GetshowNode().position;
-                        uiPlane.GetshowNode().position = new Vector3(originPos.x, bottomabc, 0);
+                        uiPlane.GetshowNode().position = new Vector3(originPos.x, bottomY, 0);
                     }
                 }
             }
@@ -1054,8 +1054,8 @@ public class UIThingElement : MonoBehaviour, IPointerClickHandler, IDragHandler,
             if (elementType != ElementType.TStage && isWidth && cRThing != null)
             {
                 //似乎只有门洞，点餐等必须是长度的时候才需要修改位置
-                Vector2 fwerg = PointLineManage.narrowConversion * cRThing.position;
-                Vector3 doorPos = PointLineManage.LinePointToPoint(fwerg);
+                Vector2 linePoint = PointLineManage.narrowConversion * cRThing.position;
+                Vector3 doorPos = PointLineManage.LinePointToPoint(linePoint);
                 if (elementType == ElementType.DoorWay || elementType == ElementType.DoubleDoor ||
             elementType == ElementType.SingDoor ||
             elementType == ElementType.MultiDoor || elementType == ElementType.MainDesk
