@@ -180,12 +180,12 @@ public class UI2DRange : MonoBehaviour
                     }
                     break;
                 case ShowValueType.DoorNum:
-                    UIThingElement coo = trans.GetComponent<UIThingElement>();
-                    if (coo)
+                    UIThingElement door = trans.GetComponent<UIThingElement>();
+                    if (door)
                     {
                         // Door count is the element length divided by one door's length,
                         // truncated. For example, a length of 2.5 door lengths shows 2.
-                        slider.value = (int)(coo.Length / (Show2DPropertyManage.doorLength * PointLineManage.narrowConversion));
+                        slider.value = (int)(door.Length / (Show2DPropertyManage.doorLength * PointLineManage.narrowConversion));
                         inputField.text = slider.value.ToString();
                     }
                     break;
