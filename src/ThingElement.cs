@@ -198,10 +198,10 @@ public class ThingElement : MonoBehaviour, IPointerClickHandler, IDragHandler, I
         {
             var lp = DivideManage.PointToLinePoint((Vector2)this.transform.position);
             var p = new Vector2(lp.x * DivideManage.enlargeConversion, lp.y * DivideManage.enlargeConversion);
-            float lew = Length * DivideManage.enlargeConversion;
+            float len = Length * DivideManage.enlargeConversion;
             cRThing.position = p;
             cRThing.rotateAngle = Angle;
-            cRThing.sizeX = lew;
+            cRThing.sizeX = len;
             CrThing.offsetHeight = OffHeight * DivideManage.enlargeConversion;
             float h = Height * DivideManage.enlargeConversion;
             Vector2 size = new Vector2(Length,Width) * DivideManage.enlargeConversion;
