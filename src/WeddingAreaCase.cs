@@ -200,18 +200,18 @@ public class WeddingAreaCase : WeddingArea
 
 	public int GetThingNums(bool forCase = true)
 	{
-		int num = 0;
+		int count = 0;
 		foreach (WeddingArea weddingArea in this.m_AreaList)
 		{
 			if (weddingArea.AreaType != WeddingAreaType.Recycle)
 			{
 				if (!forCase || weddingArea.AreaType != WeddingAreaType.Decorate)
 				{
-					num += weddingArea.GetThingCount();
+					count += weddingArea.GetThingCount();
 				}
 			}
 		}
-		return num;
+		return count;
 	}
 
 	/// <summary>
@@ -478,7 +478,7 @@ public class WeddingAreaCase : WeddingArea
 			{
 				WeddingAreaTableGroup weddingAreaTableGroup = weddingArea as WeddingAreaTableGroup;
 				weddingAreaTableGroup.ClearCloneThings();
-				int num = 0;
+				int anchorCount = 0;
 				for (int i = 0; i < anchorRoot.childCount; i++)
 				{
 					Transform child = anchorRoot.GetChild(i);
@@ -488,12 +488,12 @@ public class WeddingAreaCase : WeddingArea
 					if (child.name.IndexOf(weddingArea.Name) == 0)
 					{
 						weddingAreaTableGroup.SetAreaAnchorFromNode(child, child.name != weddingArea.Name + "Anchor");
-						num++;
+						anchorCount++;
 					}
 				}
-				weddingAreaTableGroup.IsAreaExist = (num > 0);
+				weddingAreaTableGroup.IsAreaExist = (anchorCount > 0);
 				// A count of exactly 18 table anchors marks the group for sorting.
-				if (num == 18)
+				if (anchorCount == 18)
 				{
 					weddingAreaTableGroup.GrowNeedToSort = true;
 				}
@@ -586,38 +586,38 @@ public class WeddingAreaCase : WeddingArea
 					{
 						weddingArea.IsAreaExist = true;
 						weddingArea.areaAnchor.position = new Vector3(crthing.position.x, 0f, crthing.position.y) * 0.001f;
-						float num = crthing.rotateAngle;
+						float rotateAngle = crthing.rotateAngle;
 						// Folds the angle once into 0..360; a value below -360 or above 720 stays
 						// out of range.
-						num = ((num >= 0f) ? ((num <= 360f) ? num : (num - 360f)) : (num + 360f));
+						rotateAngle = ((rotateAngle >= 0f) ? ((rotateAngle <= 360f) ? rotateAngle : (rotateAngle - 360f)) : (rotateAngle + 360f));
 						// Snaps near-0 angles to 180 and near-180 angles to 0, turning the plan's
 						// facing around; angles near 90 or 270 are kept as they are.
-						if (num <= 45f || num >= 315f)
+						if (rotateAngle <= 45f || rotateAngle >= 315f)
 						{
-							num = 180f;
+							rotateAngle = 180f;
 						}
-						else if (num > 135f && num < 225f)
+						else if (rotateAngle > 135f && rotateAngle < 225f)
 						{
-							num = 0f;
+							rotateAngle = 0f;
 						}
-						weddingArea.areaAnchor.rotation = new Vector3(0f, num, 0f);
-						Vector3 anchorRotateDir = this.GetAnchorRotateDir(num);
+						weddingArea.areaAnchor.rotation = new Vector3(0f, rotateAngle, 0f);
+						Vector3 anchorRotateDir = this.GetAnchorRotateDir(rotateAngle);
 						weddingArea.areaAnchor.position += anchorRotateDir * 0.1f;
 						Vector3 thingRuleSize = CRThingRule.GetThingRuleSize(crthing.type);
-						float num2 = crthing.sizeX / thingRuleSize.x;
-						bool flag = false;
+						float sizeRatio = crthing.sizeX / thingRuleSize.x;
+						bool canEdit = false;
 						// When editing is on, the plan's size ratio scales the anchor itself
 						// unless it is within 10% of 1. Otherwise the ratio is saved for old-data
 						// loading and the anchor keeps its scale.
 						if (MyGlobal.gameMode == MyGlobal.GameMode.Tool && MySettings.CanEditThing)
 						{
-							flag = true;
+							canEdit = true;
 						}
-						if (flag)
+						if (canEdit)
 						{
-							if (num2 > 1.1f || num2 < 0.9f)
+							if (sizeRatio > 1.1f || sizeRatio < 0.9f)
 							{
-								weddingArea.areaAnchor.scale = Vector3.one * num2;
+								weddingArea.areaAnchor.scale = Vector3.one * sizeRatio;
 							}
 							else
 							{
@@ -627,7 +627,7 @@ public class WeddingAreaCase : WeddingArea
 						}
 						else
 						{
-							weddingArea.m_ScaleValueForOldData = num2;
+							weddingArea.m_ScaleValueForOldData = sizeRatio;
 						}
 						weddingArea.ApplyAnchor(null);
 						HBLog.Debug("-- hall2d anchor " + weddingArea.Name + " position: " + weddingArea.areaAnchor.position, null);
@@ -705,8 +705,8 @@ public class WeddingAreaCase : WeddingArea
 		tableGroup2.ClearCloneThings();
 		bool bSort = true;
 		bool bSort2 = true;
-		int num3 = 0;
-		int num4 = 0;
+		int mainTableCount = 0;
+		int guestTableCount = 0;
 		foreach (CRThing crthing3 in hallTableList)
 		{
 			if (crthing3.type == CRThingType.MainTable || crthing3.type == CRThingType.GuestTable)
@@ -718,24 +718,24 @@ public class WeddingAreaCase : WeddingArea
 					// table of that kind is passed with it true.
 					tableGroup.SetAreaAnchorFromPosition(position2, 180f, !bSort);
 					bSort = false;
-					num3++;
+					mainTableCount++;
 				}
 				else
 				{
 					tableGroup2.SetAreaAnchorFromPosition(position2, 180f, !bSort2);
 					bSort2 = false;
-					num4++;
+					guestTableCount++;
 				}
 			}
 			// A positive tableNum caps how many tables are placed, counting main and guest tables
 			// together. With zero there is no cap.
-			if (tableNum > 0 && num3 + num4 >= tableNum)
+			if (tableNum > 0 && mainTableCount + guestTableCount >= tableNum)
 			{
 				break;
 			}
 		}
-		tableGroup.IsAreaExist = (num3 > 0);
-		tableGroup2.IsAreaExist = (num4 > 0);
+		tableGroup.IsAreaExist = (mainTableCount > 0);
+		tableGroup2.IsAreaExist = (guestTableCount > 0);
 		if (!bOnlyTables)
 		{
 			WeddingAreaTrussGroup trussGroup = this.GetTrussGroup();
@@ -747,11 +747,11 @@ public class WeddingAreaCase : WeddingArea
 					Vector3 position3 = new Vector3(crthing4.position.x, 0f, crthing4.position.y) * 0.001f;
 					Vector3 localScale = Vector3.one;
 					float heightContainPosWithRegion = Hall3D.GetHeightContainPosWithRegion(crthing4.position) * 0.001f;
-					float num7 = (float)crthing4.sizeX * 0.001f;
+					float trussWidth = (float)crthing4.sizeX * 0.001f;
 					// A truss width of 20 units in the scene gives scale 1. Rooms lower than 6
 					// units shrink the truss height by the same ratio, so a 4.5 room gives y =
 					// 0.75. Taller rooms keep 1.
-					localScale.x = num7 / 20f;
+					localScale.x = trussWidth / 20f;
 					if (heightContainPosWithRegion < 6f)
 					{
 						localScale.y = heightContainPosWithRegion / 6f;
@@ -810,16 +810,16 @@ public class WeddingAreaCase : WeddingArea
 				}
 			}
 		}
-		int num2 = 0;
+		int thingCount = 0;
 		foreach (WeddingArea weddingArea2 in this.m_AreaList)
 		{
 			if (weddingArea2.AreaType != WeddingAreaType.Decorate && weddingArea2.AreaType != WeddingAreaType.Recycle)
 			{
-				num2 += weddingArea2.GetThingCount();
+				thingCount += weddingArea2.GetThingCount();
 			}
 		}
 		XmlElement xmlElement = xmlDoc.CreateElement("WeddingAreas");
-		xmlElement.SetAttribute("ThingCount", string.Empty + num2);
+		xmlElement.SetAttribute("ThingCount", string.Empty + thingCount);
 		XmlElement xmlElement2 = xmlDoc.CreateElement("thingids");
 		string text = string.Empty;
 		for (int j = 0; j < this.m_AllThingIds.Count; j++)
@@ -996,14 +996,14 @@ public class WeddingAreaCase : WeddingArea
 
 	public XmlElement SaveDecorateToXml(XmlDocument xmlDoc)
 	{
-		int num = 0;
+		int thingCount = 0;
 		WeddingArea area = this.GetArea(WeddingAreaType.Decorate, false);
 		if (area)
 		{
-			num = area.GetThingCount();
+			thingCount = area.GetThingCount();
 		}
 		XmlElement xmlElement = xmlDoc.CreateElement("WeddingAreas");
-		xmlElement.SetAttribute("ThingCount", string.Empty + num);
+		xmlElement.SetAttribute("ThingCount", string.Empty + thingCount);
 		if (area)
 		{
 			xmlElement.AppendChild(area.SaveToXml(xmlDoc, 0));
@@ -1167,31 +1167,31 @@ public class WeddingAreaCase : WeddingArea
 	{
 		movePath.InitMovePath(string.Empty, string.Empty, null);
 		AnchorObject areaAnchor = this.GetAreaAnchor(WeddingAreaType.Stage, true);
-		float num = areaAnchor.scale.x;
+		float scale = areaAnchor.scale.x;
 		// Stage camera distances: 18.4 and 14 indoors, 13.6 and 10 for hall layouts or outdoors.
 		// Both scale with the stage, and 4.6 is added after scaling to match the hall anchor
 		// offset used in SetAreaAnchorFromHall2D.
-		float num2 = (!bHallLayout && !bOutdoor) ? 18.4f : 13.6f;
-		float num3 = (!bHallLayout && !bOutdoor) ? 14f : 10f;
-		float num4 = 4.6f;
-		float num5 = 1.2f;
-		num3 *= num;
-		num2 = num2 * num + num4;
-		float num6 = areaAnchor.rotation.y;
-		Vector3 anchorRotateDir = this.GetAnchorRotateDir(num6);
-		Vector3 startPoint = areaAnchor.position + anchorRotateDir * num2;
-		startPoint.y = num5 * num;
-		Vector3 endPoint = startPoint - anchorRotateDir * num3;
+		float startDist = (!bHallLayout && !bOutdoor) ? 18.4f : 13.6f;
+		float moveDist = (!bHallLayout && !bOutdoor) ? 14f : 10f;
+		float anchorOffset = 4.6f;
+		float camHeight = 1.2f;
+		moveDist *= scale;
+		startDist = startDist * scale + anchorOffset;
+		float angleY = areaAnchor.rotation.y;
+		Vector3 anchorRotateDir = this.GetAnchorRotateDir(angleY);
+		Vector3 startPoint = areaAnchor.position + anchorRotateDir * startDist;
+		startPoint.y = camHeight * scale;
+		Vector3 endPoint = startPoint - anchorRotateDir * moveDist;
 		// Duration 20 is for a 14-unit run and scales with length, so a 10-unit run gets about
 		// 14.3.
-		movePath.AddPathClip(MovePath.PathClipType.MoveLine, startPoint, endPoint, num6 + 180f, 20f * num3 / 14f, false, MovePath.PathAreaType.TStage, false);
-		float num7 = (bHallLayout || bOutdoor) ? 6f : 7f;
-		startPoint = areaAnchor.position + anchorRotateDir * num7 * num;
-		startPoint.y = 1.5f * num;
-		anchorRotateDir = this.GetAnchorRotateDir(num6 + 90f);
+		movePath.AddPathClip(MovePath.PathClipType.MoveLine, startPoint, endPoint, angleY + 180f, 20f * moveDist / 14f, false, MovePath.PathAreaType.TStage, false);
+		float stageDist = (bHallLayout || bOutdoor) ? 6f : 7f;
+		startPoint = areaAnchor.position + anchorRotateDir * stageDist * scale;
+		startPoint.y = 1.5f * scale;
+		anchorRotateDir = this.GetAnchorRotateDir(angleY + 90f);
 		startPoint += anchorRotateDir * 2f;
 		endPoint = startPoint - anchorRotateDir * 4f;
-		movePath.AddPathClip(MovePath.PathClipType.MoveLineRotate, startPoint, endPoint, num6 + 180f, 10f, true, MovePath.PathAreaType.Stage, false);
+		movePath.AddPathClip(MovePath.PathClipType.MoveLineRotate, startPoint, endPoint, angleY + 180f, 10f, true, MovePath.PathAreaType.Stage, false);
 		areaAnchor = this.GetAreaAnchor(WeddingAreaType.MainTable, true);
 		endPoint = areaAnchor.position;
 		endPoint.y = 1f;
@@ -1216,67 +1216,67 @@ public class WeddingAreaCase : WeddingArea
 			startPoint = endPoint + Vector3.forward * 2f;
 		}
 		movePath.AddPathClip(MovePath.PathClipType.MoveCircle, startPoint, endPoint, 0f, 20f, false, MovePath.PathAreaType.GuestTable, false);
-		float num8 = (!bHallLayout && !bOutdoor) ? 6.5f : 5f;
-		num5 = ((!bHallLayout && !bOutdoor) ? 1.5f : 1.2f);
+		float areaDist = (!bHallLayout && !bOutdoor) ? 6.5f : 5f;
+		camHeight = ((!bHallLayout && !bOutdoor) ? 1.5f : 1.2f);
 		areaAnchor = this.GetAreaAnchor(WeddingAreaType.Welcome, false);
-		num = areaAnchor.scale.x;
-		num6 = areaAnchor.rotation.y;
-		anchorRotateDir = this.GetAnchorRotateDir(num6);
+		scale = areaAnchor.scale.x;
+		angleY = areaAnchor.rotation.y;
+		anchorRotateDir = this.GetAnchorRotateDir(angleY);
 		if (bHallLayout)
 		{
 			// In hall layouts the camera start is pulled back inside the room outline and then
 			// moved into world space. Both the case's own rotation and its yaw are added.
-			startPoint = this.GetTargetPointInRegion(areaAnchor.position + anchorRotateDir, anchorRotateDir, num8 * num);
+			startPoint = this.GetTargetPointInRegion(areaAnchor.position + anchorRotateDir, anchorRotateDir, areaDist * scale);
 			startPoint = base.transform.rotation * startPoint + base.transform.position;
-			num6 += base.transform.rotation.eulerAngles.y;
+			angleY += base.transform.rotation.eulerAngles.y;
 		}
 		else
 		{
-			startPoint = areaAnchor.position + anchorRotateDir * num8 * num;
+			startPoint = areaAnchor.position + anchorRotateDir * areaDist * scale;
 		}
-		startPoint.y = num5 * num;
-		anchorRotateDir = this.GetAnchorRotateDir(num6 + 90f);
+		startPoint.y = camHeight * scale;
+		anchorRotateDir = this.GetAnchorRotateDir(angleY + 90f);
 		startPoint += anchorRotateDir * 2f;
 		endPoint = startPoint - anchorRotateDir * 2f;
-		movePath.AddPathClip(MovePath.PathClipType.MoveLine, startPoint, endPoint, num6 + 180f, 10f, false, MovePath.PathAreaType.Welcome, false);
+		movePath.AddPathClip(MovePath.PathClipType.MoveLine, startPoint, endPoint, angleY + 180f, 10f, false, MovePath.PathAreaType.Welcome, false);
 		areaAnchor = this.GetAreaAnchor(WeddingAreaType.Sign, false);
-		num = areaAnchor.scale.x;
-		num6 = areaAnchor.rotation.y;
-		anchorRotateDir = this.GetAnchorRotateDir(num6);
+		scale = areaAnchor.scale.x;
+		angleY = areaAnchor.rotation.y;
+		anchorRotateDir = this.GetAnchorRotateDir(angleY);
 		if (bHallLayout)
 		{
-			startPoint = this.GetTargetPointInRegion(areaAnchor.position + anchorRotateDir, anchorRotateDir, num8 * num);
+			startPoint = this.GetTargetPointInRegion(areaAnchor.position + anchorRotateDir, anchorRotateDir, areaDist * scale);
 			startPoint = base.transform.rotation * startPoint + base.transform.position;
-			num6 += base.transform.rotation.eulerAngles.y;
+			angleY += base.transform.rotation.eulerAngles.y;
 		}
 		else
 		{
-			startPoint = areaAnchor.position + anchorRotateDir * num8 * num;
+			startPoint = areaAnchor.position + anchorRotateDir * areaDist * scale;
 		}
-		startPoint.y = num5 * num;
-		anchorRotateDir = this.GetAnchorRotateDir(num6 + 90f);
+		startPoint.y = camHeight * scale;
+		anchorRotateDir = this.GetAnchorRotateDir(angleY + 90f);
 		startPoint -= anchorRotateDir * 2f;
 		endPoint = startPoint + anchorRotateDir * 4f;
-		movePath.AddPathClip(MovePath.PathClipType.MoveLineRotate, startPoint, endPoint, num6 + 180f, 10f, false, MovePath.PathAreaType.Sign, false);
+		movePath.AddPathClip(MovePath.PathClipType.MoveLineRotate, startPoint, endPoint, angleY + 180f, 10f, false, MovePath.PathAreaType.Sign, false);
 		areaAnchor = this.GetAreaAnchor(WeddingAreaType.Food, false);
-		num = areaAnchor.scale.x;
-		num6 = areaAnchor.rotation.y;
-		anchorRotateDir = this.GetAnchorRotateDir(num6);
+		scale = areaAnchor.scale.x;
+		angleY = areaAnchor.rotation.y;
+		anchorRotateDir = this.GetAnchorRotateDir(angleY);
 		if (bHallLayout)
 		{
-			startPoint = this.GetTargetPointInRegion(areaAnchor.position + anchorRotateDir, anchorRotateDir, num8 * num);
+			startPoint = this.GetTargetPointInRegion(areaAnchor.position + anchorRotateDir, anchorRotateDir, areaDist * scale);
 			startPoint = base.transform.rotation * startPoint + base.transform.position;
-			num6 += base.transform.rotation.eulerAngles.y;
+			angleY += base.transform.rotation.eulerAngles.y;
 		}
 		else
 		{
-			startPoint = areaAnchor.position + anchorRotateDir * num8 * num;
+			startPoint = areaAnchor.position + anchorRotateDir * areaDist * scale;
 		}
-		startPoint.y = num5 * num;
-		anchorRotateDir = this.GetAnchorRotateDir(num6 + 90f);
+		startPoint.y = camHeight * scale;
+		anchorRotateDir = this.GetAnchorRotateDir(angleY + 90f);
 		startPoint += anchorRotateDir * 2f;
 		endPoint = startPoint - anchorRotateDir * 4f;
-		movePath.AddPathClip(MovePath.PathClipType.MoveLineRotate, startPoint, endPoint, num6 + 180f, 10f, true, MovePath.PathAreaType.Food, false);
+		movePath.AddPathClip(MovePath.PathClipType.MoveLineRotate, startPoint, endPoint, angleY + 180f, 10f, true, MovePath.PathAreaType.Food, false);
 	}
 
 	private Vector3 GetTargetPointInRegion(Vector3 startPos, Vector3 moveDir, float moveDist)
@@ -1298,8 +1298,8 @@ public class WeddingAreaCase : WeddingArea
 				// Stops at the first wall edge the path crosses and places the point 80% of the
 				// way to it. Coordinates are turned to millimetres for the region test and back
 				// afterwards. If no edge is crossed, the full-distance point is kept.
-				int num = CRUtility.SegmentIntersection(pos, vector, crpoint.point, crpoint2.point, out v);
-				if (1 == num)
+				int intersection = CRUtility.SegmentIntersection(pos, vector, crpoint.point, crpoint2.point, out v);
+				if (1 == intersection)
 				{
 					v = pos + (v - pos) * 0.8f;
 					result.x = v.x * 0.001f;
@@ -1382,9 +1382,9 @@ public class WeddingAreaCase : WeddingArea
 		// 9,000,000 squared pixels bounds the search to about 3000 pixels from the screen centre.
 		// Areas behind the camera (z ≤ 0) are skipped, and the stage is returned if nothing
 		// qualifies.
-		float num = 9000000f;
-		float num2 = (float)Screen.width * 0.5f;
-		float num3 = (float)Screen.height * 0.5f;
+		float minDistSq = 9000000f;
+		float centerX = (float)Screen.width * 0.5f;
+		float centerY = (float)Screen.height * 0.5f;
 		foreach (WeddingArea weddingArea2 in areaList)
 		{
 			if (weddingArea2.AreaType == WeddingAreaType.Stage || weddingArea2.AreaType == WeddingAreaType.Welcome || weddingArea2.AreaType == WeddingAreaType.Sign || weddingArea2.AreaType == WeddingAreaType.Food)
@@ -1392,10 +1392,10 @@ public class WeddingAreaCase : WeddingArea
 				Vector3 vector = Camera.main.WorldToScreenPoint(weddingArea2.transform.position);
 				if (vector.z > 0f && weddingArea2.IsStageGroup())
 				{
-					bool flag = false;
+					bool isEmpty = false;
 					if (ignoreEmptyArea)
 					{
-						flag = true;
+						isEmpty = true;
 						WeddingAreaStageGroup weddingAreaStageGroup = weddingArea2 as WeddingAreaStageGroup;
 						WeddingArea workingArea = weddingAreaStageGroup.WorkingArea;
 						// The series value is cast directly to a child index, as in
@@ -1403,22 +1403,22 @@ public class WeddingAreaCase : WeddingArea
 						WeddingArea childArea = weddingAreaStageGroup.GetChildArea((int)nextSeries);
 						if (workingArea != null && workingArea.GetThingCount() > 0)
 						{
-							flag = false;
+							isEmpty = false;
 						}
 						else if (childArea != null && childArea.GetThingCount() > 0)
 						{
-							flag = false;
+							isEmpty = false;
 						}
 					}
-					if (!flag)
+					if (!isEmpty)
 					{
-						float num4 = vector.x - num2;
-						float num5 = vector.y - num3;
-						float num6 = num4 * num4 + num5 * num5;
-						if (num6 < num)
+						float dx = vector.x - centerX;
+						float dy = vector.y - centerY;
+						float distSq = dx * dx + dy * dy;
+						if (distSq < minDistSq)
 						{
 							weddingArea = weddingArea2;
-							num = num6;
+							minDistSq = distSq;
 						}
 					}
 				}
