@@ -747,7 +747,7 @@ public class WeddingAreaCase : WeddingArea
 					Vector3 position3 = new Vector3(crthing4.position.x, 0f, crthing4.position.y) * 0.001f;
 					Vector3 localScale = Vector3.one;
 					float heightContainPosWithRegion = Hall3D.GetHeightContainPosWithRegion(crthing4.position) * 0.001f;
-					float trussWidth = (float)crthing4.sizeX * 0.001f;
+					float trussWidth = crthing4.sizeX * 0.001f;
 					// A truss width of 20 units in the scene gives scale 1. Rooms lower than 6
 					// units shrink the truss height by the same ratio, so a 4.5 room gives y =
 					// 0.75. Taller rooms keep 1.
