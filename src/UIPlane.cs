@@ -413,25 +413,25 @@ public class UIPlane : MonoBehaviour
 		Vector2 maxPosOfPolgonBox = GetMaxPosOfPolgonBox();
 		// A box with zero width or height gives a division by zero below; Clamp01 then turns the
 		// NaN or infinity into a value in 0..1.
-		float num = Mathf.Abs(maxPosOfPolgonBox.x - minPosOfPolgonBox.x);
-		float num2 = Mathf.Abs(maxPosOfPolgonBox.y - minPosOfPolgonBox.y);
+		float boxWidth = Mathf.Abs(maxPosOfPolgonBox.x - minPosOfPolgonBox.x);
+		float boxHeight = Mathf.Abs(maxPosOfPolgonBox.y - minPosOfPolgonBox.y);
 		List<Vector2> list = new List<Vector2>();
 		for (int j = 0; j < m_points.Count; j++)
 		{
 			Vector2 vector = new Vector2(m_points[j].transform.position.x, m_points[j].transform.position.y);
-			Vector2 vector2 = vector - minPosOfPolgonBox;
+			Vector2 offset = vector - minPosOfPolgonBox;
 			// UVs are normalised to the bounding box, e.g. a point 30 across a 120-wide box gets u
 			// = 0.25.
-			list.Add(new Vector2(Mathf.Clamp01(vector2.x / num), Mathf.Clamp01(vector2.y / num2)));
+			list.Add(new Vector2(Mathf.Clamp01(offset.x / boxWidth), Mathf.Clamp01(offset.y / boxHeight)));
 		}
 		// A tiling of 0 is read as 1, so the texture never collapses to one texel.
-		float num3 = ((GetTilingX() == 0f) ? 1f : GetTilingX());
-		float num4 = ((GetTilingY() == 0f) ? 1f : GetTilingY());
+		float tilingX = ((GetTilingX() == 0f) ? 1f : GetTilingX());
+		float tilingY = ((GetTilingY() == 0f) ? 1f : GetTilingY());
 		for (int k = 0; k < list.Count; k++)
 		{
 			if (cregion.material.texture.UseTiling)
 			{
-				list[k] = new Vector2(list[k].x * num3, list[k].y * num4);
+				list[k] = new Vector2(list[k].x * tilingX, list[k].y * tilingY);
 			}
 		}
 		m_meshPlane.uvs.Clear();
@@ -523,18 +523,18 @@ public class UIPlane : MonoBehaviour
 			// units at a conversion of 1 become 2 m.
 			list.Add(new Vector2(m_points[i].transform.position.x, m_points[i].transform.position.y) * PointLineManage.enlargeConversion * 0.001f);
 		}
-		float num = MathUtility.CalculateArea(list);
+		float area = MathUtility.CalculateArea(list);
 		Vector2 minPosOfPolgonBox = GetMinPosOfPolgonBox();
 		Vector2 maxPosOfPolgonBox = GetMaxPosOfPolgonBox();
-		float num2 = Mathf.Abs(maxPosOfPolgonBox.x - minPosOfPolgonBox.x) * PointLineManage.enlargeConversion * 0.001f;
-		float num3 = Mathf.Abs(maxPosOfPolgonBox.y - minPosOfPolgonBox.y) * PointLineManage.enlargeConversion * 0.001f;
+		float boxWidth = Mathf.Abs(maxPosOfPolgonBox.x - minPosOfPolgonBox.x) * PointLineManage.enlargeConversion * 0.001f;
+		float boxHeight = Mathf.Abs(maxPosOfPolgonBox.y - minPosOfPolgonBox.y) * PointLineManage.enlargeConversion * 0.001f;
 		float removeArea = GetRemoveArea(list);
-		float num4 = num - removeArea;
+		float netArea = area - removeArea;
 		if (FindUIObject.drawLineType == DrawLineUtility.DrawLineType.PointLine)
 		{
 			// The label is hidden for rooms under 26 ㎡ or narrower than 5 m on either side; in
 			// AreaDivide mode it is always hidden.
-			if (Mathf.Abs(num4) < 26f || num2 < 5f || num3 < 5f)
+			if (Mathf.Abs(netArea) < 26f || boxWidth < 5f || boxHeight < 5f)
 			{
 				showNode.gameObject.SetActive(false);
 			}
@@ -548,8 +548,8 @@ public class UIPlane : MonoBehaviour
 			showNode.gameObject.SetActive(false);
 		}
 		// The shown value and m_Area both have the edge band removed.
-		showAreaNum.text = num4.ToString("f1") + "㎡";
-		m_Area = num4;
+		showAreaNum.text = netArea.ToString("f1") + "㎡";
+		m_Area = netArea;
 	}
 
 	public void SetShowArea(bool isShow)
@@ -564,25 +564,25 @@ public class UIPlane : MonoBehaviour
 	/// </summary>
 	private float GetRemoveArea(List<Vector2> areaList)
 	{
-		float num = 0f;
+		float perimeter = 0f;
 		for (int i = 0; i < areaList.Count; i++)
 		{
 			Vector2 a = areaList[i];
 			Vector2 b = areaList[(i + 1) % areaList.Count];
-			num += Vector2.Distance(a, b);
+			perimeter += Vector2.Distance(a, b);
 		}
-		float num2 = 0f;
+		float halfWidth = 0f;
 		if (FindUIObject.drawLineType == DrawLineUtility.DrawLineType.PointLine)
 		{
-			num2 = PointLineManage.PointWidth * 0.5f * PointLineManage.enlargeConversion * 0.001f;
-			num -= (float)areaList.Count * num2 * 4f;
+			halfWidth = PointLineManage.PointWidth * 0.5f * PointLineManage.enlargeConversion * 0.001f;
+			perimeter -= (float)areaList.Count * halfWidth * 4f;
 		}
 		else if (FindUIObject.drawLineType == DrawLineUtility.DrawLineType.AreaDivide)
 		{
-			num2 = DivideManage.PointWidth * 0.5f * DivideManage.enlargeConversion * 0.001f;
-			num -= (float)areaList.Count * num2 * 4f;
+			halfWidth = DivideManage.PointWidth * 0.5f * DivideManage.enlargeConversion * 0.001f;
+			perimeter -= (float)areaList.Count * halfWidth * 4f;
 		}
-		return num2 * num;
+		return halfWidth * perimeter;
 	}
 
 	/// <summary>
@@ -599,18 +599,18 @@ public class UIPlane : MonoBehaviour
 		Vector2 vector = m_points[0].transform.position;
 		for (int i = 1; i < m_points.Count; i++)
 		{
-			Vector2 vector2 = m_points[i].transform.position;
-			if (vector2.x > vector.x)
+			Vector2 pos = m_points[i].transform.position;
+			if (pos.x > vector.x)
 			{
-				vector = vector2;
+				vector = pos;
 			}
-			else if (vector2.y < vector.y)
+			else if (pos.y < vector.y)
 			{
-				vector = vector2;
+				vector = pos;
 			}
-			else if (Mathf.Abs(vector2.y - vector.y) < 0.01f && vector2.x > vector.x)
+			else if (Mathf.Abs(pos.y - vector.y) < 0.01f && pos.x > vector.x)
 			{
-				vector = vector2;
+				vector = pos;
 			}
 		}
 		return vector;
@@ -630,14 +630,14 @@ public class UIPlane : MonoBehaviour
 		Vector2 vector = m_points[0].transform.position;
 		for (int i = 1; i < m_points.Count; i++)
 		{
-			Vector2 vector2 = m_points[i].transform.position;
-			if (vector2.x < vector.x)
+			Vector2 pos = m_points[i].transform.position;
+			if (pos.x < vector.x)
 			{
-				vector = new Vector2(vector2.x, vector.y);
+				vector = new Vector2(pos.x, vector.y);
 			}
-			if (vector2.y < vector.y)
+			if (pos.y < vector.y)
 			{
-				vector = new Vector2(vector.x, vector2.y);
+				vector = new Vector2(vector.x, pos.y);
 			}
 		}
 		return vector;
@@ -653,14 +653,14 @@ public class UIPlane : MonoBehaviour
 		Vector2 vector = m_points[0].transform.position;
 		for (int i = 1; i < m_points.Count; i++)
 		{
-			Vector2 vector2 = m_points[i].transform.position;
-			if (vector2.x > vector.x)
+			Vector2 pos = m_points[i].transform.position;
+			if (pos.x > vector.x)
 			{
-				vector = new Vector2(vector2.x, vector.y);
+				vector = new Vector2(pos.x, vector.y);
 			}
-			if (vector2.y > vector.y)
+			if (pos.y > vector.y)
 			{
-				vector = new Vector2(vector.x, vector2.y);
+				vector = new Vector2(vector.x, pos.y);
 			}
 		}
 		return vector;
@@ -704,11 +704,11 @@ public class UIPlane : MonoBehaviour
 		if (int.TryParse(value, out result))
 		{
 			float width = humpNameRect.rect.width;
-			float num = ComputeTextLength(inputField.textComponent, inputField.text);
+			float textWidth = ComputeTextLength(inputField.textComponent, inputField.text);
 			RectTransform component = inputField.textComponent.GetComponent<RectTransform>();
 			// The box width is the label width plus the measured text width minus the text rect's
 			// sizeDelta.x.
-			humpHeightRect.sizeDelta = new Vector2(width + num - component.sizeDelta.x, humpHeightRect.sizeDelta.y);
+			humpHeightRect.sizeDelta = new Vector2(width + textWidth - component.sizeDelta.x, humpHeightRect.sizeDelta.y);
 			UpdataHumpPos();
 			inputField.text = result.ToString();
 			if (cregion.raisedHeight != result)
@@ -729,7 +729,7 @@ public class UIPlane : MonoBehaviour
 	/// </summary>
 	private float ComputeTextLength(Text text, string value)
 	{
-		float num = 0f;
+		float width = 0f;
 		Font font = text.font;
 		font.RequestCharactersInTexture(value, text.fontSize, text.fontStyle);
 		char[] array = value.ToCharArray();
@@ -737,9 +737,9 @@ public class UIPlane : MonoBehaviour
 		for (int i = 0; i < array.Length; i++)
 		{
 			font.GetCharacterInfo(array[i], out info, text.fontSize, text.fontStyle);
-			num += (float)info.advance;
+			width += (float)info.advance;
 		}
-		return num;
+		return width;
 	}
 
 	public void SetHumpShow(int humpHeight, string value = "凸起")
@@ -761,11 +761,11 @@ public class UIPlane : MonoBehaviour
 	private void UpdataHumpPos()
 	{
 		Vector2 maxXMinY = GetMaxXMinY();
-		Vector2 vector = FindUIObject.DivideNode.transform.lossyScale;
-		Vector2 vector2 = humpHeightRect.localScale;
+		Vector2 nodeScale = FindUIObject.DivideNode.transform.lossyScale;
+		Vector2 boxScale = humpHeightRect.localScale;
 		// Puts the box centre half a box to the left of and above the anchor, with the size scaled
 		// by the DivideNode and box scales to get world units.
-		humpHeightRect.position = new Vector3(maxXMinY.x - humpHeightRect.rect.width * 0.5f * vector.x * vector2.x, maxXMinY.y + humpHeightRect.rect.height * 0.5f * vector.y * vector2.y);
+		humpHeightRect.position = new Vector3(maxXMinY.x - humpHeightRect.rect.width * 0.5f * nodeScale.x * boxScale.x, maxXMinY.y + humpHeightRect.rect.height * 0.5f * nodeScale.y * boxScale.y);
 	}
 
 	public void AddUpdataScaleLine()
