@@ -123,15 +123,15 @@ public class UIPoint : MonoBehaviour
 		showId.text = textLable;
 		Font font = showId.font;
 		font.RequestCharactersInTexture(showId.text, showId.fontSize, showId.fontStyle);
-		float num = 0f;
+		float width = 0f;
 		char[] array = showId.text.ToCharArray();
 		CharacterInfo info = default(CharacterInfo);
 		foreach (char c in array)
 		{
 			font.GetCharacterInfo(c, out info, showId.fontSize, showId.fontStyle);
-			num += (float)info.advance;
+			width += (float)info.advance;
 		}
-		return num;
+		return width;
 	}
 
 	/// <summary>
