@@ -57,19 +57,6 @@ public class AsyncImageDownload : MonoBehaviour
         }
     }
 
-    private readonly HashSet<Texture> m_CreatedTextures = new HashSet<Texture>();
-
-    private void ReplaceTexture(RawImage texture, Texture2D newTexture)
-    {
-        Texture oldTexture = texture.texture;
-        texture.texture = newTexture;
-        m_CreatedTextures.Add(newTexture);
-        if (oldTexture != null && oldTexture != newTexture && m_CreatedTextures.Remove(oldTexture))
-        {
-            Destroy(oldTexture);
-        }
-    }
-
     /// <summary>
     /// An empty url clears the sprite and leaves the element's enabled state as it was; otherwise
     /// the element stays hidden until an image is applied.
@@ -221,7 +208,7 @@ public class AsyncImageDownload : MonoBehaviour
             if (texture != null && texture.IsDestroyed() == false)
             {
                 // RawImage takes the texture directly, so no sprite is created.
-                ReplaceTexture(texture, m_ImageFile);
+                texture.texture = m_ImageFile;
                 texture.enabled = true;
             }
         }
@@ -245,7 +232,7 @@ public class AsyncImageDownload : MonoBehaviour
             //判断是否加载过
             else if (texture != null && texture.IsDestroyed() == false)
             {
-                ReplaceTexture(texture, image);
+                texture.texture = image;
                 texture.enabled = true;
             }
         }
