@@ -126,7 +126,7 @@ public class UIColor : MonoBehaviour {
         openToggle.gameObject.SetActive(true);
         openToggle.isOn = isOpen;
         // Any type other than Enabled shows the state but locks the toggle; Enabled unlocks it again.
-        if (type != ShaderPropertyOpen.Enabled) { openToggle.interactable = false; } else { openToggle.interactable = true; }
+        openToggle.interactable = type == ShaderPropertyOpen.Enabled;
         float left = openToggle.GetComponent<RectTransform>().rect.width;
         // Shifts the row content right by the toggle's width so the two do not overlap;
         // HideOpenToggle resets this to zero.

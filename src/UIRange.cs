@@ -158,7 +158,7 @@ public class UIRange : MonoBehaviour {
         isListen = false;
         openToggle.gameObject.SetActive(true);
         openToggle.isOn = isOpen;
-        if (type != ShaderPropertyOpen.Enabled) { openToggle.interactable = false; } else { openToggle.interactable = true; }
+        openToggle.interactable = type == ShaderPropertyOpen.Enabled;
         float left = openToggle.GetComponent<RectTransform>().rect.width;
         node.offsetMin = new Vector2(left, 0);
         isListen = true;

@@ -139,7 +139,7 @@ public class UITexture : MonoBehaviour {
         openToggle.gameObject.SetActive(true);
         openToggle.isOn = isOpen;
         // Like the other rows, any type other than Enabled locks the toggle; Enabled unlocks it again.
-        if (type != ShaderPropertyOpen.Enabled) { openToggle.interactable = false; } else { openToggle.interactable = true; }
+        openToggle.interactable = type == ShaderPropertyOpen.Enabled;
         float left = openToggle.GetComponent<RectTransform>().rect.width;
         node.offsetMin = new Vector2(left, 0);
         isListen = true;

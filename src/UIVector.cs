@@ -196,11 +196,7 @@ public class UIVector : MonoBehaviour
         openToggle.gameObject.SetActive(true);
         openToggle.isOn = isOpen;
         // Any open type other than the default value shows the state but locks the switch.
-        if (type != default(ShaderPropertyOpen)) {
-            openToggle.interactable = false;
-        } else {
-            openToggle.interactable = true;
-        }
+        openToggle.interactable = type == default(ShaderPropertyOpen);
         var width = openToggle.GetComponent<RectTransform>().rect.width;
         // Moves the channel controls right by the switch's width so they don't overlap it.
         // HideOpenToggle undoes this.
