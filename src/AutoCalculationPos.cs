@@ -68,19 +68,16 @@ public class AutoCalculationPos : MonoBehaviour
         float leftPointX = 0;
         float rightPointX = 0;
         float topPointY = 0;
-        if (stageRect != null && stageRect.GetComponent<UIThingElement>() != null && stageRect.GetComponent<UIThingElement>().elementType == UIThingElement.ElementType.Stage)
+        UIThingElement stageThing = stageRect != null ? stageRect.GetComponent<UIThingElement>() : null;
+        if (stageThing != null && stageThing.elementType == UIThingElement.ElementType.Stage)
         {
-            UIThingElement stageThing = stageRect.GetComponent<UIThingElement>();
-            if (stageThing != null && stageThing.elementType == UIThingElement.ElementType.Stage)
-            {
-                RectTransform tStageRect = stageRect.Find("TStage").GetComponent<RectTransform>();
-                // With a stage, the top row hangs below the stage's lower edge and the two columns
-                // start from the edges of its "TStage" child, converted to world units by the same
-                // scale.
-                topPointY = stageRect.position.y - stageRect.rect.height * 0.5f * FindUIObject.thingElement.lossyScale.x;
-                leftPointX = tStageRect.position.x - tStageRect.rect.width * 0.5f * FindUIObject.thingElement.lossyScale.x;
-                rightPointX = tStageRect.position.x + tStageRect.rect.width * 0.5f * FindUIObject.thingElement.lossyScale.x;
-            }
+            RectTransform tStageRect = stageRect.Find("TStage").GetComponent<RectTransform>();
+            // With a stage, the top row hangs below the stage's lower edge and the two columns
+            // start from the edges of its "TStage" child, converted to world units by the same
+            // scale.
+            topPointY = stageRect.position.y - stageRect.rect.height * 0.5f * FindUIObject.thingElement.lossyScale.x;
+            leftPointX = tStageRect.position.x - tStageRect.rect.width * 0.5f * FindUIObject.thingElement.lossyScale.x;
+            rightPointX = tStageRect.position.x + tStageRect.rect.width * 0.5f * FindUIObject.thingElement.lossyScale.x;
         }
         else
         {
