@@ -242,8 +242,7 @@ public class CRUndoManager
     }
 
     /// <summary>
-    /// This is the ring capacity. CRUndoData also hard-codes 19, the last slot of the same buffer, so
-    /// that must change with it.
+    /// This is the ring capacity of CRUndoData's buffer.
     /// </summary>
     private const int m_MaxCount = 20;
 
@@ -387,7 +386,7 @@ public class CRUndoManager
             if (m_Index != m_UndoIndex)
             {
                 if (--m_Index < 0)
-                    m_Index = 19;
+                    m_Index = m_MaxCount - 1;
                 // A region slice holds the layout as it was after its edit, so undoing it means
                 // loading the closest earlier region snapshot. Thing and material slices in
                 // between are skipped in the search.
@@ -396,7 +395,7 @@ public class CRUndoManager
                     int ind = m_Index;
                     while (ind != m_UndoIndex)
                     {
-                        ind = ind > 0 ? ind - 1 : 19;
+                        ind = ind > 0 ? ind - 1 : m_MaxCount - 1;
                         if (m_ActionBuffer[ind].isRegionSlice)
                             break;
                     }
@@ -404,7 +403,7 @@ public class CRUndoManager
                     // before the undo start then holds the baseline written by SaveAction with
                     // setUndoWith.
                     if (ind == m_Index || !m_ActionBuffer[ind].isRegionSlice)
-                        ind = ind > 0 ? ind - 1 : 19;
+                        ind = ind > 0 ? ind - 1 : m_MaxCount - 1;
                     if (m_ActionBuffer[ind] != null && m_ActionBuffer[ind].isRegionSlice)
                         action = m_ActionBuffer[ind];
                 }
@@ -434,7 +433,7 @@ public class CRUndoManager
             if (m_Index != m_UndoIndex)
             {
                 // Looks at the record the next undo would take.
-                int ind = m_Index > 0 ? m_Index - 1 : 19;
+                int ind = m_Index > 0 ? m_Index - 1 : m_MaxCount - 1;
                 isRegionSlice = m_ActionBuffer[ind].isRegionSlice;
             }
             return isRegionSlice;
