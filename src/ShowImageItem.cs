@@ -71,15 +71,7 @@ public class ShowImageItem : MonoBehaviour,  IPointerEnterHandler, IPointerClick
             LeftPanelFuctionManage.classifyType == ClassifyType.COLLECTSOURCE)
         {
             collectBtn.gameObject.SetActive(true);
-            isCoLlect = isFavorite ? CollectState.Collect : CollectState.CancelCollect;
-            if (isCoLlect == CollectState.Collect)
-            {
-                collectBtnImage.sprite = collectSprite;
-            }
-            else if (isCoLlect == CollectState.CancelCollect)
-            {
-                collectBtnImage.sprite = disCollectSprite;
-            }
+            SetCollectState(isFavorite ? CollectState.Collect : CollectState.CancelCollect);
 
         }
         else
@@ -196,7 +188,7 @@ public class ShowImageItem : MonoBehaviour,  IPointerEnterHandler, IPointerClick
             }
             else
             {
-                RestoreCollectState(collectState);
+                SetCollectState(collectState);
             }
             // This shows the request's error info after every attempt, including successful ones.
             FindUIObject.topPanelManage.bubbleTipShow.SetLableAndState(AsyncThingUpload.Instance.GetErrorInfo());
@@ -205,11 +197,11 @@ public class ShowImageItem : MonoBehaviour,  IPointerEnterHandler, IPointerClick
         {
             HBLog.Error("AsyncThingUpload.Instance is null.", null);
             yield return null;
-            RestoreCollectState(collectState);
+            SetCollectState(collectState);
         }
     }
 
-    private void RestoreCollectState(CollectState collectState)
+    private void SetCollectState(CollectState collectState)
     {
         isCoLlect = collectState;
         collectBtnImage.sprite = collectState == CollectState.Collect ? collectSprite : disCollectSprite;
