@@ -264,15 +264,7 @@ public class PlatformTests : IDisposable
         foreach (string n in new[] { "ShowText/LoadingRate", "ShowText/Name" }) Node(loading, "GroundBack/ProgressBackGrond/" + n, typeof(Text));
         Node(loading, "GroundBack/ProgressBackGrond/ShowSlider/Slider", typeof(Slider));
         FindUIObject.LoadingRenderImage = loading.gameObject.AddComponent<LoadRenderImage>();
-        RectTransform tip = Node(null, "MessageTipShow");
-        MessageTipShow message = FindUIObject.messageTipShow = tip.gameObject.AddComponent<MessageTipShow>();
-        message.backRect = tip;
-        message.topShowText = Node(tip, "Top", typeof(Text)).GetComponent<Text>();
-        message.contentText = Node(tip, "Content", typeof(Text)).GetComponent<Text>();
-        message.leftButton = Node(tip, "Left", typeof(Button)).GetComponent<Button>();
-        message.rightButton = Node(tip, "Right", typeof(Button)).GetComponent<Button>();
-        message.leftButText = Node(tip, "Left/Text", typeof(Text)).GetComponent<Text>();
-        message.rightButText = Node(tip, "Right/Text", typeof(Text)).GetComponent<Text>();
+        MessageTipShow message = RenderAndLightTests.MessageTip();
         panel.OnRenderCurrImage();
         Host.RunUntil(() => Time.realtimeSinceStartup > 2);
         album.ShowPhotoPanle();

@@ -114,6 +114,21 @@ public class RenderAndLightTests : IDisposable
         return FindUIObject.renderImageManage;
     }
 
+    // The confirmation dialog the album's delete and download buttons use.
+    internal static MessageTipShow MessageTip()
+    {
+        RectTransform tip = UI("MessageTipShow", null);
+        MessageTipShow message = FindUIObject.messageTipShow = tip.gameObject.AddComponent<MessageTipShow>();
+        message.backRect = tip;
+        message.topShowText = UI("Top", tip, typeof(Text)).GetComponent<Text>();
+        message.contentText = UI("Content", tip, typeof(Text)).GetComponent<Text>();
+        message.leftButton = UI("Left", tip, typeof(Button)).GetComponent<Button>();
+        message.rightButton = UI("Right", tip, typeof(Button)).GetComponent<Button>();
+        message.leftButText = UI("Text", message.leftButton.transform, typeof(Text)).GetComponent<Text>();
+        message.rightButText = UI("Text", message.rightButton.transform, typeof(Text)).GetComponent<Text>();
+        return message;
+    }
+
     // The photo album panel (UIPrefabs/PhotoAlbum) and its item prefab (UIPrefabs/PhotoItem).
     internal static RenderPhotoManage PhotoPanel()
     {
@@ -309,15 +324,7 @@ public class RenderAndLightTests : IDisposable
         Editor();
         RenderImageManage panel = RenderPanel();
         RenderPhotoManage album = PhotoPanel();
-        RectTransform tip = UI("MessageTipShow", null);
-        MessageTipShow message = FindUIObject.messageTipShow = tip.gameObject.AddComponent<MessageTipShow>();
-        message.backRect = tip;
-        message.topShowText = UI("Top", tip, typeof(Text)).GetComponent<Text>();
-        message.contentText = UI("Content", tip, typeof(Text)).GetComponent<Text>();
-        message.leftButton = UI("Left", tip, typeof(Button)).GetComponent<Button>();
-        message.rightButton = UI("Right", tip, typeof(Button)).GetComponent<Button>();
-        message.leftButText = UI("Text", message.leftButton.transform, typeof(Text)).GetComponent<Text>();
-        message.rightButText = UI("Text", message.rightButton.transform, typeof(Text)).GetComponent<Text>();
+        MessageTipShow message = MessageTip();
         panel.OnRenderCurrImage();
         string first = Assert.Single(Directory.GetFiles(Application.persistentDataPath + "/RenderImage"));
         string second = Application.persistentDataPath + "/RenderImage/second.png";
