@@ -82,7 +82,7 @@ public class WeddingAreaCase : WeddingArea
 		{
 			// With no total count the result is 0 until loading ends, and this guard avoids a
 			// division by zero. After loading it is always 1.
-			result = ((this.m_LoadTotalCount <= 0) ? 0f : ((float)this.m_loadedCount / (float)this.m_LoadTotalCount));
+			result = ((this.m_LoadTotalCount <= 0) ? 0f : ((float)this.m_loadedCount / this.m_LoadTotalCount));
 		}
 		return result;
 	}
@@ -431,8 +431,8 @@ public class WeddingAreaCase : WeddingArea
 				break;
 			}
 		}
-		WeddingArea weddingArea2 = this.m_AreaList[this.m_WorkingAreaIdx];
-		if (weddingArea2.AreaType == WeddingAreaType.Hall)
+		WeddingArea newArea = this.m_AreaList[this.m_WorkingAreaIdx];
+		if (newArea.AreaType == WeddingAreaType.Hall)
 		{
 			for (int k = 0; k < this.m_AreaList.Count; k++)
 			{
@@ -448,9 +448,9 @@ public class WeddingAreaCase : WeddingArea
 		}
 		else
 		{
-			weddingArea2.Toggle(true, false);
+			newArea.Toggle(true, false);
 		}
-		weddingArea2.RestoreCameraAnchor();
+		newArea.RestoreCameraAnchor();
 	}
 
 	public void SwitchCaseSeries(WeddingSeriesType seriesType)
@@ -574,11 +574,11 @@ public class WeddingAreaCase : WeddingArea
 				if (crthingType != CRThingType.Invalid)
 				{
 					CRThing crthing = null;
-					foreach (CRThing crthing2 in hallThingList)
+					foreach (CRThing hallThing in hallThingList)
 					{
-						if (crthing2.type == crthingType)
+						if (hallThing.type == crthingType)
 						{
-							crthing = crthing2;
+							crthing = hallThing;
 							break;
 						}
 					}
@@ -655,75 +655,75 @@ public class WeddingAreaCase : WeddingArea
 			// from 0 to 20 on x, a position of 2 becomes 4 and 19 becomes 16.
 			if (hallRegion != null)
 			{
-				Vector2 v = hallRegion.boxMin * 0.001f;
-				Vector2 v2 = hallRegion.boxMax * 0.001f;
+				Vector2 boxMin = hallRegion.boxMin * 0.001f;
+				Vector2 boxMax = hallRegion.boxMax * 0.001f;
 				Vector3 position = area.areaAnchor.position;
-				if (position.x < v.x + 4f)
+				if (position.x < boxMin.x + 4f)
 				{
-					position.x = v.x + 4f;
+					position.x = boxMin.x + 4f;
 				}
-				else if (position.x > v2.x - 4f)
+				else if (position.x > boxMax.x - 4f)
 				{
-					position.x = v2.x - 4f;
+					position.x = boxMax.x - 4f;
 				}
-				if (position.z < v.y + 4f)
+				if (position.z < boxMin.y + 4f)
 				{
-					position.z = v.y + 4f;
+					position.z = boxMin.y + 4f;
 				}
-				else if (position.z > v2.y - 4f)
+				else if (position.z > boxMax.y - 4f)
 				{
-					position.z = v2.y - 4f;
+					position.z = boxMax.y - 4f;
 				}
 				area.areaAnchor.position = position;
 			}
 			// The hall area was looked up at the top of this block and is used here with no null
 			// check, while earlier code allows for it being null.
 			area.ApplyAnchor(null);
-			WeddingArea area2 = this.GetArea(WeddingAreaType.Decorate, false);
-			area2.areaAnchor.position = Vector3.zero;
-			area2.areaAnchor.rotation = Vector3.zero;
-			area2.ApplyAnchor(area.areaAnchor);
-			WeddingArea area3 = this.GetArea(WeddingAreaType.Stage, false);
-			WeddingArea area4 = this.GetArea(WeddingAreaType.Ceiling, false);
+			WeddingArea decorateArea = this.GetArea(WeddingAreaType.Decorate, false);
+			decorateArea.areaAnchor.position = Vector3.zero;
+			decorateArea.areaAnchor.rotation = Vector3.zero;
+			decorateArea.ApplyAnchor(area.areaAnchor);
+			WeddingArea stageArea = this.GetArea(WeddingAreaType.Stage, false);
+			WeddingArea ceilingArea = this.GetArea(WeddingAreaType.Ceiling, false);
 			// The ceiling, T ceiling and T stage copy the stage's anchor and its existence flag.
 			// The stage anchor must be set in the loop above before these lines run.
-			area4.areaAnchor.FromAnchor(area3.areaAnchor);
-			area4.ApplyAnchor(null);
-			area4.IsAreaExist = area3.IsAreaExist;
-			WeddingArea area5 = this.GetArea(WeddingAreaType.TCeiling, false);
-			area5.areaAnchor.FromAnchor(area3.areaAnchor);
-			area5.ApplyAnchor(null);
-			area5.IsAreaExist = area3.IsAreaExist;
-			WeddingArea area6 = this.GetArea(WeddingAreaType.TStage, false);
-			area6.areaAnchor.FromAnchor(area3.areaAnchor);
-			area6.ApplyAnchor(null);
-			area6.IsAreaExist = area3.IsAreaExist;
+			ceilingArea.areaAnchor.FromAnchor(stageArea.areaAnchor);
+			ceilingArea.ApplyAnchor(null);
+			ceilingArea.IsAreaExist = stageArea.IsAreaExist;
+			WeddingArea tceilingArea = this.GetArea(WeddingAreaType.TCeiling, false);
+			tceilingArea.areaAnchor.FromAnchor(stageArea.areaAnchor);
+			tceilingArea.ApplyAnchor(null);
+			tceilingArea.IsAreaExist = stageArea.IsAreaExist;
+			WeddingArea tstageArea = this.GetArea(WeddingAreaType.TStage, false);
+			tstageArea.areaAnchor.FromAnchor(stageArea.areaAnchor);
+			tstageArea.ApplyAnchor(null);
+			tstageArea.IsAreaExist = stageArea.IsAreaExist;
 		}
-		WeddingAreaTableGroup tableGroup = this.GetTableGroup(true);
-		WeddingAreaTableGroup tableGroup2 = this.GetTableGroup(false);
-		tableGroup.ClearCloneThings();
-		tableGroup2.ClearCloneThings();
-		bool bSort = true;
-		bool bSort2 = true;
+		WeddingAreaTableGroup mainTableGroup = this.GetTableGroup(true);
+		WeddingAreaTableGroup guestTableGroup = this.GetTableGroup(false);
+		mainTableGroup.ClearCloneThings();
+		guestTableGroup.ClearCloneThings();
+		bool bMainSort = true;
+		bool bGuestSort = true;
 		int mainTableCount = 0;
 		int guestTableCount = 0;
-		foreach (CRThing crthing3 in hallTableList)
+		foreach (CRThing tableThing in hallTableList)
 		{
-			if (crthing3.type == CRThingType.MainTable || crthing3.type == CRThingType.GuestTable)
+			if (tableThing.type == CRThingType.MainTable || tableThing.type == CRThingType.GuestTable)
 			{
-				Vector3 position2 = new Vector3(crthing3.position.x, 0f, crthing3.position.y) * 0.001f;
-				if (crthing3.type == CRThingType.MainTable)
+				Vector3 tablePosition = new Vector3(tableThing.position.x, 0f, tableThing.position.y) * 0.001f;
+				if (tableThing.type == CRThingType.MainTable)
 				{
 					// Only the first table of each kind is passed with the flag false. Every later
 					// table of that kind is passed with it true.
-					tableGroup.SetAreaAnchorFromPosition(position2, 180f, !bSort);
-					bSort = false;
+					mainTableGroup.SetAreaAnchorFromPosition(tablePosition, 180f, !bMainSort);
+					bMainSort = false;
 					mainTableCount++;
 				}
 				else
 				{
-					tableGroup2.SetAreaAnchorFromPosition(position2, 180f, !bSort2);
-					bSort2 = false;
+					guestTableGroup.SetAreaAnchorFromPosition(tablePosition, 180f, !bGuestSort);
+					bGuestSort = false;
 					guestTableCount++;
 				}
 			}
@@ -734,20 +734,20 @@ public class WeddingAreaCase : WeddingArea
 				break;
 			}
 		}
-		tableGroup.IsAreaExist = (mainTableCount > 0);
-		tableGroup2.IsAreaExist = (guestTableCount > 0);
+		mainTableGroup.IsAreaExist = (mainTableCount > 0);
+		guestTableGroup.IsAreaExist = (guestTableCount > 0);
 		if (!bOnlyTables)
 		{
 			WeddingAreaTrussGroup trussGroup = this.GetTrussGroup();
 			trussGroup.ClearCloneThings(true);
-			foreach (CRThing crthing4 in hallThingList)
+			foreach (CRThing trussThing in hallThingList)
 			{
-				if (crthing4.type == CRThingType.TrussLight)
+				if (trussThing.type == CRThingType.TrussLight)
 				{
-					Vector3 position3 = new Vector3(crthing4.position.x, 0f, crthing4.position.y) * 0.001f;
+					Vector3 trussPosition = new Vector3(trussThing.position.x, 0f, trussThing.position.y) * 0.001f;
 					Vector3 localScale = Vector3.one;
-					float heightContainPosWithRegion = Hall3D.GetHeightContainPosWithRegion(crthing4.position) * 0.001f;
-					float trussWidth = crthing4.sizeX * 0.001f;
+					float heightContainPosWithRegion = Hall3D.GetHeightContainPosWithRegion(trussThing.position) * 0.001f;
+					float trussWidth = trussThing.sizeX * 0.001f;
 					// A truss width of 20 units in the scene gives scale 1. Rooms lower than 6
 					// units shrink the truss height by the same ratio, so a 4.5 room gives y =
 					// 0.75. Taller rooms keep 1.
@@ -756,7 +756,7 @@ public class WeddingAreaCase : WeddingArea
 					{
 						localScale.y = heightContainPosWithRegion / 6f;
 					}
-					float angle = crthing4.rotateAngle;
+					float angle = trussThing.rotateAngle;
 					angle = ((angle >= 0f) ? ((angle <= 360f) ? angle : (angle - 360f)) : (angle + 360f));
 					if (angle <= 45f || angle >= 315f)
 					{
@@ -766,7 +766,7 @@ public class WeddingAreaCase : WeddingArea
 					{
 						angle = 0f;
 					}
-					trussGroup.SetAreaAnchorFromPosition(position3, angle, localScale);
+					trussGroup.SetAreaAnchorFromPosition(trussPosition, angle, localScale);
 				}
 			}
 			// The final layout rotation and position are applied last, after every anchor is set
@@ -803,24 +803,24 @@ public class WeddingAreaCase : WeddingArea
 				}
 				else
 				{
-					foreach (ThingObject thingObject2 in weddingArea.ThingList)
+					foreach (ThingObject thingObject in weddingArea.ThingList)
 					{
-						thingObject2.GetThingAllIds(this.m_AllThingIds, false);
+						thingObject.GetThingAllIds(this.m_AllThingIds, false);
 					}
 				}
 			}
 		}
 		int thingCount = 0;
-		foreach (WeddingArea weddingArea2 in this.m_AreaList)
+		foreach (WeddingArea weddingArea in this.m_AreaList)
 		{
-			if (weddingArea2.AreaType != WeddingAreaType.Decorate && weddingArea2.AreaType != WeddingAreaType.Recycle)
+			if (weddingArea.AreaType != WeddingAreaType.Decorate && weddingArea.AreaType != WeddingAreaType.Recycle)
 			{
-				thingCount += weddingArea2.GetThingCount();
+				thingCount += weddingArea.GetThingCount();
 			}
 		}
 		XmlElement xmlElement = xmlDoc.CreateElement("WeddingAreas");
 		xmlElement.SetAttribute("ThingCount", string.Empty + thingCount);
-		XmlElement xmlElement2 = xmlDoc.CreateElement("thingids");
+		XmlElement idsElement = xmlDoc.CreateElement("thingids");
 		string text = string.Empty;
 		for (int j = 0; j < this.m_AllThingIds.Count; j++)
 		{
@@ -833,21 +833,21 @@ public class WeddingAreaCase : WeddingArea
 				text = text + "," + this.m_AllThingIds[j];
 			}
 		}
-		xmlElement2.SetAttribute("ids", text);
-		xmlElement.AppendChild(xmlElement2);
+		idsElement.SetAttribute("ids", text);
+		xmlElement.AppendChild(idsElement);
 		for (int k = 0; k < this.m_AreaList.Count; k++)
 		{
 			if (this.m_AreaList[k].AreaType != WeddingAreaType.Decorate && this.m_AreaList[k].AreaType != WeddingAreaType.Recycle)
 			{
 				if (this.m_AreaList[k].IsStageGroup())
 				{
-					WeddingAreaStageGroup weddingAreaStageGroup2 = this.m_AreaList[k] as WeddingAreaStageGroup;
+					WeddingAreaStageGroup weddingAreaStageGroup = this.m_AreaList[k] as WeddingAreaStageGroup;
 					// Each stage-group child is saved as its own element through the group's
 					// indexed SaveToXml. GetAreaByName maps those names back to children when
 					// loading.
-					for (int l = 0; l < weddingAreaStageGroup2.WorkingAreaCount; l++)
+					for (int l = 0; l < weddingAreaStageGroup.WorkingAreaCount; l++)
 					{
-						xmlElement.AppendChild(weddingAreaStageGroup2.SaveToXml(xmlDoc, l));
+						xmlElement.AppendChild(weddingAreaStageGroup.SaveToXml(xmlDoc, l));
 					}
 				}
 				else
@@ -856,15 +856,15 @@ public class WeddingAreaCase : WeddingArea
 				}
 			}
 		}
-		XmlElement xmlElement3 = xmlDoc.CreateElement("anchors");
+		XmlElement anchorsElement = xmlDoc.CreateElement("anchors");
 		for (int m = 0; m < this.m_AreaList.Count; m++)
 		{
 			if (this.m_AreaList[m].AreaType == WeddingAreaType.MainTable || this.m_AreaList[m].AreaType == WeddingAreaType.GuestTable)
 			{
-				xmlElement3.AppendChild(this.m_AreaList[m].SaveAnchorToXml(xmlDoc));
+				anchorsElement.AppendChild(this.m_AreaList[m].SaveAnchorToXml(xmlDoc));
 			}
 		}
-		xmlElement.AppendChild(xmlElement3);
+		xmlElement.AppendChild(anchorsElement);
 		return xmlElement;
 	}
 
@@ -885,14 +885,12 @@ public class WeddingAreaCase : WeddingArea
 		}
 		HBLog.Debug("thing count: " + this.m_LoadTotalCount, null);
 		GrowThingManager.Instance.ClearAll();
-		foreach (object obj in nodeList.ChildNodes)
+		foreach (XmlElement xe in nodeList.ChildNodes)
 		{
-			XmlElement xe = (XmlElement)obj;
 			if (xe.Name == "anchors")
 			{
-				foreach (object obj2 in xe.ChildNodes)
+				foreach (XmlElement xmlElement in xe.ChildNodes)
 				{
-					XmlElement xmlElement = (XmlElement)obj2;
 					WeddingArea weddingArea = null;
 					for (int i = 0; i < this.m_AreaList.Count; i++)
 					{
@@ -913,9 +911,8 @@ public class WeddingAreaCase : WeddingArea
 					GrowThingManager.Instance.SetWeddingArea(area.AreaType, area.AreaIdx, area.gameObject);
 					float areaScale = area.GetAreaScale();
 					HBProfileManager.Instance.BeginSample("WeddingArea::LoadFromXml - foreach");
-					foreach (object obj3 in xe.ChildNodes)
+					foreach (XmlElement thingNode in xe.ChildNodes)
 					{
-						XmlElement thingNode = (XmlElement)obj3;
 						this.LoadThingFromXml(thingNode, area, areaScale, caseItem.thingList, bHallLayout, MyGlobal.gameMode == MyGlobal.GameMode.Tool);
 						this.m_loadedCount++;
 						// Hands control back to the frame every 10 things, so large cases load
@@ -962,28 +959,27 @@ public class WeddingAreaCase : WeddingArea
 		WeddingAreaStageGroup tceilingGroup = this.GetStageGroup(WeddingAreaType.TCeiling);
 		if (tceilingGroup.GetThingCount() < 1)
 		{
-			WeddingAreaStageGroup stageGroup = this.GetStageGroup(WeddingAreaType.Ceiling);
-			if (stageGroup.GetThingCount() > 0)
+			WeddingAreaStageGroup ceilingGroup = this.GetStageGroup(WeddingAreaType.Ceiling);
+			if (ceilingGroup.GetThingCount() > 0)
 			{
 				for (int j = 0; j < tceilingGroup.WorkingAreaCount; j++)
 				{
-					if (j < stageGroup.WorkingAreaCount)
+					if (j < ceilingGroup.WorkingAreaCount)
 					{
-						WeddingArea childArea = tceilingGroup.GetChildArea(j);
-						WeddingArea childArea2 = stageGroup.GetChildArea(j);
-						List<ThingObject> thingList = childArea2.ThingList;
+						WeddingArea tceilingChild = tceilingGroup.GetChildArea(j);
+						WeddingArea ceilingChild = ceilingGroup.GetChildArea(j);
+						List<ThingObject> thingList = ceilingChild.ThingList;
 						ArrayList arrayList = new ArrayList();
 						foreach (ThingObject item in thingList)
 						{
 							arrayList.Add(item);
 						}
-						foreach (object obj4 in arrayList)
+						foreach (ThingObject thingObject in arrayList)
 						{
-							ThingObject thingObject2 = (ThingObject)obj4;
-							thingObject2.ParentThing = childArea;
-							thingObject2.gameOjbect.transform.parent = childArea.gameOjbect.transform;
+							thingObject.ParentThing = tceilingChild;
+							thingObject.gameOjbect.transform.parent = tceilingChild.gameOjbect.transform;
 						}
-						childArea2.ThingList.Clear();
+						ceilingChild.ThingList.Clear();
 					}
 				}
 			}
@@ -1025,16 +1021,14 @@ public class WeddingAreaCase : WeddingArea
 			this.m_LoadTotalCount = 0;
 		}
 		HBLog.Debug("decorate thing count: " + this.m_LoadTotalCount, null);
-		foreach (object obj in nodeList.ChildNodes)
+		foreach (XmlElement xe in nodeList.ChildNodes)
 		{
-			XmlElement xe = (XmlElement)obj;
 			WeddingArea area = this.GetAreaByName(xe.Name);
 			if (area != null)
 			{
 				HBProfileManager.Instance.BeginSample("WeddingArea::LoadFromXml - foreach");
-				foreach (object obj2 in xe.ChildNodes)
+				foreach (XmlElement thingNode in xe.ChildNodes)
 				{
-					XmlElement thingNode = (XmlElement)obj2;
 					this.LoadThingFromXml(thingNode, area, 1f, hallItem.thingList, hallItem.is_layout, true);
 					this.m_loadedCount++;
 					if (this.m_loadedCount % 10 == 0)
@@ -1057,51 +1051,49 @@ public class WeddingAreaCase : WeddingArea
 		if (thingNode.Name == "Group")
 		{
 			string attribute = thingNode.GetAttribute("name");
-			ThingObject thingObject2 = ThingManager.CreateEmpty(attribute, string.Empty, 0);
+			ThingObject groupThing = ThingManager.CreateEmpty(attribute, string.Empty, 0);
 			if (parent != null)
 			{
-				thingObject2.ParentThing = parent;
-				thingObject2.gameOjbect.transform.parent = parent.gameOjbect.transform;
+				groupThing.ParentThing = parent;
+				groupThing.gameOjbect.transform.parent = parent.gameOjbect.transform;
 			}
-			thingObject2.LoadFromXml(thingNode, false);
-			ThingManager.DoThingEvent(thingObject2, parent, ThingEventType.Create, true);
-			foreach (object obj in thingNode.ChildNodes)
+			groupThing.LoadFromXml(thingNode, false);
+			ThingManager.DoThingEvent(groupThing, parent, ThingEventType.Create, true);
+			foreach (XmlElement xmlElement in thingNode.ChildNodes)
 			{
-				XmlElement xmlElement = (XmlElement)obj;
 				if (xmlElement.Name == "ThingList")
 				{
-					foreach (object obj2 in xmlElement.ChildNodes)
+					foreach (XmlElement childNode in xmlElement.ChildNodes)
 					{
-						XmlElement thingNode2 = (XmlElement)obj2;
-						this.LoadThingFromXml(thingNode2, thingObject2, areaScale, thingAssetList, bHallLayout, bInitSize);
+						this.LoadThingFromXml(childNode, groupThing, areaScale, thingAssetList, bHallLayout, bInitSize);
 					}
 				}
 			}
-			if (thingObject2.isHide)
+			if (groupThing.isHide)
 			{
-				thingObject2.active = false;
+				groupThing.active = false;
 			}
-			thingObject = thingObject2;
+			thingObject = groupThing;
 			if (GrowThingManager.Instance.EnableGrow)
 			{
 				// Only GTType values 1 through 6 are registered directly. Groups named "ani-..."
 				// get their grow settings from the name; GTOutAniType is not written back from it.
 				if (thingObject.GTType > 0 && thingObject.GTType < 7)
 				{
-					GrowThingManager.Instance.AddGrowThing(thingObject2.gameObject, (GrowThingType)thingObject.GTType, thingObject.GTIsGroup, thingObject.GTLayer, (GrowAniType)thingObject.GTAniType, (GrowAniType)thingObject.GTOutAniType, false);
+					GrowThingManager.Instance.AddGrowThing(groupThing.gameObject, (GrowThingType)thingObject.GTType, thingObject.GTIsGroup, thingObject.GTLayer, (GrowAniType)thingObject.GTAniType, (GrowAniType)thingObject.GTOutAniType, false);
 				}
 				else if (attribute.IndexOf("ani-") == 0)
 				{
 					bool isGroup = false;
 					int layer = 0;
 					GrowAniType growAniType = GrowAniType.None;
-					GrowAniType growAniType2 = GrowAniType.None;
-					GrowThingType thingTypeByName = GrowThingManager.Instance.GetThingTypeByName(attribute, out isGroup, out layer, out growAniType, out growAniType2);
+					GrowAniType growOutAniType = GrowAniType.None;
+					GrowThingType thingTypeByName = GrowThingManager.Instance.GetThingTypeByName(attribute, out isGroup, out layer, out growAniType, out growOutAniType);
 					thingObject.GTType = (int)thingTypeByName;
 					thingObject.GTIsGroup = isGroup;
 					thingObject.GTLayer = layer;
 					thingObject.GTAniType = (int)growAniType;
-					GrowThingManager.Instance.AddGrowThing(thingObject2.gameObject, thingTypeByName, isGroup, layer, growAniType, growAniType2, false);
+					GrowThingManager.Instance.AddGrowThing(groupThing.gameObject, thingTypeByName, isGroup, layer, growAniType, growOutAniType, false);
 				}
 			}
 		}
@@ -1293,12 +1285,12 @@ public class WeddingAreaCase : WeddingArea
 			for (int i = 0; i < regionIncludePoint.withPoints.Count; i++)
 			{
 				CRPoint crpoint = regionIncludePoint.withPoints[i];
-				CRPoint crpoint2 = (i >= regionIncludePoint.withPoints.Count - 1) ? regionIncludePoint.withPoints[0] : regionIncludePoint.withPoints[i + 1];
+				CRPoint nextCrpoint = (i >= regionIncludePoint.withPoints.Count - 1) ? regionIncludePoint.withPoints[0] : regionIncludePoint.withPoints[i + 1];
 				Vector2 v;
 				// Stops at the first wall edge the path crosses and places the point 80% of the
 				// way to it. Coordinates are turned to millimetres for the region test and back
 				// afterwards. If no edge is crossed, the full-distance point is kept.
-				int intersection = CRUtility.SegmentIntersection(pos, vector, crpoint.point, crpoint2.point, out v);
+				int intersection = CRUtility.SegmentIntersection(pos, vector, crpoint.point, nextCrpoint.point, out v);
 				if (1 == intersection)
 				{
 					v = pos + (v - pos) * 0.8f;
@@ -1383,20 +1375,20 @@ public class WeddingAreaCase : WeddingArea
 		// Areas behind the camera (z ≤ 0) are skipped, and the stage is returned if nothing
 		// qualifies.
 		float minDistSq = 9000000f;
-		float centerX = (float)Screen.width * 0.5f;
-		float centerY = (float)Screen.height * 0.5f;
-		foreach (WeddingArea weddingArea2 in areaList)
+		float centerX = Screen.width * 0.5f;
+		float centerY = Screen.height * 0.5f;
+		foreach (WeddingArea area in areaList)
 		{
-			if (weddingArea2.AreaType == WeddingAreaType.Stage || weddingArea2.AreaType == WeddingAreaType.Welcome || weddingArea2.AreaType == WeddingAreaType.Sign || weddingArea2.AreaType == WeddingAreaType.Food)
+			if (area.AreaType == WeddingAreaType.Stage || area.AreaType == WeddingAreaType.Welcome || area.AreaType == WeddingAreaType.Sign || area.AreaType == WeddingAreaType.Food)
 			{
-				Vector3 vector = Camera.main.WorldToScreenPoint(weddingArea2.transform.position);
-				if (vector.z > 0f && weddingArea2.IsStageGroup())
+				Vector3 vector = Camera.main.WorldToScreenPoint(area.transform.position);
+				if (vector.z > 0f && area.IsStageGroup())
 				{
 					bool isEmpty = false;
 					if (ignoreEmptyArea)
 					{
 						isEmpty = true;
-						WeddingAreaStageGroup weddingAreaStageGroup = weddingArea2 as WeddingAreaStageGroup;
+						WeddingAreaStageGroup weddingAreaStageGroup = area as WeddingAreaStageGroup;
 						WeddingArea workingArea = weddingAreaStageGroup.WorkingArea;
 						// The series value is cast directly to a child index, as in
 						// SwitchCaseSeries.
@@ -1417,7 +1409,7 @@ public class WeddingAreaCase : WeddingArea
 						float distSq = dx * dx + dy * dy;
 						if (distSq < minDistSq)
 						{
-							weddingArea = weddingArea2;
+							weddingArea = area;
 							minDistSq = distSq;
 						}
 					}
