@@ -174,7 +174,7 @@ public class RecplaceThingManage : MonoBehaviour
 	public int GetClassifyId()
 	{
 		// Returns 0 when no category item is selected.
-		int result = ((!(OneReplaceItem.currSelectItem == null)) ? OneReplaceItem.currSelectItem.thingCategoryItem.Id : 0);
+		int result = ((OneReplaceItem.currSelectItem != null) ? OneReplaceItem.currSelectItem.thingCategoryItem.Id : 0);
 		return result;
 	}
 
@@ -183,7 +183,7 @@ public class RecplaceThingManage : MonoBehaviour
 		backObj.SetActive(false);
 		if (SelectModelElement.selectType == SelectType.ModeData)
 		{
-			if (!(preModelData != null))
+			if (preModelData == null)
 			{
 				return;
 			}
@@ -211,7 +211,7 @@ public class RecplaceThingManage : MonoBehaviour
 		}
 		else if (SelectModelElement.selectType == SelectType.ModeElement)
 		{
-			if (!(preElement != null))
+			if (preElement == null)
 			{
 				return;
 			}

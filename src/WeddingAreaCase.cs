@@ -504,7 +504,7 @@ public class WeddingAreaCase : WeddingArea
 				weddingArea.areaAnchor.position = Vector3.zero;
 				weddingArea.areaAnchor.rotation = Vector3.zero;
 				WeddingArea area = this.GetArea(WeddingAreaType.Hall, false);
-				weddingArea.ApplyAnchor((!(area != null)) ? null : area.areaAnchor);
+				weddingArea.ApplyAnchor((area == null) ? null : area.areaAnchor);
 			}
 			else
 			{
