@@ -651,9 +651,9 @@ public class RecplaceThingManage : MonoBehaviour
 		showItemList.Clear();
 		// Walks from the last child down so the indexes still to be visited are not shifted by
 		// earlier removals.
-		for (int num = contentRect.childCount - 1; num >= 0; num--)
+		for (int i = contentRect.childCount - 1; i >= 0; i--)
 		{
-			Object.DestroyObject(contentRect.GetChild(num).gameObject);
+			Object.DestroyObject(contentRect.GetChild(i).gameObject);
 		}
 	}
 

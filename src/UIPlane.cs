@@ -732,11 +732,11 @@ public class UIPlane : MonoBehaviour
 		float width = 0f;
 		Font font = text.font;
 		font.RequestCharactersInTexture(value, text.fontSize, text.fontStyle);
-		char[] array = value.ToCharArray();
+		char[] chars = value.ToCharArray();
 		CharacterInfo info = default(CharacterInfo);
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < chars.Length; i++)
 		{
-			font.GetCharacterInfo(array[i], out info, text.fontSize, text.fontStyle);
+			font.GetCharacterInfo(chars[i], out info, text.fontSize, text.fontStyle);
 			width += (float)info.advance;
 		}
 		return width;

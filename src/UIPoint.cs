@@ -124,9 +124,9 @@ public class UIPoint : MonoBehaviour
 		Font font = showId.font;
 		font.RequestCharactersInTexture(showId.text, showId.fontSize, showId.fontStyle);
 		float width = 0f;
-		char[] array = showId.text.ToCharArray();
+		char[] chars = showId.text.ToCharArray();
 		CharacterInfo info = default(CharacterInfo);
-		foreach (char c in array)
+		foreach (char c in chars)
 		{
 			font.GetCharacterInfo(c, out info, showId.fontSize, showId.fontStyle);
 			width += (float)info.advance;
