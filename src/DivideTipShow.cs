@@ -67,7 +67,6 @@ public class DivideTipShow : MonoBehaviour
     {
         // trans may be the ModelDataManage owner itself or one of its child elements; the parent
         // is checked next. If neither has one, mMange stays null and the lines below throw.
-        modelTrans = trans;
         ModelDataManage mMange = trans.GetComponent<ModelDataManage>();
         if (mMange == null)
         {
@@ -76,13 +75,14 @@ public class DivideTipShow : MonoBehaviour
         //限制选择的对象
         if (SelectModelElement.selectType == SelectType.ModeElement)
         {
-            // In element-select mode, doors and pillars get no pop-up and the current panel state
-            // is left unchanged.
+            // In element-select mode, doors and pillars get no pop-up; the current panel and the
+            // object its buttons act on are left unchanged.
             if (mMange.divideType == DivideAreaType.Door || mMange.divideType == DivideAreaType.Pillar)
             {
                 return;
             }
         }
+        modelTrans = trans;
         //初始设置信息
         HideAllChild();
         switch (mMange.divideType)

@@ -275,6 +275,25 @@ public class EditorJobsTests : IDisposable
         Assert.Empty(SelectModelElement.GetCurrSelectList());
     }
 
+    // In element mode a pick on a pillar shows no tip; the one still open for a wall element
+    // replaces for that wall.
+    [Fact]
+    public void TipLeftOpenByAPillarPickStillActsOnItsWall()
+    {
+        NewHall();
+        ControllFuction tools = Toolbar();
+        PreviewRoom(new Vector3(0, 1.5f, 0), 0);
+        tools.selectModeBut.onClick.Invoke();
+        Click(960, 540);
+        Camera.main.transform.rotation = Quaternion.LookRotation(new Vector3(-3, 0, -2));
+        Click(960, 540);
+        Assert.Equal("pillar", Assert.Single(SelectModelElement.GetCurrSelectList()).parent.name);
+        Assert.True(TipShows("Replace"));
+
+        ClickButton(FindUIObject.divideTipShow.transform, "Replace");
+        Assert.Equal(DivideAreaType.Wall, FindUIObject.recplaceThingManage.divideAreaType);
+    }
+
     // In element mode a Ctrl-click on the only selected element deselects it and closes the tip
     // and the property panel.
     [Fact]
