@@ -326,9 +326,7 @@ public class LeftPanelFuctionManage : MonoBehaviour
                     {
                         if (classifyType != ClassifyType.COLLECTSOURCE)
                         {
-                            // This loads by secondMenuId, which is -1 in this branch, while the
-                            // SaveThing branch above loads by oneMenuId.
-                            showImageManage.LoadThingDataAndShowImageItem(secondMenuId, pagNum, string.Empty);
+                            showImageManage.LoadThingDataAndShowImageItem(oneMenuId, pagNum, string.Empty);
                         }
                         else
                         {
@@ -514,11 +512,11 @@ public class LeftPanelFuctionManage : MonoBehaviour
     }
     private void LoadPreShowImageItemData()
     {
-        // The first-level menu takes priority. With no menu selected, nothing loads and the
-        // cleared list stays empty.
+        // The second-level menu takes priority, as in paging and refresh. With no menu selected,
+        // nothing loads and the cleared list stays empty.
         if (oneMenuId != -1 || secondMenuId != -1)
         {
-            if (oneMenuId != -1)
+            if (secondMenuId == -1)
             {
                 //这时候有一级菜单
                 showImageManage.LoadThingDataAndShowImageItem(oneMenuId, defaultPagNum, string.Empty);

@@ -292,22 +292,10 @@ public class CaseAndPlayerJobsTests : IDisposable
         File.WriteAllText(server.WorkPath("lists/material_favorite.json"), favourites.ToJsonString());
         Run(ThingCategoryManager.RequestCategory(ThingCategoryType.Thing, true));
         LoadingWait();
-        GameObject cell = Resources.Load<GameObject>("UIPrefabs/ShowImageItem");
-        cell.AddComponent<RectTransform>();
-        foreach (string part in new[] { "Mask/ShowImage", "Mask/ShowImage/SourceItem", "Mask/ShowImage/MaskImage/Image", "Mask/ShowImage/CollectButton" })
-            DiySceneTests.Node(cell.transform, part, typeof(Image));
-        foreach (string part in new[] { "Mask/ShowImage/MaskImage/text", "TextShow/Name" })
-            DiySceneTests.Node(cell.transform, part, typeof(Text));
-        DiySceneTests.Node(cell.transform, "Mask/LoadingBack/LoadSuccess");
-        DiySceneTests.Node(cell.transform, "Mask/LoadingBack/Slider", typeof(Slider));
-        DiySceneTests.Node(cell.transform, "Mask/ShowImage/CollectButton", typeof(Button));
-        cell.AddComponent<ShowImageItem>();
-        Transform list = new GameObject("CollectShowImage", typeof(RectTransform)).transform;
-        Transform content = DiySceneTests.Node(list, "Viewport/Content", typeof(GridLayoutGroup));
-        DiySceneTests.Node(list, "Scrollbar Vertical", typeof(Scrollbar));
+        Transform content;
         Transform pages;
         LeftPanelFuctionManage.collectPagingManage = PanelsTests.Pager(out pages);
-        LeftPanelFuctionManage.collectShowImageManage = list.gameObject.AddComponent<ShowImageManage>();
+        LeftPanelFuctionManage.collectShowImageManage = ImageList(out content);
         LeftPanelFuctionManage.collectSecondMenu = new GameObject("CollectSecondMenu");
         LeftPanelFuctionManage.preSelectItem = null;
         Transform menu = new GameObject("组合", typeof(RectTransform), typeof(Button)).transform;
@@ -323,6 +311,83 @@ public class CaseAndPlayerJobsTests : IDisposable
         }
         finally { LeftPanelFuctionManage.classifyType = ClassifyType.ORIGINAL; }
         Assert.Equal(new[] { "102" }, content.GetComponentsInChildren<ShowImageItem>().Select(i => i.thingItem.id));
+    }
+
+    // A thumbnail list (ShowImageManage) with its cell prefab; content holds the shown cells.
+    static ShowImageManage ImageList(out Transform content)
+    {
+        GameObject cell = Resources.Load<GameObject>("UIPrefabs/ShowImageItem");
+        cell.AddComponent<RectTransform>();
+        foreach (string part in new[] { "Mask/ShowImage", "Mask/ShowImage/SourceItem", "Mask/ShowImage/MaskImage/Image", "Mask/ShowImage/CollectButton" })
+            DiySceneTests.Node(cell.transform, part, typeof(Image));
+        foreach (string part in new[] { "Mask/ShowImage/MaskImage/text", "TextShow/Name" })
+            DiySceneTests.Node(cell.transform, part, typeof(Text));
+        DiySceneTests.Node(cell.transform, "Mask/LoadingBack/LoadSuccess");
+        DiySceneTests.Node(cell.transform, "Mask/LoadingBack/Slider", typeof(Slider));
+        DiySceneTests.Node(cell.transform, "Mask/ShowImage/CollectButton", typeof(Button));
+        cell.AddComponent<ShowImageItem>();
+        Transform list = new GameObject("ShowImage", typeof(RectTransform)).transform;
+        content = DiySceneTests.Node(list, "Viewport/Content", typeof(GridLayoutGroup));
+        DiySceneTests.Node(list, "Scrollbar Vertical", typeof(Scrollbar));
+        return list.gameObject.AddComponent<ShowImageManage>();
+    }
+
+    // With a first- and a second-level category picked, the own-items tab lists the second; a
+    // "save as" refresh with only a first-level category picked lists the first.
+    [Fact]
+    public void OwnItemsTabAndSaveAsRefreshListThePickedCategory()
+    {
+        Host.Reset();
+        Serve();
+        // 桌面摆件 (15) gets a second sub-category, 35, holding a thing of its own.
+        var categories = (JsonArray)server.ReadJson("lists/material_category.json");
+        ((JsonArray)categories[0]["child"]).Add(JsonNode.Parse("{ \"id\": 35, \"name\": \"餐具\", \"parent_id\": 15 }"));
+        File.WriteAllText(server.WorkPath("lists/material_category.json"), categories.ToJsonString());
+        var things = (JsonArray)server.ReadJson("lists/material.json");
+        JsonNode cup = things.First(i => i["id"].ToString() == "101").DeepClone();
+        cup["id"] = 104;
+        cup["category_id"] = 35;
+        things.Add(cup);
+        File.WriteAllText(server.WorkPath("lists/material.json"), things.ToJsonString());
+        LoadingWait();
+        Transform content;
+        Transform pages;
+        LeftPanelFuctionManage.showImageManage = ImageList(out content);
+        LeftPanelFuctionManage.sourcePagingManage = PanelsTests.Pager(out pages);
+        var panel = new GameObject("LeftPanel");
+        panel.SetActive(false);
+        LeftPanelFuctionManage left = panel.AddComponent<LeftPanelFuctionManage>();
+        typeof(LeftPanelFuctionManage).GetField("myToggle", BindingFlags.NonPublic | BindingFlags.Instance)
+            .SetValue(left, DiySceneTests.Node(panel.transform, "My", typeof(Toggle)).GetComponent<Toggle>());
+        DiySceneTests.Node(left.transform.Find("My"), "Text", typeof(Text));
+        Func<string[]> listed = () =>
+        {
+            Assert.True(Host.RunUntil(() => { System.Threading.Thread.Sleep(1); return !FindUIObject.loadingWait.gameObject.activeSelf; }, 1f / 30f, 5000));
+            return content.GetComponentsInChildren<ShowImageItem>().Select(i => i.thingItem.id).OrderBy(id => id).ToArray();
+        };
+        LeftPanelFuctionManage.classifyType = ClassifyType.SOURCE;
+        try
+        {
+            LeftPanelFuctionManage.oneMenuId = 15;
+            LeftPanelFuctionManage.secondMenuId = 34;
+            left.OnMySourceChange(true);
+            Assert.Equal(new[] { "101", "103" }, listed());
+
+            LeftPanelFuctionManage.secondMenuId = -1;
+            LeftPanelFuctionManage.oneDropMenuId = LeftPanelFuctionManage.thingOneMenuId = 15;
+            LeftPanelFuctionManage.secondDropMenuId = LeftPanelFuctionManage.thingSecondMenuId = 35;
+            LeftPanelFuctionManage.RefeshClassifyMenu(UpdataDataType.SaveAsThing);
+            Assert.Equal(new[] { "101", "103", "104" }, listed());
+        }
+        finally
+        {
+            LeftPanelFuctionManage.classifyType = ClassifyType.ORIGINAL;
+            LeftPanelFuctionManage.oneMenuId = LeftPanelFuctionManage.secondMenuId = -1;
+            LeftPanelFuctionManage.oneDropMenuId = LeftPanelFuctionManage.secondDropMenuId = -1;
+            LeftPanelFuctionManage.thingOneMenuId = LeftPanelFuctionManage.thingSecondMenuId = -1;
+            LeftPanelFuctionManage.showImageManage = null;
+            LeftPanelFuctionManage.sourcePagingManage = null;
+        }
     }
 
     // Typing in the material library's search box shows only the materials whose name holds the
