@@ -661,6 +661,8 @@ public class Show2DPropertyManage : MonoBehaviour
                 UIPlane plane = currentTrans.GetComponent<UIPlane>();
                 m_name = plane.AreaName;
                 m_height = plane.Height;
+                m_length = plane.TableHSpace;
+                m_width = plane.TableVSpace;
                 m_styleType = plane.cregion.decoStyleTop;
                 m_styleType1 = plane.cregion.floorStyle;
                 OnSendEvent();

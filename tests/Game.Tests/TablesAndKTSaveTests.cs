@@ -189,6 +189,29 @@ public class TablesAndKTSaveTests : IDisposable
         return (RectTransform)FindUIObject.thingElement.Find("舞台");
     }
 
+    // Picking the stage and then the room: editing the room's horizontal table spacing keeps its
+    // vertical spacing instead of taking the stage's width.
+    [Fact]
+    public void RoomSpacingEditAfterPickingTheStageKeepsTheOtherSpacing()
+    {
+        PlanWithRoom(out TableGenerateManage tables);
+        RectTransform stage = PlaceStage();
+        UIPlane plane = FindUIObject.planeAreaRect.GetComponentInChildren<UIPlane>();
+        float vSpace = plane.TableVSpace;
+        Show2DPropertyManage owner = tables.transform.Find("XLength").GetComponent<UI2DRange>().propertyManage;
+        // What ShowAttributPlane does on each pick: the picked object becomes current and its values are loaded.
+        FieldInfo current = typeof(Show2DPropertyManage).GetField("currentTrans", BindingFlags.NonPublic | BindingFlags.Instance);
+        foreach (Transform picked in new Transform[] { stage, plane.transform })
+        {
+            current.SetValue(owner, picked);
+            owner.SetDataProperty();
+        }
+
+        tables.transform.Find("XLength/Node/Slider").GetComponent<Slider>().value = 5000;
+        Assert.Equal(5000 * PointLineManage.narrowConversion, plane.TableHSpace, 3);
+        Assert.Equal(vSpace, plane.TableVSpace);
+    }
+
     // With the plan zoomed in, writing the stage back to the model keeps its place at the top wall.
     [Fact]
     public void ZoomedStageKeepsItsModelPosition()
