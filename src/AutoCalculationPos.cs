@@ -460,8 +460,9 @@ public class AutoCalculationPos : MonoBehaviour
                 // The hall model takes coordinates in its own units: the line-space point
                 // multiplied by enlargeConversion.
                 var pos1 = new Vector2(pos.x * PointLineManage.enlargeConversion, pos.y * PointLineManage.enlargeConversion);
-                //在基类中添加对应的工厂物体
-                thing.CrThing = FenvoVan.CloseRegionManager.Instance.hallLayout.AddWorkingTableAnchor(pos1.x, pos1.y, true, 0, false, true);
+                //在基类中添加对应的工厂物体（不保存时只做展示，不进入工厂类）
+                thing.CrThing = isSaveCRThing ? FenvoVan.CloseRegionManager.Instance.hallLayout.AddWorkingTableAnchor(pos1.x, pos1.y, true, 0, false, true)
+                    : new FenvoVan.CRThing(FenvoVan.CRThingType.MainTable, pos1.x, pos1.y, 0, Vector2.one);
             }
             else
             {
@@ -482,8 +483,9 @@ public class AutoCalculationPos : MonoBehaviour
                 //这是一个按照像素计算的物体坐标值
                 var pos = PointLineManage.PointToLinePoint(thing.transform.position);
                 var pos1 = new Vector2(pos.x * PointLineManage.enlargeConversion, pos.y * PointLineManage.enlargeConversion);
-                //在基类中添加对应的工厂物体
-                thing.CrThing = FenvoVan.CloseRegionManager.Instance.hallLayout.AddWorkingTableAnchor(pos1.x, pos1.y, false, 0, false, true);
+                //在基类中添加对应的工厂物体（不保存时只做展示，不进入工厂类）
+                thing.CrThing = isSaveCRThing ? FenvoVan.CloseRegionManager.Instance.hallLayout.AddWorkingTableAnchor(pos1.x, pos1.y, false, 0, false, true)
+                    : new FenvoVan.CRThing(FenvoVan.CRThingType.GuestTable, pos1.x, pos1.y, 0, Vector2.one);
                 //战术编号设置
                 Text textOther = thing.transform.Find("Text").GetComponent<Text>();
                 // The number returned by the hall model is shown here. CalculatePos overwrites it

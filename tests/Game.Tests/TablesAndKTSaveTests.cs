@@ -317,6 +317,12 @@ public class TablesAndKTSaveTests : IDisposable
         Assert.Equal(24, Desks().Count);
         Assert.Equal(24, Hall.tableWorkingList.Count);
         Assert.Equal("最优桌数 24桌", Variants(tables).options[0].text);
+
+        // A layout that is only shown (not saved to the hall model) leaves the model's desks alone.
+        UIPlane plane = FindUIObject.planeAreaRect.GetComponentInChildren<UIPlane>();
+        FindUIObject.uiRoot.GetComponent<AutoCalculationPos>().CalculatePos(FindUIObject.thingElement, plane.GetMinPosOfPolgonBox(), plane.GetMaxPosOfPolgonBox(), plane.GetVectorWithUIPlane());
+        Assert.Equal(24, Desks().Count);
+        Assert.Equal(24, Hall.tableWorkingList.Count);
     }
 
     // A count splits between the sides, the odd one to the left, main desks included; guests are
