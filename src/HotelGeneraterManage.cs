@@ -1289,7 +1289,7 @@ public class HotelGeneraterManage
     {
         // This includes the node itself and inactive children, so hidden decoration areas are
         // moved to the layer as well.
-        Transform[] childNodeList = node.GetComponentsInChildren<Transform>();
+        Transform[] childNodeList = node.GetComponentsInChildren<Transform>(true);
         for (var i = 0; i < childNodeList.Length; i++)
         {
             childNodeList[i].gameObject.layer = layout;

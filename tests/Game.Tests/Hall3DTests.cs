@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using FenvoVan;
 using UnityEngine.StandIn;
@@ -242,6 +243,24 @@ public class Hall3DTests
         Assert.Equal(2, ceiling.childCount);
         Assert.True((ceiling.GetChild(0).localPosition - new Vector3(2, 4, 2)).magnitude < 1e-3f);
         Assert.True((ceiling.GetChild(1).localPosition - new Vector3(6, 4, 4)).magnitude < 1e-3f);
+    }
+
+    // A ceiling area that is built hidden (region type not 0) is on the ceiling's layer, so it is
+    // drawn and picked like the rest once it is shown.
+    [Fact]
+    public void HiddenCeilingAreaIsBuiltOnTheCeilingsLayer()
+    {
+        CloseRegionHall layout = DrawRoom();
+        CRDecorate ceiling = layout.regionList[0].GetDecorate(true);
+        ceiling.borderPoints.AddRange(new[] { new Vector2(0, 0), new Vector2(0, 6000), new Vector2(8000, 6000), new Vector2(8000, 0) });
+        ceiling.InitWithBorder();
+        ceiling.regionList[0].regionType = 1;
+        MakeHall();
+
+        ModelElement area = Hall3D.hall3DRoot.GetComponentsInChildren<ModelElement>(true).Single(e => e.cRRegion == ceiling.regionList[0]);
+        Assert.False(area.gameObject.activeSelf);
+        Assert.Equal(area.transform.parent.gameObject.layer, area.gameObject.layer);
+        Assert.NotEqual(0, area.gameObject.layer);
     }
 
     // A wall between two rooms is built once, decorated on both sides; an invisible edge gets
