@@ -1137,10 +1137,8 @@ public class Hall3D : MonoBehaviour
                         bodyPos.y = height * 0.5f;
 
                         //门本身长宽度
-                        Vector3 size = (end.point - start.point) * 0.001f;
-                        size.z = size.y;
-                        size.y = height;
-                        CreateCollisionBox(hall3DRoot, bodyPos, size, "InvisibleWall");
+                        Vector3 size = new Vector3((end.point - start.point).magnitude * 0.001f, height, WallThickness);
+                        CreateCollisionBox(hall3DRoot, bodyPos, size, "InvisibleWall").transform.localRotation = Quaternion.Euler(0, angle, 0);
                     }
 
                     isAddConern = true;

@@ -199,19 +199,16 @@ public class HotelGeneraterManage
                 bool isCreateLightWall = decoType == (int)BaseType.Light;
                 bool isCreateInviableWall = decoType == (int)BaseType.Inviable;
                 // Light and invisible edges get no wall mesh. Invisible ones get only a box
-                // collider covering the edge, one wall height tall and centred at half height.
+                // collider along the edge, one wall thick and one wall height tall, centred at half
+                // height and turned by the wall angle.
                 if (isCreateLightWall || isCreateInviableWall)//是否是预制好的边角，这些面还没有预制不生成
                 {
                     if (isCreateInviableWall)
                     {
                         Vector3 invisblePos = new Vector3((startPoint.x + endPoint.x) * 0.5f, 0, (startPoint.y + endPoint.y) * 0.5f) * UNIT_TIMES;
                         invisblePos.y = height * 0.5f;
-                        Vector3 size = (endPoint.point - startPoint.point) * UNIT_TIMES;
-                        // The 2D delta (x, y) is remapped to (x, height, y) so the collider spans
-                        // the layout edge on the ground plane.
-                        size.z = size.y;
-                        size.y = height;
-                        CreateCollisionBox(wallRoot.parent, invisblePos, size, "InvisibleWall");
+                        Vector3 size = new Vector3((endPoint.point - startPoint.point).magnitude * UNIT_TIMES, height, wallThick);
+                        CreateCollisionBox(wallRoot.parent, invisblePos, size, "InvisibleWall").transform.localRotation = Quaternion.Euler(0, angle, 0);
                     }
                     continue;
                 }

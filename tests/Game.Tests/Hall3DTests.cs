@@ -293,6 +293,37 @@ public class Hall3DTests
         Assert.Equal(4f, blocker.localScale.y, 3);
     }
 
+    // An invisible diagonal edge gets a collider lying along it, one wall thick, in the 3D preview
+    // and in the case view.
+    [Fact]
+    public void InvisibleDiagonalEdgeIsBlockedAlongIt()
+    {
+        foreach (var state in new[] { ControllFuction.ScenenState.Preview3D, ControllFuction.ScenenState.Case3D })
+        {
+            Host.Reset();
+            CloseRegionHall layout = CloseRegionManager.Instance.hallLayout;
+            layout.ClearAll();
+            layout.StartLine(0f, 0f, 8000f, 0f);
+            foreach (Vector2 p in new[] { new Vector2(8000f, 3000f), new Vector2(5000f, 6000f), new Vector2(0f, 6000f), Vector2.zero })
+                layout.ContinueLine(p.x, p.y);
+            layout.EndLine();
+            layout.regionList[0].hallHeight = 4000;
+            layout.GetLineIncludePoint(new Vector2(6500f, 4500f)).wallType = (int)BaseType.Inviable;
+            layout.isPreviewMode = state == ControllFuction.ScenenState.Preview3D;
+            FindUIObject.scenenState = state;
+            Hall3D hall = new GameObject("Hall3D").AddComponent<Hall3D>();
+            Host.Step();
+            hall.MakeHall3D();
+
+            Transform blocker = Hall3D.hall3DRoot.Find("InvisibleWall");
+            Vector3 half = blocker.localRotation * new Vector3(blocker.localScale.x * 0.5f, 0, 0);
+            Vector3 a = blocker.localPosition + half, b = blocker.localPosition - half;
+            if (a.x < b.x) { Vector3 t = a; a = b; b = t; }
+            Assert.True((a - new Vector3(8, 2, 3)).magnitude < 1e-3f && (b - new Vector3(5, 2, 6)).magnitude < 1e-3f, state + ": " + a + " " + b);
+            Assert.True(blocker.localScale.z > 0.1f, state.ToString());
+        }
+    }
+
     // A door may rise to 400 below the lowest room whose wall holds it.
     [Fact]
     public void DoorHeightIsCappedByTheLowestRoomOnItsWall()
