@@ -195,15 +195,14 @@ public class UIMeshPlane : MaskableGraphic,ICanvasRaycastFilter
         for(int i = 1; i < points.Count; i++)
         {
             Vector2 pt = points[i];
-            // x ends as the smallest x; y only changes for points whose x is within 0.1 of the
-            // current min x.
+            // x ends as the smallest x and y as the smallest y, each over all points.
             if (pt.x < min.x)
             {
                 min = new Vector2(pt.x, min.y);
-            }else if(Mathf.Abs(points[i].x - min.x) < 0.1f)
+            }
+            if (pt.y < min.y)
             {
-                if (pt.y < min.y)
-                    min = new Vector2(min.x, pt.y);
+                min = new Vector2(min.x, pt.y);
             }
         }
         return min;
@@ -218,16 +217,14 @@ public class UIMeshPlane : MaskableGraphic,ICanvasRaycastFilter
         for (int i = 1; i < points.Count; i++)
         {
             Vector2 pt = points[i];
-            // This mirrors MinPos: x is the largest x, and y is raised only for points within 0.1
-            // of the current max x.
+            // This mirrors MinPos: x is the largest x and y the largest y.
             if (pt.x > max.x)
             {
                 max = new Vector2(pt.x, max.y);
             }
-            else if (Mathf.Abs(points[i].x - max.x) < 0.1f)
+            if (pt.y > max.y)
             {
-                if (pt.y > max.y)
-                    max= new Vector2(max.x, pt.y);
+                max = new Vector2(max.x, pt.y);
             }
         }
         return max;

@@ -288,6 +288,20 @@ public class UIPartsTests
         Assert.Equal(new Vector3(51, 51, 0), max);
     }
 
+    // Without given texture coordinates, each point's come from the box around all the points.
+    [Fact]
+    public void UIMeshPlane_TextureSpansTheBoxAroundItsPoints()
+    {
+        Setup();
+        GameObject go = UI("Plane", root, new Vector2(100, 100));
+        var plane = go.AddComponent<UIMeshPlane>();
+        plane.Points = new List<Vector2> { new Vector2(0, 0), new Vector2(100, 50), new Vector2(50, 100) };
+
+        Canvas.ForceUpdateCanvases();
+
+        Assert.Equal(new[] { new Vector2(0, 0), new Vector2(1, 0.5f), new Vector2(0.5f, 1) }, go.GetComponent<CanvasRenderer>().mesh.uv);
+    }
+
     [Fact]
     public void UISector_BuildsFanMesh_RaycastOnlyInsideFan()
     {
