@@ -746,7 +746,10 @@ public class AsyncThingUpload
             postData += "&password=" + EscapeQueryValue(password);
             postData += "&password_confirmation=" + EscapeQueryValue(password_confirm);
         }
-        UnityWebRequest www = isPut ? UnityWebRequest.Put(url + postData, "put") : UnityWebRequest.Post(url + postData, "post");
+        // The new password goes in the PUT body, not in the URL.
+        UnityWebRequest www = isPut ? UnityWebRequest.Put(url, postData) : UnityWebRequest.Post(url + postData, "post");
+        if (isPut)
+            www.SetRequestHeader("Content-Type", "application/x-www-form-urlencoded");
         www.SetRequestHeader("Halo-App", "client");
         yield return www.SendWebRequest();
         if (www.isNetworkError)

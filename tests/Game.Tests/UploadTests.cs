@@ -189,6 +189,21 @@ public class UploadTests : IDisposable
         Assert.True(AsyncThingUpload.Instance.IsFailed());
     }
 
+    // The last step of a forgotten password sends the new password in the body, not in the URL.
+    [Fact]
+    public void ForgottenPasswordStepSendsThePasswordInTheBody()
+    {
+        StandInServer.Request sent = null;
+        server.Route("PUT", ".*/password/forget", false, req => { sent = req; return StandInServer.Server.Json(1, "ok"); });
+
+        Run(AsyncThingUpload.Instance.FogetPsw(3, "13800000000", "1234", "new pass&1", "new pass&1"));
+
+        Assert.True(AsyncThingUpload.Instance.IsDone());
+        Assert.False(AsyncThingUpload.Instance.IsFailed(), AsyncThingUpload.Instance.GetErrorInfo());
+        Assert.Null(sent.Query["password"]);
+        Assert.Equal(new[] { "13800000000", "1234", "new pass&1", "new pass&1" }, new[] { "phone", "code", "password", "password_confirmation" }.Select(k => sent.Form[k]));
+    }
+
     [Fact]
     public void SubmitDebugUploadsTheLogAndReportsItsPath()
     {
